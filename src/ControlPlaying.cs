@@ -1,0 +1,42 @@
+using UnityEngine;
+
+internal class ControlPlaying : MonoBehaviour
+{
+	public int _Seat = -1;
+	
+	public ControlPlaying() {}
+	
+	/// <summary>
+	/// Shows the ready effect on this seat when it matches val and removes it otherwise; the
+	/// "effect" child name is what keeps it to one instance.
+	/// </summary>
+	public void DoGamePlayingEnabled(int val)
+	{
+		if (_Seat == val)
+		{
+			if (transform.Find("effect") == null)
+			{
+				GameObject scale = Instantiate(Resources.Load("Play/PlayEffect/play_effect_ready")) as GameObject;
+				scale.name = "effect";
+				scale.transform.parent = transform;
+				scale.transform.localPosition = Vector3.zero;
+				scale.transform.rotation = Quaternion.identity;
+			}
+			
+			// Only seat 0 plays the warning sound, so it is heard once per turn and not for every
+			// seat.
+			if (_Seat == 0)
+			{
+				SoundManager.PlayAudioClip(SoundManager.SFXType.WARN_HEY, Camera.main.transform.position, 1);
+			}
+		}
+		else
+		{
+			Transform effect = transform.Find("effect");
+			if (effect != null)
+			{
+				Destroy(effect.gameObject);
+			}
+		}
+	}
+}

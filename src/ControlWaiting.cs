@@ -1,0 +1,36 @@
+using UnityEngine;
+
+internal class ControlWaiting : MonoBehaviour
+{
+	public class Data
+	{
+		public int _Chair;
+		public bool _Enabled;
+	}
+	
+	public int _Chair = -1;
+	
+	public ControlWaiting() {}
+	
+	public void DoGameWaitingReset()
+	{
+		Data val = new Data();
+		val._Chair = -1;
+		val._Enabled = false;
+		
+		DoGameWaitingEnabled(val);
+	}
+	
+	public void DoGameWaitingEnabled(Data data)
+	{
+		// A reset (_Chair -1) hides every seat; other chairs' data leaves this one unchanged.
+		if (_Chair == data._Chair)
+		{
+			GetComponent<Renderer>().enabled = data._Enabled;
+		}
+		else if (data._Chair == -1)
+		{
+			GetComponent<Renderer>().enabled = false;
+		}
+	}
+}

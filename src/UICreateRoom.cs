@@ -1,0 +1,46 @@
+using UnityEngine;
+
+public class UICreateRoom : MonoBehaviour
+{
+	public GameObject _Normal;
+	public GameObject _Special;
+	private UIObjectButton _Close;
+	private UIObjectButton _Create;
+
+	/// <summary>
+	/// special selects the child named by its number, so a child object named e.g. "0" or "1" must
+	/// exist; values above 0 also show the special layout.
+	/// </summary>
+	public void DoSetUp(int special, UIObjectButton.CallBack close, UIObjectButton.CallBack create)
+	{
+		_Normal.SetActive(special <= 0);
+		_Special.SetActive(special > 0);
+
+		GameObject temp = transform.Find("" + special).gameObject;
+
+		GameObject obj = temp.transform.Find("close").gameObject;
+		_Close = obj.GetComponent<UIObjectButton>();
+		_Close.SetCallBack(close);
+
+		obj = temp.transform.Find("create").gameObject;
+		_Create = obj.GetComponent<UIObjectButton>();
+		_Create.SetCallBack(create);
+
+		if (special > 0)
+		{
+			// Cookie count is item 401's quantity; with no user or no such item it shows 0.
+			User koki = Game.Instance.GetUser() ;
+			int num_cookies = 0;
+
+			if ( koki != null )
+			{
+				User.InventoryData data = koki.GetItemInventoryByID(401);
+				if ( data != null )
+					num_cookies = data.quantity;
+			}
+			obj = temp.transform.Find("text").gameObject;
+			TMPro.TextMeshPro tm = obj.GetComponent<TMPro.TextMeshPro>();
+			tm.text = Helper.Number(num_cookies);
+		}
+	}
+}
