@@ -4,7 +4,7 @@ using System.IO;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Dml;
+using Pritaza;
 using UnityEngine.UI;
 
 /// <summary>
@@ -143,7 +143,7 @@ public class BuffsDB
 	public static List<BuffEntry> BuildEntry(string json_str)
 	{
 		List<BuffEntry> lst = new List<BuffEntry>();
-		object _json = Dml.MiniJSON.jsonDecode(json_str);
+		object _json = Pritaza.MiniJSON.jsonDecode(json_str);
 		// The JSON must decode to an array of objects; anything else leaves json_list null and the
 		// loop throws.
 		ArrayList json_list = _json as ArrayList;

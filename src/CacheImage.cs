@@ -37,6 +37,13 @@ public class CacheImage : MonoBehaviour
 
         return null;
     }
+    /// <summary>
+    /// True when the name was Set in this session and its file is still there.
+    /// </summary>
+    public static bool Find(string name)
+    {
+        return cache.ContainsKey(name) && File.Exists(Path.Combine(Application.temporaryCachePath, name + "_avatar.png"));
+    }
 
     /// <summary>
     /// Saving is best effort: any write error is swallowed, while the in-memory flag is already set

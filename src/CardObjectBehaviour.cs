@@ -13,6 +13,7 @@ public class CardObjectBehaviour : MonoBehaviour {
         NORMAL = 1,
         UP = 2,
         SELECT = 3,
+        INVALID = 4,
     }
 
     public enum MovingType

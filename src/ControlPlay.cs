@@ -520,7 +520,7 @@ public class ControlPlay : MonoBehaviour {
         // Card.CardType2Count returning 4 for the dealt hand unlocks the lucky-player achievement.
         if (Card.CardType2Count(cards) == 4)
         {
-            Dml.GameSocial.UpdateAchievementHelper("com.selderio.slaveth.luckyplayer",
+            Pritaza.GameSocial.UpdateAchievementHelper("com.selderio.slaveth.luckyplayer",
                                                     100,
                                                     LuckyplayerCallback);
         }
@@ -902,7 +902,7 @@ public class ControlPlay : MonoBehaviour {
             // only on the play that reached it.
             if (room.card3_downcount == 4)
             {
-                Dml.GameSocial.UpdateAchievementHelper("com.selderio.slaveth.cardbuster",
+                Pritaza.GameSocial.UpdateAchievementHelper("com.selderio.slaveth.cardbuster",
                                                         100,
                                                         CardBusterCallback);
             }
@@ -912,7 +912,7 @@ public class ControlPlay : MonoBehaviour {
             }
             if (room.card4_downcount == 2)
             {
-                Dml.GameSocial.UpdateAchievementHelper("com.selderio.slaveth.eatthis",
+                Pritaza.GameSocial.UpdateAchievementHelper("com.selderio.slaveth.eatthis",
                                                         100,
                                                         EatThisCallback);
             }

@@ -43,7 +43,7 @@ public class FreeCookie
 												
 													if(button == 0)
 													{
-														GameObject PLAYER = GameObject.Find("DML_ADS");
+														GameObject PLAYER = GameObject.Find("PRITAZA_ADS");
 														PLAYER.GetComponent<InterstitialController>().ShowInterstitialAds();
 													}
 				});

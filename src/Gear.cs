@@ -123,7 +123,7 @@ class Gear : MonoBehaviour
         }
         if (isFeitchoisit)
         {
-            Dml.GameSocial.UpdateAchievementHelper("com.selderio.slaveth.fashionista", 100.0, null);
+            Pritaza.GameSocial.UpdateAchievementHelper("com.selderio.slaveth.fashionista", 100.0, null);
         }
     }
     ///////////////////////////////////////////////////////////////////////////

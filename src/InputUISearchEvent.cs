@@ -11,7 +11,7 @@ public class InputUISearchEvent : MonoBehaviour
     public void OnInputChange(ChatInput.InputEvent event_data)
     {
         if (ResManage.found_friend)
-            ResManage.ui_friend.OnSearchEnter(event_data._NewStr);
+            ResManage.ui_friend.OnInputChange(event_data._NewStr);
     }
     public void OnInputEnter(string text)
     {

@@ -4,7 +4,7 @@ using System.IO;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Dml;
+using Pritaza;
 using UnityEngine.UI;
 
 /// <summary>
@@ -358,7 +358,7 @@ public class ItemsDB
 	public static List<ItemEntry> BuildEntry(string json_str)
 	{
 		List<ItemEntry> lst = new List<ItemEntry>();
-		object _json = Dml.MiniJSON.jsonDecode(json_str);
+		object _json = Pritaza.MiniJSON.jsonDecode(json_str);
 		ArrayList json_list = _json as ArrayList;
 
 		// Index 0 always holds this placeholder, which GetItem returns for unknown ids.

@@ -3,7 +3,6 @@ using System.Collections;
 using MiniJSON;
 using System.Collections.Generic;
 using Facebook.Unity;
-using SimpleJSON;
 using UnityEngine.SceneManagement;
 
 public class LoginController : MonoBehaviour

@@ -11,7 +11,7 @@ public class Pending {
     ****************************************************************************************/
     public Pending() {}
 
-    public static void Add(string key,string func,object[] args) {
+    public static void Add(string key,string func,params object[] args) {
         GetOrNew(key).Add(new Data(){func=func,args=args});
     }
 

@@ -77,7 +77,7 @@ public class Redeem : MonoBehaviour {
 
         // The redeem controller is looked up by object name; if it is absent, nothing is sent and
         // the fields are kept.
-        GameObject slave = GameObject.Find("DML_SLAVE_Redeem");
+        GameObject slave = GameObject.Find("PRITAZA_SLAVE_Redeem");
         if(slave==null) return;
 
         RedeemController redeem = slave.GetComponent<RedeemController>();

@@ -353,7 +353,7 @@ public class SocialManage {
 
 	private static void ShareImageFromFile(string file)
 	{
-		Dml.Native.ShareImageFromFile(file, "นี่คือไพ่สลาฟในดินแดนมหัศจรรย์ อยากเล่นต้องลอง!!", "มาเล่นไพ่สลาฟกันเถอะ~*", "ไพ่สลาฟในดินแดนมหัศจรรย์");
+		Pritaza.Native.ShareImageFromFile(file, "นี่คือไพ่สลาฟในดินแดนมหัศจรรย์ อยากเล่นต้องลอง!!", "มาเล่นไพ่สลาฟกันเถอะ~*", "ไพ่สลาฟในดินแดนมหัศจรรย์");
 	}
 
 	#endregion
@@ -487,7 +487,7 @@ public class SocialManage {
 	{
 		if(result != null) {
 			if (result.Error == null) {
-				Dml.Native.Toast("Share Finished");
+				Pritaza.Native.Toast("Share Finished");
 				Game.GetInstance().DoDialogMessage("ระบบทำการแชร์ เรียบร้อยแล้ว");
 			} else {
 				// Uses the same retry budget as the automatic feed posts.
@@ -503,10 +503,10 @@ public class SocialManage {
 			}
 		}
 		if (result.Error == null) {
-			Dml.Native.Toast("Share Finished");
+			Pritaza.Native.Toast("Share Finished");
 			Game.GetInstance().DoDialogMessage("ระบบทำการแชร์ เรียบร้อยแล้ว");
 		} else {
-			Dml.Native.Toast(result.Error);
+			Pritaza.Native.Toast(result.Error);
 		}
 	}
 	static void LoginPermissionShareLinkCallback(ILoginResult result)

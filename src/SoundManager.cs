@@ -289,7 +289,7 @@ public class SoundManager
         return PlayAudioClip(GetGameVoice(sound_type), position, volume, -1.0f, destroy_on_load, SoundType.Voice);
     }
 
-    public static AudioSource PlayAudioClip(SFXType sound_type, Vector3 position, float volume)
+    public static AudioSource PlayAudioClip(SFXType sound_type, Vector3 position, float volume = 1f)
     {
         return PlayAudioClip(GetSound(sound_type), position, volume, -1.0f, false, SoundType.SFX);
     }
@@ -606,7 +606,7 @@ public class SoundManager
                 // unchanged.
                 UILobby lobby = Camera.main.GetComponent<UILobby>();
 
-                if(lobby.currentSceneState == UILobby.SceneState.LOBBY)
+                if(lobby.currentSceneState == UILobby.SceneState.NONE)
                 {
                     _CurBGM = _BGMName[1];
                 }

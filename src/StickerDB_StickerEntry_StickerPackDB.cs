@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using System;
 using System.Linq;
-using Dml;
+using Pritaza;
 
 
 /// <summary>
@@ -124,7 +124,7 @@ public class StickerDB {
 
     public static List<StickerEntry> BuildEntry(string json_str) {
         List<StickerEntry> list = new List<StickerEntry>();
-        var dec = Dml.MiniJSON.jsonDecode(json_str);
+        var dec = Pritaza.MiniJSON.jsonDecode(json_str);
 
         var arr = dec as ArrayList;
 
@@ -317,7 +317,7 @@ public static class StickerPackDB {
 	
 	public static List<PackEntry> BuildEntry(string json_str) {
 		List<PackEntry> list = new List<PackEntry>();
-		var dec = Dml.MiniJSON.jsonDecode(json_str);
+		var dec = Pritaza.MiniJSON.jsonDecode(json_str);
 
 		var arr = dec as ArrayList;
 		

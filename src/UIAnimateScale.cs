@@ -8,6 +8,7 @@ public class UIAnimateScale : MonoBehaviour {
   public enum MoveState {
     FORWARD                                 = 0,
     BACKWARD                                = 1,
+    NONE                                    = 2,
   }
 
   private MoveState move_state;

@@ -31,7 +31,7 @@ public class UIBeginner : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDr
     TextAsset bin                                     = Game.Instance.loader.Load<TextAsset>("json", "beginner");
     if(bin != null) {
       string json                                     = bin.text;
-      object _obj                                     = Dml.MiniJSON.jsonDecode(json);
+      object _obj                                     = Pritaza.MiniJSON.jsonDecode(json);
       Hashtable _obj2                                 = _obj as Hashtable;
       desc                                            = _obj2["invite_desc"].ToString();
     }

@@ -28,7 +28,7 @@ public class UIDailyBonus :  MonoBehaviour
 
 	public void Init()
 	{
-		GameObject temp = GameObject.Find("DML_SLAVE_Banner");
+		GameObject temp = GameObject.Find("PRITAZA_SLAVE_Banner");
 		if ( temp != null) 
 		{
 			BannerController con = temp.GetComponent<BannerController> () ;
@@ -60,7 +60,7 @@ public class UIDailyBonus :  MonoBehaviour
 
 	public void Final()
     {
-		GameObject temp = GameObject.Find("DML_SLAVE_Banner");
+		GameObject temp = GameObject.Find("PRITAZA_SLAVE_Banner");
 		if ( temp != null) 
 		{
 			BannerController banner = temp.GetComponent<BannerController> () ;

@@ -52,7 +52,7 @@ public class UIDailyWheel : MonoBehaviour
 	public void Init()
 	{
 		_IsRollEvent = true;
-		GameObject BannerDsl = GameObject.Find("DML_SLAVE_Banner");
+		GameObject BannerDsl = GameObject.Find("PRITAZA_SLAVE_Banner");
 		if ( BannerDsl != null )
 		{
 			BannerController banner = BannerDsl.GetComponent<BannerController>();
@@ -174,7 +174,7 @@ public class UIDailyWheel : MonoBehaviour
 	{
 		SoundManager.AddBGM(false);
 		_IsRollEvent = false;
-		GameObject BannerDsl = GameObject.Find("DML_SLAVE_Banner");
+		GameObject BannerDsl = GameObject.Find("PRITAZA_SLAVE_Banner");
 		if ( BannerDsl != null )
 		{
 			BannerController banner = BannerDsl.GetComponent<BannerController>();

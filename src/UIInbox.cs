@@ -349,7 +349,7 @@ public class UIInbox : IUI
 		UpdateSubjectStatus(inbox, subject);
 		UpdateHead();
 
-		object o = MiniJSON.jsonDecode (inbox.content);
+		object o = Pritaza.MiniJSON.jsonDecode (inbox.content);
 
 		// Match-result mail holds a JSON array of seats and opens the result screen; all other
 		// types open the detail panel.

@@ -23,6 +23,11 @@ public class UIInfo : MonoBehaviour
 	Animator _EnergyAnim;
 	
 	Texture _Logo;
+
+	// Values of the animators' "play" integer.
+	public enum ANIM_CHIP { IDLE, INCREASE, DECREASE }
+	public enum ANIM_GOLD { IDLE, INCREASE, DECREASE }
+	public enum ANIM_BONUS { IDLE, INCREASE, DECREASE }
 	
 	void Awake()
 	{

@@ -37,7 +37,7 @@ public class UIIntermission : MonoBehaviour
 		{
 			string json = asset.text;
 			
-			object o = MiniJSON.jsonDecode (json);
+			object o = Pritaza.MiniJSON.jsonDecode (json);
 			
 			ArrayList jsonArray = o as ArrayList;
 	        

@@ -49,7 +49,7 @@ public class UILobby : MonoBehaviour
 	/// when the first one fails.
 	/// </summary>
 	public	static	bool	_IsOpenUINotice	    = false;
-	private	Dml.IBundleLoader	_NoticeLoader;
+	private	Pritaza.IBundleLoader	_NoticeLoader;
 	
 	public 	GameObject	lobby
 	{
@@ -379,7 +379,7 @@ public class UILobby : MonoBehaviour
 			yield break;
 		}
 		
-		var json = Dml.MiniJSON.jsonDecode( www.text ) as Hashtable;
+		var json = Pritaza.MiniJSON.jsonDecode( www.text ) as Hashtable;
 		if( json == null ){
 			yield break;
 		}

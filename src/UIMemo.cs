@@ -58,7 +58,7 @@ public class UIMemo : MonoBehaviour
 	/// Points map to slots by offset: Card2 uses point-49, CardA point-45, so e.g. 51 for Card2
 	/// lights slot 2. The result must fall in 0..3 to index the four slots.
 	/// </summary>
-	public void SetPoint(CardType card_type, int point, bool visual)
+	public void SetPoint(CardType card_type, int point, bool visual = true)
 	{
 		int cache_point = -1;
 		if(card_type == CardType.Card2)

@@ -168,7 +168,7 @@ public class UIObjectButton : MonoBehaviour, IPointerDownHandler, IPointerEnterH
 		GameObject.Destroy(this.gameObject);
 	}
 	
-	public void SetCallBack(CallBack func, object[] args)
+	public void SetCallBack(CallBack func, params object[] args)
 	{
 		_CallBack = func;
 		_ARGS = args;
@@ -180,7 +180,7 @@ public class UIObjectButton : MonoBehaviour, IPointerDownHandler, IPointerEnterH
 	/// Passing null drag_data together with a null DragEvent keeps the button a plain button, with
 	/// no ghost and no drop.
 	/// </summary>
-	public void SetDragEvent(DragEvent func, object[] drag_data, DropFailedEvent failed_func)
+	public void SetDragEvent(DragEvent func, object[] drag_data = null, DropFailedEvent failed_func = null)
 	{
 		_DragEvent = func;
 		_DragData = drag_data;

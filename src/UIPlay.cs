@@ -1194,7 +1194,7 @@ public class UIPlay : MonoBehaviour
 					
 					switch(state)
 					{
-					case ControlPlay.GameStateType.UNKNOWN:
+					case ControlPlay.GameStateType.WAITING:
 						bool owner = room.GetUserOwner() == my_user;
 						if(!owner)
 						{

@@ -408,9 +408,9 @@ public class UIResult : MonoBehaviour
         if (IsShowButton && my_result != null)
         {
             _GainCookie = my_result._Chip;
-            if (Dml.GameSocial.IsAuthenticated() && _GainCookie > 0)
+            if (Pritaza.GameSocial.IsAuthenticated() && _GainCookie > 0)
             {
-                Dml.GameSocial.UpdateLeaderBoard("YOUR_HIGHEST_COOKIE_LEADERBOARD_ID",
+                Pritaza.GameSocial.UpdateLeaderBoard("YOUR_HIGHEST_COOKIE_LEADERBOARD_ID",
                                                 _GainCookie,
                                                 HighestCookieCallback);
             }
@@ -418,7 +418,7 @@ public class UIResult : MonoBehaviour
             // against bots only.
             if (_GainCookie == max_chip && is_bot_game) 
             {
-                Dml.GameSocial.UpdateAchievementHelper("YOUR_RED_GUARD_ACHIEVEMENT_ID", 100d, RedguardCallback);
+                Pritaza.GameSocial.UpdateAchievementHelper("YOUR_RED_GUARD_ACHIEVEMENT_ID", 100d, RedguardCallback);
             }
             ui.StartCoroutine(ShowDelayButton(button_share, button_leaderboard, _GainCookie == max_chip, 1f));
         }

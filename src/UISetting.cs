@@ -151,7 +151,7 @@ public class UISetting : IUI
 	}
 
 	private void OnCodeOK(params object[] args) {
-		var iden = GameObject.Find("DML_SLAVE_Redeem");
+		var iden = GameObject.Find("PRITAZA_SLAVE_Redeem");
 		if(iden==null)
 		{
 			_BCodeOK.DoReset();

@@ -160,7 +160,7 @@ public class User {
     }
 
     /// <summary>
-    /// Holds the display names and avatar texture. Avatar loads are cached in Dml.CacheImage and
+    /// Holds the display names and avatar texture. Avatar loads are cached in CacheImage and
     /// fanned out to whichever UI screens are present.
     /// </summary>
     public class UserProfile {
@@ -208,7 +208,7 @@ public class User {
             }
             if (www != null && www.isDone && www.error == null) {
                 image = www.texture;
-                Dml.CacheImage.Set (key, www.texture);
+                CacheImage.Set (key, www.texture);
             }
             if (on_finish != null) on_finish ();
         }
@@ -233,8 +233,8 @@ public class User {
         /// answer at once on a cache hit. Usernames containing ':' are never fetched.
         /// </summary>
         public void ProcessRetrieveFacebookImage ( MonoBehaviour mb, string username, bool wait, System.Action<Texture> callback ) {
-            image = Dml.CacheImage.Get (username);
-            if (!Dml.CacheImage.Find (username)) {
+            image = CacheImage.Get (username);
+            if (!CacheImage.Find (username)) {
                 bool need_retrieve = false;
                 if (username != null && username.IndexOf (":") == -1) {
                     need_retrieve = true;
@@ -300,8 +300,8 @@ public class User {
             // fires.
             if (!string.IsNullOrEmpty (url) && url.Length >= 8) {
                 string key = url.Substring (url.Length - 8, 8);
-                image = Dml.CacheImage.Get (key);
-                if (!Dml.CacheImage.Find (key)) {
+                image = CacheImage.Get (key);
+                if (!CacheImage.Find (key)) {
                     if (wait)
                         Main.co.addCo (url, LoadImage (mb, key, url, wait, callback, ()=>OnFinishForOther(mb, url, wait, callback)));
                     else
@@ -345,7 +345,7 @@ public class User {
                 play_ui.UpdateRemoteImage (username, image);
 
                 ControlPlay ctrl = cam.GetComponent<ControlPlay> ();
-                if (ctrl.gameState == ControlPlay.GameState.pre_start) {
+                if (ctrl.gameState == ControlPlay.GameStateType.WAITING) {
                     if (_UpdateUIStartImage != null)
                         _UpdateUIStartImage (image);
                 }
@@ -710,7 +710,7 @@ public class User {
     /// <summary>
     /// Bots have no social avatar, so nothing loads and the callback never fires for them.
     /// </summary>
-    public void RetrieveFacebookImage ( MonoBehaviour mb, System.Action<Texture> callback ) {
+    public void RetrieveFacebookImage ( MonoBehaviour mb, System.Action<Texture> callback = null ) {
         if (_UserData.bot > 0) {
             return;
         }
