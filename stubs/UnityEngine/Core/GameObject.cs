@@ -88,7 +88,7 @@ namespace UnityEngine
 			bool got = false;
 			foreach (var m in comps.OfType<MonoBehaviour>().ToList())
 			{
-				var mi = Engine.Method(m.GetType(), method);
+				var mi = Engine.Method(m.GetType(), method, arg);
 				if (mi == null || m.dead) continue;
 				got = true;
 				var r = Engine.Invoke(m, mi, arg);

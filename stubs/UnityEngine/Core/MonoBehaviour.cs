@@ -23,7 +23,7 @@ namespace UnityEngine
 		}
 		public Coroutine StartCoroutine(string methodName, object value = null)
 		{
-			var mi = Engine.Method(GetType(), methodName);
+			var mi = Engine.Method(GetType(), methodName, value);
 			if (mi == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
 			return StartCoroutine((IEnumerator)Engine.Invoke(this, mi, value));
 		}
@@ -62,7 +62,7 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		static readonly List<Camera> all = new List<Camera>();
-		public Camera() { all.Add(this); }
+		internal Camera() { all.Add(this); }
 
 		public static Camera main
 		{

@@ -13,7 +13,7 @@ namespace UnityEngine
 
 		static bool Engine(Type t) => t.Assembly == typeof(Object).Assembly;
 		static bool IsList(Type t) => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
-		static bool Plain(Type t) => t.IsClass && t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly != typeof(object).Assembly
+		static bool Plain(Type t) => t.IsClass && !t.IsAbstract && t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly != typeof(object).Assembly
 			&& !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null;
 		static bool Kind(Type t) => t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || t.IsValueType
 			|| (t.IsArray && t.GetArrayRank() == 1 && !t.GetElementType().IsArray && Kind(t.GetElementType()))

@@ -135,7 +135,6 @@ namespace UnityEngine
 		public static Object Load(string path, Type type)
 		{
 			if (type == typeof(Object)) return Load(path);
-			if (type == typeof(Texture)) type = typeof(Texture2D);
 			string key = type.FullName + ":" + path;
 			if (!cache.TryGetValue(key, out var o) || o == null) cache[key] = o = Blank(type, path.Split('/').Last());
 			return o;
@@ -145,6 +144,7 @@ namespace UnityEngine
 		internal static Object Blank(Type type, string name)
 		{
 			Object o;
+			if (type == typeof(Texture)) type = typeof(Texture2D);
 			if (type == typeof(GameObject))
 			{
 				var g = new GameObject(name, true) { asset = true };
