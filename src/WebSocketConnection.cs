@@ -41,6 +41,11 @@ class WebSocketConnection : Connection
         {
             _Error = e.Message;
         };
+        // websocket-sharp reports a refused connect and a close by the server through OnClose only.
+        _Socket.OnClose += (sender, e) =>
+        {
+            if (_Error == null) _Error = "closed " + e.Code;
+        };
 
         _Socket.ConnectAsync();
 
