@@ -337,15 +337,10 @@ internal class Game
 
 	public void ClearLobby() { _Lobby.Clear(); }
 
-	public void AddRoomToLobby(int slot, RoomLobby rl)
-	{
-		if (rl == null)
-			_Lobby.Remove(slot);
-		else
-			_Lobby[slot] = rl;
-	}
+	// The table holds every slot of the list in order; null is an empty slot, shown as "create a room".
+	public void AddRoomToLobby(int slot, RoomLobby rl) { _Lobby[slot] = rl; }
 
-	public void RemoveRoomFromLobby(int slot) { _Lobby.Remove(slot); }
+	public void RemoveRoomFromLobby(int slot) { _Lobby[slot] = null; }
 
 	public RoomLobby GetRoomFromLobbyByRoomSlot(int slot)
 	{
@@ -356,7 +351,7 @@ internal class Game
 	public RoomLobby GetRoomFromLobbyByRoomID(int roomId)
 	{
 		foreach (RoomLobby rl in _Lobby.Values)
-			if (rl.GetID() == roomId)
+			if (rl != null && rl.GetID() == roomId)
 				return rl;
 		return null;
 	}

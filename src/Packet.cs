@@ -2435,11 +2435,11 @@ internal class Packet : PacketManager
 	private void RecvUpdateFriendRanking(int packet_id, PacketReader pr)
 	{
 		string name = pr.ReadString();
-		int rank = pr.ReadInt32();
-		int honor = pr.ReadUInt32();
+		int honor = pr.ReadInt32();
+		int user_id = pr.ReadUInt32();
 		string display_name = pr.ReadString();
 
-		_Remote.DoUpdateFriendRanking(honor, name, display_name, rank);
+		_Remote.DoUpdateFriendRanking(user_id, name, display_name, honor);
 	}
 
 	private void RecvUpdateServerRanking(int packet_id, PacketReader pr)

@@ -96,11 +96,14 @@ public class UIInfo : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Sets the global flag as well as the visual. _TreasureEffect is never assigned in this class.
+	/// Sets the global flag as well as the visual. _TreasureEffect is never assigned in this class,
+	/// so without it only the flag is set.
 	/// </summary>
 	public void TreasureReady(bool set)
 	{
 		Game.GetInstance().treasureEnabled = set;
+		if (_TreasureEffect == null)
+			return;
 	
 		if (set)
 			_TreasureEffect.DoReset();

@@ -127,8 +127,8 @@ public class UIInventory : IUI
 			int idx = 0;
 			for (int i = 0; i < _ItemInfo.Length; ++i) {
 				var tab = _ItemInfo[i];
-				for (int j = 0; j < tab.Count; ++idx, ++i) {
-					if (tab[i] == data) {
+				for (int j = 0; j < tab.Count; ++idx, ++j) {
+					if (tab[j] == data) {
 						_SelectDataIndex = idx;
 						break;
 					}

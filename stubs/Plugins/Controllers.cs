@@ -1,17 +1,15 @@
 // Stand-in for the maker's SDK controllers (billing answers unpaid, redeem refuses, ads show nothing and report watched, tracker prints).
-using System;
 using System.Collections.Generic;
 using Pritaza;
 using UnityEngine;
 
-// Billing: a purchase never completes. Only a test's TestSetPaid(true) makes it report paid, the way the vendor
-// does: to the game server (GET /vendor/iap), which then grants and tells the client.
+// Billing: a purchase never completes. Only a test's TestSetPaid(true) makes it report paid, which it records in
+// Paid (the product ids); nothing is granted anywhere.
 public class RemoteIAPController : MonoBehaviour
 {
+	public static readonly List<string> Paid = new List<string>();
 	static RemoteIAPController instance;
 	static bool paid;
-	string user;
-	string serverId;
 
 	protected void Awake()
 	{
@@ -45,41 +43,31 @@ public class RemoteIAPController : MonoBehaviour
 
 	public void SetUser(string user)
 	{
-		this.user = user;
 	}
 
 	public void SetServerId(string serverId)
 	{
-		this.serverId = serverId;
 	}
 
 	public void PurchaseAndTracker(string productId)
 	{
-		if (!paid) {
-			Debug.Log("[IAP] " + productId + ": not paid");
-			return;
-		}
-		Vendor.Tell("iap", user, serverId, "product=" + Vendor.Escape(productId));
+		Debug.Log("[IAP] " + productId + (paid ? ": paid (test)" : ": not paid"));
+		if (paid)
+			Paid.Add(productId);
 	}
 }
 
-// Redeem server: refuses every code; the refusal goes to the game server (GET /vendor/redeem ... result=refused),
-// which answers the client with a dialog, as the vendor's results do.
+// Redeem: refuses every code and tells the player so with a toast; nothing is granted.
 public class RedeemController : MonoBehaviour
 {
-	string user;
-	string serverId;
-
 	public void SetGameUserAndServerId(string user, string serverId)
 	{
-		this.user = user;
-		this.serverId = serverId;
 	}
 
 	public void SubmitRedeemCode(string code)
 	{
 		Debug.Log("[Redeem] " + code + ": refused");
-		Vendor.Tell("redeem", user, serverId, "code=" + Vendor.Escape(code) + "&result=refused");
+		Native.Toast("รหัสนี้ใช้ไม่ได้ค่ะ");
 	}
 }
 
@@ -104,9 +92,10 @@ public class VideoAdsController
 	{
 	}
 
+	// The answer goes to the game's static ControlVideoAds.SetShowData: its button hides itself until then.
 	public void RetrieveVideoDisplayCondition()
 	{
-		PluginRunner.Report("SetShowData", watched, Max);
+		System.Type.GetType("ControlVideoAds, Assembly-CSharp").GetMethod("SetShowData").Invoke(null, new object[] { watched, Max });
 	}
 
 	public void ShowVideoAds()
@@ -175,20 +164,5 @@ public static class GameSocialController
 {
 	public static void TryUpdateGuestLoginTexture()
 	{
-	}
-}
-
-// Reports a vendor result to the game server stand-in on this machine (the engine's WWW maps the host).
-internal static class Vendor
-{
-	internal static string Escape(string s)
-	{
-		return Uri.EscapeDataString(s ?? "");
-	}
-
-	internal static void Tell(string kind, string user, string serverId, string query)
-	{
-		string url = string.Format("http://vendor.example/vendor/{0}?user={1}&server={2}&{3}", kind, Escape(user), Escape(serverId), query);
-		PluginRunner.Fetch(url, www => Debug.Log("[Vendor] " + kind + ": " + (string.IsNullOrEmpty(www.error) ? "sent" : www.error)));
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Facebook SDK (Facebook.Unity): signs in the local user (GAME_USER_ID / GAME_USER_NAME) and answers the Graph calls from friends.json; callbacks run at once.
+// Stand-in for the Facebook SDK (Facebook.Unity): signs in the local user (GAME_USER_ID / GAME_USER_NAME, none: sign-in fails) and answers the Graph calls from friends.json; callbacks run at once.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -75,6 +75,10 @@ namespace Facebook.Unity
 		public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
 		{
 			string id = PluginRunner.UserId;
+			if (id == null) {
+				if (callback != null) callback(new FacebookResult(null, "no local user (GAME_USER_ID)"));
+				return;
+			}
 			AccessToken.CurrentAccessToken = new AccessToken { UserId = id, TokenString = "local-token-" + id };
 			if (callback != null) callback(new FacebookResult(new Dictionary<string, object> { { "user_id", id }, { "access_token", AccessToken.CurrentAccessToken.TokenString } }));
 		}
@@ -115,7 +119,7 @@ namespace Facebook.Unity
 			string path = (q < 0 ? query : query.Substring(0, q)).Trim('/');
 			string args = q < 0 ? string.Empty : query.Substring(q + 1);
 			string[] parts = path.Split('/');
-			bool me = parts[0] == "me";
+			bool me = parts[0] == "me" || parts[0] == PluginRunner.UserId;
 			if (me && !IsLoggedIn) {
 				error = "not logged in";
 				return null;
@@ -169,12 +173,12 @@ namespace Facebook.Unity
 			};
 		}
 
-		// The friends list: GAME_FRIENDS_FILE, else friends.json beside this assembly; a JSON array of {id, name, played}.
+		// The friends list: GAME_FRIENDS_FILE, else friends.json in the program's folder; a JSON array of {id, name, played}.
 		static List<Dictionary<string, object>> Friends()
 		{
 			string file = Environment.GetEnvironmentVariable("GAME_FRIENDS_FILE");
 			if (string.IsNullOrEmpty(file))
-				file = Path.Combine(Path.GetDirectoryName(typeof(FB).Assembly.Location), "friends.json");
+				file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "friends.json");
 			var list = File.Exists(file) ? Json.Deserialize(File.ReadAllText(file)) as List<object> : null;
 			return list == null ? new List<Dictionary<string, object>>() : list.OfType<Dictionary<string, object>>().ToList();
 		}

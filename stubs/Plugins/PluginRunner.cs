@@ -9,7 +9,8 @@ internal class PluginRunner : MonoBehaviour
 {
 	static PluginRunner runner;
 
-	internal static string UserId { get { return Env("GAME_USER_ID", "local-user"); } }
+	// Null when no user is named: the sign-ins then fail.
+	internal static string UserId { get { return Env("GAME_USER_ID", null); } }
 	internal static string UserName { get { return Env("GAME_USER_NAME", "Player"); } }
 
 	static string Env(string name, string fallback)

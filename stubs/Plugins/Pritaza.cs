@@ -52,7 +52,7 @@ namespace Pritaza
 		public string name;
 	}
 
-	// Platform sign-in: always signed in as the local user (GAME_USER_ID / GAME_USER_NAME).
+	// Platform sign-in: signed in as the local user (GAME_USER_ID / GAME_USER_NAME) when one is named.
 	public static class GameSocial
 	{
 		public static readonly Dictionary<string, double> Achievements = new Dictionary<string, double>();
@@ -65,7 +65,7 @@ namespace Pritaza
 
 		public static bool IsAuthenticated()
 		{
-			return true;
+			return PluginRunner.UserId != null;
 		}
 
 		public static void UpdateAchievementHelper(string id, double progress, Action<bool> callback = null)
@@ -87,12 +87,14 @@ namespace Pritaza
 		// The platform's own screens: nothing is drawn, the kept values are printed.
 		public static void ShowLeaderBoard(string id = null)
 		{
+			Debug.Log("[GameSocial] leaderboards: " + LeaderBoards.Count);
 			foreach (var e in LeaderBoards)
 				if (id == null || id == e.Key) Debug.Log(string.Format("[GameSocial] leaderboard {0}: {1}", e.Key, e.Value));
 		}
 
 		public static void ShowAchievements()
 		{
+			Debug.Log("[GameSocial] achievements: " + Achievements.Count);
 			foreach (var e in Achievements) Debug.Log(string.Format("[GameSocial] achievement {0}: {1}", e.Key, e.Value));
 		}
 	}

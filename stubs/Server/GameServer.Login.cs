@@ -45,7 +45,7 @@ public partial class GameServer
 		new Room { Id = 2, Name = "สลาฟในป่า", Owner = "bot2", Cost = 500, Players = 2 },
 		null,
 		new Room { Id = 3, Name = "ขาใหญ่", Owner = "bot3", Cost = 1000, Players = 1 },
-		null,
+		new Room { Id = 4, Name = "ห้องลับ", Owner = "bot4", Cost = 100, Players = 2, Password = "1234" },
 		null
 	};
 	int _NextUserId = 1001;
@@ -59,8 +59,8 @@ public partial class GameServer
 		On(5, (s, pr) => Send(s, 250));	// CS_PING_TIME -> SC_PING_TIME
 	}
 
-	// Reads the login fields up to the names (the rest, version and flags, is not needed), finds or
-	// makes the account and sends the login packets.
+	// Reads the login fields up to the version (the rest is not needed), finds or makes the account
+	// and sends the login packets.
 	void Login(Session s, PacketReader pr, int packet_id)
 	{
 		pr.ReadUInt8();
@@ -75,6 +75,9 @@ public partial class GameServer
 			middle = pr.ReadString();
 			last = pr.ReadString();
 		}
+		pr.ReadUInt8();	// force
+		if (!Admit(s, pr.ReadString()))	// version
+			return;
 		// Guest names hold a ':', so the client never looks them up as Facebook ids.
 		string username = packet_id == 0 ? user : guest.Length > 0 ? guest : "guest:" + user;
 
@@ -84,7 +87,7 @@ public partial class GameServer
 			account = new Account { UserId = _NextUserId++, Username = username, FirstName = first, MiddleName = middle, LastName = last };
 			Accounts[username] = account;
 		}
-		s.Account = account;
+		TakeOver(s, account);
 		SendLogin(s);
 	}
 
@@ -106,6 +109,7 @@ public partial class GameServer
 			w.WriteUInt8(0);	// bot
 			w.WriteUInt8(a.Voice);
 		});
+		SendUserPerm(s);
 		Send(s, 249, w => { w.WriteUInt16(5); w.WriteUInt16(10); w.WriteUInt16(15); });	// SC_PING_CONFIG: interval, danger, timeout (s)
 		Send(s, 128, w =>	// SC_USER_STAT
 		{
@@ -133,7 +137,7 @@ public partial class GameServer
 			foreach (int id in a.Stickers)
 				w.WriteUInt16(id);
 		});
-		Send(s, 4128, w => w.WriteUInt8(0));	// SC_BUFF_DATA: none
+		SendBuffs(s);	// SC_BUFF_DATA
 		Send(s, 120, w =>	// SC_SHORTCUT_DATA
 		{
 			for (int i = 0; i < 45; i++)
@@ -142,15 +146,18 @@ public partial class GameServer
 				w.WriteUInt32(a.ShortcutId[i]);
 			}
 		});
-		Send(s, 117, w => w.WriteUInt8(0));	// SC_DAILY_EVENT_DATA: none
 		Send(s, 246, w =>	// SC_ROOM_CONFIG_EX
 		{
 			w.WriteUInt8(Costs.Length);
 			foreach (int cost in Costs)
 				w.WriteUInt32(cost);
 		});
+		SendMatchSearchConfig(s);
+		SendLoginSocial(s);
+		SendInboxNotify(s);
 		SendRoomList(s);
-		Send(s, 17, w => w.WriteUInt8(0));	// SC_USER_ENTER_LOBBY
+		if (!ResumeSeat(s))	// back to the table it still sits at, else:
+			SendDailyLogin(s);	// the day's state, then SC_USER_ENTER_LOBBY or the daily wheel
 	}
 
 	/// <summary>

@@ -53,11 +53,18 @@ namespace UnityEngine
 			var t = g.transform;
 			for (int i = 1; i < parts.Length && t != null; i++)
 			{
-				var next = t.kids.FirstOrDefault(k => k.go.name == parts[i] && (inactive || k.go.active));
+				var next = t.kids.FirstOrDefault(k => k.go.name == parts[i] && (inactive || k.go.active)) ?? Nth(t, parts[i], inactive);
 				if (next == null && t.go.blank && !t.kids.Any(k => k.go.name == parts[i])) next = MakeBlank(parts[i], t);
 				t = next;
 			}
 			return t?.go;
+		}
+		// "name#n": the n-th (from 1) child of that name, among siblings that share it (e.g. cards).
+		static Transform Nth(Transform t, string part, bool inactive)
+		{
+			int hash = part.LastIndexOf('#');
+			return hash > 0 && int.TryParse(part.Substring(hash + 1), out int n)
+				? t.kids.Where(k => k.go.name == part.Substring(0, hash) && (inactive || k.go.active)).ElementAtOrDefault(n - 1) : null;
 		}
 
 		// ---- messages ----
@@ -141,10 +148,11 @@ namespace UnityEngine
 			Each("FixedUpdate");
 			Each("Update");
 			StepAll(false);
-			Each("OnGUI");
-			StepAll(true);
+			// Destroyed after the update loop, before the GUI and the end-of-frame coroutines, as in Unity.
 			var due = doomed.Where(d => d.Value <= Time.time).ToList();
 			foreach (var d in due) { doomed.Remove(d); DestroyNow(d.Key); }
+			Each("OnGUI");
+			StepAll(true);
 			if (pendingScene >= 0 && (pendingLoad == null || pendingLoad.allowSceneActivation)) LoadNow(pendingScene);
 			if (quitting) { quitting = false; foreach (var m in Live()) Message(m, "OnApplicationQuit"); }
 		}

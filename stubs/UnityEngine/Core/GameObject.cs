@@ -10,10 +10,16 @@ namespace UnityEngine
 	{
 		internal readonly List<Component> comps = new List<Component>();
 		internal Transform tf;
-		internal bool blank, keep, asset, active = true;
+		internal bool blank, keep, asset, active = true, listed;
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, Engine.building) { }
+		// A scene object made with its scripts listed holds just those: GetComponent adds nothing to it.
+		public GameObject(string name, params Type[] components) : this(name, Engine.building)
+		{
+			listed = true;
+			foreach (var t in components) AddComponent(t);
+		}
 		internal GameObject(string name, bool blank)
 		{
 			this.name = name;
@@ -57,7 +63,7 @@ namespace UnityEngine
 		internal Component GetComponent(Type type)
 		{
 			foreach (var c in comps) if (!c.dead && type.IsInstanceOfType(c)) return c;
-			if (blank && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract) return AddComponent(type);
+			if (blank && !listed && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract) return AddComponent(type);
 			return null;
 		}
 

@@ -61,13 +61,7 @@ namespace UnityEngine
 		{
 			var g = Resolve(path);
 			if (g == null || !g.activeInHierarchy) { Console.WriteLine("tap: " + path + (g == null ? " not found" : " is inactive")); return false; }
-			var cam = Camera.main;
-			if (cam != null)
-			{
-				float unit = Screen.height / (cam.orthographicSize * 2f);
-				Vector3 p = g.transform.position, c = cam.transform.position;
-				Input.mousePosition = new Vector3((p.x - c.x) * unit + Screen.width / 2f, (p.y - c.y) * unit + Screen.height / 2f, 0f);
-			}
+			Input.mousePosition = ScreenPoint(g);
 			var ev = new PointerEventData();
 			bool any = Pointer<IPointerDownHandler>(g, h => h.OnPointerDown(ev));
 			any |= g.Deliver("OnMouseDown", null);
@@ -83,6 +77,41 @@ namespace UnityEngine
 			}
 			return any;
 		}
+		// The pointer over that object, as the main camera sees it.
+		static Vector3 ScreenPoint(GameObject g)
+		{
+			var cam = Camera.main;
+			if (cam == null) return Input.mousePosition;
+			float unit = Screen.height / (cam.orthographicSize * 2f);
+			Vector3 p = g.transform.position, c = cam.transform.position;
+			return new Vector3((p.x - c.x) * unit + Screen.width / 2f, (p.y - c.y) * unit + Screen.height / 2f, 0f);
+		}
+
+		// A press on one object, the pointer moved onto another in frames and released there: the pressed
+		// object gets the down, drag and up handlers and OnMouse messages, as the event system sends them.
+		public static bool Drag(string from, string to)
+		{
+			GameObject g = Resolve(from), target = Resolve(to);
+			if (g == null || target == null || !g.activeInHierarchy) { Console.WriteLine("drag: " + (g == null || !g.activeInHierarchy ? from : to) + " not found or inactive"); return false; }
+			Vector3 a = ScreenPoint(g), b = ScreenPoint(target);
+			var ev = new PointerEventData();
+			Input.mousePosition = a;
+			Pointer<IPointerDownHandler>(g, h => h.OnPointerDown(ev));
+			g.Deliver("OnMouseDown", null);
+			Pointer<IBeginDragHandler>(g, h => h.OnBeginDrag(ev));
+			const int steps = 10;
+			for (int i = 1; i <= steps; i++)
+			{
+				Input.mousePosition = Vector3.Lerp(a, b, i / (float)steps);
+				Pointer<IDragHandler>(g, h => h.OnDrag(ev));
+				g.Deliver("OnMouseDrag", null);
+				Frame(1f / 30f);
+			}
+			Pointer<IEndDragHandler>(g, h => h.OnEndDrag(ev));
+			Pointer<IPointerUpHandler>(g, h => h.OnPointerUp(ev));
+			g.Deliver("OnMouseUp", null);
+			return true;
+		}
 		static bool Live(Component c) => !c.dead && (!(c is Behaviour b) || b.isActiveAndEnabled);
 		static bool Overrides(Component c, string name) =>
 			c.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic, null, name == "HostType" ? new[] { typeof(string) } : System.Type.EmptyTypes, null).DeclaringType != typeof(Component);
@@ -97,7 +126,7 @@ namespace UnityEngine
 			return false;
 		}
 
-		// Calls Type.Method (any visibility) on that object's component, converting the text arguments.
+		// Calls Type.Method (any visibility) on that object's component, converting the text arguments (a path for an object).
 		public static object Call(string path, string typeDotMethod, params string[] args)
 		{
 			args = args ?? new string[0];
@@ -140,17 +169,26 @@ namespace UnityEngine
 		{
 			if (t == typeof(object)) return int.TryParse(s, out int i) ? i : (object)s;
 			if (t == typeof(string)) return s;
+			if (t == typeof(GameObject)) return Resolve(s) ?? throw new ArgumentException(s + " not found");
+			if (typeof(Component).IsAssignableFrom(t)) return (Resolve(s) ?? throw new ArgumentException(s + " not found")).GetComponent(t);
 			if (t.IsEnum) return Enum.Parse(t, s, true);
 			return System.Convert.ChangeType(s, t, CultureInfo.InvariantCulture);
 		}
 
-		// Text into the input field there (the field fires its change and end-of-edit events).
+		// Text into the input field there (the field fires its change and end-of-edit events); an input of the
+		// game's own takes it through the on-screen keyboard that pressing it opens, typed and done.
 		public static bool Type(string path, string text)
 		{
 			var g = Resolve(path);
 			if (g == null) { Console.WriteLine("type: " + path + " not found"); return false; }
 			foreach (var c in g.comps.Where(Live).ToList()) if (c.HostType(text)) return true;
-			return false;
+			TouchScreenKeyboard.last = null;
+			g.Deliver("OnMouseDown", null);
+			var keyboard = TouchScreenKeyboard.last;
+			if (keyboard == null) return false;
+			keyboard.text = text;
+			keyboard.done = true;
+			return true;
 		}
 
 		// The screen: each active object under path (or every root) with its text, one per line.

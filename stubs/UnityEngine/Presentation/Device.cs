@@ -56,8 +56,9 @@ namespace UnityEngine
 	{
 		public AndroidJavaObject(string className, params object[] args) { }
 		public void Call(string methodName, params object[] args) { }
-		public T CallStatic<T>(string methodName, params object[] args) => default(T);
-		public T GetStatic<T>(string fieldName) => default(T);
+		public T CallStatic<T>(string methodName, params object[] args) => Blank<T>();
+		public T GetStatic<T>(string fieldName) => Blank<T>();
+		static T Blank<T>() => typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(null) : default(T);
 	}
 
 	public class AndroidJavaClass : AndroidJavaObject
