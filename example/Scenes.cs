@@ -101,11 +101,13 @@ public static class Scenes
 		Add("end_game_root");
 		Add("BGS/table/rotate");
 		Add("info");
+		foreach (string bar in new[] { "chips/chips_bar", "gold/gold_bar", "energy/energy_bar" })
+			Add("info/left/" + bar + "/text", typeof(TextMeshTrans2));
 		Add("capture", typeof(UIObjectButton), typeof(CaptureScreen));
 		Chat();
 		// A chat balloon over each chair.
 		for (int i = 0; i < 4; i++)
-			Add("play/balloon/" + i, typeof(BalloonChat)).GetComponent<BalloonChat>()._Chair = i;
+			Add("play/" + i, typeof(BalloonChat)).GetComponent<BalloonChat>()._Chair = i;
 	}
 
 	// The chat panel (its input writes its own notices, the rate limit, into the chat box), the sticker

@@ -34,8 +34,9 @@ public partial class GameServer
 	}
 
 	public const int Rounds = 2, TurnTime = 15, ExchangeTime = 15, ContinueTime = 10000;
-	// Seconds from seating (or continuing) to the deal: the client's scene load takes two.
-	public float StartDelay = 3f, NextRoundDelay = 3f;
+	// Seconds from seating (or continuing) to the deal, in which the player may still leave (the
+	// client's scene load takes two), and from a round's last rank to the next deal.
+	public float StartDelay = 5f, NextRoundDelay = 3f;
 	static readonly string[] RankNames = { "king", "queen", "people", "vslave", "slave" };
 	static readonly int[] RankWeights = { 2, 1, 0, -1, -2 };
 	readonly Random _Random = new Random();
@@ -129,10 +130,14 @@ public partial class GameServer
 			if (room.Continue.Where((c, i) => room.Seats[i] != null).All(c => c == 2))
 				StartSoon(room);
 		});
+		// A player gone while a game runs keeps the seat (a login resumes it); else the seat is let go.
 		SessionClosed += s =>
 		{
-			if (SeatOf(s) >= 0)
-				ToTable(s.Room, 37, w => { w.WriteUInt8(SeatOf(s) + 1); w.WriteUInt8(0); });	// SC_ROOM_STATUS: offline
+			int seat = SeatOf(s);
+			if (seat >= 0 && s.Room.Round != 0)
+				ToTable(s.Room, 37, w => { w.WriteUInt8(seat + 1); w.WriteUInt8(0); });	// SC_ROOM_STATUS: offline
+			else if (seat >= 0)
+				Stand(s.Room, seat);
 		};
 	}
 
@@ -255,6 +260,7 @@ public partial class GameServer
 				if (room.Passed[i])
 					w.WriteUInt8(i + 1);
 		});
+		SendMemo(s, room);
 		if (room.Gives == null)
 			SendTurn(s, room);
 		else if (room.Gives[seat] == null)
@@ -272,9 +278,16 @@ public partial class GameServer
 		if (seat < 0)
 			return;
 		Room room = s.Room;
+		s.Room = null;
+		Stand(room, seat);
+		SendRoomList(s);
+		Send(s, 17, w => w.WriteUInt8(0));	// SC_USER_ENTER_LOBBY
+	}
+
+	void Stand(Room room, int seat)
+	{
 		room.Seats[seat] = null;
 		room.Players--;
-		s.Room = null;
 		ToTable(room, 49, w => w.WriteUInt8(seat + 1));	// SC_SEAT_STAND
 		if (room.Round != 0 || !room.Seats.Any(a => a != null && !a.Bot))
 		{
@@ -285,8 +298,6 @@ public partial class GameServer
 			room.Status = 0;
 		}
 		SendRoomUpdate(room);
-		SendRoomList(s);
-		Send(s, 17, w => w.WriteUInt8(0));	// SC_USER_ENTER_LOBBY
 	}
 
 	void StartSoon(Room room)
@@ -329,8 +340,7 @@ public partial class GameServer
 			List<int> hand = room.Hands[SeatOf(x)];
 			Send(x, 65, w => { w.WriteUInt8(round); w.WriteUInt8(0); w.WriteUInt8(0); });	// SC_GAME_ROUND
 			Send(x, 83, w => { w.WriteUInt8(round); WriteCards(w, hand); WriteSeatCards(w, room); });	// SC_GAME_START_ROUND
-			for (int type = 1; type <= 2; type++)
-				Send(x, 4097, w => { w.WriteUInt8(type); w.WriteUInt8(0); });	// SC_UI_MEMO_DATA: the 2s, the aces; none out yet
+			SendMemo(x, room);
 		}
 		if (round == 1)
 		{
@@ -355,6 +365,16 @@ public partial class GameServer
 		foreach (Session x in Humans(room))
 			AskForCards(x, room);
 		Exchange(room);
+	}
+
+	// SC_UI_MEMO_DATA: the card memo of the 2s (type 1) and the aces (type 2) played so far.
+	void SendMemo(Session s, Room room)
+	{
+		for (int type = 1; type <= 2; type++)
+		{
+			List<int> played = Enumerable.Range(type == 1 ? 49 : 45, 4).Where(c => !room.Hands.Any(h => h.Contains(c))).ToList();
+			Send(s, 4097, w => { w.WriteUInt8(type); WriteCards(w, played); });
+		}
 	}
 
 	void AskForCards(Session s, Room room)

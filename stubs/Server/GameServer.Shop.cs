@@ -51,9 +51,9 @@ public partial class GameServer
 	static readonly Dictionary<int, int> ItemBuffs = new Dictionary<int, int> { { 1001, 1 }, { 1002, 2 } };
 
 	// The items and buffs of bundles/, read with the game's own parsers; the shop's tabs as sent.
-	public Dictionary<int, ItemEntry> ItemTable = new Dictionary<int, ItemEntry>();
-	public Dictionary<int, BuffEntry> BuffTable = new Dictionary<int, BuffEntry>();
-	public readonly List<List<ShopItem>> Shop = new List<List<ShopItem>> { new List<ShopItem>(), new List<ShopItem>() };
+	public readonly Dictionary<int, ItemEntry> ItemTable = new Dictionary<int, ItemEntry>();
+	public readonly Dictionary<int, BuffEntry> BuffTable = new Dictionary<int, BuffEntry>();
+	public readonly List<List<ShopItem>> ShopTabs = new List<List<ShopItem>> { new List<ShopItem>(), new List<ShopItem>() };
 
 	void RegisterShop()
 	{
@@ -67,7 +67,7 @@ public partial class GameServer
 		// Tab 0 sells for cookies, tab 1 for gold.
 		foreach (ShopItem item in Catalogue)
 			if (item.Id > 0 && ItemTable.ContainsKey(item.Id))
-				Shop[item.Cookie > 0 ? 0 : 1].Add(item);
+				ShopTabs[item.Cookie > 0 ? 0 : 1].Add(item);
 
 		On(114, (s, pr) => SendShop(s));	// CS_SHOP_OPEN
 		On(113, (s, pr) => Buy(s, pr.ReadUInt8() - 1, pr.ReadUInt8() - 1));	// CS_SHOP_BUY {tab+1, index+1}
@@ -81,8 +81,8 @@ public partial class GameServer
 	{
 		Send(s, 145, w =>
 		{
-			w.WriteUInt8(Shop.Count);
-			foreach (List<ShopItem> tab in Shop)
+			w.WriteUInt8(ShopTabs.Count);
+			foreach (List<ShopItem> tab in ShopTabs)
 			{
 				w.WriteUInt8(tab.Count);
 				foreach (ShopItem item in tab)
@@ -123,12 +123,12 @@ public partial class GameServer
 	void Buy(Session s, int tab, int index)
 	{
 		Account a = s.Account;
-		if (tab < 0 || tab >= Shop.Count || index < 0 || index >= Shop[tab].Count)
+		if (tab < 0 || tab >= ShopTabs.Count || index < 0 || index >= ShopTabs[tab].Count)
 		{
 			Dialog(s, "ไม่พบสินค้านี้ค่ะ");
 			return;
 		}
-		ShopItem item = Shop[tab][index];
+		ShopItem item = ShopTabs[tab][index];
 		int bought;
 		a.Bought.TryGetValue(item.Id, out bought);
 		if (item.Limit > 0 && bought >= item.Limit)

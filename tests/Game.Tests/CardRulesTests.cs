@@ -51,14 +51,9 @@ public class CardRulesTests
 		Host.Reset();
 		var hand = Hand(5, 9, 13, 51, 52);
 		Assert.True(global::Card.UpdateCardCanDownList(hand, new List<int> { 50 }));
-		Assert.Equal(new[] { 51, 52 }, hand.Where(kv => kv.Value.state != CardObjectBehaviour.HandType.INVALID && IsActive(kv.Value)).Select(kv => kv.Key).OrderBy(id => id));
+		Assert.Equal(new[] { 51, 52 }, hand.Where(kv => kv.Value.GetComponent<Renderer>().material.color.Equals(Color.white)).Select(kv => kv.Key).OrderBy(id => id));	// the rest greyed
 		Assert.False(global::Card.UpdateCardCanDownList(Hand(5, 9, 13), new List<int> { 50 }));
 		Assert.Equal(new[] { 5 }, global::Card.GetSuggestCard(Hand(13, 5, 9), new List<int>()).Select(c => c.card_id));
-	}
-
-	static bool IsActive(CardObjectBehaviour card)
-	{
-		return (bool)typeof(CardObjectBehaviour).GetField("_IsActice", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(card);
 	}
 
 	[Fact]

@@ -65,11 +65,11 @@ public class ChatTests
 		OpenChat();
 		Say("ลุยเลย");
 		Assert.True(World.Until(() => Lines(ChatInput.ChatChannel.ROOM).LastOrDefault() == "Tester: ลุยเลย", 5f));
-		Assert.Contains("TextObject: ลุยเลย", Host.Show("play/balloon/0"));
+		Assert.Contains("TextObject: ลุยเลย", Host.Show("play/0"));
 		Assert.Empty(Lines());
 		Host.Tap(Chat + "chat_input/like_button");
 		Assert.True(World.Until(() => Lines(ChatInput.ChatChannel.ROOM).Last() == "Tester: ส่งสติ๊กเกอร์ ถูกใจ", 5f));
-		Assert.Contains("sticker", Host.Show("play/balloon/0"));
+		Assert.Contains("sticker", Host.Show("play/0"));
 	}
 
 	// The sticker picker opened from its tab under the chat window, on the first pack's tab.

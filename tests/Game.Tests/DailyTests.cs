@@ -144,7 +144,7 @@ public class DailyTests {
 		Assert.InRange(OffSlot(wheel + "/root/roll/wheel", state.Won - 1), -22.5f, 22.6f);
 		GameServer.Item prize = state.Prizes[state.Won - 1];
 		Host.Tap(wheel + "/_Get");
-		Assert.True(World.Until(() => user.GetItemInventoryByID(prize.Id) != null));
+		Assert.True(World.Until(() => user.GetItemInventoryByID(prize.Id) != null && GameObject.Find(wheel + "/_Already") == null));
 		lock (World.Server.Lock)
 			Assert.Equal(0, state.Won);
 
@@ -203,10 +203,16 @@ public class DailyTests {
 		Assert.Equal(29, Game.Instance.dailyCookie.dailyCookieTotalDay);
 	}
 
+	// No scene and no server: a user with these chips and the main camera (the message box's buttons need it).
+	static void Offline(int chips) {
+		World.Fresh();
+		Game.Instance.NewUser(new User.UserData { chip = chips });
+		new GameObject("camera", typeof(Camera)).tag = "MainCamera";
+	}
+
 	[Fact]
 	public void FreeCookieStepsThroughItsOffersAndABoughtItemEndsIt() {
-		World.Fresh();
-		Game.Instance.NewUser(new User.UserData { chip = 500 });
+		Offline(500);
 		Game.Instance.gameCost = new List<int> { 100 };
 		FreeCookie free = Game.GetFreeCookie();
 		free.CallFreeCookie(0, 1, 0, 0);
@@ -225,8 +231,7 @@ public class DailyTests {
 
 	[Fact]
 	public void TheAidShownIsFourFirstStakesLessTheChips() {
-		World.Fresh();
-		Game.Instance.NewUser(new User.UserData { chip = 1200 });
+		Offline(1200);
 		new Remote().DoDialogCode(3);
 		Assert.False(Game.Instance.GetUIMessageBox().GetVisible());
 		Game.Instance.gameCost = new List<int> { 500, 1000 };

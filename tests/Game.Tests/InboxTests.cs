@@ -93,11 +93,11 @@ public class InboxTests
 	[Fact]
 	public void ListPutsUnreadNewestFirstFillsOnlyRowsNearTheScrollAndCountsTicks()
 	{
-		Host.Reset();
-		Scenes.Register();
+		World.Fresh();
 		Game.Instance.inboxData = Enumerable.Range(1, 20).Select(i => new UIInbox.Inbox { inbox_id = i, from_name = "a", icon = "", type = "", subject = "s", content = "{}", read = i % 2, created_t = "2020-01-" + i.ToString("00") + " 10:00" }).ToList();
 		UIInbox ui = ResManage.ui_inbox;
 		ui.DoUpdateData();
+		Host.Frame(0.02f);
 		Transform list = ui._Subject.transform;
 		Assert.Equal(new[] { "20", "18", "16" }, list.Cast<Transform>().Take(3).Select(t => t.name));
 		Assert.Equal("19", list.GetChild(10).name);

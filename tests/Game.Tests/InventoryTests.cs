@@ -10,7 +10,7 @@ public class InventoryTests {
 
 	// To the lobby as a user whose account holds these items (the same id stacks), today's daily wheel
 	// taken, and whatever set gives it.
-	public static void ToLobby(System.Action<GameServer.Account> set, params int[] items) {
+	internal static void ToLobby(System.Action<GameServer.Account> set, params int[] items) {
 		World.ToLobby(dailyWheel: true, setup: () => {
 			var a = new GameServer.Account { UserId = 700000 + int.Parse(World.UserId.Substring(7)), Username = "guest:" + World.UserId, FirstName = "Tester", DailyDate = System.DateTime.Today };
 			foreach (var id in items.GroupBy(i => i))
@@ -22,7 +22,7 @@ public class InventoryTests {
 		});
 	}
 
-	public static void ToLobby(params int[] items) {
+	internal static void ToLobby(params int[] items) {
 		ToLobby(null, items);
 	}
 

@@ -118,11 +118,24 @@ public class PlayTests : IDisposable
 		}, 60f);
 	}
 
+	readonly float _StartDelay = World.Server.StartDelay, _NextRoundDelay = World.Server.NextRoundDelay;
+
+	// The table's waits made short (its frames here run faster than real time); the room left after.
+	public PlayTests()
+	{
+		World.Server.StartDelay = 2f;
+		World.Server.NextRoundDelay = 1f;
+	}
+
 	public void Dispose()
 	{
 		lock (World.Server.Lock)
+		{
 			if (World.Session != null)
 				World.Server.LeaveRoom(World.Session);
+			World.Server.StartDelay = _StartDelay;
+			World.Server.NextRoundDelay = _NextRoundDelay;
+		}
 	}
 
 	[Fact]
@@ -214,10 +227,12 @@ public class PlayTests : IDisposable
 				Assert.False(Table.Passed[ServerSeat]);
 			return;
 		}
+		ControlActive chair = GameObject.Find("play/0").GetComponent<ControlActive>();
+		Assert.Equal(Color.white, chair.ui_color);
 		Host.Tap("console/bpass");
-		Until(() => !Play.isYouPlay());
+		Until(() => !chair.ui_color.Equals(Color.white));	// SC_GAME_PASS: out of this trick (until the table is collected)
+		Assert.Equal(new Color(0.5f, 0.5f, 0.5f), chair.ui_color);
 		Assert.True(GameObject.Find("play/0/pass").GetComponent<Renderer>().enabled);
-		Assert.Equal(new Color(0.5f, 0.5f, 0.5f), GameObject.Find("play/0").GetComponent<ControlActive>().ui_color);	// out of this trick
 	}
 
 	static string Text(string path)
@@ -256,7 +271,8 @@ public class PlayTests : IDisposable
 		Until(() => GameObject.Find("camera/_ObjectContinueButton") != null);
 		Host.Call("camera", "UIPlay.DoButtonContinue");
 		Until(() => World.Scene == "Intermission");	// SC_ROOM_CONTINUE: Play again
-		Until(() => World.Scene == "Play" && GameObject.Find("console_start/root/bout") != null);
+		Until(() => World.Scene == "Play" && Camera.main.GetComponent<UIPlay>().controlPlay != null);	// started
+		Assert.NotNull(GameObject.Find("console_start/root/bout"));
 		Assert.Equal(ControlPlay.GameStateType.WAITING, Play.gameState);
 		Host.Tap("console_start/root/bout");
 		Until(() => World.Scene == "Lobby");
@@ -313,6 +329,7 @@ public class PlayTests : IDisposable
 		Assert.Equal(hand.OrderBy(c => c), Play.hand_card.Keys.OrderBy(c => c));
 		Assert.Equal(ControlPlay.GameStateType.PLAYING, Play.gameState);
 		Assert.Equal(ServerSeat, Game.Instance.GetRoom().MySeat);
+		Assert.NotNull(GameObject.Find("memo/2"));
 	}
 
 	[Fact]
@@ -335,8 +352,8 @@ public class PlayTests : IDisposable
 		lock (World.Server.Lock)
 			other = Table.Seats[ControlPlay.FindSeat(1)];
 		Host.Tap("play/1");
-		Until(() => UIUserInfo.Instance() != null && Text("ui_user_info/root/level") == other.Level.ToString());
-		Assert.Equal(Helper.GetNameFitWidth(other.DisplayName), Text("ui_user_info/root/name"));
+		Until(() => UIUserInfo.Instance() != null && Text("ui_user_info/root/name") == Helper.GetNameFitWidth(other.DisplayName));	// SC_USERINFO
+		Assert.Equal(other.Level.ToString(), Text("ui_user_info/root/level"));
 		Assert.Equal(other.PlayAll.ToString(), Text("ui_user_info/root/play_all"));
 
 		Assert.NotNull(GameObject.Find("memo/2"));	// shown at the deal, no marks yet

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -158,7 +157,7 @@ public class SettingsTests
 	[Fact]
 	public void EventCodesNeedFiveCharactersRedeemCodesTenAndEightAndAStoredRewardCodeIsSplit()
 	{
-		Host.Reset();
+		World.Fresh();
 		var page = (GameObject)Object.Instantiate(Resources.Load("redeem"));
 		page.name = "redeem";
 		Game.Instance.RewardCode = "ABCDEFGHIJ-KLMNOPQR";
@@ -187,15 +186,13 @@ public class SettingsTests
 		Host.Call("redeem", "Redeem.DoSendRedeem");
 		Assert.Equal("", field("_InputRedeem0").text);
 		Assert.Equal("", Game.Instance.RewardCode);
-		Game.Instance.RewardCode = string.Empty;
 	}
 
 	[Fact]
 	public void MasterStepKeepsTheBarsRatiosMutedSoundsDoNotPlayAndDefaultsRestoreTheSettings()
 	{
-		Host.Reset();
-		PlayerPrefs.DeleteAll();
-		Scenes.Register();
+		World.Fresh();
+		new GameObject("camera", typeof(Camera)).tag = "MainCamera";
 		UISetting ui = ResManage.ui_setting;
 		ui.Open();
 		Host.Frame(0.2f);
@@ -231,8 +228,8 @@ public class SettingsTests
 	[Fact]
 	public void TutorialPagesWrapBothWaysAndADotSelectsItsPage()
 	{
-		Host.Reset();
-		Scenes.Register();
+		World.Fresh();
+		new GameObject("camera", typeof(Camera)).tag = "MainCamera";
 		UITutorial ui = ResManage.ui_tutorial;
 		ui.Open();
 		System.Func<string> page = () => GameObject.Find("info_data/tutorial/root/_Content").GetComponent<Image>().sprite.name;
