@@ -241,7 +241,7 @@ public class PlayTests : IDisposable
 	}
 
 	[Fact]
-	public void TheGameEndsInRanksAndTheResultWithEachChipChangeAndTheChipsInTheInfoBar()
+	public void TheGameEndsInRanksAndTheResultWithEachChipChangeAndItsCloseLeavesTheRoom()
 	{
 		Dealt();
 		PlayUntil(() => GameObject.Find("ui_result") != null);
@@ -261,6 +261,10 @@ public class PlayTests : IDisposable
 		Assert.Equal(new[] { "king", "queen", "slave", "vslave" }, Play.gameResult.Select(r => r._Rank[1]).OrderBy(r => r));
 		Assert.Equal(chip, Game.Instance.GetUser().Data.chip);
 		Until(() => Text("info/left/chips/chips_bar/text") == Helper.Number(chip));
+		Host.Tap("ui_result/root/close");	// CS_END_GAME 0: out of the room
+		Until(() => World.Scene == "Lobby");
+		lock (World.Server.Lock)
+			Assert.Null(World.Session.Room);
 	}
 
 	[Fact]
