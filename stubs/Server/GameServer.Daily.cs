@@ -27,7 +27,7 @@ public partial class GameServer
 	{
 		// The eight prizes in wheel order; Won is the won slot (1-based) not yet claimed, else 0.
 		public List<Item> Prizes;
-		public int Won, Spins;
+		public int Won;
 	}
 
 	/// <summary>
@@ -122,11 +122,9 @@ public partial class GameServer
 	}
 
 	/// <summary>
-	/// The end of the login: the day's missions, the daily cookie and the treasure time, then the
-	/// daily wheel on the day's first login (SC_DAILY_BONUS_FORCE_RECEIVE), else the lobby and the
-	/// chip offers.
+	/// At login: the day's missions, the daily cookie and the treasure time.
 	/// </summary>
-	public void SendDailyLogin(Session s)
+	public void SendDayState(Session s)
 	{
 		Account a = s.Account;
 		if (a.DailyEventDate != DateTime.Today)
@@ -146,6 +144,15 @@ public partial class GameServer
 		});
 		SendDailyCookie(s);
 		SendTreasureTime(s);
+	}
+
+	/// <summary>
+	/// The end of a login to the lobby: the daily wheel on the day's first login
+	/// (SC_DAILY_BONUS_FORCE_RECEIVE), else SC_USER_ENTER_LOBBY and the chip offers.
+	/// </summary>
+	public void EnterLobbyOrWheel(Session s)
+	{
+		Account a = s.Account;
 		if (a.DailyDate == DateTime.Today)
 		{
 			Send(s, 17, w => w.WriteUInt8(0));	// SC_USER_ENTER_LOBBY
@@ -316,7 +323,6 @@ public partial class GameServer
 				a.Gold -= gold;
 				Send(s, 19, w => w.WriteUInt32(a.Gold));
 			}
-			wheel.Spins++;
 			wheel.Won = _Luck.Next(wheel.Prizes.Count) + 1;
 			Send(s, 255, w => { w.WriteString(id); w.WriteUInt8(wheel.Won); w.WriteUInt32(e.WheelCost); });	// SC_REWARD_EVENT_WHEEL
 			return;

@@ -156,8 +156,9 @@ public partial class GameServer
 		SendLoginSocial(s);
 		SendInboxNotify(s);
 		SendRoomList(s);
+		SendDayState(s);
 		if (!ResumeSeat(s))	// back to the table it still sits at, else:
-			SendDailyLogin(s);	// the day's state, then SC_USER_ENTER_LOBBY or the daily wheel
+			EnterLobbyOrWheel(s);	// SC_USER_ENTER_LOBBY or the daily wheel
 	}
 
 	/// <summary>

@@ -78,8 +78,10 @@ public class DailyTests {
 		// Fewer chips than four of the lowest stake: the day's chip help, then a quick join.
 		Assert.StartsWith("คุณเหลือต่ำกว่า 600 คุกกี้", Dialog(0));
 		Assert.Equal("วันนี้คุณได้รับการช่วยเหลือ 100 คุกกี้", Dialog(0));
-		Assert.True(World.Until(() => World.Scene == "Play"));
+		Assert.True(World.Until(() => World.Scene == "Play" && Game.Instance.GetRoom() != null));
 		Assert.Equal(400, user.Data.chip);
+		Host.Call("camera", "UIPlay.OnOut");
+		Assert.True(World.Until(() => World.Scene == "Lobby"));
 	}
 
 	[Fact]
