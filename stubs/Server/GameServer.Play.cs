@@ -33,7 +33,7 @@ public partial class GameServer
 		public bool Starting;
 	}
 
-	public const int Rounds = 2, TurnTime = 15, ExchangeTime = 15, ContinueTime = 10000;
+	public const int Rounds = 2, TurnTime = 15, ExchangeTime = 15, ContinueTime = 10000, GameExp = 50;
 	// Seconds from seating (or continuing) to the deal, in which the player may still leave (the
 	// client's scene load takes two), and from a round's last rank to the next deal.
 	public float StartDelay = 5f, NextRoundDelay = 3f;
@@ -578,7 +578,10 @@ public partial class GameServer
 			}
 		});
 		foreach (Session x in Humans(room))
+		{
 			Send(x, 18, w => w.WriteUInt32(x.Account.Chip));	// SC_UPDATE_CHIP
+			GainExp(x, GameExp);
+		}
 		ToTable(room, 84, w => w.WriteUInt32(ContinueTime));	// SC_GAME_CONTINUE_TIME
 		for (int i = 0; i < 4; i++)
 			if (room.Seats[i].Bot)
