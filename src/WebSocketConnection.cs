@@ -49,7 +49,7 @@ class WebSocketConnection : Connection
 
         _Socket.ConnectAsync();
 
-        // Yields each frame until OnOpen sets CONNECTED or OnError records a message.
+        // Yields each frame until OnOpen sets CONNECTED or OnError/OnClose records a message.
         while (_State == State.CONNECTING && _Error == null)
             yield return 0;
     }

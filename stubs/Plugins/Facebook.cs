@@ -169,7 +169,7 @@ namespace Facebook.Unity
 		static Dictionary<string, object> Picture(string id)
 		{
 			return new Dictionary<string, object> {
-				{ "url", "https://graph.facebook.com/" + id + "/picture/?type=normal&width=100&height=100" }, { "is_silhouette", false }
+				{ "url", "https://graph.example/" + id + "/picture/?type=normal&width=100&height=100" }, { "is_silhouette", false }
 			};
 		}
 

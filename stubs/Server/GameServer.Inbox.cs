@@ -105,17 +105,6 @@ public partial class GameServer
 
 	static readonly string[] Ranks = { "king", "queen", "vslave", "slave" };
 
-	/// <summary>
-	/// Puts a mail in the account's inbox (the oldest goes past InboxMax); an online account gets the new count.
-	/// </summary>
-	public void AddMail(Account a, Mail m)
-	{
-		Put(MailsOf(a), m);
-		Session s = Sessions.Find(x => x.Account == a);
-		if (s != null)
-			SendInboxNotify(s);
-	}
-
 	void Put(List<Mail> mails, Mail m)
 	{
 		m.Id = _NextMailId++;

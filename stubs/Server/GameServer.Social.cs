@@ -37,6 +37,7 @@ public partial class GameServer
 		{
 			pr.ReadUInt8();
 			AddChip(s, ShareBonus);
+			DailyEventStep(s, 1);	// the day's share mission
 		});
 		On(101, (s, pr) =>	// CS_REVIEW
 		{
@@ -106,7 +107,7 @@ public partial class GameServer
 			a.LoginDay = today;
 			Send(s, 241, w =>	// SC_UPDATE_ACHIEVEMENT: progress in hundredths of a percent, full at 10 days
 			{
-				w.WriteString("com.selderio.slaveth.unstoppable");
+				w.WriteString("login_days");
 				w.WriteUInt32(Math.Min(a.LoginDays, 10) * 1000);
 			});
 		}

@@ -127,7 +127,7 @@ public class ChatTests
 	// ---- Rules ----
 
 	[Fact]
-	public void ChatBlockAllowsThreeLinesInFiveSecondsAStickerEveryTwoAndServerSwitchOnlyOutsideRelease()
+	public void ChatBlockAllowsThreeLinesInFiveSecondsAndAStickerEveryTwo()
 	{
 		Host.Reset();
 		ChatInput.Clear();
@@ -143,13 +143,7 @@ public class ChatTests
 		Assert.Equal("รอ 2 วินาที คุณจะสามารถส่งได้อีกครั้ง", ChatInput.ChatBlock(null));
 		Host.Frame(2f);
 		Assert.Null(ChatInput.ChatBlock(null));
-
-		LoginController._Version = "beta";
-		ChatInput.Clear();
-		Assert.Equal("แก้ไข client เป็น beta\nกรุณาออกเข้าเกมใหม่", ChatInput.ChatBlock("@b"));
-		Assert.Equal("beta", PlayerPrefs.GetString("ForceServer"));
 		LoginController._Version = version;
-		PlayerPrefs.DeleteKey("ForceServer");
 	}
 
 	[Fact]

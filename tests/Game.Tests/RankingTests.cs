@@ -8,7 +8,7 @@ using Xunit;
 public class RankingTests
 {
 	const string Ranking = "info_data/ranking/root";
-	const string Unstoppable = "com.selderio.slaveth.unstoppable";
+	const string LoginDays = "login_days";
 
 	static User User { get { return Game.Instance.GetUser(); } }
 
@@ -42,7 +42,7 @@ public class RankingTests
 		try
 		{
 			World.ToLobby();
-			Assert.Equal(10.0, Pritaza.GameSocial.Achievements[Unstoppable]);
+			Assert.Equal(10.0, Pritaza.GameSocial.Achievements[LoginDays]);
 			Host.Call("bar_down", "BarDownController.OnClickAchievement");
 			Host.Call("bar_down", "BarDownController.OnClickLeaderboard");
 		}
@@ -50,8 +50,8 @@ public class RankingTests
 		{
 			Console.SetOut(console);
 		}
-		Assert.Contains("[Toast] Update : " + Unstoppable, output.ToString());
-		Assert.Contains("[GameSocial] achievement " + Unstoppable + ": 10", output.ToString());
+		Assert.Contains("[Toast] Update : " + LoginDays, output.ToString());
+		Assert.Contains("[GameSocial] achievement " + LoginDays + ": 10", output.ToString());
 		Assert.Contains("[GameSocial] leaderboards: 0", output.ToString());
 	}
 

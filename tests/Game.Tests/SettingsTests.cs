@@ -128,8 +128,10 @@ public class SettingsTests
 		Assert.Equal("1", Text(Panel + "info/_Level"));
 		Host.Call(Panel, "UISetting.Close");
 		Host.OpenedUrls.Clear();
-		foreach (string button in new[] { "login/root/bg_ui/comunity", "login/root/bg_bar/bug_report", "bottom_menu/left/selderio", "bottom_menu/left/valtanor", "bottom_menu/left/omg" })
-			Host.Tap(button);
+		Host.Tap("login/root/bg_ui/comunity");
+		Host.Tap("login/root/bg_bar/bug_report");
+		foreach (Transform link in GameObject.Find("bottom_menu/left").transform)
+			Host.Tap("bottom_menu/left/" + link.name);
 		Assert.Equal(new[] { "fanpage.php", "bug.php", "studio.php", "partner1.php", "partner2.php" }.Select(p => Links + p), Host.OpenedUrls);
 	}
 

@@ -75,7 +75,7 @@ public class ShopTests {
 		Host.Call(Shop, "UIShop.BuyItem");
 		Dialog();
 		World.Frames(5);
-		Assert.Equal(new List<string> { "com.selderio.slaveth.gold_4" }, RemoteIAPController.Paid);
+		Assert.Equal(new List<string> { ItemsGoldDB.db[0].product_id }, RemoteIAPController.Paid);
 		Assert.Equal(50, Game.Instance.GetUser().Data.gold);
 		lock (World.Server.Lock)
 			Assert.Equal(50, World.Account.Gold);

@@ -102,7 +102,6 @@ namespace UnityEngine
 		}
 
 		public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = color; }
-		public Color GetPixel(int x, int y) => x >= 0 && y >= 0 && x < width && y < height ? pixels[y * width + x] : default(Color);
 		public void Apply() { }
 
 		// Takes the size from a PNG header; the pixels are left blank.
