@@ -1,0 +1,65 @@
+using System.Collections;
+using UnityEngine;
+using Xunit;
+
+// Game's rules the jobs rest on: Main's start and the dialog queue.
+public class GameTests
+{
+	static string Dialog { get { return Game.Instance.GetUIMessageBox().GetVisible() ? Host.Show("msg_box/text").Split('\n')[0].Split(new[] { ": " }, 2, System.StringSplitOptions.None)[1].Trim() : null; } }
+
+	[Fact]
+	public void OfTwoMainsOnlyTheGamesOneWorksAndItsCoIsReadyBeforeGameStart()
+	{
+		World.Start();
+		GameObject second = new GameObject("Main2", typeof(Main));
+		World.Frames(2);
+
+		Main main = Game.getMain();
+		GameObject other = main.gameObject == second ? GameObject.Find("Main") : second;
+		Assert.NotNull(other);
+		Assert.Null(other.GetComponent<Main>());
+		Assert.Null(other.GetComponent<Co>());
+		Assert.Same(main.GetComponent<Co>(), Main.co);
+		// Game.Start has run (its LoginController is there) and Co was set up for it.
+		Assert.NotNull(main.GetComponent<LoginController>());
+		bool ran = false;
+		Main.co.addCo("probe", Probe(() => ran = true));
+		World.Frames(2);
+		Assert.True(ran);
+	}
+
+	static IEnumerator Probe(System.Action done)
+	{
+		done();
+		yield break;
+	}
+
+	[Fact]
+	public void ASceneStartedWithoutBundlesLoadsThemFirstThenComesBack()
+	{
+		World.Start("Lobby");
+		World.Frames(1);
+		Assert.Equal("Loading", World.Scene);
+		Assert.Equal(2, LoadingController.nextLevel);
+		Assert.True(World.Until(() => World.Scene == "Lobby" && Game.Instance.loader != null));
+	}
+
+	[Fact]
+	public void DialogsShowOneAtATimeTheNextAfterTheFirstsButton()
+	{
+		World.Start();
+		World.Frames(1);
+		int chosen = -1;
+		Game.Instance.DoDialogMessage("หนึ่ง");
+		Game.Instance.DoDialogMessage("สอง", new[] { "ใช่", "ไม่" }, (box, button) => { chosen = button; box.Clear(); });
+		World.Frames(2);
+		Assert.Equal("หนึ่ง", Dialog);
+
+		Host.Tap("msg_box/button1");
+		World.Frames(1);
+		Assert.Equal("สอง", Dialog);
+		Host.Tap("msg_box/button2");
+		Assert.Equal(1, chosen);
+		Assert.Null(Dialog);
+	}
+}
