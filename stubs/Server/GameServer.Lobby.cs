@@ -196,8 +196,9 @@ public partial class GameServer
 		return room.Seats;
 	}
 
-	// SEATEX record: present, the player, ready, level, reason, bot, voice and the seven worn items.
-	public static void WriteSeat(PacketWriter w, Account a)
+	// SEATEX record: present, the player, ready, level, reason, bot, voice and the seven worn items;
+	// without the voice it is the SEAT record.
+	public static void WriteSeat(PacketWriter w, Account a, bool ready = false, bool voice = true)
 	{
 		w.WriteUInt8(a != null ? 1 : 0);
 		if (a == null)
@@ -207,11 +208,12 @@ public partial class GameServer
 		w.WriteString(a.FirstName);
 		w.WriteString(a.MiddleName);
 		w.WriteString(a.LastName);
-		w.WriteUInt8(0);	// ready
+		w.WriteUInt8(ready ? 1 : 0);
 		w.WriteUInt8(a.Level);
 		w.WriteUInt8(0);	// reason
 		w.WriteUInt8(a.Bot ? 1 : 0);
-		w.WriteUInt8(a.Voice);
+		if (voice)
+			w.WriteUInt8(a.Voice);
 		foreach (Item item in a.Equip)
 			WriteItem(w, item);
 	}

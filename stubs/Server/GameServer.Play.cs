@@ -182,20 +182,7 @@ public partial class GameServer
 	static void WriteSeatPlain(PacketWriter w, Room room, int seat)
 	{
 		Account a = room.Seats[seat];
-		w.WriteUInt8(a != null ? 1 : 0);
-		if (a == null)
-			return;
-		w.WriteUInt32(a.UserId);
-		w.WriteString(a.Username);
-		w.WriteString(a.FirstName);
-		w.WriteString(a.MiddleName);
-		w.WriteString(a.LastName);
-		w.WriteUInt8(a.Bot || room.Ready[seat] ? 1 : 0);
-		w.WriteUInt8(a.Level);
-		w.WriteUInt8(0);	// reason
-		w.WriteUInt8(a.Bot ? 1 : 0);
-		foreach (Item item in a.Equip)
-			WriteItem(w, item);
+		WriteSeat(w, a, a != null && (a.Bot || room.Ready[seat]), false);
 	}
 
 	/// <summary>
