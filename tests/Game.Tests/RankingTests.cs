@@ -16,6 +16,8 @@ public class RankingTests
 	public void RankingsListTheServerAndFriendRowsByHonorAndThePodiumOpensTheUserInfo()
 	{
 		World.ToLobby(facebook: true);
+		lock (World.Server.Lock)
+			World.Account.Honor = 100;	// above the many new accounts of the other tests
 		Host.Call("bar_down", "BarDownController.OnClickServerRanking");
 		Assert.True(World.Until(() => SocialTests.Text(Ranking + "/top/1/name") == "Somchai Jaidee"));
 		Assert.Equal("Malee Suksan", SocialTests.Text(Ranking + "/top/2/name"));
