@@ -99,6 +99,12 @@ static class Program
 					if (!Host.Type(pt[0], pt.Length > 1 ? pt[1] : ""))
 						Console.WriteLine("type: no input field at " + pt[0]);
 					break;
+				case "key":
+					Host.Key(rest);
+					break;
+				case "gui":
+					Host.Gui(rest);
+					break;
 				case "call":
 					string[] pc = rest.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 					object result = Host.Call(pc[0], pc[1], pc.Skip(2).ToArray());
@@ -106,7 +112,7 @@ static class Program
 						Console.WriteLine(result);
 					break;
 				default:
-					Console.WriteLine("unknown input: " + line + " (tap, drag, call, type, show, wait, quit)");
+					Console.WriteLine("unknown input: " + line + " (tap, drag, call, type, key, gui, show, wait, quit)");
 					break;
 			}
 		}

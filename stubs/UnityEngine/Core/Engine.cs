@@ -151,8 +151,11 @@ namespace UnityEngine
 			// Destroyed after the update loop, before the GUI and the end-of-frame coroutines, as in Unity.
 			var due = doomed.Where(d => d.Value <= Time.time).ToList();
 			foreach (var d in due) { doomed.Remove(d); DestroyNow(d.Key); }
+			GUI.drawn.Clear();
 			Each("OnGUI");
 			StepAll(true);
+			Input.down = KeyCode.None;
+			GUI.press = null;
 			if (pendingScene >= 0 && (pendingLoad == null || pendingLoad.allowSceneActivation)) LoadNow(pendingScene);
 			if (quitting) { quitting = false; foreach (var m in Live()) Message(m, "OnApplicationQuit"); }
 		}

@@ -126,7 +126,7 @@ namespace UnityEngine
 			return false;
 		}
 
-		// Calls Type.Method (any visibility) on that object's component, converting the text arguments (a path for an object).
+		// Calls Type.Method (an instance method, any visibility) on that object's component, converting the text arguments (a path for an object).
 		public static object Call(string path, string typeDotMethod, params string[] args)
 		{
 			args = args ?? new string[0];
@@ -137,11 +137,11 @@ namespace UnityEngine
 			if (comp == null && Engine.FindType(typeName) is System.Type type && typeof(Component).IsAssignableFrom(type)) comp = g.GetComponent(type);
 			if (comp == null) throw new ArgumentException("call: no " + typeName + " on " + path);
 			foreach (var t in Chain(comp.GetType()))
-				foreach (var m in t.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				foreach (var m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					if (m.Name != methodName || !(Arguments(m.GetParameters(), args) is object[] values)) continue;
 					object r;
-					try { r = m.Invoke(m.IsStatic ? null : comp, values); }
+					try { r = m.Invoke(comp, values); }
 					catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); throw; }
 					if (r is IEnumerator co && comp is MonoBehaviour mb) mb.StartCoroutine(co);
 					return r;
@@ -191,13 +191,21 @@ namespace UnityEngine
 			return true;
 		}
 
-		// The screen: each active object under path (or every root) with its text, one per line.
+		// A key (a KeyCode name) down for the next frame.
+		public static void Key(string name) => Input.down = (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
+
+		// The immediate-mode button with that text returns true once in the next OnGUI pass.
+		public static void Gui(string text) => GUI.press = text;
+
+		// The screen: each active object under path (or every root) with its text, one per line; for every
+		// root also the texts of the last OnGUI pass.
 		public static string Show(string path = null)
 		{
 			var sb = new StringBuilder();
 			if (path == null) foreach (var r in Engine.roots.ToList()) Print(sb, r, 0);
 			else if (Resolve(path) is GameObject g) Print(sb, g, 0);
 			else sb.AppendLine(path + " not found");
+			if (path == null && GUI.drawn.Count > 0) sb.AppendLine("OnGUI: " + string.Join(" | ", GUI.drawn));
 			return sb.ToString();
 		}
 		static void Print(StringBuilder sb, GameObject g, int depth)

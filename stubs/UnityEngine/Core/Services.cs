@@ -68,8 +68,10 @@ namespace UnityEngine
 	{
 		public static Vector3 mousePosition { get; internal set; }
 		public static string inputString => "";
-		public static bool GetKey(KeyCode key) => false;
-		public static bool GetKeyDown(KeyCode key) => false;
+		// The key the host pressed: down (and held) for one frame.
+		internal static KeyCode down;
+		public static bool GetKey(KeyCode key) => key != KeyCode.None && key == down;
+		public static bool GetKeyDown(KeyCode key) => GetKey(key);
 		public static float GetAxis(string axisName) => 0f;
 	}
 
@@ -168,7 +170,9 @@ namespace UnityEngine
 		{
 			string host = Environment.GetEnvironmentVariable("GAME_WEB_HOST");
 			if (string.IsNullOrEmpty(host)) { err = "GAME_WEB_HOST is not set"; done = true; return; }
-			var target = "http://" + host + new Uri(url).PathAndQuery;
+			// A malformed URL is reported in error, as Unity's WWW does.
+			if (!Uri.TryCreate(url, UriKind.Absolute, out Uri uri)) { err = "Malformed URL: " + url; done = true; return; }
+			var target = "http://" + host + uri.PathAndQuery;
 			ThreadPool.QueueUserWorkItem(_ => Fetch(target));
 		}
 		void Fetch(string target)

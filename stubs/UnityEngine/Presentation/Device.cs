@@ -1,14 +1,25 @@
-// Stand-in for the Unity engine: immediate-mode GUI (draws nothing), device and platform services (values stored, calls recorded).
+// Stand-in for the Unity engine: immediate-mode GUI (draws nothing; keeps the pass's texts for the screen), device and platform services (values stored, calls recorded).
 namespace UnityEngine
 {
 	public static class GUI
 	{
+		// The texts drawn in this frame's OnGUI pass (the screen shows them), and the button text the host
+		// pressed for it: that button returns true once.
+		internal static readonly System.Collections.Generic.List<string> drawn = new System.Collections.Generic.List<string>();
+		internal static string press;
+
 		public static int depth { get; set; }
-		public static bool Button(Rect position, string text) => false;
-		public static bool Button(Rect position, string text, GUIStyle style) => false;
-		public static void Label(Rect position, string text) { }
-		public static void Label(Rect position, string text, GUIStyle style) { }
-		public static void Box(Rect position, string text) { }
+		public static bool Button(Rect position, string text)
+		{
+			drawn.Add(text);
+			if (text != press) return false;
+			press = null;
+			return true;
+		}
+		public static bool Button(Rect position, string text, GUIStyle style) => Button(position, text);
+		public static void Label(Rect position, string text) => drawn.Add(text);
+		public static void Label(Rect position, string text, GUIStyle style) => drawn.Add(text);
+		public static void Box(Rect position, string text) => drawn.Add(text);
 		public static void DrawTexture(Rect position, Texture image) { }
 		public static string TextField(Rect position, string text) => text;
 		public static string TextField(Rect position, string text, int maxLength) => text;
