@@ -20,6 +20,7 @@ public static class Scenes
 	{
 		Common();
 		Add("loading", typeof(LoadingController)).GetComponent<LoadingController>()._Loading.AddComponent<UILoading>();
+		Add("loading/_Loading/_Skip").SetActive(false);	// as in the prefab: shown when the loader offers the skip
 		Add("debug_switch", typeof(DebugSwitch));
 		// The maker's SDK objects live from the first scene on.
 		foreach (GameObject sdk in new[] {

@@ -25,28 +25,35 @@ namespace Pritaza
 		readonly string path;
 		readonly Dictionary<string, TextAsset> texts = new Dictionary<string, TextAsset>();
 		bool ready, skip;
+		Action onSkip;
 
 		public U5RemoteBundleLoader(string path)
 		{
 			this.path = path;
 		}
 
-		// Reports the check phase, then each bundle ("json" and the asked ones) to the end.
+		// Reports the check phase, fetches the json bundle (GET <path>json/, its asset names; the skip is
+		// offered once that has begun), then reports each bundle ("json" and the asked ones) to the end or
+		// the skip. Ready when the json bundle was fetched.
 		public IEnumerator Setup(Action<float, int, int, string> progress, List<string> manualBundles)
 		{
 			var bundles = new List<string> { "json" };
 			if (manualBundles != null) bundles.AddRange(manualBundles);
 			progress(0f, 0, 0, string.Empty);
 			yield return null;
+			var www = new WWW(path + "json/");
+			if (onSkip != null) onSkip();
+			yield return www;
 			for (int i = 0; i < bundles.Count && !skip; i++) {
 				progress((i + 1f) / bundles.Count, i + 1, bundles.Count, bundles[i]);
 				yield return null;
 			}
-			ready = path != null;
+			ready = string.IsNullOrEmpty(www.error);
 		}
 
 		public void SetupSkip(Action onSkip)
 		{
+			this.onSkip = onSkip;
 		}
 
 		public bool IsReady()

@@ -167,22 +167,26 @@ public partial class GameServer
 		}
 	}
 
-	// Web files: /slave/bundle190/<version>/json/<name>.json from bundles/, any other path from www/.
+	// Web files: /slave/bundle190/<version>/json/<name>.json from bundles/ (json/ itself: the JSON array
+	// of their names), any other path from www/.
 	void ServeFile(object sender, HttpRequestEventArgs e)
 	{
 		string path = e.Request.Url.AbsolutePath;
-		Match bundle = Regex.Match(path, "^/slave/bundle190/[^/]+/json/([^/]+)$");
+		Match bundle = Regex.Match(path, "^/slave/bundle190/[^/]+/json/([^/]*)$");
 		string file = bundle.Success
 			? Path.Combine(_Root, "bundles", bundle.Groups[1].Value)
 			: Path.Combine(_Root, "stubs", "Server", "www", Uri.UnescapeDataString(path.TrimStart('/')));
-		if (!File.Exists(file))
+		bool index = bundle.Success && bundle.Groups[1].Value.Length == 0;
+		if (!File.Exists(file) && !index)
 		{
 			e.Response.StatusCode = 404;
 			e.Response.Close();
 			return;
 		}
-		e.Response.ContentType = file.EndsWith(".json") ? "application/json" : "application/octet-stream";
-		byte[] body = File.ReadAllBytes(file);
+		e.Response.ContentType = file.EndsWith(".json") || index ? "application/json" : "application/octet-stream";
+		byte[] body = index
+			? System.Text.Encoding.UTF8.GetBytes(MiniJSON.Json.Serialize(Array.ConvertAll(Directory.GetFiles(file, "*.json"), Path.GetFileNameWithoutExtension)))
+			: File.ReadAllBytes(file);
 		e.Response.ContentLength64 = body.Length;
 		e.Response.OutputStream.Write(body, 0, body.Length);
 		e.Response.Close();
