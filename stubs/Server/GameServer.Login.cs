@@ -89,6 +89,7 @@ public partial class GameServer
 		}
 		TakeOver(s, account);
 		SendLogin(s);
+		Announce(s);
 	}
 
 	void SendLogin(Session s)

@@ -1,19 +1,19 @@
-// Stand-in for the game server: the session's own events (an outdated client, a second login of an account, announcements, a dropped link).
+// Stand-in for the game server: the session's own events (an outdated client, a second login of an account, the announcement, a dropped link).
 using System;
 
 public partial class GameServer
 {
-	// The lowest client version let in (null: any); an older client is told to update.
-	public string MinVersion;
 	public string UpdateLink = "https://links.example/update.php";
 
-	// An outdated client gets SC_FORCE_UPDATE {text, link} instead of a login, and the link closes.
+	// An outdated client (below the setting GAME_MIN_VERSION; unset: any is let in) gets
+	// SC_FORCE_UPDATE {text, link} instead of a login, and the link closes.
 	bool Admit(Session s, string version)
 	{
+		string min = Environment.GetEnvironmentVariable("GAME_MIN_VERSION");
 		Version have, need;
-		if (MinVersion == null || !Version.TryParse(version, out have) || !Version.TryParse(MinVersion, out need) || have >= need)
+		if (min == null || !Version.TryParse(version, out have) || !Version.TryParse(min, out need) || have >= need)
 			return true;
-		Send(s, 8, w => { w.WriteString("กรุณาอัปเดตเกมเป็นเวอร์ชั่น " + MinVersion); w.WriteString(UpdateLink); });
+		Send(s, 8, w => { w.WriteString("กรุณาอัปเดตเกมเป็นเวอร์ชั่น " + min); w.WriteString(UpdateLink); });
 		Drop(s);
 		return false;
 	}
@@ -30,14 +30,12 @@ public partial class GameServer
 		s.Account = account;
 	}
 
-	/// <summary>
-	/// A line to every logged-in player (SC_ANNOUNCE {text, channel}); channel 0 is the server's own.
-	/// </summary>
-	public void Announce(string text, int channel = 0)
+	// The setting GAME_ANNOUNCE (if set) to a session after its login: SC_ANNOUNCE {text, channel 0, the server's own}.
+	void Announce(Session s)
 	{
-		lock (Lock)
-			foreach (Session s in Sessions.FindAll(x => x.Account != null))
-				Send(s, 4, w => { w.WriteString(text); w.WriteUInt8(channel); });
+		string text = Environment.GetEnvironmentVariable("GAME_ANNOUNCE");
+		if (!string.IsNullOrEmpty(text))
+			Send(s, 4, w => { w.WriteString(text); w.WriteUInt8(0); });
 	}
 
 	/// <summary>

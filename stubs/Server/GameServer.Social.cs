@@ -1,4 +1,4 @@
-// Stand-in for the game server: Facebook friends' state, invites, hearts, beginner points, rankings, top-ranking user info, share bonus, review and achievements.
+// Stand-in for the game server: Facebook friends' state, invites, hearts, beginner points, rankings, top-ranking user info, share token and bonus, review and achievements.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -39,6 +39,7 @@ public partial class GameServer
 			AddChip(s, ShareBonus);
 			DailyEventStep(s, 1);	// the day's share mission
 		});
+		On(192, (s, pr) => Send(s, 4112, w => w.WriteString(Guid.NewGuid().ToString("N"))));	// CS_FB_SHARE_GET_TOKEN -> SC_FB_SHARE_TOKEN {a new token}
 		On(101, (s, pr) =>	// CS_REVIEW
 		{
 			s.Account.Reviewed = true;

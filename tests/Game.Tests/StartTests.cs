@@ -45,12 +45,12 @@ public class StartTests
 		Assert.Equal("001", Text("lobby/room_data/scroll_view/1/room/slot"));
 	}
 
-	[Fact]
-	public void AVersionFileWithoutTheAndroidKeyLeavesTheLoadingScreen()
+	// A start whose web files are only the version file with that text.
+	static void StartOnVersionFile(string version, Action check)
 	{
 		string root = Path.Combine(Path.GetTempPath(), "game-bad-version-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(Path.Combine(root, "stubs", "Server", "www", "game"));
-		File.WriteAllText(Path.Combine(root, "stubs", "Server", "www", "game", "bundle190.json"), "{\"ios\":\"1\"}");
+		File.WriteAllText(Path.Combine(root, "stubs", "Server", "www", "game", "bundle190.json"), version);
 		string repo = Environment.GetEnvironmentVariable("GAME_ROOT"), web = Environment.GetEnvironmentVariable("GAME_WEB_HOST");
 		Environment.SetEnvironmentVariable("GAME_ROOT", root);
 		GameServer bad = GameServer.Start(0);
@@ -59,17 +59,37 @@ public class StartTests
 		{
 			Environment.SetEnvironmentVariable("GAME_WEB_HOST", "127.0.0.1:" + bad.Port);
 			World.Start();
-			World.Until(() => false, 1.5f);
-			Assert.Equal("Loading", World.Scene);
-			Assert.Equal("กำลังรับข้อมูลเวอร์ชั่น", Text("loading/_Loading/_TipObject"));
-			Assert.Null(Dialog);
-			Assert.Null(Game.Instance.loader);
+			check();
 		}
 		finally
 		{
 			Environment.SetEnvironmentVariable("GAME_WEB_HOST", web);
 			bad.Stop();
 		}
+	}
+
+	[Fact]
+	public void AVersionFileWithoutTheAndroidKeyLeavesTheLoadingScreen()
+	{
+		StartOnVersionFile("{\"ios\":\"1\"}", () => {
+			World.Until(() => false, 1.5f);
+			Assert.Equal("Loading", World.Scene);
+			Assert.Equal("กำลังรับข้อมูลเวอร์ชั่น", Text("loading/_Loading/_TipObject"));
+			Assert.Null(Dialog);
+			Assert.Null(Game.Instance.loader);
+		});
+	}
+
+	[Fact]
+	public void WithoutTheRedirectFileTheBundlesFailToTheErrorDialog()
+	{
+		StartOnVersionFile("{\"android\":\"1\"}", () => {
+			Assert.True(World.Until(() => Dialog != null));
+			Assert.Equal("การโหลดข้อมูลมีปัญหา\\nลองใหม่อีกครั้ง?", Dialog);
+			Assert.False(Game.Instance.loader.IsReady());
+			Host.Tap("msg_box/button1");
+			Assert.True(Host.Quitted);
+		});
 	}
 
 	[Fact]
@@ -113,15 +133,22 @@ public class StartTests
 	[Fact]
 	public void ServerDialogsShowTheirTextAndAnErrorGoesBackToLogin()
 	{
-		World.ToLobby();
+		Environment.SetEnvironmentVariable("GAME_ANNOUNCE", "ปิดปรับปรุงเวลาเที่ยงคืน");
+		try
+		{
+			World.ToLobby();
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("GAME_ANNOUNCE", null);
+		}
+		Assert.True(World.Until(() => Host.Show("bottom_menu/left/root/chat").Contains("ปิดปรับปรุงเวลาเที่ยงคืน")));
+		Assert.Empty(Game.announceList);
+
 		Host.Call("camera", "UIDailyWheel.DailyBonusSelect");
 		Assert.True(World.Until(() => Dialog != null && Dialog.Contains("วันนี้คุณรับรางวัลประจำวันไปแล้ว")));
 		Host.Tap("msg_box/button1");
 		Assert.True(World.Until(() => !Game.Instance.GetUIMessageBox().GetVisible()));
-
-		World.Server.Announce("ปิดปรับปรุงเวลาเที่ยงคืน");
-		Assert.True(World.Until(() => Host.Show("bottom_menu/left/root/chat").Contains("ปิดปรับปรุงเวลาเที่ยงคืน")));
-		Assert.Empty(Game.announceList);
 
 		// The same account logs in from another device: this one is told and sent back to Login.
 		var other = new Remote();
@@ -137,7 +164,7 @@ public class StartTests
 	[Fact]
 	public void AForcedUpdateOpensTheLinkAndStaysAtLogin()
 	{
-		World.Server.MinVersion = "99.0";
+		Environment.SetEnvironmentVariable("GAME_MIN_VERSION", "99.0");
 		try
 		{
 			World.ToLogin();
@@ -153,7 +180,7 @@ public class StartTests
 		}
 		finally
 		{
-			World.Server.MinVersion = null;
+			Environment.SetEnvironmentVariable("GAME_MIN_VERSION", null);
 		}
 	}
 }
