@@ -78,6 +78,8 @@ public partial class GameServer
 		pr.ReadUInt8();
 		string pwd = pr.ReadString();
 		int slot = pr.ReadUInt8() - 1;
+		if (Seated(s))
+			return;
 		if (cost < 0 || cost >= Costs.Length || !CanPay(s, Costs[cost]))
 			return;
 		s.Account.ConfigCost = cost;
@@ -89,6 +91,8 @@ public partial class GameServer
 	{
 		int id = pr.ReadUInt32();
 		string pwd = pr.ReadString();
+		if (Seated(s))
+			return;
 		Room room = Rooms.Find(r => r != null && r.Id == id);
 		if (room == null)
 			Dialog(s, "ไม่พบห้องนี้ค่ะ");
@@ -105,6 +109,8 @@ public partial class GameServer
 	void QuickJoin(Session s, int cost)
 	{
 		int chip = s.Account.Chip;
+		if (Seated(s))
+			return;
 		if (cost >= Costs.Length)
 			return;
 		Room room = Rooms.Find(r => r != null && r.Password.Length == 0 && r.Players < 4 && r.Cost <= chip
@@ -123,6 +129,15 @@ public partial class GameServer
 			return true;
 		Dialog(s, "คุกกี้ของคุณไม่พอสำหรับเดิมพัน " + cost + " ค่ะ");
 		return false;
+	}
+
+	// The refusal for a player who already sits at a table: a dialog (one player, one room).
+	bool Seated(Session s)
+	{
+		if (s.Room == null)
+			return false;
+		Dialog(s, "คุณอยู่ในห้องแล้วค่ะ");
+		return true;
 	}
 
 	void Dialog(Session s, string text)
@@ -180,6 +195,15 @@ public partial class GameServer
 		});
 		SendRoomUpdate(room);	// (GameServer.Play)
 		SeatUser(s, room);
+	}
+
+	// A room its last player left (the stand-in's players never leave the preset rooms) goes:
+	// its slot stays, empty, and the lobby lists get SC_ROOM_REMOVE {slot+1}.
+	void RemoveRoom(Room room)
+	{
+		int slot = Rooms.IndexOf(room);
+		Rooms[slot] = null;
+		SendToLobby(x => Send(x, 35, w => w.WriteUInt32(slot + 1)));
 	}
 
 	public Account[] SeatsOf(Room room)

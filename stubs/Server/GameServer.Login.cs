@@ -46,8 +46,11 @@ public partial class GameServer
 		null,
 		new Room { Id = 3, Name = "ขาใหญ่", Owner = "bot3", Cost = 1000, Players = 1 },
 		new Room { Id = 4, Name = "ห้องลับ", Owner = "bot4", Cost = 100, Players = 2, Password = "1234" },
-		null
+		null,
+		null, null, null, null, null, null	// a second page of empty slots
 	};
+	// The slot (0-based) that SC_ROOM_LIST_FLAG marks special (1): its own sprites and create dialog.
+	public int SpecialSlot = 5;
 	int _NextUserId = 1001;
 
 	void RegisterLogin()
@@ -170,8 +173,8 @@ public partial class GameServer
 		Send(s, 245, w =>	// SC_ROOM_LIST_FLAG
 		{
 			w.WriteUInt16(Rooms.Count);
-			foreach (Room room in Rooms)
-				w.WriteUInt8(0);
+			for (int i = 0; i < Rooms.Count; i++)
+				w.WriteUInt8(i == SpecialSlot ? 1 : 0);
 		});
 		Send(s, 32, w =>	// SC_ROOM_LIST
 		{

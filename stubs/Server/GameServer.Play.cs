@@ -284,6 +284,8 @@ public partial class GameServer
 			room.Starting = false;
 			room.Status = 0;
 		}
+		if (room.Players == 0)
+			RemoveRoom(room);	// (GameServer.Lobby)
 		SendRoomUpdate(room);
 	}
 

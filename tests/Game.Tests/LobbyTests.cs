@@ -43,7 +43,7 @@ public class LobbyTests {
 	// ---- Jobs ----
 
 	[Fact]
-	public void RoomListShowsTheServersSlotsPagesAndTakesARoomMadeWhileTheLobbyLoaded() {
+	public void RoomListShowsTheServersSlotsPagesAndTakesARoomMadeAndEmptiedMeanwhile() {
 		World.ToLogin(() => {
 			lock (World.Server.Lock) {
 				while (World.Server.Rooms.Count < 12 || !World.Server.Rooms.Contains(null))
@@ -64,7 +64,6 @@ public class LobbyTests {
 		Assert.True(World.Until(() => FirstRoom(r => r != null && r.Name == "ห้องเพื่อน") >= 0));
 		Assert.True(World.Until(() => World.Scene == "Lobby" && GameObject.Find(Data + "scroll_view/1/room") != null));
 		World.Frames(2);
-		other.Disconnect();
 
 		Assert.True(int.Parse(Tmp("player_count")) >= 1);
 		Assert.True(World.Until(() => {
@@ -72,7 +71,13 @@ public class LobbyTests {
 				return Enumerable.Range(0, 6).All(i => Tmp(Data + "scroll_view/" + (i + 1) + "/room/ppl")
 					== (World.Server.Rooms[i] == null ? "" : World.Server.Rooms[i].Players + "/4"));
 		}));
-		Assert.Equal("ห้องเพื่อน", Tmp(Tile(FirstRoom(r => r != null && r.Name == "ห้องเพื่อน")) + "/name"));
+		int made = FirstRoom(r => r != null && r.Name == "ห้องเพื่อน");
+		string tile = Tile(made);
+		Assert.Equal("ห้องเพื่อน", Tmp(tile + "/name"));
+		other.Disconnect();	// its last player gone, the room leaves the list (SC_ROOM_REMOVE)
+		Assert.True(World.Until(() => Tmp(tile + "/name") == ""));
+		lock (World.Server.Lock)
+			Assert.Null(World.Server.Rooms[made]);
 		Host.Tap(Data + "button/previous");
 		Host.Tap(Data + "button/previous");
 		Assert.Equal("001", Tmp(Data + "scroll_view/1/room/slot"));
@@ -108,6 +113,19 @@ public class LobbyTests {
 	}
 
 	[Fact]
+	public void TheSpecialSlotShowsItsSpriteAndTheKeyCountAndARoomIsMadeOnIt() {
+		InventoryTests.ToLobby(a => { lock (World.Server.Lock) World.Server.Rooms[World.Server.SpecialSlot] = null; }, 401, 401);
+		string tile = Tile(World.Server.SpecialSlot);
+		Assert.Equal("create_room1", GameObject.Find(tile).GetComponent<SpriteRenderer>().sprite.name);
+		Host.Tap(tile);
+		UICreateRoom create = GameObject.Find("create_room").GetComponent<UICreateRoom>();
+		Assert.True(create._Special.activeSelf && !create._Normal.activeSelf);
+		Assert.Equal("2", Tmp("create_room/1/text"));
+		Host.Tap("create_room/1/create");
+		Assert.Equal(World.Server.SpecialSlot, InPlay());
+	}
+
+	[Fact]
 	public void ALockedRoomAsksThePasswordRefusesAWrongLengthAndJoinsWithTheRightOne() {
 		World.ToLobby();
 		int slot = FirstRoom(r => r != null && r.Password == "1234");
@@ -124,16 +142,24 @@ public class LobbyTests {
 	}
 
 	[Fact]
-	public void QuickJoinSeatsTheUserInAnOpenRoomTheChipsCover() {
+	public void QuickJoinSeatsTheUserInAnOpenRoomTheChipsCoverAndRefusesASecond() {
 		World.ToLobby();
 		Host.Tap(Data + "button/play_button/play_button");
+		Host.Tap(Data + "button/play_button/play_button");
 		int slot = InPlay();
+		bool challenge;
 		lock (World.Server.Lock) {
 			GameServer.Room room = World.Server.Rooms[slot];
 			Assert.Equal("", room.Password);
 			Assert.True(room.Cost <= World.Account.Chip);
 			Assert.Equal(room.Id, Game.Instance.GetRoom().GetRoomID());
+			challenge = room.Seats.Contains(null);
 		}
+		if (challenge)
+			Dialog("มีทหารไพ่มาท้าสู้");	// a room with free seats: the stand-in's players come first
+		Dialog("คุณอยู่ในห้องแล้วค่ะ");
+		lock (World.Server.Lock)
+			Assert.Single(World.Server.Rooms, r => r != null && r.Seats != null && r.Seats.Contains(World.Account));
 	}
 
 	[Fact]
