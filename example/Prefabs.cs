@@ -13,6 +13,9 @@ public static class Prefabs
 		Ranking();
 		Settings();
 		Tutorial();
+		// The Lobby's page dots (named by their page): a tap picks that page.
+		foreach (string dot in new[] { "Lobby/non_selected", "Lobby/selected" })
+			((GameObject)Resources.Load(dot)).GetComponent<ControlLobbyDotChoose>();
 		Top<UIQuickTutor>("Info/quick_tutor");
 		Inbox();
 		Top<UIInboxDetail>("Info/inbox_detail", "root");

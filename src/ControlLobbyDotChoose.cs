@@ -6,7 +6,7 @@ class ControlLobbyDotChoose : MonoBehaviour {
 	protected void OnMouseUpAsButton() {
 		
 		
-		UIRoomLobby rl = transform.parent.parent.parent.GetComponent<UIRoomLobby>();
+		UIRoomLobby rl = GetComponentInParent<UIRoomLobby>();
 		bool value = rl.SelectDot(int.Parse(transform.name));
 		
 		if (value) {

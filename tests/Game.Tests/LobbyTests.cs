@@ -43,7 +43,7 @@ public class LobbyTests {
 	// ---- Jobs ----
 
 	[Fact]
-	public void RoomListShowsTheServersSlotsPagesAndTakesARoomMadeAndEmptiedMeanwhile() {
+	public void RoomListShowsTheServersSlotsPagesByArrowsAndDotsAndTakesARoomMadeAndEmptiedMeanwhile() {
 		World.ToLogin(() => {
 			lock (World.Server.Lock) {
 				while (World.Server.Rooms.Count < 12 || !World.Server.Rooms.Contains(null))
@@ -83,6 +83,8 @@ public class LobbyTests {
 		Assert.Equal("001", Tmp(Data + "scroll_view/1/room/slot"));
 		Host.Tap(Data + "button/next");
 		Assert.Equal("007", Tmp(Data + "scroll_view/1/room/slot"));
+		Host.Tap(Data + "room_box/dot/0");
+		Assert.Equal("001", Tmp(Data + "scroll_view/1/room/slot"));
 	}
 
 	[Fact]

@@ -55,6 +55,13 @@ namespace UnityEngine
 		public override string name { get => go.name; set => go.name = value; }
 
 		public T GetComponent<T>() => go.GetComponent<T>();
+		// The first T on this object or up its parents (none is added).
+		public T GetComponentInParent<T>()
+		{
+			for (var t = transform; t != null; t = t.parent)
+				foreach (var c in t.go.comps) if (!c.dead && c is T found) return found;
+			return default(T);
+		}
 
 		public void SendMessage(string method, object arg = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.SendMessage(method, arg, options);
 		public void BroadcastMessage(string method, object arg = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.BroadcastMessage(method, arg, options);
