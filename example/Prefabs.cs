@@ -6,6 +6,9 @@ using UnityEngine.UI;
 
 public static class Prefabs
 {
+	// The 10-baht offer's store product (its panel's buy and its Lobby button).
+	public const string OfferProduct = "com.example.event_10bath";
+
 	// After each Host.Reset (the Resources cache goes with it), before the scenes load.
 	public static void Register()
 	{
@@ -28,10 +31,21 @@ public static class Prefabs
 		Menus(Top<UIShop>("Info/shop", "root"), "_ContentMenu0", "_ContentMenu1");
 		Menus(Top<UIInventory>("Info/inventory", "root"), "_ContentMenu0");
 		Top<UIInventoryTheme>("Info/inventory_theme", "root");
+		// The shop's tabs and the theme rows: toggles of one group each, that show their page or select their row.
+		UIShop shop = ((GameObject)Resources.Load("Info/shop")).transform.Find("root").GetComponent<UIShop>();
+		foreach (GameObject tab in new[] { shop._TabCookie, shop._TabGold, shop._TabBath })
+			Wire(tab, shop.gameObject, shop.DoTabClick, tab);
+		Transform theme = ((GameObject)Resources.Load("Info/inventory_theme")).transform.Find("root"), item = theme.Find("right/content/item");
+		Wire(item.Find("Toggle").gameObject, item.parent.gameObject, theme.GetComponent<UIInventoryTheme>().OnSelect, item.gameObject);
 		Top<UIDailyEvent>("Info/daily_event");
 		Top<UIEvent>("Info/event", "root");
 		// The event wheel's roll reports to its wheel, not to the daily wheel.
 		((GameObject)Resources.Load("Event/event_wheel")).transform.Find("root/roll").GetComponent<Roll>()._IsDailyBonus = false;
+		// The panels of the bundle "event" that OpenUI opens: the 10-baht offer (bought or not, its buy) and the daily cookie.
+		Transform offer = ((GameObject)Resources.Load("event/event_10bath")).transform.Find("root");
+		offer.GetComponent<Event10BathStatus>();
+		Set(offer.GetComponent<UIEventPurchase>(), "_ProductID", OfferProduct);
+		((GameObject)Resources.Load("event/daily_cookie")).GetComponent<UIDailyCookie>();
 	}
 
 	// A panel that shows and hides its top object.
@@ -115,6 +129,14 @@ public static class Prefabs
 				ui.transform.Find(menus[i] + "/" + type).gameObject.AddComponent<ItemTypeSelected>();
 	}
 
+	// A toggle in the group on that object, wired to the handler with that argument.
+	static void Wire(GameObject toggle, GameObject group, UnityEngine.Events.UnityAction<GameObject> handler, GameObject argument)
+	{
+		Toggle t = toggle.GetComponent<Toggle>();
+		t.group = group.GetComponent<ToggleGroup>();
+		Host.Wire(t.onValueChanged, handler, argument);
+	}
+
 	// A tab whose first child is a plain list: rows are found in it by name, so it makes none.
 	static GameObject List(Transform root, string name)
 	{
@@ -131,7 +153,7 @@ public static class Prefabs
 	}
 
 	// The field as the prefab holds it; the blank child that stood in for it goes.
-	static void Set(object script, string field, object value)
+	internal static void Set(object script, string field, object value)
 	{
 		script.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(script, value);
 		foreach (Transform child in ((Component)script).transform)

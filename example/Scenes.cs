@@ -46,6 +46,7 @@ public static class Scenes
 		TextInput("password_object/key/input", 4, typeof(InputUIPasswordEvent));
 		Common(typeof(UILobby), typeof(UIInfo), typeof(UIChat), typeof(UIDailyWheel));
 		Add("camera/_DailyBonus/daily_wheel/roll", typeof(Roll));
+		Add("camera/_DailyBonus/card/root", typeof(DailyObjectBehaviour));
 		Add("lobby/room_data", typeof(UIRoomLobby), typeof(UIAnimateScale));
 		Add("lobby/room_data/scroll_view", typeof(ControlRoomLobby));
 		for (int i = 1; i <= 6; i++)
@@ -60,6 +61,9 @@ public static class Scenes
 			Add("left_menu/node/equip/" + part, typeof(EquipIcon));
 		Add("left_menu/node/count/buffs/root", typeof(UIBuff));
 		Add("left_menu/node/count/gift_button/daily_cookie/button", typeof(DailyCookieButton));
+		// The bundle panels' buttons: the daily cookie's on the gift button, the 10-baht offer's with its product.
+		Open("left_menu/node/count/gift_button/daily_cookie/button", "daily_cookie");
+		Prefabs.Set(Open("right_menu/node/event_10bath_button", "event_10bath", typeof(Event10BathButton)).GetComponent<Event10BathButton>(), "_ProductID", Prefabs.OfferProduct);
 		Add("left_menu/node/video", typeof(ControlVideoAds));
 		Add("right_menu");
 		Add("right_menu/node/theme", typeof(ThemeButton));
@@ -146,6 +150,15 @@ public static class Scenes
 	static void TextInput(string path, int id, Type enter)
 	{
 		Add(path, typeof(ChatInput), typeof(BoxCollider), enter).GetComponent<ChatInput>()._InputID = id;
+	}
+
+	// The object at path with these scripts and an OpenUI that opens that asset of the bundle "event" (Prefabs).
+	static GameObject Open(string path, string asset, params Type[] scripts)
+	{
+		OpenUI open = Add(path, scripts.Concat(new[] { typeof(OpenUI) }).ToArray()).GetComponent<OpenUI>();
+		Prefabs.Set(open, "bundle_name", "event");
+		Prefabs.Set(open, "asset_name", asset);
+		return open.gameObject;
 	}
 
 	// The object at path (made with its parents as blanks) with these scripts.

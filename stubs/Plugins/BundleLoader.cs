@@ -1,4 +1,4 @@
-// Stand-in for the maker's SDK bundle loaders (Pritaza.IBundleLoader, U5RemoteBundleLoader, NoticeBundleLoader): text assets come over WWW, every other asset is a blank.
+// Stand-in for the maker's SDK bundle loaders (Pritaza.IBundleLoader, U5RemoteBundleLoader, NoticeBundleLoader): text assets come over WWW, a GameObject is the prefab table's (null if it holds none), other assets are blanks.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -78,6 +78,8 @@ namespace Pritaza
 
 		UnityEngine.Object Load(string bundle, string asset, Type type)
 		{
+			if (type == typeof(GameObject))
+				return Resources.Held(bundle + "/" + asset, type);
 			if (type != typeof(TextAsset))
 				return Resources.Load(bundle + "/" + asset, type);
 			string key = bundle + "/" + asset;

@@ -94,7 +94,6 @@ public class InventoryTests {
 		Button use = GameObject.Find(Themes + "/use").GetComponent<Button>();
 		Assert.False(use.interactable);
 		Host.Tap(Themes + "/right/content/5102/Toggle");
-		Host.Call(Themes, "UIInventoryTheme.OnSelect", Themes + "/right/content/5102");
 		Assert.True(use.interactable);
 		Host.Call(Themes, "UIInventoryTheme.DoUse");
 		Assert.True(World.Until(() => PlayerPrefs.GetString("CurrentTheme") == "theme_forest"));
@@ -103,7 +102,6 @@ public class InventoryTests {
 
 		Assert.True(World.Until(() => GameObject.Find(Themes + "/right/content/5101") != null));
 		Host.Tap(Themes + "/right/content/5101/Toggle");
-		Host.Call(Themes, "UIInventoryTheme.OnSelect", Themes + "/right/content/5101");
 		Host.Call(Themes, "UIInventoryTheme.DoUse");
 		Assert.True(World.Until(() => PlayerPrefs.GetString("CurrentTheme") == "theme_default"));
 		Assert.Equal(new[] { 5102 }, ServerInventory());

@@ -59,13 +59,16 @@ public class ShopTests {
 
 	[Fact]
 	public void GoldPacksAndTheEventOfferGoToBillingWhichLeavesThemUnpaid() {
-		OpenShop();
-		Host.Call(Shop, "UIShop.DoTabClick", Shop + "/_TabBath");
-		Host.Tap(Shop + "/_ContentMenu1/gold");
+		// The gold bar opens the shop on the gold packs; the offer's button opens its panel.
+		World.ToLobby();
+		Host.Tap("info/left/gold");
+		Assert.True(World.Until(() => Game.shopData != null && GameObject.Find(Shop + "/_Content/2_0") != null));
 		Host.Tap(Shop + "/_Content/2_0");
 		Host.Call(Shop, "UIShop.BuyItem");
 		Dialog();
-		Host.Call("left_menu/event_10bath", "UIEventPurchase.DoSendBuy");
+		Host.Tap("right_menu/node/event_10bath_button");
+		Assert.Equal("-", Text("event_10bath/root/_TextPrice"));
+		Host.Call("event_10bath/root", "UIEventPurchase.DoSendBuy");
 		World.Frames(5);
 		Assert.Empty(RemoteIAPController.Paid);
 		Assert.Equal(50, Game.Instance.GetUser().Data.gold);

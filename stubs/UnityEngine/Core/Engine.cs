@@ -138,15 +138,22 @@ namespace UnityEngine
 			foreach (var m in Live()) if (!m.dead && m.started && m.isActiveAndEnabled) Message(m, message, arg);
 		}
 
+		static void StartNew()
+		{
+			foreach (var m in Live())
+				if (!m.dead && m.awoken && !m.started && m.isActiveAndEnabled) { m.started = true; Message(m, "Start"); }
+		}
+
 		internal static void Frame(float dt)
 		{
 			Time.Advance(dt);
 			frame++;
-			foreach (var m in Live())
-				if (!m.dead && m.awoken && !m.started && m.isActiveAndEnabled) { m.started = true; Message(m, "Start"); }
+			StartNew();
 			if (!focusSent) { focusSent = true; Each("OnApplicationFocus", true); }
 			Each("FixedUpdate");
 			Each("Update");
+			// Scripts enabled during Update start right after it, before the coroutines and the end of the frame, as in Unity.
+			StartNew();
 			StepAll(false);
 			// Destroyed after the update loop, before the GUI and the end-of-frame coroutines, as in Unity.
 			var due = doomed.Where(d => d.Value <= Time.time).ToList();

@@ -25,6 +25,10 @@ namespace UnityEngine
 			if (i >= 0) Engine.scenes[i] = entry; else Engine.scenes.Add(entry);
 		}
 
+		// A call that a prefab wires to an event: the method of a scene or prefab object with that object argument.
+		public static void Wire<T>(Events.UnityEventBase ev, Events.UnityAction<T> call, T argument) where T : Object =>
+			ev.wired.Add(new KeyValuePair<MethodInfo, Object[]>(call.Method, new Object[] { (Object)call.Target, argument }));
+
 		public static void Start(string firstScene)
 		{
 			int i = Engine.SceneIndex(firstScene);

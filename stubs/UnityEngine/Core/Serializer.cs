@@ -82,6 +82,7 @@ namespace UnityEngine
 				case null: return null;
 				case Object o: return map != null && map.TryGetValue(o, out var n) ? n : o;
 				case string _: return v;
+				case Events.UnityEventBase ev: return ev.Copy(o => (Object)Copy(o, map, engine, depth + 1));
 				case Array a:
 					var copy = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
 					for (int i = 0; i < a.Length; i++) { var e = Copy(a.GetValue(i), map, engine, depth + 1); copy.SetValue(e == Skip ? a.GetValue(i) : e, i); }

@@ -138,6 +138,8 @@ namespace UnityEngine
 			if (!cache.TryGetValue(key, out var o) || o == null) cache[key] = o = Blank(type, path.Split('/').Last());
 			return o;
 		}
+		// What the prefab table made at path, else null (no blank is made).
+		internal static Object Held(string path, Type type) => cache.TryGetValue(type.FullName + ":" + path, out var o) ? o : null;
 		public static Object[] LoadAll(string path) => new[] { Load(path.TrimEnd('/')) };
 
 		internal static Object Blank(Type type, string name)
