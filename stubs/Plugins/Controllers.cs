@@ -1,4 +1,5 @@
-// Stand-in for the maker's SDK controllers (billing answers unpaid, redeem refuses, ads show nothing and report watched, tracker prints).
+// Stand-in for the maker's SDK controllers (billing answers unpaid, redeem refuses, ads show nothing, report watched and have the game server give the reward, tracker prints).
+using System;
 using System.Collections.Generic;
 using Pritaza;
 using UnityEngine;
@@ -71,11 +72,13 @@ public class RedeemController : MonoBehaviour
 	}
 }
 
-// Rewarded video: shows nothing; each show is reported watched to the game's OnUpdateVideoAds/OnClosedVideoAds.
+// Rewarded video: shows nothing; each show is reported watched to the game's OnUpdateVideoAds/OnClosedVideoAds, and
+// the ad network calls the game server's reward (GET /ads/reward with the user and server id that the game gave).
 public class VideoAdsController
 {
 	const int Max = 5;
 	static readonly VideoAdsController instance = new VideoAdsController();
+	static string user, server;
 	int watched;
 
 	public static VideoAdsController GetInstance()
@@ -90,6 +93,16 @@ public class VideoAdsController
 
 	public void SetGameUserAndServerId(string user, string serverId)
 	{
+		VideoAdsController.user = user;
+		server = serverId;
+	}
+
+	// The ad network's call to the game server for a watched ad of that kind (none before the game gave its user).
+	internal static void Reward(string ad)
+	{
+		if (!string.IsNullOrEmpty(user))
+			PluginRunner.Fetch("https://server.example/ads/reward?ad=" + ad + "&user=" + Uri.EscapeDataString(user) + "&server=" + Uri.EscapeDataString(server ?? ""),
+				www => Debug.Log("[Ads] " + ad + " watched by " + user + ", the server's answer: " + (www.error ?? "200 OK")));
 	}
 
 	// The answer goes to the game's static ControlVideoAds.SetShowData: its button hides itself until then.
@@ -102,6 +115,7 @@ public class VideoAdsController
 	{
 		watched++;
 		Debug.Log("[VideoAds] watched " + watched);
+		Reward("video");
 		PluginRunner.Report("OnUpdateVideoAds", true, "ดูวีดีโอจบแล้ว");
 		PluginRunner.Report("OnClosedVideoAds");
 	}
@@ -112,6 +126,7 @@ public class InterstitialController : MonoBehaviour
 	public void ShowInterstitialAds()
 	{
 		Debug.Log("[Interstitial] shown (nothing drawn)");
+		VideoAdsController.Reward("interstitial");
 		PluginRunner.Report("OnInterstitialCompleted");
 	}
 }

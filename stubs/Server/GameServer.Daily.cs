@@ -1,8 +1,9 @@
-// Stand-in for the game server: the day's state per account (daily wheel, missions, chip help, free cookies, daily cookie) and the events of bundles/event.json.
+// Stand-in for the game server: the day's state per account (daily wheel, missions and their rewards, chip help, free cookies, daily cookie), the ad network's reward calls and the events of bundles/event.json.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using MiniJSON;
+using WebSocketSharp.Server;
 
 public partial class GameServer
 {
@@ -17,6 +18,8 @@ public partial class GameServer
 		public DateTime DailyEventDate;
 		public int[] DailyEvents = new int[DailyEventMax.Length];
 		public DateTime ChipHelpDate;
+		// Energy (bonus points), which the missions give.
+		public int Bonus;
 		// The daily cookie pass: days left and the day of the last claim.
 		public int CookieDays;
 		public DateTime CookieDate;
@@ -52,6 +55,12 @@ public partial class GameServer
 	};
 	// Missions (index+1 on the wire): the first entry of the day (the daily wheel), a share.
 	public static readonly int[] DailyEventMax = { 1, 1 };
+	// Each mission's reward: chips, gold and energy (the client's list shows 30 and 2 energy).
+	static readonly int[][] DailyEventRewards = { new[] { 0, 0, 30 }, new[] { 0, 0, 2 } };
+	// The day's chip help: offered below this many chips (as the client's offer says), which it tops up to.
+	const int ChipHelpChips = 600;
+	// The chips a watched ad gives (AdReward).
+	public const int AdChips = 500;
 	const int CookiePassGold = 50, CookiePassDays = 30, CookieChips = 600000;
 
 	public readonly List<GameEvent> Events = new List<GameEvent>();
@@ -142,6 +151,7 @@ public partial class GameServer
 				w.WriteUInt8(DailyEventMax[i]);
 			}
 		});
+		Send(s, 137, w => w.WriteUInt32(a.Bonus));	// SC_UPDATE_BONUS
 		SendDailyCookie(s);
 		SendTreasureTime(s);
 	}
@@ -207,7 +217,8 @@ public partial class GameServer
 	}
 
 	/// <summary>
-	/// One step of a daily mission (0-based), up to its goal: SC_DAILY_EVENT_UPDATE.
+	/// One step of a daily mission (0-based), up to its goal: SC_DAILY_EVENT_UPDATE. The step that
+	/// reaches the goal gives the mission's reward (SC_UPDATE_BONUS, SC_UPDATE_CHIP, SC_UPDATE_GOLD).
 	/// </summary>
 	public void DailyEventStep(Session s, int index)
 	{
@@ -216,37 +227,63 @@ public partial class GameServer
 			return;
 		a.DailyEvents[index]++;
 		Send(s, 118, w => { w.WriteUInt8(index + 1); w.WriteUInt8(a.DailyEvents[index]); w.WriteUInt8(DailyEventMax[index]); });
+		if (a.DailyEvents[index] < DailyEventMax[index])
+			return;
+		int[] reward = DailyEventRewards[index];
+		a.Chip += reward[0];
+		a.Gold += reward[1];
+		a.Bonus += reward[2];
+		Send(s, 137, w => w.WriteUInt32(a.Bonus));
+		Send(s, 18, w => w.WriteUInt32(a.Chip));
+		Send(s, 19, w => w.WriteUInt32(a.Gold));
 	}
 
 	/// <summary>
-	/// Chips below four times the lowest stake: the day's chip help offer (SC_DIALOG_CODE 1), or
-	/// once it is used, the free-cookie offers (SC_FREE_COOKIE: shop, friends, video).
+	/// Chips below the chip help's figure: the day's chip help offer (SC_DIALOG_CODE 1); once it is
+	/// used, chips below four times the lowest stake: the free-cookie offers (SC_FREE_COOKIE: shop,
+	/// friends, video).
 	/// </summary>
 	public void OfferChips(Session s)
 	{
 		Account a = s.Account;
-		if (a.Chip >= Costs[0] * 4)
-			return;
-		if (a.ChipHelpDate != DateTime.Today)
+		if (a.ChipHelpDate != DateTime.Today && a.Chip < ChipHelpChips)
 			Send(s, 1, w => w.WriteUInt8(1));
-		else
+		else if (a.Chip < Costs[0] * 4)
 			Send(s, 240, w => { w.WriteUInt8(1); w.WriteUInt8(1); w.WriteUInt8(1); w.WriteUInt8(0); });
 	}
 
-	// "day_chip_help": once a day the chips go up to four times the lowest stake. SC_DIALOG_CODE 3
-	// comes first, so the client shows the aid from the chips it still holds.
+	// "day_chip_help": once a day the chips go up to the chip help's figure. SC_DIALOG_CODE 3 comes
+	// first, so the client shows the aid from the chips it still holds.
 	void ChipHelp(Session s, string key)
 	{
 		Account a = s.Account;
-		if (key != "day_chip_help" || a.ChipHelpDate == DateTime.Today || a.Chip >= Costs[0] * 4)
+		if (key != "day_chip_help" || a.ChipHelpDate == DateTime.Today || a.Chip >= ChipHelpChips)
 		{
 			Dialog(s, "วันนี้รับความช่วยเหลือไม่ได้แล้วค่ะ");
 			return;
 		}
 		a.ChipHelpDate = DateTime.Today;
-		a.Chip = Costs[0] * 4;
+		a.Chip = ChipHelpChips;
 		Send(s, 1, w => w.WriteUInt8(3));
 		Send(s, 18, w => w.WriteUInt32(a.Chip));
+	}
+
+	// The ad network's call for a watched ad (GET /ads/reward?ad=video|interstitial&user=<platform>@<username>&server=<id>):
+	// a video gives its chips, an interstitial only to a player out of chips (the free-cookie offer's video); the
+	// account's sessions get SC_UPDATE_CHIP. An unknown user is 404.
+	void AdReward(HttpRequestEventArgs e)
+	{
+		string user = e.Request.QueryString["user"] ?? "";
+		Account a;
+		lock (Lock)
+			if (Accounts.TryGetValue(user.Substring(user.IndexOf('@') + 1), out a) && (e.Request.QueryString["ad"] == "video" || a.Chip < Costs[0] * 4))
+			{
+				a.Chip += AdChips;
+				foreach (Session s in Sessions.FindAll(x => x.Account == a))
+					Send(s, 18, w => w.WriteUInt32(a.Chip));
+			}
+		e.Response.StatusCode = a != null ? 200 : 404;
+		e.Response.Close();
 	}
 
 	// SC_UPDATE_DAILY_COOKIE {nothing to claim today, days left, the button's text}.

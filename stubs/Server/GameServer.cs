@@ -167,10 +167,15 @@ public partial class GameServer
 		}
 	}
 
-	// Web files: /slave/bundle190/<version>/json/<name>.json from bundles/, any other path from www/.
+	// Web files: /slave/bundle190/<version>/json/<name>.json from bundles/, any other path from www/; /ads/reward is the ad network's call.
 	void ServeFile(object sender, HttpRequestEventArgs e)
 	{
 		string path = e.Request.Url.AbsolutePath;
+		if (path == "/ads/reward")
+		{
+			AdReward(e);
+			return;
+		}
 		Match bundle = Regex.Match(path, "^/slave/bundle190/[^/]+/json/([^/]+)$");
 		string file = bundle.Success
 			? Path.Combine(_Root, "bundles", bundle.Groups[1].Value)

@@ -50,8 +50,10 @@ public class DailyTests {
 		Host.Tap("camera/_DailyBonus/daily_wheel/roll");
 		Assert.True(World.Until(() => Game.Instance.dailyUserData[0]._Select > 0));
 		int slot = Game.Instance.dailyUserData[0]._Select - 1, chips = 5000 + GameServer.DailyRewards[0][slot];
-		Assert.True(World.Until(() => user.Data.chip == chips && user.DailyEvents[0]._Val == 1));
+		// The day's first entry is a mission: its reward is energy.
+		Assert.True(World.Until(() => user.Data.chip == chips && user.DailyEvents[0]._Val == 1 && user.Data.bonus == 30));
 		Spin(() => GameObject.Find("button_get(Clone)") != null);
+		Assert.Equal(Helper.changeWheelBonus(GameServer.DailyRewards[0][slot], 1) + " คุกกี้", Tmp("camera/_DailyBonus/card/root/text"));
 		Assert.InRange(OffSlot("camera/_DailyBonus/daily_wheel/roll/wheel", slot), -22.5f, 22.6f);
 		Host.Tap("button_get(Clone)");
 		Assert.True(World.Until(() => lobby.currentSceneState == UILobby.SceneState.NONE && GameObject.Find("lobby") != null));
@@ -79,7 +81,7 @@ public class DailyTests {
 		Assert.StartsWith("คุณเหลือต่ำกว่า 600 คุกกี้", Dialog(0));
 		Assert.Equal("วันนี้คุณได้รับการช่วยเหลือ 100 คุกกี้", Dialog(0));
 		Assert.True(World.Until(() => World.Scene == "Play" && Game.Instance.GetRoom() != null));
-		Assert.Equal(400, user.Data.chip);
+		Assert.Equal(600, user.Data.chip);
 		Host.Call("camera", "UIPlay.OnOut");
 		Assert.True(World.Until(() => World.Scene == "Lobby"));
 	}
@@ -87,8 +89,9 @@ public class DailyTests {
 	[Fact]
 	public void TheDailyCookiePassIsBoughtThenClaimed() {
 		InventoryTests.ToLobby();
-		const string button = "left_menu/node/count/gift_button/daily_cookie/button", panel = "left_menu/daily_cookie";
+		const string button = "left_menu/node/count/gift_button/daily_cookie/button", panel = "daily_cookie";
 		Assert.Equal("ซื้อคุกกี้รายวัน", Text(button + "/Text"));
+		Host.Tap(button);
 		Host.Call(panel, "UIDailyCookie.DoSendBuy");
 		Assert.True(World.Until(() => Game.Instance.dailyCookie.dailyCookieTotalDay == 30));
 		Assert.Equal("รับคุกกี้", Text(button + "/600k"));
@@ -110,8 +113,10 @@ public class DailyTests {
 	}
 
 	[Fact]
-	public void RewardedVideosShowTheirMessageUpToTheSessionsCap() {
-		InventoryTests.ToLobby();
+	public void RewardedVideosShowTheirMessageUpToTheSessionsCapAndTheServerGivesAdsChips() {
+		World.ToLobby(facebook: true);
+		User user = Game.Instance.GetUser();
+		int chips = user.Data.chip;
 		const string video = "left_menu/node/video";
 		for (int i = 0; i < 5; i++) {
 			Assert.NotNull(GameObject.Find(video));
@@ -121,6 +126,18 @@ public class DailyTests {
 			World.Frames(115);
 		}
 		Assert.Null(GameObject.Find(video));
+		Assert.True(World.Until(() => user.Data.chip == chips + 5 * GameServer.AdChips));
+
+		// The out-of-chips offers' video gives chips too.
+		lock (World.Server.Lock) {
+			World.Account.Chip = 100;
+			World.Account.ChipHelpDate = System.DateTime.Today;
+			World.Server.OfferChips(World.Session);
+		}
+		Dialog(1);
+		Dialog(1);
+		Assert.StartsWith("คุณไม่สามารถเล่นได้แล้ว", Dialog(0));
+		Assert.True(World.Until(() => user.Data.chip == 100 + GameServer.AdChips));
 	}
 
 	[Fact]
