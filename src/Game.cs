@@ -192,6 +192,7 @@ internal class Game
 		// The login progress (and its freeze) lasts until the lobby.
 		if (IsSceneLobby())
 			DropProgress(true);
+		ChatInput.Clear();	// the chat's send times count from the scene's load
 		SoundManager.AddBGM();
 	}
 

@@ -56,9 +56,15 @@ public class ChatTests
 	}
 
 	[Fact]
-	public void InARoomChatAndLikeGoToTheRoomChannelWithABalloonOverTheSeat()
+	public void AfterLobbyChatARoomsChatAndLikeGoToTheRoomChannelWithABalloonOverTheSeat()
 	{
 		World.ToLobby();
+		World.Frames(600);	// the Lobby's clock well ahead of the room's to come
+		OpenChat();
+		foreach (string text in new[] { "หนึ่ง", "สอง", "สาม" })
+			Say(text);
+		Host.Tap(Chat + "chat_input/like_button");
+		Assert.True(World.Until(() => Lines().Count == 4, 5f));
 		Host.Tap("lobby/room_data/button/play_button/play_button");
 		Assert.True(World.Until(() => World.Scene == "Play" && GameObject.Find(Chat + "minimize") != null, 10f));
 		World.Frames(3);
@@ -66,7 +72,7 @@ public class ChatTests
 		Say("ลุยเลย");
 		Assert.True(World.Until(() => Lines(ChatInput.ChatChannel.ROOM).LastOrDefault() == "Tester: ลุยเลย", 5f));
 		Assert.Contains("TextObject: ลุยเลย", Host.Show("play/0"));
-		Assert.Empty(Lines());
+		Assert.Equal(4, Lines().Count);
 		Host.Tap(Chat + "chat_input/like_button");
 		Assert.True(World.Until(() => Lines(ChatInput.ChatChannel.ROOM).Last() == "Tester: ส่งสติ๊กเกอร์ ถูกใจ", 5f));
 		Assert.Contains("sticker", Host.Show("play/0"));
