@@ -95,6 +95,9 @@ public static class Scenes
 		typeof(UIMemo).GetField("_Object", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(memo, new[] { Add("memo/2"), Add("memo/a") });
 		Add("console");
 		Add("console_start");
+		// The waiting table's seats: a tap moves the player to an empty one, or (the owner's) kicks its player.
+		for (int i = 0; i < 4; i++)
+			Add("console_start/root/seat/" + i, typeof(ControlMiniAvatar));
 		Add("exchange");
 		Add("gear", typeof(Gear)).GetComponent<Gear>()._Code = 0;
 		Add("bonus_menu");

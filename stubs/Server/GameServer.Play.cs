@@ -53,6 +53,42 @@ public partial class GameServer
 			ToTable(s.Room, 50, w => { w.WriteUInt8(seat + 1); w.WriteUInt8(s.Room.Ready[seat] ? 1 : 0); });	// SC_SEAT_READY
 		});
 		On(52, (s, pr) => LeaveRoom(s));	// CS_SEAT_LEAVE
+		On(51, (s, pr) =>	// CS_SEAT_KICK {seat+1}: the owner stands a player up and out of the room
+		{
+			int seat = SeatOf(s), kick = pr.ReadUInt8() - 1;
+			Room room = s.Room;
+			if (seat < 0 || kick < 0 || kick > 3 || kick == seat || room.Seats[kick] == null || room.Round != 0)
+				return;
+			if (Array.Find(room.Seats, x => x != null) != s.Account)
+			{
+				Dialog(s, "เฉพาะเจ้าของห้องเท่านั้นที่เตะผู้เล่นได้ค่ะ");
+				return;
+			}
+			Session kicked = Humans(room).Find(x => x.Account == room.Seats[kick]);
+			if (kicked != null)
+				LeaveRoom(kicked);
+			else
+				Stand(room, kick);
+		});
+		On(53, (s, pr) =>	// CS_SEAT_MOVE {seat+1}: to an empty seat while the room waits
+		{
+			int seat = SeatOf(s), to = pr.ReadUInt8() - 1;
+			Room room = s.Room;
+			if (seat < 0 || to < 0 || to > 3 || to == seat || room.Round != 0)
+				return;
+			if (room.Seats[to] != null)
+			{
+				Dialog(s, "ที่นั่งนี้มีผู้เล่นแล้วค่ะ");
+				return;
+			}
+			room.Seats[to] = s.Account;
+			room.Seats[seat] = null;
+			room.Ready[to] = room.Ready[seat];
+			room.Ready[seat] = false;
+			ToTable(room, 49, w => w.WriteUInt8(seat + 1));	// SC_SEAT_STAND
+			ToTable(room, 48, w => { w.WriteUInt8(to + 1); WriteSeatPlain(w, room, to); });	// SC_SEAT_SIT
+			ToTable(room, 38, w => w.WriteUInt32(Array.Find(room.Seats, x => x != null).UserId));	// SC_ROOM_UPDATE_OWNER: the first seated
+		});
 		On(54, (s, pr) =>	// CS_REQUEST_USERINFO {seat+1}
 		{
 			int seat = pr.ReadUInt8() - 1;

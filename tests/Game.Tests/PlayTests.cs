@@ -378,4 +378,38 @@ public class PlayTests : IDisposable
 		for (int c = 45; c <= 52; c++)
 			Assert.Equal(played.Contains(c), GameObject.Find((c >= 49 ? "memo/2/" + (c - 49) : "memo/a/" + (c - 45))) != null);
 	}
+
+	[Fact]
+	public void WhileTheRoomWaitsASeatTapMovesThePlayerAndTheOwnersTapKicksATakenSeatIsRefused()
+	{
+		World.Server.StartDelay = 60f;	// no deal while the seats change
+		World.ToLobby(setup: () => { lock (World.Server.Lock) World.Server.Rooms.Add(null); });
+		int slot;
+		lock (World.Server.Lock)
+			slot = World.Server.Rooms.LastIndexOf(null);
+		for (int page = 0; page < slot / 6; page++)
+			Host.Tap("lobby/room_data/button/next");
+		Host.Tap("lobby/room_data/scroll_view/" + (slot % 6 + 1) + "/room");
+		Host.Tap("create_room/0/create");
+		Until(() => World.Scene == "Play" && Game.Instance.GetUIMessageBox().GetVisible());
+		Host.Tap("msg_box/button1");	// the challenge: the stand-in's players sit in seats 1..3
+		Room room = Game.Instance.GetRoom();
+		Until(() => room.GetPlayerCount() == 4);
+		Assert.Equal(0, room.MySeat);
+		Host.Tap("console_start/root/seat/2");	// the owner's tap on a player: kick?
+		Until(() => Game.Instance.GetUIMessageBox().GetVisible());
+		Assert.StartsWith("คุณต้องการเตะ", Text("msg_box/text"));
+		Host.Tap("msg_box/button1");
+		Until(() => room.GetSeatUser(2) == null && !Game.Instance.GetUIMessageBox().GetVisible());
+		lock (World.Server.Lock)
+			Assert.True(Table.Seats[2] == null && Table.Players == 3);
+		GameNetwork.GetInstance().GetRemote().GetPacket().SendSeatMove(1);
+		Until(() => Game.Instance.GetUIMessageBox().GetVisible());
+		Assert.Equal("ที่นั่งนี้มีผู้เล่นแล้วค่ะ", Text("msg_box/text"));
+		Host.Tap("msg_box/button1");
+		Host.Tap("console_start/root/seat/2");	// an empty seat: the player moves there
+		Until(() => room.MySeat == 2 && room.GetSeatUser(0) == null);
+		lock (World.Server.Lock)
+			Assert.Equal(2, ServerSeat);
+	}
 }
