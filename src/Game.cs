@@ -273,11 +273,13 @@ internal class Game
 
 	/// <summary>
 	/// Shows a login step: the text under the screen and a progress bar that moves one step per
-	/// call.
+	/// call. At the table (a user stat after a game) no bar starts: its freeze would last until the Lobby.
 	/// </summary>
 	public static void SetLoginDisplayDialog(string text)
 	{
 		getLoginController().stringBuffer = text;
+		if (_Progress == null && Instance.IsScenePlay())
+			return;
 		if (_Progress == null) {
 			_Progress = UnityEngine.Object.Instantiate(Resources.Load("progress")) as GameObject;
 			_Progress.name = "progress";

@@ -111,18 +111,7 @@ public partial class GameServer
 		});
 		SendUserPerm(s);
 		Send(s, 249, w => { w.WriteUInt16(5); w.WriteUInt16(10); w.WriteUInt16(15); });	// SC_PING_CONFIG: interval, danger, timeout (s)
-		Send(s, 128, w =>	// SC_USER_STAT
-		{
-			w.WriteUInt32(a.PlayAll);
-			for (int i = 0; i < 8; i++)	// king, king combo, queen, people, vice slave, slave, slave combo, leave
-				if (i == 1 || i == 6) w.WriteUInt8(0); else w.WriteUInt16(0);
-			w.WriteUInt32((int)a.ChipMax);
-			w.WriteUInt32((int)(a.ChipMax >> 32));
-			w.WriteUInt32(a.Honor);
-			w.WriteUInt32(a.Win);
-			w.WriteUInt32(0);	// win streak
-			w.WriteUInt32(1);	// login days in a row
-		});
+		SendUserStat(s);
 		Send(s, 24, w => { w.WriteUInt8(a.ConfigType + 1); w.WriteUInt8(a.ConfigCost + 1); w.WriteUInt8(a.ConfigTime + 1); });	// SC_UPDATE_CONFIG
 		Send(s, 162, w =>	// SC_INVENTORY_DATA_EX
 		{
@@ -159,6 +148,24 @@ public partial class GameServer
 		SendDayState(s);
 		if (!ResumeSeat(s))	// back to the table it still sits at, else:
 			EnterLobbyOrWheel(s);	// SC_USER_ENTER_LOBBY or the daily wheel
+	}
+
+	// SC_USER_STAT: the account's games, chip record, honor and wins.
+	public void SendUserStat(Session s)
+	{
+		Account a = s.Account;
+		Send(s, 128, w =>	// SC_USER_STAT
+		{
+			w.WriteUInt32(a.PlayAll);
+			for (int i = 0; i < 8; i++)	// king, king combo, queen, people, vice slave, slave, slave combo, leave
+				if (i == 1 || i == 6) w.WriteUInt8(0); else w.WriteUInt16(0);
+			w.WriteUInt32((int)a.ChipMax);
+			w.WriteUInt32((int)(a.ChipMax >> 32));
+			w.WriteUInt32(a.Honor);
+			w.WriteUInt32(a.Win);
+			w.WriteUInt32(0);	// win streak
+			w.WriteUInt32(1);	// login days in a row
+		});
 	}
 
 	/// <summary>

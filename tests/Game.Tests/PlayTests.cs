@@ -58,7 +58,7 @@ public class PlayTests : IDisposable
 		}
 	}
 
-	static void Dealt()
+	internal static void Dealt()
 	{
 		Enter();
 		Until(MyTurn);
@@ -103,7 +103,7 @@ public class PlayTests : IDisposable
 	}
 
 	// Turns until the condition, e.g. the end of round 1 or the result.
-	static void PlayUntil(Func<bool> done)
+	internal static void PlayUntil(Func<bool> done)
 	{
 		Until(() =>
 		{

@@ -131,13 +131,22 @@ public class SocialTests
 	}
 
 	[Fact]
-	public void ReviewShowsAfterThreeGamesAndReviewingTellsTheServer()
+	public void ReviewShowsInTheLobbyAfterThreeFinishedGamesAndReviewingTellsTheServer()
 	{
-		World.ToLobby();
-		Game.Instance.DoShowReview();
-		Assert.Null(GameObject.Find("review"));
-		User.Stat.play_all += 3;
-		Game.Instance.DoShowReview();
+		using (new PlayTests())	// the table's short waits
+		{
+			PlayTests.Dealt();
+			for (int game = 1; game <= 3; game++)
+			{
+				PlayTests.PlayUntil(() => User.Stat.play_all == game);	// SC_USER_STAT after the result
+				Assert.Null(GameObject.Find("progress"));	// no login bar (and its input freeze) over the table
+				if (game < 3)
+					Host.Call("camera", "UIPlay.DoButtonContinue");
+			}
+			Assert.True(World.Until(() => GameObject.Find("ui_result") != null));
+			Host.Tap("ui_result/root/close");
+			Assert.True(World.Until(() => World.Scene == "Lobby" && GameObject.Find("review") != null));
+		}
 		Host.Call("review", "UIReview.DoSendMail");
 		Assert.StartsWith("mailto:support@studio.example", Host.OpenedUrls.Last());
 		Host.Call("review", "UIReview.DoReview");
