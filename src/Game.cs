@@ -192,6 +192,7 @@ internal class Game
 		// The login progress (and its freeze) lasts until the lobby.
 		if (IsSceneLobby())
 			DropProgress(true);
+		ChatInput.Clear();	// the chat's send times count from the scene's load
 		SoundManager.AddBGM();
 	}
 
@@ -272,11 +273,13 @@ internal class Game
 
 	/// <summary>
 	/// Shows a login step: the text under the screen and a progress bar that moves one step per
-	/// call.
+	/// call. At the table (a user stat after a game) no bar starts: its freeze would last until the Lobby.
 	/// </summary>
 	public static void SetLoginDisplayDialog(string text)
 	{
 		getLoginController().stringBuffer = text;
+		if (_Progress == null && Instance.IsScenePlay())
+			return;
 		if (_Progress == null) {
 			_Progress = UnityEngine.Object.Instantiate(Resources.Load("progress")) as GameObject;
 			_Progress.name = "progress";
