@@ -217,6 +217,8 @@ public class ControlPlay : MonoBehaviour {
         {
             CardObjectBehaviour card = cards[i];
             card.state = CardObjectBehaviour.HandType.NORMAL;
+            // A card tapped while the hand moved lies down again, so it leaves the selection too.
+            _Select.Remove(card);
         }
 
         _UIPlay.UpdateConsoleState();

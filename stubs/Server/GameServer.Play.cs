@@ -406,18 +406,34 @@ public partial class GameServer
 		Advance(room);
 	}
 
-	// The stand-in's players take their turns by the plain rule (lead the lowest single card on an
-	// empty table, else pass) until a person's turn or the round's end.
+	// The stand-in's players take their turns by a plain rule (lead the lowest single card on an
+	// empty table, else follow with the lowest cards that beat it, or pass) until a person's turn or
+	// the round's end.
 	void Advance(Room room)
 	{
 		while (room.Round > 0 && room.Gives == null && room.Seats[room.Turn].Bot)
 		{
 			int seat = room.Turn;
-			if (room.Rows.Count == 0)
-				Move(room, seat, room.Hands[seat].GetRange(0, 1));
+			List<int> cards = room.Rows.Count == 0 ? room.Hands[seat].GetRange(0, 1) : Follow(room.Hands[seat], room.Rows.Last());
+			if (cards != null)
+				Move(room, seat, cards);
 			else
 				Pass(room, seat);
 		}
+	}
+
+	// The lowest cards of the hand that beat the table with its count: for each top card from the
+	// lowest, the lowest others of its rank group (the game's Card groups); null when none beat it.
+	static List<int> Follow(List<int> hand, List<int> table)
+	{
+		foreach (int top in hand.OrderBy(c => c))
+		{
+			List<int> cards = Card.GetCardInGroup(hand, top).Where(c => c < top).OrderBy(c => c).Take(table.Count - 1).ToList();
+			cards.Add(top);
+			if (cards.Count == table.Count && Beats(cards, table))
+				return cards;
+		}
+		return null;
 	}
 
 	// A play: checked against the hand and the table, shown to everyone, then the next turn.
