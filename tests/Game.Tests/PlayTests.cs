@@ -1,4 +1,4 @@
-// Jobs of a round in the Play scene against the server stand-in's table: seating, deal, play, pass, result, continue/leave, exchange, resume, player info.
+// Jobs of a round in the Play scene against the server stand-in's table: seating, deal, play, pass, the stand-in's players following, result, continue/leave, exchange, resume, player info.
 using System;
 using System.Diagnostics;
 using System.Linq;
@@ -235,6 +235,26 @@ public class PlayTests : IDisposable
 		Assert.True(GameObject.Find("play/0/pass").GetComponent<Renderer>().enabled);
 	}
 
+	[Fact]
+	public void AStandInPlayerBeatsASingleLedByThePlayerWithItsLowestCardThatDoes()
+	{
+		Dealt();
+		PlayUntil(() => MyTurn() && Play.GetCardRequire().Count == 0);
+		int led = Play.hand_card.Keys.Min(), next;
+		int[] hand;
+		lock (World.Server.Lock)
+		{
+			next = Enumerable.Range(1, 3).Select(i => (ServerSeat + i) % 4).First(i => Table.Hands[i].Count > 0);
+			hand = Table.Hands[next].ToArray();
+		}
+		Tap(Play.hand_card[led]);
+		Host.Tap("console/bplay");
+		Until(() => { lock (World.Server.Lock) return !Table.Hands[ServerSeat].Contains(led); });
+		int beat = hand.Where(c => c > led).DefaultIfEmpty(0).Min();	// none: it passes
+		lock (World.Server.Lock)
+			Assert.Equal(hand.Where(c => c != beat), Table.Hands[next]);
+	}
+
 	static string Text(string path)
 	{
 		return GameObject.Find(path).GetComponent<TMPro.TextMeshPro>().text;
@@ -244,6 +264,7 @@ public class PlayTests : IDisposable
 	public void TheGameEndsInRanksAndTheResultWithEachChipChangeAndItsCloseLeavesTheRoom()
 	{
 		Dealt();
+		PlayUntil(() => Play.exchangeCard);	// round 2 opens with the exchange
 		PlayUntil(() => GameObject.Find("ui_result") != null);
 		GameServer.Account[] seats;
 		lock (World.Server.Lock)
@@ -288,8 +309,16 @@ public class PlayTests : IDisposable
 	public void InTheSecondRoundTheKingGivesTwoCardsAndTheSlaveItsBestTwo()
 	{
 		Dealt();
-		PlayUntil(() => Play.exchangeCard && Play.askForCard >= 0);
-		Assert.Equal(0, Play.askForCard);	// leading every trick, the player came out king
+		PlayUntil(() => { lock (World.Server.Lock) return Table.Round == -1; });
+		lock (World.Server.Lock)	// the player made round 1's king, whatever its cards did
+		{
+			int king = Array.FindIndex(Table.Ranks, r => r[0] == "king");
+			var mine = Table.Ranks[ServerSeat];
+			Table.Ranks[ServerSeat] = Table.Ranks[king];
+			Table.Ranks[king] = mine;
+		}
+		Until(() => Play.exchangeCard && Play.askForCard >= 0);
+		Assert.Equal(0, Play.askForCard);
 		Until(() => Ready() && GameObject.Find("exchange/change_card/sw") != null);
 		Assert.EndsWith("กรุณาแลกไพ่ 2 ใบ", Text("exchange/change_card/sw"));
 		var give = Play.hand_card.Keys.OrderBy(id => id).Take(2).ToList();
