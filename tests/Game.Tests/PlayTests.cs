@@ -58,6 +58,20 @@ public class PlayTests : IDisposable
 		}
 	}
 
+	// A new room made on an empty slot (one added to the lobby) to the Play scene, the challenge asked.
+	static void Create()
+	{
+		World.ToLobby(setup: () => { lock (World.Server.Lock) World.Server.Rooms.Add(null); });
+		int slot;
+		lock (World.Server.Lock)
+			slot = World.Server.Rooms.LastIndexOf(null);
+		for (int page = 0; page < slot / 6; page++)
+			Host.Tap("lobby/room_data/button/next");
+		Host.Tap("lobby/room_data/scroll_view/" + (slot % 6 + 1) + "/room");
+		Host.Tap("create_room/0/create");
+		Until(() => World.Scene == "Play" && Game.Instance.GetUIMessageBox().GetVisible());
+	}
+
 	internal static void Dealt()
 	{
 		Enter();
@@ -368,15 +382,7 @@ public class PlayTests : IDisposable
 	[Fact]
 	public void ARemoteChairShowsItsPlayerTheChallengeBringsPlayersAndTheMemoShowsThe2sAndAcesPlayed()
 	{
-		World.ToLobby(setup: () => { lock (World.Server.Lock) World.Server.Rooms.Add(null); });
-		int slot;
-		lock (World.Server.Lock)
-			slot = World.Server.Rooms.LastIndexOf(null);
-		for (int page = 0; page < slot / 6; page++)
-			Host.Tap("lobby/room_data/button/next");
-		Host.Tap("lobby/room_data/scroll_view/" + (slot % 6 + 1) + "/room");
-		Host.Tap("create_room/0/create");
-		Until(() => World.Scene == "Play" && Game.Instance.GetUIMessageBox().GetVisible());
+		Create();
 		Assert.Equal("มีทหารไพ่มาท้าสู้..?!", Text("msg_box/text"));
 		Assert.Equal(1, Game.Instance.GetRoom().GetPlayerCount());
 		Host.Tap("msg_box/button1");
@@ -412,15 +418,7 @@ public class PlayTests : IDisposable
 	public void WhileTheRoomWaitsASeatTapMovesThePlayerAndTheOwnersTapKicksATakenSeatIsRefused()
 	{
 		World.Server.StartDelay = 60f;	// no deal while the seats change
-		World.ToLobby(setup: () => { lock (World.Server.Lock) World.Server.Rooms.Add(null); });
-		int slot;
-		lock (World.Server.Lock)
-			slot = World.Server.Rooms.LastIndexOf(null);
-		for (int page = 0; page < slot / 6; page++)
-			Host.Tap("lobby/room_data/button/next");
-		Host.Tap("lobby/room_data/scroll_view/" + (slot % 6 + 1) + "/room");
-		Host.Tap("create_room/0/create");
-		Until(() => World.Scene == "Play" && Game.Instance.GetUIMessageBox().GetVisible());
+		Create();
 		Host.Tap("msg_box/button1");	// the challenge: the stand-in's players sit in seats 1..3
 		Room room = Game.Instance.GetRoom();
 		Until(() => room.GetPlayerCount() == 4);
