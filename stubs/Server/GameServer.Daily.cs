@@ -241,15 +241,15 @@ public partial class GameServer
 	/// <summary>
 	/// Chips below the chip help's figure: the day's chip help offer (SC_DIALOG_CODE 1); once it is
 	/// used, chips below four times the lowest stake: the free-cookie offers (SC_FREE_COOKIE: shop,
-	/// friends, video).
+	/// friends, video; at a game's end flagged so, and the client keeps them for the Lobby).
 	/// </summary>
-	public void OfferChips(Session s)
+	public void OfferChips(Session s, int endGame = 0)
 	{
 		Account a = s.Account;
 		if (a.ChipHelpDate != DateTime.Today && a.Chip < ChipHelpChips)
 			Send(s, 1, w => w.WriteUInt8(1));
 		else if (a.Chip < Costs[0] * 4)
-			Send(s, 240, w => { w.WriteUInt8(1); w.WriteUInt8(1); w.WriteUInt8(1); w.WriteUInt8(0); });
+			Send(s, 240, w => { w.WriteUInt8(1); w.WriteUInt8(1); w.WriteUInt8(1); w.WriteUInt8(endGame); });
 	}
 
 	// "day_chip_help": once a day the chips go up to the chip help's figure. SC_DIALOG_CODE 3 comes

@@ -623,6 +623,7 @@ public partial class GameServer
 			Send(x, 18, w => w.WriteUInt32(x.Account.Chip));	// SC_UPDATE_CHIP
 			GainExp(x, GameExp);
 			SendUserStat(x);	// SC_USER_STAT: the game counted
+			OfferChips(x, 1);	// (GameServer.Daily) low chips: the chip help or the free-cookie offers
 		}
 		ToTable(room, 84, w => w.WriteUInt32(ContinueTime));	// SC_GAME_CONTINUE_TIME
 		for (int i = 0; i < 4; i++)

@@ -253,7 +253,9 @@ public class PlayTests : IDisposable
 	public void AStandInPlayerBeatsASingleLedByThePlayerWithItsLowestCardThatDoes()
 	{
 		Dealt();
-		PlayUntil(() => MyTurn() && Play.GetCardRequire().Count == 0);
+		// The player's lead on the server (the client may still show its last lead: the stand-ins answer at once).
+		PlayUntil(() => MyTurn() && Play.GetCardRequire().Count == 0 && Table.Rows.Count == 0);
+		World.Frames(60);	// the client takes in the plays meanwhile, and its hand regroups (a tap during that is undone)
 		int led = Play.hand_card.Keys.Min(), next;
 		int[] hand;
 		lock (World.Server.Lock)
@@ -275,9 +277,14 @@ public class PlayTests : IDisposable
 	}
 
 	[Fact]
-	public void TheGameEndsInRanksAndTheResultWithEachChipChangeAndItsCloseLeavesTheRoom()
+	public void TheGameEndsInRanksAndTheResultWithEachChipChangeAndItsCloseLeavesTheRoomWithTheFreeCookieOffersForLowChips()
 	{
 		Dealt();
+		lock (World.Server.Lock)
+		{
+			World.Account.Chip = 0;	// the game ends below four lowest stakes unless the player wins 400
+			World.Account.ChipHelpDate = DateTime.Today;
+		}
 		PlayUntil(() => Play.exchangeCard);	// round 2 opens with the exchange
 		PlayUntil(() => GameObject.Find("ui_result") != null);
 		GameServer.Account[] seats;
@@ -296,10 +303,17 @@ public class PlayTests : IDisposable
 		Assert.Equal(new[] { "king", "queen", "slave", "vslave" }, Play.gameResult.Select(r => r._Rank[1]).OrderBy(r => r));
 		Assert.Equal(chip, Game.Instance.GetUser().Data.chip);
 		Until(() => Text("info/left/chips/chips_bar/text") == Helper.Number(chip));
+		bool low = chip < 4 * World.Server.Costs[0];
+		Until(() => Game.GetFreeCookie().end_game == (low ? 1 : 0));	// SC_FREE_COOKIE, kept for the Lobby
 		Host.Tap("ui_result/root/close");	// CS_END_GAME 0: out of the room
 		Until(() => World.Scene == "Lobby");
 		lock (World.Server.Lock)
 			Assert.Null(World.Session.Room);
+		if (low)
+		{
+			Until(() => Game.Instance.GetUIMessageBox().GetVisible());
+			Assert.Equal("เงินไม่พอ ต้องการเติมเงิน?", Text("msg_box/text"));
+		}
 	}
 
 	[Fact]
