@@ -198,8 +198,10 @@ public class PlayTests : IDisposable
 	{
 		Dealt();
 		var table = Play.GetCardRequire();
-		CardObjectBehaviour card = table.Count == 0 ? Play.hand_card.OrderBy(kv => kv.Key).First().Value : Beating();
-		int id = card.card_id;
+		// On a single, a tap takes a triple of that rank whole (three beat one): the lowest beating card of a smaller group.
+		int id = table.Count == 0 ? Play.hand_card.Keys.Min()
+			: Play.hand_card.Keys.Where(c => c > table.Max() && Play.hand_card.Keys.Count(k => (k - 1) / 4 == (c - 1) / 4) < 3).Min();
+		CardObjectBehaviour card = Play.hand_card[id];
 		var pair = Play.hand_card.Keys.GroupBy(c => (c - 1) / 4).FirstOrDefault(g => g.Count() >= 2 && g.Min() > table.DefaultIfEmpty(0).Max());
 		if (table.Count == 1 && pair != null)
 		{
