@@ -422,12 +422,11 @@ public class PlayTests : IDisposable
 			Host.Tap("console/bplay");
 		}
 		Until(() => !Play.isYouPlay());
-		World.Frames(15);
-		int[] played;
-		lock (World.Server.Lock)
-			played = Enumerable.Range(45, 8).Where(c => !Table.Hands.Any(h => h.Contains(c))).ToArray();
-		for (int c = 45; c <= 52; c++)
-			Assert.Equal(played.Contains(c), GameObject.Find((c >= 49 ? "memo/2/" + (c - 49) : "memo/a/" + (c - 45))) != null);
+		// The stand-ins answer at once; the client takes one message a frame, so its memo catches up.
+		Until(() => {
+			lock (World.Server.Lock)
+				return Enumerable.Range(45, 8).All(c => Table.Hands.All(h => !h.Contains(c)) == (GameObject.Find(c >= 49 ? "memo/2/" + (c - 49) : "memo/a/" + (c - 45)) != null));
+		});
 	}
 
 	[Fact]
