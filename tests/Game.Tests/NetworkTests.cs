@@ -21,8 +21,10 @@ public class NetworkTests : IDisposable
 		{
 			foreach (byte[] frame in Frames)
 				Send(frame);
+			// The close a little later: under load websocket-sharp may report a close on the heels of the
+			// frames before it has handed them to the client's listener (seen once in a full run).
 			if (Close)
-				Sessions.CloseSession(ID);
+				System.Threading.Tasks.Task.Delay(200).ContinueWith(t => Sessions.CloseSession(ID));
 		}
 	}
 
