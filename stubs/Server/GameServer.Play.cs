@@ -59,7 +59,7 @@ public partial class GameServer
 			Room room = s.Room;
 			if (seat < 0 || kick < 0 || kick > 3 || kick == seat || room.Seats[kick] == null || room.Round != 0)
 				return;
-			if (Array.Find(room.Seats, x => x != null) != s.Account)
+			if (OwnerOf(room) != s.Account)
 			{
 				Dialog(s, "เฉพาะเจ้าของห้องเท่านั้นที่เตะผู้เล่นได้ค่ะ");
 				return;
@@ -87,7 +87,7 @@ public partial class GameServer
 			room.Ready[seat] = false;
 			ToTable(room, 49, w => w.WriteUInt8(seat + 1));	// SC_SEAT_STAND
 			ToTable(room, 48, w => { w.WriteUInt8(to + 1); WriteSeatPlain(w, room, to); });	// SC_SEAT_SIT
-			ToTable(room, 38, w => w.WriteUInt32(Array.Find(room.Seats, x => x != null).UserId));	// SC_ROOM_UPDATE_OWNER: the first seated
+			ToTable(room, 38, w => w.WriteUInt32(OwnerOf(room).UserId));	// SC_ROOM_UPDATE_OWNER
 		});
 		On(54, (s, pr) =>	// CS_REQUEST_USERINFO {seat+1}
 		{
@@ -211,7 +211,7 @@ public partial class GameServer
 			Send(s, 50, w => { w.WriteUInt8(i + 1); w.WriteUInt8(a.Bot || room.Ready[i] ? 1 : 0); });	// SC_SEAT_READY
 			Send(s, 37, w => { w.WriteUInt8(i + 1); w.WriteUInt8(online ? 1 : 0); });	// SC_ROOM_STATUS
 		}
-		Send(s, 38, w => w.WriteUInt32(Array.Find(room.Seats, x => x != null).UserId));	// SC_ROOM_UPDATE_OWNER
+		Send(s, 38, w => w.WriteUInt32(OwnerOf(room).UserId));	// SC_ROOM_UPDATE_OWNER
 	}
 
 	// SEAT record (SEATEX less the voice) of that seat.
@@ -239,7 +239,7 @@ public partial class GameServer
 		{
 			w.WriteUInt32(room.Id);
 			w.WriteUInt16(Rooms.IndexOf(room) + 1);
-			w.WriteUInt32(Array.Find(room.Seats, x => x != null).UserId);
+			w.WriteUInt32(OwnerOf(room).UserId);
 			w.WriteUInt16(Rounds);
 			w.WriteUInt32(room.Cost);
 			w.WriteUInt32(0);
@@ -633,6 +633,12 @@ public partial class GameServer
 				room.Continue[i] = 2;
 				ToTable(room, 85, w => { w.WriteUInt8(seat + 1); w.WriteUInt8(2); });	// SC_GAME_CONTINUE_STATUS
 			}
+	}
+
+	// The room's owner: whoever sits in the lowest seat.
+	static Account OwnerOf(Room room)
+	{
+		return Array.Find(room.Seats, x => x != null);
 	}
 
 	// The seat (0-based) of a session at its room's table, or -1.
