@@ -20,13 +20,13 @@ public class CacheImage : MonoBehaviour
         SaveImage(name, texture);
     }
     /// <summary>
-    /// Returns null when the name was never Set in this session, or when the file is gone or fails
+    /// Returns null when the name is null or was never Set in this session, or when the file is gone or fails
     /// to decode.
     /// </summary>
     public static Texture2D Get(string name)
     {
         bool result;
-        if (cache.TryGetValue(name, out result))
+        if (name != null && cache.TryGetValue(name, out result))
         {
             Texture2D texture = LoadImage(name);
             if (texture != null)
@@ -42,7 +42,7 @@ public class CacheImage : MonoBehaviour
     /// </summary>
     public static bool Find(string name)
     {
-        return cache.ContainsKey(name) && File.Exists(Path.Combine(Application.temporaryCachePath, name + "_avatar.png"));
+        return name != null && cache.ContainsKey(name) && File.Exists(Path.Combine(Application.temporaryCachePath, name + "_avatar.png"));
     }
 
     /// <summary>
