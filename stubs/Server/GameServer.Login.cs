@@ -37,15 +37,17 @@ public partial class GameServer
 
 	// Accounts by username.
 	public readonly Dictionary<string, Account> Accounts = new Dictionary<string, Account>();
-	public readonly int[] Costs = { 100, 500, 1000 };
+	// The stakes; the lowest is a quarter of the chip help (600), the client's figure for the help
+	// being four lowest stakes less the chips held.
+	public readonly int[] Costs = { 150, 500, 1000 };
 	// The lobby list in order; a null entry is an empty slot.
 	public readonly List<Room> Rooms = new List<Room>
 	{
-		new Room { Id = 1, Name = "ห้องมือใหม่", Owner = "bot1", Cost = 100, Players = 3 },
+		new Room { Id = 1, Name = "ห้องมือใหม่", Owner = "bot1", Cost = 150, Players = 3 },
 		new Room { Id = 2, Name = "สลาฟในป่า", Owner = "bot2", Cost = 500, Players = 2 },
 		null,
 		new Room { Id = 3, Name = "ขาใหญ่", Owner = "bot3", Cost = 1000, Players = 1 },
-		new Room { Id = 4, Name = "ห้องลับ", Owner = "bot4", Cost = 100, Players = 2, Password = "1234" },
+		new Room { Id = 4, Name = "ห้องลับ", Owner = "bot4", Cost = 150, Players = 2, Password = "1234" },
 		null,
 		null, null, null, null, null, null	// a second page of empty slots
 	};

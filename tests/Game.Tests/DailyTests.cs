@@ -79,7 +79,7 @@ public class DailyTests {
 
 		// Fewer chips than four of the lowest stake: the day's chip help, then a quick join.
 		Assert.StartsWith("คุณเหลือต่ำกว่า 600 คุกกี้", Dialog(0));
-		Assert.Equal("วันนี้คุณได้รับการช่วยเหลือ 100 คุกกี้", Dialog(0));
+		Assert.Equal("วันนี้คุณได้รับการช่วยเหลือ 300 คุกกี้", Dialog(0));
 		Assert.True(World.Until(() => World.Scene == "Play" && Game.Instance.GetRoom() != null));
 		Assert.Equal(600, user.Data.chip);
 		Host.Call("camera", "UIPlay.OnOut");

@@ -284,7 +284,7 @@ public class PlayTests : IDisposable
 		Dealt();
 		lock (World.Server.Lock)
 		{
-			World.Account.Chip = 0;	// the game ends below four lowest stakes unless the player wins 400
+			World.Account.Chip = 0;	// the game ends below four lowest stakes unless the player wins 600
 			World.Account.ChipHelpDate = DateTime.Today;
 		}
 		PlayUntil(() => Play.exchangeCard);	// round 2 opens with the exchange
@@ -297,7 +297,7 @@ public class PlayTests : IDisposable
 		{
 			int weight = r._Weight.Sum();
 			Assert.Equal(new[] { 2, 1, -1, -2 }[new[] { "king", "queen", "vslave", "slave" }.ToList().IndexOf(r._Rank[0])], r._Weight[0]);
-			Assert.Equal(weight * 100, r._Chip);
+			Assert.Equal(weight * World.Server.Costs[0], r._Chip);
 			Assert.Equal(seats[r._Seat].Username, r._UserName);
 			int row = Play.gameResult.IndexOf(r);
 			Assert.Equal(Helper.Number(weight), Text("ui_result/root/seat/" + row + "/sw"));
