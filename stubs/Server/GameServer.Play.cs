@@ -31,6 +31,8 @@ public partial class GameServer
 		// Bumped when the table empties, so pending timers of an old game do nothing.
 		public int Epoch;
 		public bool Starting;
+		// The owner (see OwnerOf).
+		public Account Master;
 	}
 
 	public const int Rounds = 2, TurnTime = 15, ExchangeTime = 15, ContinueTime = 10000, GameExp = 50;
@@ -309,9 +311,12 @@ public partial class GameServer
 
 	void Stand(Room room, int seat)
 	{
+		bool owner = room.Seats[seat] == OwnerOf(room);
 		room.Seats[seat] = null;
 		room.Players--;
 		ToTable(room, 49, w => w.WriteUInt8(seat + 1));	// SC_SEAT_STAND
+		if (owner && room.Players > 0)
+			ToTable(room, 38, w => w.WriteUInt32(OwnerOf(room).UserId));	// SC_ROOM_UPDATE_OWNER
 		if (room.Round != 0 || !room.Seats.Any(a => a != null && !a.Bot))
 		{
 			room.Epoch++;
@@ -635,10 +640,13 @@ public partial class GameServer
 			}
 	}
 
-	// The room's owner: whoever sits in the lowest seat.
+	// The room's owner: the first seated, who stays the owner across seat moves; once the owner
+	// leaves, whoever sits in the lowest seat.
 	static Account OwnerOf(Room room)
 	{
-		return Array.Find(room.Seats, x => x != null);
+		if (room.Master == null || Array.IndexOf(room.Seats, room.Master) < 0)
+			room.Master = Array.Find(room.Seats, x => x != null);
+		return room.Master;
 	}
 
 	// The seat (0-based) of a session at its room's table, or -1.

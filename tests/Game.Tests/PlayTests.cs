@@ -430,7 +430,7 @@ public class PlayTests : IDisposable
 	}
 
 	[Fact]
-	public void WhileTheRoomWaitsASeatTapMovesThePlayerAndTheOwnersTapKicksATakenSeatIsRefused()
+	public void WhileTheRoomWaitsASeatTapMovesThePlayerWhoStaysOwnerAndTheOwnersTapKicksATakenSeatIsRefused()
 	{
 		World.Server.StartDelay = 60f;	// no deal while the seats change
 		Create();
@@ -453,5 +453,13 @@ public class PlayTests : IDisposable
 		Until(() => room.MySeat == 2 && room.GetSeatUser(0) == null);
 		lock (World.Server.Lock)
 			Assert.Equal(2, ServerSeat);
+		// Past the stand-in on seat 1 the mover stays the owner: one owner mark, and the kick still works.
+		World.Frames(5);
+		Func<int, string> sprite = i => GameObject.Find("console_start/root/seat/" + i).GetComponent<SpriteRenderer>().sprite.name;
+		Assert.Equal(new[] { "seat_sit", "seat_sit_owner" }, new[] { sprite(1), sprite(2) });
+		Host.Tap("console_start/root/seat/1");
+		Until(() => Game.Instance.GetUIMessageBox().GetVisible());
+		Host.Tap("msg_box/button1");
+		Until(() => room.GetSeatUser(1) == null);
 	}
 }
