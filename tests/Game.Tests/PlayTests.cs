@@ -14,6 +14,8 @@ public class PlayTests : IDisposable
 
 	static int ServerSeat { get { lock (World.Server.Lock) return Array.IndexOf(Table.Seats, World.Account); } }
 
+	static string SeatSprite(int seat) { return GameObject.Find("console_start/root/seat/" + seat).GetComponent<SpriteRenderer>().sprite.name; }
+
 	// Frames at the game's 30 a second, without waiting out each frame's real time.
 	static void Until(Func<bool> done, float seconds = 20f)
 	{
@@ -170,8 +172,7 @@ public class PlayTests : IDisposable
 			if (seats[i] != null && seats[i].Bot)
 			{
 				Assert.True(room.GetSeatUser(i).Ready && room.GetSeatUser(i).Online);
-				string sprite = GameObject.Find("console_start/root/seat/" + i).GetComponent<SpriteRenderer>().sprite.name;
-				Assert.Equal(room.GetSeatUser(i) == room.GetUserOwner() ? "seat_sit_owner" : "seat_sit", sprite);
+				Assert.Equal(room.GetSeatUser(i) == room.GetUserOwner() ? "seat_sit_owner" : "seat_sit", SeatSprite(i));
 				Assert.NotNull(GameObject.Find("play/" + ControlPlay.FindChair(i) + "/player"));
 			}
 		Assert.NotNull(GameObject.Find("console_start/root/bout"));
@@ -455,8 +456,7 @@ public class PlayTests : IDisposable
 			Assert.Equal(2, ServerSeat);
 		// Past the stand-in on seat 1 the mover stays the owner: one owner mark, and the kick still works.
 		World.Frames(5);
-		Func<int, string> sprite = i => GameObject.Find("console_start/root/seat/" + i).GetComponent<SpriteRenderer>().sprite.name;
-		Assert.Equal(new[] { "seat_sit", "seat_sit_owner" }, new[] { sprite(1), sprite(2) });
+		Assert.Equal(new[] { "seat_sit", "seat_sit_owner" }, new[] { SeatSprite(1), SeatSprite(2) });
 		Host.Tap("console_start/root/seat/1");
 		Until(() => Game.Instance.GetUIMessageBox().GetVisible());
 		Host.Tap("msg_box/button1");
