@@ -18,15 +18,21 @@ class WebSocketConnection : Connection
         // reset.
         ConnectChecker(url);
 
+        // A socket left open by a failed link is closed before its error is cleared, so its close
+        // does not count against the new one.
+        if (_Socket != null)
+            _Socket.Close();
         _SendSize = 0;
         _Failed = false;
+        _Error = null;
 
         _State = State.CONNECTING;
         _Socket = new WebSocket(url.ToString());
-        // Messages are only queued here. ProcessEvents hands them to the listener.
+        // Messages are only queued here, on the socket's thread. ProcessEvents hands them to the listener.
         _Socket.OnMessage += (sender, e) =>
         {
-            _Messages.Enqueue(e.RawData);
+            lock (_Messages)
+                _Messages.Enqueue(e.RawData);
         };
         _Socket.OnOpen += (sender, e) =>
         {
@@ -65,9 +71,12 @@ class WebSocketConnection : Connection
 
     byte[] NativeRecv()
     {
-        if (_Messages.Count == 0)
-            return null;
-        return _Messages.Dequeue();
+        lock (_Messages)
+        {
+            if (_Messages.Count == 0)
+                return null;
+            return _Messages.Dequeue();
+        }
     }
 
     void NativeClose()
@@ -140,9 +149,10 @@ class WebSocketConnection : Connection
 
         // Check for errors
         var error = NativeGetError();
-        // Any recorded error marks the link failed and reports it as lost.
+        // Any recorded error marks the link failed and reports it as lost, once.
         if (error != null)
         {
+            _Error = null;
             _Failed = true;
             _State = State.DISCONNECTED;
 

@@ -61,9 +61,8 @@ public class NetworkTests : IDisposable
 		return frame;
 	}
 
-	// A new peer, a Remote connected to it and attached to GameNetwork as LoginController does (no
-	// server callback), counting the client callback.
-	Remote Connect(bool peerCloses, params byte[][] frames)
+	// A new peer on a free port; its url.
+	string StartPeer(bool peerCloses, params byte[][] frames)
 	{
 		_Peer?.Stop();
 		var probe = new TcpListener(IPAddress.Loopback, 0);
@@ -73,9 +72,16 @@ public class NetworkTests : IDisposable
 		_Peer = new WebSocketServer(IPAddress.Loopback, port);
 		_Peer.AddWebSocketService<Peer>("/", p => { p.Frames = frames; p.Close = peerCloses; });
 		_Peer.Start();
+		return "ws://127.0.0.1:" + port + "/";
+	}
 
+	// A new peer, a Remote connected to it and attached to GameNetwork as LoginController does (no
+	// server callback), counting the client callback.
+	Remote Connect(bool peerCloses, params byte[][] frames)
+	{
+		string url = StartPeer(peerCloses, frames);
+		int port = new Uri(url).Port;
 		var remote = new Remote();
-		string url = "ws://127.0.0.1:" + port + "/";
 		IEnumerator connecting = remote.Connect(url, port);
 		Until(() => !connecting.MoveNext());
 		Assert.True(remote.Connected());
@@ -154,6 +160,60 @@ public class NetworkTests : IDisposable
 		Connect(true);
 		Frames(() => _ClientDrops > 0);
 		Assert.Equal(1, _ClientDrops);
+	}
+
+	// Counts what a WebSocketConnection reports; closes nothing itself.
+	class Listener : IConnectionListener
+	{
+		internal int Lost, Failed;
+		public void ConnectionMade(Connection connection) { }
+		public void ConnectionLost(Connection connection) { Lost++; }
+		public void ConnectionFailed(Connection connection) { Failed++; }
+		public void PacketReceived(Connection connection, int packet_id, byte[] content) { }
+	}
+
+	static void Open(WebSocketConnection connection, string url)
+	{
+		IEnumerator connecting = connection.Connect(url, new Uri(url).Port);
+		Until(() => !connecting.MoveNext());
+	}
+
+	[Fact]
+	public void ALinkClosedByThePeerIsReportedLostOnce()
+	{
+		var listener = new Listener();
+		var connection = new WebSocketConnection();
+		connection.SetPacketListener(listener);
+		Open(connection, StartPeer(true));
+		Assert.True(connection.Connected());
+		Until(() => { connection.ProcessEvents(); return listener.Lost > 0; });
+		for (int i = 0; i < 5; i++)
+			connection.ProcessEvents();
+
+		Assert.Equal(1, listener.Lost);
+		Assert.True(connection.Failed);
+	}
+
+	[Fact]
+	public void AConnectionClosedOrFailedConnectsAgainAndClosesItsOldSocket()
+	{
+		var listener = new Listener();
+		var connection = new WebSocketConnection();
+		connection.SetPacketListener(listener);
+		string url = StartPeer(false, Frame(0, w => w.WriteString("cut"), 9));	// SC_DIALOG, 5 bytes said to be 9
+		Open(connection, url);
+		connection.Disconnect();
+
+		// The close's error is not the new link's.
+		Open(connection, url);
+		Assert.True(connection.Connected());
+		Until(() => { connection.ProcessEvents(); return listener.Failed > 0; });
+		Assert.False(connection.Connected());
+
+		// The failed link's socket is closed when it connects again.
+		Open(connection, url);
+		Assert.True(connection.Connected());
+		Until(() => _Peer.WebSocketServices["/"].Sessions.Count == 1);
 	}
 
 	// The optional trailing fields (RecvAnnounce, RecvUserData, RecvGameBonus) catch the throw and read on.
