@@ -113,12 +113,14 @@ class GameNetwork
                 else
                 {
                     //서버가 끊었다면 Clear해준다.
+                    // ClearRemote drops the callbacks, so the server one is kept to be called after it.
+                    System.Action server_disconnected = _DoAfterServerDisconnected;
                     ClearRemote();
                     // Reset so the next drop counts as client-side unless the flag is set again.
                     _ServerDisconnect = false;
 
-                    if (_DoAfterServerDisconnected != null)
-                        _DoAfterServerDisconnected();
+                    if (server_disconnected != null)
+                        server_disconnected();
                 }
                 _RemoteStatus = false;
             }

@@ -162,6 +162,18 @@ public class NetworkTests : IDisposable
 		Assert.Equal(1, _ClientDrops);
 	}
 
+	[Fact]
+	public void AServerDropCallsTheServerCallbackOnce()
+	{
+		Remote remote = Connect(true, Frame(7, w => w.WriteString("ปิดปรับปรุง")));	// SC_DIALOG_ERROR, then the peer closes
+		int serverDrops = 0;
+		GameNetwork.GetInstance().SetRemote(remote, () => serverDrops++, () => _ClientDrops++);
+		Frames(() => GameNetwork.GetInstance().GetRemote() == null);
+
+		Assert.Equal(1, serverDrops);
+		Assert.Equal(0, _ClientDrops);
+	}
+
 	// Counts what a WebSocketConnection reports; closes nothing itself.
 	class Listener : IConnectionListener
 	{
