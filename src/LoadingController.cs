@@ -94,9 +94,9 @@ public class LoadingController : MonoBehaviour {
 		yield return setup_coroutine;
 
 		string path = null;
-		// Current holds the last value the redirect coroutine yielded; a failed lookup leaves it
-		// null, so BundleSetup receives a null path.
-		if (setup_coroutine != null && setup_coroutine.Current != null) {
+		// Current holds the last value the redirect coroutine yielded; only a found address is a
+		// string (a failed lookup leaves its request there), else BundleSetup receives a null path.
+		if (setup_coroutine != null && setup_coroutine.Current is string) {
 			path = setup_coroutine.Current.ToString();
 		}
 

@@ -389,12 +389,12 @@ public class UILobby : MonoBehaviour
 		}
 		
 		// The version string from the JSON becomes part of the redirect path. If the redirect
-		// yields nothing, NoticeSetup receives a null path.
+		// finds no address (its last yield is then its request), NoticeSetup receives a null path.
 		var crd = LoadingController.GetRedirectURL("slave/news188/" + version + "/");
 		yield return crd;
 		
 		string path = null;
-		if( crd != null && crd.Current != null ){
+		if( crd != null && crd.Current is string ){
 			path = crd.Current.ToString();
 		}
 		NoticeSetup( path );
