@@ -878,7 +878,6 @@ internal class Packet : PacketManager
 		int timer_limit = pr.ReadUInt8();
 
 		int status = pr.ReadUInt8();
-		slot = betting;
 
 		RoomLobby data = new RoomLobby(id, name, owner, queue, slot, betting_limit, betting, timer_limit, status);
 		return data;
