@@ -92,6 +92,18 @@ public class StartTests
 		});
 	}
 
+	// The deep link's query (LoginController.DeepLinkCallback): a flag, a repeat, an '=' inside a value, a trailing '&'.
+	[Fact]
+	public void ADeepLinksQueryReadsFlagsRepeatsAndValuesWithAnEqualsSign()
+	{
+		var query = Helper.GetURIParams("https://game.example/app/?request_ids=1&request_ids=2&debug&token=YWI=&");
+		Assert.Equal("2", query["request_ids"]);
+		Assert.Equal("", query["debug"]);
+		Assert.Equal("YWI=", query["token"]);
+		Assert.Equal(3, query.Count);
+		Assert.Empty(Helper.GetURIParams("https://game.example/app/?"));
+	}
+
 	[Fact]
 	public void GoingHomeEndsTheSessionAtLoginAndLogoutForgetsTheUser()
 	{

@@ -35,12 +35,13 @@ namespace Renrito.Utils
             // Strips an http or https prefix up to the '?' after a path; a string that does not
             // match is parsed whole.
             string stripUrl = Regex.Replace(url, urlPattern, string.Empty);
-            string[] queries = stripUrl.Split(new string[] { "&amp;", "&" }, StringSplitOptions.None);
+            string[] queries = stripUrl.Split(new string[] { "&amp;", "&" }, StringSplitOptions.RemoveEmptyEntries);
             foreach (string query in queries)
             {
-                string[] pairs = query.Split('=');
-                // A part without '=' throws, and a repeated key throws on Add.
-                result.Add(pairs[0], pairs[1]);
+                // Split at the first '=' only, so a value keeps its own '='.
+                string[] pairs = query.Split(new char[] { '=' }, 2);
+                // A part without '=' is a flag with an empty value; a repeated key keeps its last value.
+                result[pairs[0]] = pairs.Length > 1 ? pairs[1] : string.Empty;
             }
             return result;
         }
