@@ -121,8 +121,9 @@ public class UILogin : MonoBehaviour {
 		// shows that provider; with no name, logout is shown pressed and made non-interactive.
 		if(!user_name.Equals(string.Empty) || platform.Equals("web"))
 		{
-			// On web the Facebook path is always taken, even when the guest flag is set.
-			if(platform.Equals("web") || !LoginController.IsGuestLogin())
+			// On web the Facebook path is always taken, even when the guest flag is set; elsewhere
+			// only when Facebook login is in use, as DoLoginAlt decides.
+			if(platform.Equals("web") || LoginController.IsUserFacebookLogin())
 			{
 				p.sprite = Resources.Load<Sprite>("Login/play_facebook");
 

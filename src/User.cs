@@ -201,7 +201,7 @@ public class User {
             while (delay_sec < 5) {
                 www = new WWW (url);
                 yield return www;
-                if (www.isDone) break;
+                if (www.error == null) break;
 
                 System.Threading.Thread.Sleep (delay_sec);
                 delay_sec++;
