@@ -33,6 +33,8 @@ public class Redeem : MonoBehaviour {
         _InputEventCode.text = Game.GetInstance().EventCode;
         if(string.IsNullOrEmpty(Game.GetInstance().RewardCode)==false) {
             string rewardCode = Game.GetInstance().RewardCode;
+            _InputRedeem0.text = string.Empty;
+            _InputRedeem1.text = string.Empty;
             for(int i=0;i<rewardCode.Length;++i) {
                 // A stored reward code has the form of 10 characters, a separator at index 10,
                 // then 8 characters. Characters past index 18 are ignored.

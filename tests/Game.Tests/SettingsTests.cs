@@ -191,6 +191,23 @@ public class SettingsTests
 	}
 
 	[Fact]
+	public void AStoredRewardCodeFillsTheRedeemPageOnceEachTimeItIsShown()
+	{
+		World.Fresh();
+		var page = (GameObject)Object.Instantiate(Resources.Load("redeem"));
+		page.name = "redeem";
+		Game.Instance.RewardCode = "ABCDEFGHIJ-KLMNOPQR";
+		page.AddComponent<Redeem>();
+		Host.Frame(0.02f);
+		page.SetActive(false);
+		page.SetActive(true);
+		Host.Call("redeem", "Redeem.OnRedeem0Edit", GameObject.Find("redeem/_InputRedeem0").GetComponent<InputField>().text);
+		Assert.Equal("ABCDEFGHIJ", GameObject.Find("redeem/_InputRedeem0").GetComponent<InputField>().text);
+		Assert.Equal("KLMNOPQR", GameObject.Find("redeem/_InputRedeem1").GetComponent<InputField>().text);
+		Assert.True(GameObject.Find("redeem/_ButtonRedeem").GetComponent<Button>().interactable);
+	}
+
+	[Fact]
 	public void MasterStepKeepsTheBarsRatiosMutedSoundsDoNotPlayAndDefaultsRestoreTheSettings()
 	{
 		World.Fresh();
