@@ -86,7 +86,7 @@ public class UIDailyBonus :  MonoBehaviour
 	void UpdateSelect()
     {
 		// The day shown is the one after the last day with a nonzero _Select, clamped to the last
-		// entry; with none selected it becomes day 0.
+		// entry and to the reward rows; with none selected (or no entries) it becomes day 0.
 		int selected_index = -1 ;
 		
 		Game game = Game.GetInstance () ;
@@ -101,6 +101,7 @@ public class UIDailyBonus :  MonoBehaviour
 			selected_index ++ ;
 			if(selected_index >= d.Count)
 				selected_index = d.Count - 1 ;
+			selected_index = System.Math.Max(0, System.Math.Min(selected_index, _DailyData.Count - 1)) ;
 		}
 		else
 		{
@@ -148,9 +149,9 @@ public class UIDailyBonus :  MonoBehaviour
 				for(int j=0; j<cost.Length; j++)
 				{
 					int c = cost[j] ;
-					// Assumes dailyUserData has at least as many entries as _DailyData; _Select is
-					// 1-based, 0 meaning not picked.
-					if(d != null && d[i]._Select != 0 && d[i]._Select - 1 == j)
+					// Rows past the end of dailyUserData show no pick; _Select is 1-based, 0 meaning
+					// not picked.
+					if(d != null && i < d.Count && d[i]._Select != 0 && d[i]._Select - 1 == j)
 					{
 						str += " [" + c + "]" ;
 					}

@@ -283,7 +283,8 @@ public class UIDailyWheel : MonoBehaviour
 	}
 	/// <summary>
 	/// The current day is the _Index of the first entry with _Select 0; with none, day stays 4, the
-	/// last of five markers. The multiplier shows day + 1, e.g. index 2 shows "x 3".
+	/// last of five markers, which a later day lights too. The multiplier shows day + 1, e.g. index
+	/// 2 shows "x 3".
 	/// </summary>
 	private void SetCurDay(List<UIDailyBonus.DailyData> list)
 	{
@@ -299,7 +300,7 @@ public class UIDailyWheel : MonoBehaviour
 		}
 
 
-		_CurDay[day].SetActive(true);
+		_CurDay[System.Math.Min(day, _CurDay.Length - 1)].SetActive(true);
 		cur_day = day;
 
 		GameObject cross = _DailyBonus.transform.Find("multi/cross").gameObject;

@@ -188,12 +188,12 @@ public class DailyTests {
 
 	// ---- Rules ----
 
-	// The Lobby scene without a server, opening on the daily wheel of five new days.
-	static void OfflineLobby() {
+	// The Lobby scene without a server, opening on the daily wheel of five new days (or of these days, the first taken).
+	static void OfflineLobby(int days = 5, int taken = 0) {
 		World.Start("Lobby", () => {
 			Game.Instance.loader = new Pritaza.U5RemoteBundleLoader(null);
-			Game.Instance.dailyUserData = Enumerable.Range(0, 5).Select(i => new UIDailyBonus.DailyData { _Index = i }).ToList();
-			Game.Instance.dailyUserRewardData = GameServer.DailyRewards.ToList();
+			Game.Instance.dailyUserData = Enumerable.Range(0, days).Select(i => new UIDailyBonus.DailyData { _Index = i, _Select = i < taken ? 1 : 0 }).ToList();
+			Game.Instance.dailyUserRewardData = Enumerable.Range(0, days).Select(i => GameServer.DailyRewards[System.Math.Min(i, 4)]).ToList();
 			UILobby.initSceneState = UILobby.SceneState.DAILY;
 		});
 		World.Frames(3);
@@ -206,6 +206,27 @@ public class DailyTests {
 		Camera.main.GetComponent<UIDailyWheel>().DoDailyBonusReward(0);
 		Spin(() => GameObject.Find("camera/_DailyBonus/card/root") != null);
 		Assert.InRange(OffSlot("camera/_DailyBonus/daily_wheel/roll/wheel", 0), -22.5f, 22.6f);
+	}
+
+	[Fact]
+	public void ARunOfDaysLongerThanTheFiveMarkersLightsTheLastAndTheWheelStillSpins() {
+		OfflineLobby(6, 5);
+		Assert.Equal("x 6", Tmp("camera/_DailyBonus/multi/cross"));
+		Host.Tap("camera/_DailyBonus/daily_wheel/roll");
+		Camera.main.GetComponent<UIDailyWheel>().DoDailyBonusReward(0);
+		Spin(() => GameObject.Find("camera/_DailyBonus/card/root") != null);
+	}
+
+	// The card daily screen marks a day row for a list of no days or of more days than its five rows.
+	[Fact]
+	public void TheCardDailyScreenMarksARowForAnEmptyOrALongerDayList() {
+		foreach (int days in new[] { 0, 7 }) {
+			World.Fresh();
+			Object.Instantiate(Resources.Load("daily_effect")).name = "daily_effect";
+			Game.Instance.dailyUserData = Enumerable.Range(0, days).Select(i => new UIDailyBonus.DailyData { _Index = i, _Select = 1 }).ToList();
+			new GameObject("camera").AddComponent<UIDailyBonus>().Init();
+			Assert.Equal(days == 0 ? "selected0" : "selected4", GameObject.Find("selected(Clone)").transform.parent.name);
+		}
 	}
 
 	[Fact]
