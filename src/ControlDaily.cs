@@ -211,11 +211,12 @@ public class ControlDaily : MonoBehaviour
 	private bool _Spin = false;
 	private void StartOpenCard(object[] drag_data = null)
 	{
-		// Tapping without dragging triggers the same spin start, then re-enters with _Spin set.
+		// Tapping without dragging triggers the same spin start, then re-enters once _Spin is set;
+		// while the cards still move the spin does not start and the tap does nothing more.
 		if(! _Spin)
 		{
 			DragDailyButton(Vector3.zero);
-			StartOpenCard();
+			if(_Spin) StartOpenCard();
 			return;
 		}
 
