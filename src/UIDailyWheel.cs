@@ -207,12 +207,12 @@ public class UIDailyWheel : MonoBehaviour
 		}
 	}
 	/// <summary>
-	/// Passing -1 picks a random slot; Random.Range with ints excludes 7, so only 0 to 6 come out.
+	/// Passing -1 picks a random slot of the eight, 0 to 7 (Random.Range with ints excludes 8).
 	/// </summary>
 	public void DailyBonusSelectDebug(int index)
 	{
 		if (index == -1)
-			index = UnityEngine.Random.Range(0, 7);
+			index = UnityEngine.Random.Range(0, 8);
 		
 		this.DoDailyBonusReward(index);
 	}
