@@ -224,7 +224,7 @@ public class Roll : MonoBehaviour {
 		rolltime += dt;
 
         // Plays one tick each time the wheel crosses a sector edge at 22.5 + 45k degrees; the
-        // distance is recomputed from the current angle.
+        // distance is recomputed from the angle after this frame's step.
         angle_to_next_sound -= angle;
         if(angle_to_next_sound <= 0)
 		{
@@ -236,7 +236,7 @@ public class Roll : MonoBehaviour {
 
 			SoundManager.PlayAudioClip(sfx_type, Camera.main.transform.position, 1.0f);
 
-			angle_to_next_sound = Mathf.Ceil((wheel_t.transform.eulerAngles.z - 22.5f)/ 45) * 45 + 22.5f - wheel_t.transform.eulerAngles.z;
+			angle_to_next_sound = Mathf.Ceil((wheel_t.transform.eulerAngles.z + angle - 22.5f)/ 45) * 45 + 22.5f - (wheel_t.transform.eulerAngles.z + angle);
 		}
 
         // angle is degrees per frame, not an absolute angle.
