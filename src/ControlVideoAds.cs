@@ -111,7 +111,7 @@ public class ControlVideoAds : MonoBehaviour
 	IEnumerator WaitForAnimStart()
 	{
 		// Waits for the start animation, 3.667 seconds, before showing the ad; readiness is
-		// checked again then.
+		// checked again then, and an ad no longer ready winds the button back as a closed one.
 		yield return new WaitForSeconds(3.667f);
 		OnShowVideoAds();
 	}
@@ -126,6 +126,10 @@ public class ControlVideoAds : MonoBehaviour
 		                                             0);
 			
 			VideoAdsController.GetInstance().ShowVideoAds();
+		}
+		else
+		{
+			OnClosedVideoAds();
 		}
 	}
 	
