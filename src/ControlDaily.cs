@@ -212,7 +212,7 @@ public class ControlDaily : MonoBehaviour
 	private void StartOpenCard(object[] drag_data = null)
 	{
 		// Tapping without dragging triggers the same spin start, then re-enters once _Spin is set;
-		// while the cards still move the spin does not start and the tap does nothing more.
+		// while the cards still move the spin does not start and the button stays for a later tap.
 		if(! _Spin)
 		{
 			DragDailyButton(Vector3.zero);
