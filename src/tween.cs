@@ -116,6 +116,8 @@ public class tween : MonoBehaviour {
 	}
 	
 	void PlayIn() {
+		// An object activated in this frame (ActiveBeforePlayIn) has not had its Start yet.
+		init();
 		for(int i = 0; i < ip.Count; ++i) {
 			SendMessage(ip[i].func, ip[i]);
 		}

@@ -1,8 +1,9 @@
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Game's rules the jobs rest on: Main's start and the dialog queue.
+// Game's rules the jobs rest on: Main's start, the dialog queue and the shared widgets.
 public class GameTests
 {
 	static string Dialog { get { return Game.Instance.GetUIMessageBox().GetVisible() ? Host.Show("msg_box/text").Split('\n')[0].Split(new[] { ": " }, 2, System.StringSplitOptions.None)[1].Trim() : null; } }
@@ -62,4 +63,27 @@ public class GameTests
 		Assert.Equal(1, chosen);
 		Assert.Null(Dialog);
 	}
+
+	// ---- Shared widgets ----
+
+	[Fact]
+	public void ATweenShownByActiveBeforePlayInPlaysItsInActionsInThatFrame()
+	{
+		World.Start();
+		World.Frames(1);
+		GameObject panel = new GameObject("panel");
+		panel.SetActive(false);
+		tween t = panel.AddComponent<tween>();
+		t.start_param = new List<string>();
+		t.mouse_param = new List<string>();
+		t.out_param = new List<string>();
+		t.in_ = new List<string> { "ScaleTo" };
+		t.in_param = new List<string> { "{\"x\":\"2\",\"y\":\"2\",\"z\":\"2\",\"time\":\"0.1\"}" };
+		t.in_obj = new List<GameObject> { panel };
+		t.ActiveBeforePlayIn();
+		World.Frames(10);
+		Assert.True(panel.activeSelf);
+		Assert.Equal(2f, panel.transform.localScale.x, 3);
+	}
+
 }
