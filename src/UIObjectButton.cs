@@ -479,7 +479,7 @@ public class UIObjectButton : MonoBehaviour, IPointerDownHandler, IPointerEnterH
 			_ObjectHover.transform.localScale = _ScaleHover;
 		}
 		
-		if(_ObjectLock != null)
+		if(_ObjectLock != null && _ObjectActive != null)
 		{
 			_ObjectActive.transform.localScale = _ScaleActive;
 		}

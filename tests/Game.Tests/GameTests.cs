@@ -86,4 +86,23 @@ public class GameTests
 		Assert.Equal(2f, panel.transform.localScale.x, 3);
 	}
 
+	[Fact]
+	public void AOneTimeButtonWithALockButNoActiveChildLocksOnItsClick()
+	{
+		World.Start();
+		World.Frames(1);
+		GameObject obj = new GameObject("one_time");
+		GameObject locked = new GameObject("lock");
+		locked.transform.SetParent(obj.transform, false);
+		new GameObject("normal").transform.SetParent(obj.transform, false);
+		UIObjectButton button = obj.AddComponent<UIObjectButton>();
+		int clicks = 0;
+		button.SetCallBack(args => clicks++);
+		button.SetOneTimeActive(true);
+		World.Frames(1);
+		Host.Tap("one_time");
+		Host.Tap("one_time");
+		Assert.Equal(1, clicks);
+		Assert.True(locked.activeSelf);
+	}
 }
