@@ -95,15 +95,16 @@ public class Unequip : MonoBehaviour, IPointerClickHandler
 			return;
 		}
 
-		// In real mode the same three slots are sent on each of the 7 passes, so 21 requests go
-		// out; fake mode clears preview slots 0 to 6.
+		// Real mode sends one request for each slot that OnMouseDown unequips (top 0, down 1,
+		// left 2, right 3, frame 5); fake mode clears preview slots 0 to 6.
 		for (int i = 0; i < 7; i++)
 		{
 			if (!fake)
 			{
-				remote.GetPacket().SendUnequipItem(0);
-				remote.GetPacket().SendUnequipItem(1);
-				remote.GetPacket().SendUnequipItem(5);
+				if (i <= 3 || i == 5)
+				{
+					remote.GetPacket().SendUnequipItem(i);
+				}
 			}
 			else
 			{

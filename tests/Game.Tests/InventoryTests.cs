@@ -87,6 +87,23 @@ public class InventoryTests {
 	}
 
 	[Fact]
+	public void UnequipAllTakesOffTheLeftAndRightSlotsToo() {
+		ToLobby(a => {
+			a.Equip[0] = new GameServer.Item { Id = 2001 };
+			a.Equip[2] = new GameServer.Item { Id = 2001 };
+			a.Equip[3] = new GameServer.Item { Id = 2006 };
+			a.Equip[5] = new GameServer.Item { Id = 2006 };
+		}, 1001);
+		OpenInventory();
+		Host.Call(Inv, "UIInventory.DoUnEquipAll");
+		User user = Game.Instance.GetUser();
+		Assert.True(World.Until(() => user.Inventory.Count == 5, 5f));
+		Assert.Equal(new[] { 1001, 2001, 2001, 2006, 2006 }, ServerInventory().OrderBy(id => id));
+		lock (World.Server.Lock)
+			Assert.All(World.Account.Equip, e => Assert.Null(e));
+	}
+
+	[Fact]
 	public void ThemeFromThePanelIsKeptAndTheDefaultThemeUnequips() {
 		ToLobby(5102);
 		Host.Call("right_menu/node/theme", "ThemeButton.DoOpen");
