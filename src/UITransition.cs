@@ -45,8 +45,9 @@ public class UITransition : MonoBehaviour {
 	void Move() {
 		_isToStart = _isToEnd = false;
 
-		// Only the x distance between _Start and _End is tracked; y and z are never moved.
-		val_x = Vector3.Distance(new Vector3(_Start.x, 0, 0), new Vector3(_End.x, 0, 0));
+		// Only the x distance that is left to _End (or to _Start for a negative speed) is tracked;
+		// y and z are never moved.
+		val_x = Vector3.Distance(new Vector3(speed_x < 0 ? _Start.x : _End.x, 0, 0), new Vector3(transform.localPosition.x, 0, 0));
 	}
 
 	// Update is called once per frame

@@ -105,4 +105,20 @@ public class GameTests
 		Assert.Equal(1, clicks);
 		Assert.True(locked.activeSelf);
 	}
+
+	[Fact]
+	public void ATransitionTurnedBackMidwayStopsAtItsStart()
+	{
+		World.Start();
+		World.Frames(1);
+		UITransition move = new GameObject("slide").AddComponent<UITransition>();
+		move._End = new Vector3(10f, 0f, 0f);
+		move.updateSpeedX = 10f;
+		World.Frames(15);
+		Assert.Equal(5f, move.transform.localPosition.x, 3);
+		move.updateSpeedX = -10f;
+		World.Frames(30);
+		Assert.True(move.isToStart);
+		Assert.Equal(0f, move.transform.localPosition.x, 3);
+	}
 }
