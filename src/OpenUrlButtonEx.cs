@@ -10,10 +10,16 @@ public class OpenUrlButtonEx : MonoBehaviour, IPointerClickHandler {
 	public void OnPointerClick (PointerEventData eventData) {
 
 		string Url = UrlAll;
-		// UrlAndroid is used whenever UrlAll is null or empty; UrlWeb and UrlIOS are never read.
+		// Without UrlAll the URL of the build's platform is used: web (and the editor), iOS, else Android.
 		if(Url == null || Url.Equals(string.Empty))
 		{
+			#if UNITY_EDITOR || UNITY_WEBPLAYER || UNITY_WEBGL
+			Url = UrlWeb;
+			#elif UNITY_IPHONE
+			Url = UrlIOS;
+			#else
 			Url = UrlAndroid;
+			#endif
 		}
 
 		Application.OpenURL (Url);
