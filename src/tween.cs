@@ -150,7 +150,7 @@ public class tween : MonoBehaviour {
 	
 	void Active(EventFunction p) {
 		// The value must be a JSON boolean; the direct cast throws on a string.
-		gameObject.SetActive((bool)p.param["active"]);
+		p.obj.SetActive((bool)p.param["active"]);
 	}
 	
 	void FadeTo(EventFunction p) {
