@@ -345,9 +345,9 @@ class Gear : MonoBehaviour
         UpdateObject(null, _Top);
         if (_CTop != null) _CTop.enabled = false;
         UpdateObject(null, _Left);
-        if (_CLeft != null) _CLeft.enabled = true;
+        if (_CLeft != null) _CLeft.enabled = false;
         UpdateObject(null, _Right);
-        if (_CRight != null) _CRight.enabled = true;
+        if (_CRight != null) _CRight.enabled = false;
 
         UpdateObject(Resources.Load("Gear/default_down") as GameObject, _Down);
         if (_CDown != null) _CDown.enabled = false;
