@@ -217,6 +217,7 @@ public class UIInventory : IUI
 	{
 		for (int i = 0; i < _ObjectItem.Count; ++i)
 			GameObject.Destroy(_ObjectItem[i]);
+		_ObjectItem.Clear();
 	}
 
 	private static void TryUpdateGear()

@@ -142,6 +142,7 @@ public class UIShop: IUI
         for(int i = 0; i < _ObjectItem.Count; i++){
             Destroy(_ObjectItem[i]);
         }
+        _ObjectItem.Clear();
 
     }
 
