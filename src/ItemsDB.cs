@@ -30,8 +30,11 @@ public class ItemsDB
 		// placeholder.
 		db_item = db.ToDictionary(v => v.id);
 
-		// Hashtable.Add throws on an existing key, so a second Init call (a second CreateEntry)
-		// fails here after db_item is already replaced.
+		// The labels are cleared first, since Hashtable.Add throws on an existing key and Init runs
+		// again with each CreateEntry.
+		_TypeString.Clear();
+		_SubTypeString.Clear();
+		_SlotString.Clear();
 		_TypeString.Add(1, "ใช้งาน");
 		_TypeString.Add(2, "สวมใส่");
 		_TypeString.Add(3, "ทั่วไป");
