@@ -93,7 +93,7 @@ public class SelectBox
 
         if (GUIEx.Button(new UnityEngine.Rect(30, 0, r.height, r.height), string.Empty, left))
         {
-            int l = _Texts.Count;
+            int l = _Texts == null ? 0 : _Texts.Count;
             if (l > 0)
             {
                 // With loop off the cursor stops at the first entry instead of wrapping to the
@@ -109,7 +109,7 @@ public class SelectBox
 
         if (GUIEx.Button(new UnityEngine.Rect(r.width - (r.height + 10), 0, r.height, r.height), string.Empty, right))
         {
-            int l = _Texts.Count;
+            int l = _Texts == null ? 0 : _Texts.Count;
             if (l > 0)
             {
                 if (loop || _Cursor < l - 1)
