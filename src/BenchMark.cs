@@ -21,8 +21,12 @@ public class BenchMark: MonoBehaviour
 
         if (GUI.Button(new Rect(10, 100, 100, 30), "Quality Level "))
         {
-            // int.Parse throws on non-numeric input in the field.
-            QualitySettings.SetQualityLevel(int.Parse(t));
+            // Text that is not a number sets nothing.
+            int level;
+            if (int.TryParse(t, out level))
+            {
+                QualitySettings.SetQualityLevel(level);
+            }
         }
 
         GUI.Label(new Rect(Screen.width - 100, 100, 200, 30), _ShowFrame + " FPS");
