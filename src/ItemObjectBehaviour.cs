@@ -30,6 +30,7 @@ public class ItemObjectBehaviour : MonoBehaviour, IPointerClickHandler {
 		// A -1 ID falls back to the object's name parsed as a number, and the result is kept; a
 		// name that isn't numeric opens nothing.
 		if (_ItemID == -1 && !int.TryParse(name, out _ItemID)) {
+			_ItemID = -1;
 			return;
 		}
 
