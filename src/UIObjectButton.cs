@@ -746,6 +746,7 @@ public class UIObjectButton : MonoBehaviour, IPointerDownHandler, IPointerEnterH
 	public void DoSelect()
 	{
 		DoMouseDown();
+		DoMouseUp();
 		DoMouseUpAsButton();
 	}
 	
