@@ -487,9 +487,8 @@ public class SoundManager
     {
         data._IsFade = true;
 
-        // The starting value is the raw volume, not the normalized level. It only matches when
-        // _Vol is 1 or the volume is 0.
-        float cur = data._Obj.volume;
+        // The starting value is the normalized level, the raw volume over _Vol (0 when _Vol is 0).
+        float cur = data._Vol > 0f ? data._Obj.volume / data._Vol : 0f;
         while (data._Obj != null)
         {
             float speed = data._FadeSpeed;
