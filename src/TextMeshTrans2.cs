@@ -37,8 +37,8 @@ public class TextMeshTrans2 : MonoBehaviour {
   }
 
   /// <summary>
-  /// A leading '-' is kept as _Suff and drawn in front of the number. An empty string throws on
-  /// number[0].
+  /// A leading '-' is kept as _Suff and counted with the number, so the shown steps carry their own
+  /// sign. An empty string throws on number[0].
   /// </summary>
   private void UpdateText(string number) {
     if(_Mesh == null) {
@@ -62,7 +62,7 @@ public class TextMeshTrans2 : MonoBehaviour {
   /// </summary>
   private IEnumerator Transition(string number) {
     _StateFinish                                = false;
-    int new_num                                 = int.Parse(number);
+    int new_num                                 = int.Parse(_Suff + number);
     int old_num                                 = 0;
 
 
@@ -95,7 +95,7 @@ public class TextMeshTrans2 : MonoBehaviour {
     }
 
     for(int i = 0; i < show.Count; i++) {
-      _Mesh.text                                = _Suff + Helper.Number(show[i]);
+      _Mesh.text                                = Helper.Number(show[i]);
       // The wait grows with each step (0.025 * i), so the count slows down toward the end.
       yield return new WaitForSeconds(0.025f * i);
     }
