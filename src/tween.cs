@@ -116,6 +116,8 @@ public class tween : MonoBehaviour {
 	}
 	
 	void PlayIn() {
+		// An object activated in this frame (ActiveBeforePlayIn) has not had its Start yet.
+		init();
 		for(int i = 0; i < ip.Count; ++i) {
 			SendMessage(ip[i].func, ip[i]);
 		}
@@ -148,7 +150,7 @@ public class tween : MonoBehaviour {
 	
 	void Active(EventFunction p) {
 		// The value must be a JSON boolean; the direct cast throws on a string.
-		gameObject.SetActive((bool)p.param["active"]);
+		p.obj.SetActive((bool)p.param["active"]);
 	}
 	
 	void FadeTo(EventFunction p) {
