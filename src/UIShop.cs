@@ -181,7 +181,7 @@ public class UIShop: IUI
                 Pritaza.ProductDetails product = Pritaza.RemoteIap_v3.instance.GetProductDetails(data.product_id);
                 if(product != null){
                     price = product.price;
-                    title = product.description;
+                    title = product.title;
                     desc = product.description;
                 }
             }

@@ -110,17 +110,18 @@ namespace Pritaza
 	public class ProductDetails
 	{
 		public string price;
+		public string title;
 		public string description;
 	}
 
-	// Store catalogue: knows no prices, so each product shows "-" and its id.
+	// Store catalogue: knows no prices, so each product shows "-" and its id as title and description.
 	public class RemoteIap_v3
 	{
 		public static readonly RemoteIap_v3 instance = new RemoteIap_v3();
 
 		public ProductDetails GetProductDetails(string productId)
 		{
-			return new ProductDetails { price = "-", description = productId };
+			return new ProductDetails { price = "-", title = productId, description = productId };
 		}
 	}
 }
