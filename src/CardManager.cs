@@ -229,7 +229,12 @@ public static class CardManager
         for (int i = 0;i < state.card.Count;++i)
         {
             CardObjectBehaviour card = state.card[i];
-            if (card == null || card.complete) continue;
+            if (card == null || card.complete)
+            {
+                // A card destroyed on its turn hands the turn on to the next card.
+                if (i == state.cur_index) state.cur_index += 1;
+                continue;
+            }
             ++no_complete;
 
             // With delays, cards move one at a time: the loop stops at the first unfinished card

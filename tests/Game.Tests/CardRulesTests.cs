@@ -80,6 +80,28 @@ public class CardRulesTests
 		Assert.True(a == null && b == null);	// each move's hold was the only one
 	}
 
+	[Fact]
+	public void ADelayedMoveGoesOnPastACardDestroyedBeforeItsTurn()
+	{
+		Host.Reset();
+		new GameObject("camera", typeof(Camera)).tag = "MainCamera";
+		CardManager.Init();
+		CardObjectBehaviour a = Card(1), b = Card(2), c = Card(3);
+		var state = new CardObjectState { queue = CardObjectState.Queue.SYNC };
+		foreach (CardObjectBehaviour card in new[] { a, b, c })
+		{
+			state.card.Add(card);
+			state.end_point.Add(new Vector3(1f, 0f));
+			state.delay.Add(0.1f);
+		}
+		CardManager.HandToShow(state);
+		Host.Frame(0.1f);
+		CardManager.Update();	// the first card on its way, one at a time
+		Object.DestroyImmediate(b.gameObject);
+		Assert.True(Host.RunUntil(() => { CardManager.Update(); return CardManager._SyncState.Count == 0; }, 3f));
+		Assert.Equal(new Vector3(1f, 0f), new Vector3(c.transform.localPosition.x, c.transform.localPosition.y));
+	}
+
 	// The Play scene (no server round) with a room of four where this client sits in seat 2.
 	static ControlPlay Table()
 	{
