@@ -694,7 +694,8 @@ public class UIPlay : MonoBehaviour
 
 	public void AddSeatUI(int seat)
 	{
-		GameObject o = GameObject.Find("console_start/root/seat/" + seat);
+		// The seats are looked up under the start console, as it is hidden during a game.
+		GameObject o = _ConsoleStart.transform.Find("root/seat/" + seat).gameObject;
 		SpriteRenderer sr = o.GetComponent<SpriteRenderer>();
 		
 		string name = "seat_sit";
@@ -714,7 +715,8 @@ public class UIPlay : MonoBehaviour
 
 	public void RemoveSeatUI(int seat)
 	{
-		GameObject o = GameObject.Find("console_start/root/seat/" + seat);
+		// The seats are looked up under the start console, as it is hidden during a game.
+		GameObject o = _ConsoleStart.transform.Find("root/seat/" + seat).gameObject;
 		SpriteRenderer sr = o.GetComponent<SpriteRenderer>();
 		
 		sr.sprite = Resources.Load<Sprite>("Play/UIStart/seat_empty");
