@@ -297,11 +297,11 @@ public class UIResult : MonoBehaviour
             Transform tav = result_obj.transform.Find("root/seat/" + i + "/avarta");
 
             Room room = Game.GetInstance().GetRoom();
-            if (room != null)
+            // A player who left before the board is built has no user in the room any more, and is
+            // shown by the name in the result, as without a room.
+            if (room != null && room.GetSeatUser(v._Seat) != null)
             {
                 v._User = room.GetSeatUser(v._Seat);
-                // Assumes the room still has a user in every result seat; an empty seat throws
-                // here.
                 if (v._User.Data.user_id == Game.GetInstance().GetUser().Data.user_id)
                 {
                     IsShowButton = true;

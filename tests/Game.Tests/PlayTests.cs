@@ -320,6 +320,20 @@ public class PlayTests : IDisposable
 	}
 
 	[Fact]
+	public void APlayerWhoLeavesBeforeTheResultBoardIsBuiltStillGetsARowWithTheScores()
+	{
+		Dealt();
+		PlayUntil(() => Play.gameResult != null);	// SC_GAME_RESULT: the board is built 2.5 s later
+		Room.Result gone = Play.gameResult.First(r => r._Seat != Game.Instance.GetRoom().MySeat);
+		GameNetwork.GetInstance().GetRemote().DoSeatStand(gone._Seat + 1);	// SC_SEAT_STAND meanwhile
+		Until(() => GameObject.Find("ui_result") != null);
+		World.Frames(5);
+		foreach (Room.Result r in Play.gameResult)
+			Assert.Equal(Helper.Number(r._Weight.Sum()), Text("ui_result/root/seat/" + Play.gameResult.IndexOf(r) + "/sw"));
+		Assert.Equal(gone._UserName, gone._User.Data.username);
+	}
+
+	[Fact]
 	public void AfterTheResultContinueDealsANewGameAndOutLeavesForTheLobby()
 	{
 		Dealt();
