@@ -144,13 +144,23 @@ public class Test : MonoBehaviour
         bool finish = false;
         float t = 0.25f;
         float ct = 0f;
-        // Only _CardIns is reordered. After sorting, slot i holds the card of i-th lowest weight.
+        // After sorting, slot i holds the card of i-th lowest weight; _Card and _CardWeight are
+        // reordered with _CardIns, so slot i's prefab and weight stay those of its card.
+        List<CardData> order = new List<CardData>(_CardIns);
         _CardIns.Sort((a, b) =>
         {
             if (a.weight > b.weight) return 1;
             else if (b.weight > a.weight) return -1;
             else return 0;
         });
+        List<GameObject> card = new List<GameObject>(_Card);
+        List<int> card_weight = new List<int>(_CardWeight);
+        for (int i = 0; i < _CardIns.Count; ++i)
+        {
+            int j = order.IndexOf(_CardIns[i]);
+            _Card[i] = card[j];
+            _CardWeight[i] = card_weight[j];
+        }
         while (!finish)
         {
             ct += Time.deltaTime;

@@ -1,4 +1,4 @@
-// Rule tests of a round: which hands Card takes and which beat which, CardManager's move queues, ControlPlay's turn and table state and the exchange counts.
+// Rule tests of a round: which hands Card takes and which beat which, CardManager's move queues, the card fan demo's decks, ControlPlay's turn and table state and the exchange counts.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -100,6 +100,32 @@ public class CardRulesTests
 		Object.DestroyImmediate(b.gameObject);
 		Assert.True(Host.RunUntil(() => { CardManager.Update(); return CardManager._SyncState.Count == 0; }, 3f));
 		Assert.Equal(new Vector3(1f, 0f), new Vector3(c.transform.localPosition.x, c.transform.localPosition.y));
+	}
+
+	// The card fan demo: D swaps two cards of the hand with the second deck, S fans the hand in weight order.
+	[Fact]
+	public void TheFanDemosSwapsAfterAFanMoveTheCardsShownOutOfTheDeck()
+	{
+		Host.Reset();
+		foreach (string p in new[] { "p1", "p2", "p3" })
+			new GameObject(p);
+		var demo = new GameObject("demo").AddComponent<Test>();
+		string[] names = { "c0", "c1", "c2", "c3", "c4", "c5" };
+		for (int i = 0; i < 3; i++)
+		{
+			demo._Card.Add(Resources.Load<GameObject>("Demo/" + names[2 * i]));
+			demo._Card2.Add(Resources.Load<GameObject>("Demo/" + names[2 * i + 1]));
+		}
+		Host.Frame(1f / 30f);
+		for (int round = 0; round < 10; round++)
+			foreach (string key in new[] { "D", "S" })
+			{
+				Host.Key(key);
+				for (int i = 0; i < 15; i++)
+					Host.Frame(1f / 30f);
+				// the hand shown is the deck's cards: a card's clone is on screen just while the deck holds it
+				Assert.Equal(names.Where(n => GameObject.Find(n + "(Clone)") != null), demo._Card.Select(c => c.name).OrderBy(n => n));
+			}
 	}
 
 	// The Play scene (no server round) with a room of four where this client sits in seat 2.
