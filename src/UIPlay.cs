@@ -428,7 +428,8 @@ public class UIPlay : MonoBehaviour
 		}
 
         // The countdown runs only while it is non-zero and is clamped at 0, so it stops once it
-        // reaches 0. The looping tick sound is started once and kept in _ExchangeTimeSound.
+        // reaches 0. The tick sound is kept in _ExchangeTimeSound while it runs (started again when
+        // its clip has played out) and is stopped once the countdown stops.
         ControlPlay controlPlay = _ControlPlay;
 
 		if(controlPlay.gameState == ControlPlay.GameStateType.PLAYING && controlPlay.waitingTime != 0f) {
@@ -441,6 +442,8 @@ public class UIPlay : MonoBehaviour
 				controlPlay.waitingTime = 0f;
 
 			UpdateExchangeTime();
+		} else if(_ExchangeTimeSound != null) {
+			Destroy(_ExchangeTimeSound.gameObject);
 		}
 	}
 

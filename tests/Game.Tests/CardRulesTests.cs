@@ -1,4 +1,4 @@
-// Rule tests of a round: which hands Card takes and which beat which, CardManager's move queues, the card fan demo's decks, ControlPlay's turn and table state and the exchange counts.
+// Rule tests of a round: which hands Card takes and which beat which, CardManager's move queues, the card fan demo's decks, ControlPlay's turn and table state and the exchange counts and countdown.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -186,5 +186,28 @@ public class CardRulesTests
 		Assert.EndsWith("กรุณาแลกไพ่ 1 ใบ", text.GetComponent<TMPro.TextMeshPro>().text);
 		remote.DoAskForCard(3);	// other ranks give nothing
 		Assert.Equal(1, play.askForCard);
+	}
+
+	[Fact]
+	public void TheExchangeCountdownsTickSoundStopsWhenItRunsDown()
+	{
+		ControlPlay play = Table();
+		AudioClip tick = SoundManager.GetSound(SoundManager.SFXType.DOWN_TIME);
+		var length = typeof(AudioClip).GetProperty("length");
+		length.SetValue(tick, 30f);	// the blank clip has no length: a real one outlasts the countdown
+		try
+		{
+			play.gameState = ControlPlay.GameStateType.PLAYING;
+			new Remote().DoWaitingExchange(1, 100);	// one second
+			World.Frames(3);
+			Assert.Single(Object.FindObjectsOfType<AudioSource>().Where(a => a.clip == tick));
+			Host.RunFor(1.5f);
+			Assert.Equal(0f, play.waitingTime);
+			Assert.Empty(Object.FindObjectsOfType<AudioSource>().Where(a => a.clip == tick));
+		}
+		finally
+		{
+			length.SetValue(tick, 0f);
+		}
 	}
 }
