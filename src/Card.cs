@@ -25,7 +25,8 @@ internal class Card
     public static int MAX_CARD = 52;
 
     /// <summary>
-    /// Shuffles ids 1..52. Range(0, j) excludes j, so each card is swapped with an earlier one.
+    /// Shuffles ids 1..52. Range(0, j + 1) includes j, so each card is swapped with an earlier one
+    /// or stays in place.
     /// </summary>
     public static List<int> random()
     {
@@ -39,7 +40,7 @@ internal class Card
         int j = MAX_CARD;
         while (--j >= 0)
         {
-            int k = UnityEngine.Random.Range(0, j);
+            int k = UnityEngine.Random.Range(0, j + 1);
             int temp = MyIntList[j];
             int temp1 = MyIntList[k];
             MyIntList[j] = temp1;
