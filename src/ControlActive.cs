@@ -21,7 +21,7 @@ internal class ControlActive : MonoBehaviour
 
 	public void DoGameActiveReset()
 	{
-		DoGameActiveObject(new ControlActive.Data(){_Chair = -1, _Enabled = false});
+		DoGameActiveObject(new ControlActive.Data(){_Chair = -1, _Enabled = true});
 	}
 
 	/// <summary>
