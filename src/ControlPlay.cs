@@ -711,6 +711,10 @@ public class ControlPlay : MonoBehaviour {
         
         GameNetwork gn = GameNetwork.GetInstance();
         Remote r = (Remote)gn.GetRemote();
+        if (r == null)
+        {
+            return false;
+        }
         Packet p = r.GetPacket();
         p.SendExchange(_Select);
 
@@ -929,6 +933,7 @@ public class ControlPlay : MonoBehaviour {
         Room room = g.GetRoom();
         if (room.MySeat == send)
         {
+            _ExchangePosition.Clear();
             List<CardObjectBehaviour> downs = new List<CardObjectBehaviour>();
             foreach (KeyValuePair<int, CardObjectBehaviour> v in _Hand)
             {
@@ -939,7 +944,7 @@ public class ControlPlay : MonoBehaviour {
                     {
                         downs.Add(v.Value);
                         // Records where each given card stood so received cards can later take the
-                        // same slots. The list is only ever appended to.
+                        // same slots; the list holds this exchange's slots only.
                         _ExchangePosition.Add(v.Value.transform.position.x);
                         break;
                     }
