@@ -428,7 +428,8 @@ public class UIPlay : MonoBehaviour
 		}
 
         // The countdown runs only while it is non-zero and is clamped at 0, so it stops once it
-        // reaches 0. The looping tick sound is started once and kept in _ExchangeTimeSound.
+        // reaches 0. The tick sound is kept in _ExchangeTimeSound while it runs (started again when
+        // its clip has played out) and is stopped once the countdown stops.
         ControlPlay controlPlay = _ControlPlay;
 
 		if(controlPlay.gameState == ControlPlay.GameStateType.PLAYING && controlPlay.waitingTime != 0f) {
@@ -441,6 +442,8 @@ public class UIPlay : MonoBehaviour
 				controlPlay.waitingTime = 0f;
 
 			UpdateExchangeTime();
+		} else if(_ExchangeTimeSound != null) {
+			Destroy(_ExchangeTimeSound.gameObject);
 		}
 	}
 
@@ -694,7 +697,8 @@ public class UIPlay : MonoBehaviour
 
 	public void AddSeatUI(int seat)
 	{
-		GameObject o = GameObject.Find("console_start/root/seat/" + seat);
+		// The seats are looked up under the start console, as it is hidden during a game.
+		GameObject o = _ConsoleStart.transform.Find("root/seat/" + seat).gameObject;
 		SpriteRenderer sr = o.GetComponent<SpriteRenderer>();
 		
 		string name = "seat_sit";
@@ -714,7 +718,8 @@ public class UIPlay : MonoBehaviour
 
 	public void RemoveSeatUI(int seat)
 	{
-		GameObject o = GameObject.Find("console_start/root/seat/" + seat);
+		// The seats are looked up under the start console, as it is hidden during a game.
+		GameObject o = _ConsoleStart.transform.Find("root/seat/" + seat).gameObject;
 		SpriteRenderer sr = o.GetComponent<SpriteRenderer>();
 		
 		sr.sprite = Resources.Load<Sprite>("Play/UIStart/seat_empty");

@@ -1,4 +1,4 @@
-// Rule tests of a round: which hands Card takes and which beat which, CardManager's move queues, ControlPlay's turn and table state and the exchange counts.
+// Rule tests of a round: which hands Card takes and which beat which, CardManager's move queues, the card fan demo's decks, ControlPlay's turn and table state and the exchange counts and countdown.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -80,6 +80,54 @@ public class CardRulesTests
 		Assert.True(a == null && b == null);	// each move's hold was the only one
 	}
 
+	[Fact]
+	public void ADelayedMoveGoesOnPastACardDestroyedBeforeItsTurn()
+	{
+		Host.Reset();
+		new GameObject("camera", typeof(Camera)).tag = "MainCamera";
+		CardManager.Init();
+		CardObjectBehaviour a = Card(1), b = Card(2), c = Card(3);
+		var state = new CardObjectState { queue = CardObjectState.Queue.SYNC };
+		foreach (CardObjectBehaviour card in new[] { a, b, c })
+		{
+			state.card.Add(card);
+			state.end_point.Add(new Vector3(1f, 0f));
+			state.delay.Add(0.1f);
+		}
+		CardManager.HandToShow(state);
+		Host.Frame(0.1f);
+		CardManager.Update();	// the first card on its way, one at a time
+		Object.DestroyImmediate(b.gameObject);
+		Assert.True(Host.RunUntil(() => { CardManager.Update(); return CardManager._SyncState.Count == 0; }, 3f));
+		Assert.Equal(new Vector3(1f, 0f), new Vector3(c.transform.localPosition.x, c.transform.localPosition.y));
+	}
+
+	// The card fan demo: D swaps two cards of the hand with the second deck, S fans the hand in weight order.
+	[Fact]
+	public void TheFanDemosSwapsAfterAFanMoveTheCardsShownOutOfTheDeck()
+	{
+		Host.Reset();
+		foreach (string p in new[] { "p1", "p2", "p3" })
+			new GameObject(p);
+		var demo = new GameObject("demo").AddComponent<Test>();
+		string[] names = { "c0", "c1", "c2", "c3", "c4", "c5" };
+		for (int i = 0; i < 3; i++)
+		{
+			demo._Card.Add(Resources.Load<GameObject>("Demo/" + names[2 * i]));
+			demo._Card2.Add(Resources.Load<GameObject>("Demo/" + names[2 * i + 1]));
+		}
+		Host.Frame(1f / 30f);
+		for (int round = 0; round < 10; round++)
+			foreach (string key in new[] { "D", "S" })
+			{
+				Host.Key(key);
+				for (int i = 0; i < 15; i++)
+					Host.Frame(1f / 30f);
+				// the hand shown is the deck's cards: a card's clone is on screen just while the deck holds it
+				Assert.Equal(names.Where(n => GameObject.Find(n + "(Clone)") != null), demo._Card.Select(c => c.name).OrderBy(n => n));
+			}
+	}
+
 	// The Play scene (no server round) with a room of four where this client sits in seat 2.
 	static ControlPlay Table()
 	{
@@ -138,5 +186,28 @@ public class CardRulesTests
 		Assert.EndsWith("กรุณาแลกไพ่ 1 ใบ", text.GetComponent<TMPro.TextMeshPro>().text);
 		remote.DoAskForCard(3);	// other ranks give nothing
 		Assert.Equal(1, play.askForCard);
+	}
+
+	[Fact]
+	public void TheExchangeCountdownsTickSoundStopsWhenItRunsDown()
+	{
+		ControlPlay play = Table();
+		AudioClip tick = SoundManager.GetSound(SoundManager.SFXType.DOWN_TIME);
+		var length = typeof(AudioClip).GetProperty("length");
+		length.SetValue(tick, 30f);	// the blank clip has no length: a real one outlasts the countdown
+		try
+		{
+			play.gameState = ControlPlay.GameStateType.PLAYING;
+			new Remote().DoWaitingExchange(1, 100);	// one second
+			World.Frames(3);
+			Assert.Single(Object.FindObjectsOfType<AudioSource>().Where(a => a.clip == tick));
+			Host.RunFor(1.5f);
+			Assert.Equal(0f, play.waitingTime);
+			Assert.Empty(Object.FindObjectsOfType<AudioSource>().Where(a => a.clip == tick));
+		}
+		finally
+		{
+			length.SetValue(tick, 0f);
+		}
 	}
 }
