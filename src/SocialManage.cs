@@ -502,10 +502,8 @@ public class SocialManage {
 				}
 			}
 		}
-		if (result.Error == null) {
-			Pritaza.Native.Toast("Share Finished");
-			Game.GetInstance().DoDialogMessage("ระบบทำการแชร์ เรียบร้อยแล้ว");
-		} else {
+		// A success is shown once, above; a failed post that is retried also toasts its error.
+		if (result != null && result.Error != null) {
 			Pritaza.Native.Toast(result.Error);
 		}
 	}

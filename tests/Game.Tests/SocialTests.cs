@@ -131,6 +131,17 @@ public class SocialTests
 	}
 
 	[Fact]
+	public void AShareLinkPostThatSucceedsShowsItsDialogOnce()
+	{
+		World.ToLobby(facebook: true);
+		SocialManage.DoRequestShareToken();
+		Assert.True(World.Until(() => Game.Instance.GetUIMessageBox().GetVisible() && Text("msg_box/text") == "ระบบทำการแชร์ เรียบร้อยแล้ว"));
+		Host.Tap("msg_box/button1");
+		World.Frames(2);
+		Assert.False(Game.Instance.GetUIMessageBox().GetVisible());
+	}
+
+	[Fact]
 	public void ReviewShowsInTheLobbyAfterThreeFinishedGamesAndReviewingTellsTheServer()
 	{
 		using (new PlayTests())	// the table's short waits
