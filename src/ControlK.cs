@@ -89,6 +89,10 @@ public class ControlK : MonoBehaviour {
 				value = Helper.Number(instance_list[i])
 			});
 		}
+		// A shorter list moves the selection onto its last stake.
+		if (_CurrentIndex >= _GameCost.Count) {
+			_CurrentIndex = _GameCost.Count > 0 ? _GameCost.Count - 1 : 0;
+		}
 		Idle();
 	}
 		

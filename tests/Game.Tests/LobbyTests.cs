@@ -115,6 +115,23 @@ public class LobbyTests {
 	}
 
 	[Fact]
+	public void AShorterStakeListMovesTheCreateDialogsStakeOntoItsLast() {
+		World.ToLobby(setup: () => { lock (World.Server.Lock) World.Server.Rooms.Add(null); });
+		Host.Tap(Tile(FirstRoom(r => r == null)));
+		ControlK k = GameObject.Find("create_room/k").GetComponent<ControlK>();
+		World.Frames(1);
+		Host.Tap("create_room/right");
+		Assert.True(World.Until(() => k.currentCost == "500"));
+		Host.Tap("create_room/right");
+		Assert.True(World.Until(() => k.currentCost == "1,000"));
+		Remote remote = GameNetwork.GetInstance().GetRemote();
+		remote.DoRoomConfig(new List<int> { 150, 500 });
+		remote.DoUpdateConfig(Game.Instance.GetUser().Config);
+		Assert.Equal("500", k.currentCost);
+		Assert.True(k.isMax);
+	}
+
+	[Fact]
 	public void TheSpecialSlotShowsItsSpriteAndTheKeyCountAndARoomIsMadeOnIt() {
 		InventoryTests.ToLobby(a => { lock (World.Server.Lock) World.Server.Rooms[World.Server.SpecialSlot] = null; }, 401, 401);
 		string tile = Tile(World.Server.SpecialSlot);
