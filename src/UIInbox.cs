@@ -208,7 +208,8 @@ public class UIInbox : IUI
 		});
 
 		// Clears the selection before the rows are rebuilt, so no ticked id points at a row that
-		// is about to be destroyed.
+		// is about to be destroyed. The ticks are dropped first, so no message counts as deleted.
+		_DeleteID.Clear();
 		DoRemoveSelectData();
 
 		UpdateHead();

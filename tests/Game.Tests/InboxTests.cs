@@ -64,6 +64,23 @@ public class InboxTests
 	}
 
 	[Fact]
+	public void ARefreshWhileMailsAreTickedKeepsThemAndTheCounts()
+	{
+		List<GameServer.Mail> mails = OpenInbox();
+		Host.Tap(Row(mails[0]) + "/select");
+		Host.Call(Row(mails[0]) + "/select", "UIInboxSelect.OnValueChange");
+		Assert.Equal("1", Text(Inbox + "_Selected"));
+		List<UIInbox.Inbox> shown = Game.Instance.inboxData;
+		GameNetwork.GetInstance().GetRemote().GetPacket().SendRequestInbox(1);
+		Assert.True(World.Until(() => Game.Instance.inboxData != shown, 5f));
+		World.Frames(2);
+		Assert.Equal("0", Text(Inbox + "_Selected"));
+		Assert.Equal("3/50", Text(Inbox + "_AmountMail"));
+		Assert.Equal("3", Text("left_menu/node/inbox/notify_text/Text"));
+		Assert.Equal(3, InboxNotify.unread);
+	}
+
+	[Fact]
 	public void GiftMailGivesItsItemOnceResultMailReplaysTheBoardAndALinkOpens()
 	{
 		List<GameServer.Mail> mails = OpenInbox();
