@@ -190,9 +190,11 @@ public class UIRanking : IUI
     private void ResetObjectsRank(int idx)
     {
         // DestroyImmediate is used so a refill in the same frame does not find the old rows by
-        // name.
-        foreach (Transform child in _Rect[idx].transform.GetChild(0))
+        // name. It takes each row out of the list at once, so the rows are walked from the end.
+        Transform list = _Rect[idx].transform.GetChild(0);
+        for (int i = list.childCount - 1; i >= 0; --i)
         {
+            Transform child = list.GetChild(i);
             if (child != null)
             {
                 DestroyImmediate(child.gameObject);

@@ -36,6 +36,23 @@ public class RankingTests
 	}
 
 	[Fact]
+	public void AServerRankingUpdateRebuildsTheBoardInRankOrder()
+	{
+		World.ToLobby(facebook: true);
+		lock (World.Server.Lock)
+			World.Account.Honor = 100;
+		Host.Call("bar_down", "BarDownController.OnClickServerRanking");
+		Assert.True(World.Until(() => SocialTests.Rows(Ranking + "/server/list").Contains(World.UserId)));
+		string[] rows = SocialTests.Rows(Ranking + "/server/list");
+		Assert.True(rows.Length >= 3);
+		lock (World.Server.Lock)
+			World.Account.Honor = 150;
+		GameNetwork.GetInstance().GetRemote().GetPacket().SendRequestServerRanking();
+		Assert.True(World.Until(() => SocialTests.Text(Ranking + "/server/list/" + World.UserId + "/point") == Helper.Number(150)));
+		Assert.Equal(rows, SocialTests.Rows(Ranking + "/server/list"));
+	}
+
+	[Fact]
 	public void TheServersAchievementReachesGameSocialAndTheBarOpensItsScreens()
 	{
 		var output = new StringWriter();
