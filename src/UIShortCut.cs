@@ -125,7 +125,7 @@ public class UIShortCut : MonoBehaviour
         if (d != null && d._Type > 0) {
             if (d._Type == ShortCutType.STICKER) {
                         // Only stickers get a tap action, sending the sticker to the chat's
-                        // current channel; item slots just show their icon.
+                        // current channel; item slots just show their icon and drop any earlier tap.
                         b.SetCallBack(delegate(object[] args) {
 				            UIChat c = Camera.main.GetComponent<UIChat>();
 				            if (c != null) {
@@ -134,6 +134,7 @@ public class UIShortCut : MonoBehaviour
 			            });
 		            b.UpdateStickerIconSprite(d._ID);
             } else if (d._Type == ShortCutType.ITEM) {
+                        b.SetCallBack(null);
                         b.UpdateIconSprite(d._ID);
             }
             b._AudioClip = SoundManager.GetSound(SoundManager.SFXType.BUTTON);

@@ -130,6 +130,21 @@ public class ChatTests
 		Assert.Equal(new int[45], account.ShortcutId);
 	}
 
+	[Fact]
+	public void AnItemSlotPagedOntoAStickersButtonSendsNoStickerWhenTapped()
+	{
+		World.ToLobby();
+		OpenStickers();
+		const string bar = "right_menu/node/shortcut";
+		Host.Drag(Chat + "sticker_node/sticker_set/2", bar + "/data/1");
+		Assert.True(World.Until(() => Game.Instance.shortcutData[1]._ID == 3, 5f));
+		GameNetwork.GetInstance().GetRemote().GetPacket().SendShortcutUpdate(6, new UIShortCut.ShortCutData { _ID = 1001, _Type = UIShortCut.ShortCutType.ITEM });
+		Assert.True(World.Until(() => Game.Instance.shortcutData[6]._ID == 1001, 5f));
+		Host.Call(bar, "UIShortCut.UpdateNext");
+		Host.Tap(bar + "/data/1");
+		Assert.False(World.Until(() => Lines().Any(l => l.Contains("ส่งสติ๊กเกอร์")), 3f));
+	}
+
 	// ---- Rules ----
 
 	[Fact]
