@@ -78,7 +78,7 @@ public class StickerDB {
     }
 
     static System.Collections.IEnumerator LoadObject(string asset_name, System.Action<GameObject> callback) {
-        yield return Game.Instance.loader.Load("items_equipment", asset_name, typeof(GameObject), delegate(UnityEngine.Object v){
+        yield return Game.Instance.loader.Load("stickers", asset_name, typeof(GameObject), delegate(UnityEngine.Object v){
             if(v == null) {
                 v = Resources.Load<GameObject>("Sticker/default_sticker");
             }
@@ -98,8 +98,8 @@ public class StickerDB {
         StickerEntry entry;
 
         if(db_sticker.TryGetValue(id, out entry) && id > 0) {
-            // The synchronous lookup uses the "stickers" bundle, but the async fallback in
-            // LoadObject uses "items_equipment".
+            // The synchronous lookup and the async fallback in LoadObject both use the "stickers"
+            // bundle.
             obj = Game.Instance.loader.Load<GameObject>("stickers", entry.icon + "_sticker");
             if(obj == null) {
                 Game.getMain().StartCoroutine(LoadObject(entry.icon + "_sticker", callback));
