@@ -102,7 +102,11 @@ class UISticker : MonoBehaviour
     {
         if ((_CurSelectTab + _TabIndex) < 0 || (_CurSelectTab + _TabIndex) >= _Pack.Count)
             return;
-        _ScrollBar.SetMaxRow(_Pack[_CurSelectTab + _TabIndex].cur_page_count);
+        PackData p = _Pack[_CurSelectTab + _TabIndex];
+        // The bar shows MAX_ROW rows and each row past them scrolls one page of 15 stickers, so a
+        // pack counts MAX_ROW plus one for each page after its first.
+        p.cur_page_count = MAX_ROW + (p.sticker.Count - 1) / STICKER_PAGE_COUT;
+        _ScrollBar.SetMaxRow(p.cur_page_count);
     }
 
     public int GetStickerIDBySlot(int slot)

@@ -112,6 +112,25 @@ public class ChatTests
 	}
 
 	[Fact]
+	public void APackOfMoreThanFifteenStickersScrollsToItsSecondPage()
+	{
+		World.ToLobby();
+		OpenStickers();
+		List<int> ids = Enumerable.Range(1, 20).ToList();
+		StickerDB.CreateEntry("[" + string.Join(",", ids.Select(i => "{\"id\":" + i + ",\"icon\":\"s" + i + "\",\"name\":\"x\"}")) + "]");
+		StickerPackDB.CreateEntry("[{\"id\":1,\"icon\":\"p1\",\"sticker\":[" + string.Join(",", ids) + "]}]");
+		GameNetwork.GetInstance().GetRemote().DoStickerData(ids.Select(i => new StickerData { id = i }).ToList());
+		Transform cells = GameObject.Find(Chat + "sticker_node/sticker_set").transform;
+		Assert.True(cells.Find("14").gameObject.activeSelf);
+		ScrollBar bar = UISticker._Sticker._ScrollBarObj.GetComponent<ScrollBar>();
+		bar._ScrollHeight = 300f;	// the prefab's bar height; the scene's blank bar has none
+		bar.TranslateScroll(10f);
+		Assert.Equal(1f, bar.getIndex);
+		Assert.True(cells.Find("4").gameObject.activeSelf);
+		Assert.False(cells.Find("5").gameObject.activeSelf);
+	}
+
+	[Fact]
 	public void ShortcutSlotsTakeADraggedStickerMoveAndDeleteItAndATapSendsIt()
 	{
 		World.ToLobby();
