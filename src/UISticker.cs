@@ -114,8 +114,8 @@ class UISticker : MonoBehaviour
         if ((_CurSelectTab + _TabIndex) < 0 || (_CurSelectTab + _TabIndex) >= _Pack.Count)
             return -1;
         PackData p = _Pack[_CurSelectTab + _TabIndex];
-        // Slots are offset by 10 per page here, while UpdateStickerSet lays out 15 per page.
-        slot = slot + (p.cur_page_select * 10);
+        // Slots are offset by 15 per page, as UpdateStickerSet lays them out.
+        slot = slot + (p.cur_page_select * STICKER_PAGE_COUT);
         return p.sticker[slot];
     }
 
@@ -347,6 +347,7 @@ class UISticker : MonoBehaviour
 
         // Fills 15 cells starting at scroll row × 15; cells past the pack's end are hidden.
         int index = (int)_ScrollBar.getIndex;
+        p.cur_page_select = index;
         index = index * STICKER_PAGE_COUT;
         for (int i = 0; i < STICKER_PAGE_COUT; i++)
         {

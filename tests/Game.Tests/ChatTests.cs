@@ -117,7 +117,9 @@ public class ChatTests
 		World.ToLobby();
 		OpenStickers();
 		List<int> ids = Enumerable.Range(1, 20).ToList();
-		StickerDB.CreateEntry("[" + string.Join(",", ids.Select(i => "{\"id\":" + i + ",\"icon\":\"s" + i + "\",\"name\":\"x\"}")) + "]");
+		lock (World.Server.Lock)
+			World.Account.Stickers = ids;
+		StickerDB.CreateEntry("[" + string.Join(",", ids.Select(i => "{\"id\":" + i + ",\"icon\":\"s" + i + "\",\"name\":\"n" + i + "\"}")) + "]");
 		StickerPackDB.CreateEntry("[{\"id\":1,\"icon\":\"p1\",\"sticker\":[" + string.Join(",", ids) + "]}]");
 		GameNetwork.GetInstance().GetRemote().DoStickerData(ids.Select(i => new StickerData { id = i }).ToList());
 		Transform cells = GameObject.Find(Chat + "sticker_node/sticker_set").transform;
@@ -128,6 +130,10 @@ public class ChatTests
 		Assert.Equal(1f, bar.getIndex);
 		Assert.True(cells.Find("4").gameObject.activeSelf);
 		Assert.False(cells.Find("5").gameObject.activeSelf);
+		Host.Tap(Chat + "sticker_node/sticker_set/0");
+		World.Until(() => cells.Find("0").localScale.x > 1.2f, 2f);
+		Host.Tap(Chat + "sticker_node/sticker_set/0");
+		Assert.True(World.Until(() => Lines().LastOrDefault() == "Tester: ส่งสติ๊กเกอร์ n16", 5f));
 	}
 
 	[Fact]
