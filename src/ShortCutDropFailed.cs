@@ -27,13 +27,12 @@ class ShortCutDropFailed : MonoBehaviour
 		if( _StartMousePosition.x != Input.mousePosition.x ||
 		    _StartMousePosition.y != Input.mousePosition.y )
 		{
-			// Signed differences, so only leftward or downward movement past 140 pixels counts;
-			// moving right or up never does.
+			// Distances, so movement past 140 pixels counts whichever way it goes.
 			float dx = (float)_StartMousePosition.x / 100f - (float)Input.mousePosition.x / 100f;
 			float dy = (float)_StartMousePosition.y / 100f - (float)Input.mousePosition.y / 100f;
 
-			if( dx > 1.4f ||
-			    dy > 1.4f )
+			if( Mathf.Abs(dx) > 1.4f ||
+			    Mathf.Abs(dy) > 1.4f )
 			{
 				return true;
 			}

@@ -156,6 +156,19 @@ public class ChatTests
 	}
 
 	[Fact]
+	public void ASlotDraggedRightOffTheBarIsDeletedAsOneDraggedLeftIs()
+	{
+		World.ToLobby();
+		OpenStickers();
+		const string bar = "right_menu/node/shortcut/data/";
+		Host.Drag(Chat + "sticker_node/sticker_set/2", bar + "1");
+		Assert.True(World.Until(() => Game.Instance.shortcutData[1]._ID == 3, 5f));
+		new GameObject("right_of_bar").transform.position = GameObject.Find(bar + "1").transform.position + new Vector3(4f, 0f, 0f);
+		Host.Drag(bar + "1", "right_of_bar");
+		Assert.True(World.Until(() => Game.Instance.shortcutData[1]._Type == UIShortCut.ShortCutType.NONE, 5f));
+	}
+
+	[Fact]
 	public void AnItemSlotPagedOntoAStickersButtonSendsNoStickerWhenTapped()
 	{
 		World.ToLobby();
