@@ -519,9 +519,11 @@ public class UILobby : MonoBehaviour
 	public void JoinRoom(int room_id, string password)
 	{
 		Remote 	remote 	= GameNetwork.GetInstance().GetRemote();
-		// No null check on remote here, unlike the create and quick-join paths.
-		Packet 	packet 	= remote.GetPacket();
-		packet.SendRoomJoin(room_id, password);
+		// Without a remote nothing is sent, and the password dialog still closes.
+		if (remote != null) {
+			Packet 	packet 	= remote.GetPacket();
+			packet.SendRoomJoin(room_id, password);
+		}
 		CloseUI(_PasswordObject);
 	}
 	
@@ -653,6 +655,9 @@ public class UILobby : MonoBehaviour
 	public static void RequestFriendRanking()
 	{
 		var my_user_info = Game.GetInstance().GetUser();
+		if (GameNetwork.GetInstance().GetRemote() == null) {
+			return;
+		}
 		// The player's own ranking is requested before the friend list is checked, so it is sent
 		// even when there are no friends.
 		GameNetwork.GetInstance().GetRemote().GetPacket().SendRequestFriendRanking (my_user_info.Data.username);
