@@ -40,9 +40,9 @@ public class SocialManage {
 			mark = "เสีย";
 			cookie = -cookie; // Absolute
 		}
-		// The amount is kept so the post can be repeated after a permission login. It is stored
-		// already made positive, so the repeat call takes the "ได้รับ" branch.
-		_ParamEndGameAutoShare = cookie;
+		// The amount is kept with its sign so the post can be repeated after a permission login
+		// with the same wording.
+		_ParamEndGameAutoShare = mark.Equals("เสีย") ? -cookie : cookie;
 		AutoFeed("เล่นไพ่สลาฟ "+mark+" "+cookie+" คุ๊กกี้", string.Empty, EndGameShareCallBack);
 	}
 	private static void EndGameShareCallBack (IGraphResult result)
@@ -383,13 +383,15 @@ public class SocialManage {
 		}
 		if(!invite_keys.Equals(string.Empty)) {
 			invite_keys = invite_keys.Substring(0, invite_keys.Length - 1);
-			// The day is stamped only when this user has no stored list. Later invites that day
-			// keep the first stamp.
-			bool notFound = (PlayerPrefs.GetString("Invite"+user.Data.username, string.Empty).Equals(string.Empty));
+			// The day is stamped when this user has no stored list or it is from another day. Later
+			// invites that day keep the first stamp and are added to the day's list.
+			string stored = PlayerPrefs.GetString("Invite"+user.Data.username, string.Empty);
+			bool notFound = stored.Equals(string.Empty) || !PlayerPrefs.GetString("InviteDay", string.Empty).Equals(DateTime.Now.ToString("yyyy-MM-dd"));
 			if(notFound) {
 				PlayerPrefs.SetString("InviteDay", DateTime.Now.ToString("yyyy-MM-dd"));
+			} else {
+				invite_keys = stored + "," + invite_keys;
 			}
-			// Replaces the stored list. It does not add to it.
 			PlayerPrefs.SetString("Invite"+user.Data.username, invite_keys);
 			PlayerPrefs.Save();
 		}
