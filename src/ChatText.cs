@@ -214,7 +214,8 @@ public class ChatText : MonoBehaviour
 	public static List<DrawMessage> _DrawMessage = new List<DrawMessage>();
 	public void CombineChatText()
 	{
-		if(_TextMesh == null || _TextMesh[0] == null || _ChatMessage == null || _ChatMessage[(int)_CurrentChannel] == null)
+		// A channel with no messages yet still clears the box below, so no other channel's lines stay.
+		if(_TextMesh == null || _TextMesh[0] == null || _ChatMessage == null)
 		{
 			return;
 		}
@@ -223,7 +224,7 @@ public class ChatText : MonoBehaviour
 		_TextMesh[0].text = string.Empty;
 		
 		int max = _ROW * 3;
-		int i = _ChatMessage[(int)_CurrentChannel].Count;
+		int i = _ChatMessage[(int)_CurrentChannel] == null ? 0 : _ChatMessage[(int)_CurrentChannel].Count;
 		// This walks from the newest message back and stops once _ROW*3 draw rows are collected. A
 		// single long message can push the total past that cap, because the check runs only
 		// between messages.
