@@ -180,8 +180,7 @@ public class UIInbox : IUI
 			update = new List<Inbox>();
 		
 		// Unread (read 0) first, then newest created_t first by string order, which fits only
-		// timestamps that sort as text. A null created_t returns 1 whichever side it is on, so the
-		// comparer is inconsistent for such items.
+		// timestamps that sort as text. A null created_t sorts after the others of its read state.
 		update.Sort(delegate(Inbox a, Inbox b)
 		{
 			if (a.read != b.read)
@@ -195,7 +194,7 @@ public class UIInbox : IUI
 			else
 			{
 				if (a.created_t == null || b.created_t == null)
-					return 1;
+					return (a.created_t == null ? 1 : 0) - (b.created_t == null ? 1 : 0);
 
 				if (a.created_t.CompareTo(b.created_t) > 0)
 					return -1;
