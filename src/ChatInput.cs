@@ -281,6 +281,9 @@ public class ChatInput : MonoBehaviour
 					DoAfterMobileInput();
 					if (keyboard.text != null)
 					{
+						// The on-screen keyboard's text is cut to the same length as typed text.
+						if (keyboard.text.Length > MAX_CHAR)
+							keyboard.text = keyboard.text.Substring(0, MAX_CHAR);
 						UpdateText(keyboard.text, keyboard.text.Length);
 
 						// หลังกด enter 
