@@ -84,12 +84,15 @@ public class FriendObjectBehaviour : MonoBehaviour
     /// </summary>
     void OnButtonCheck(params object[] args)
     {
+        // A press that does nothing still resets the one-shot button, so the row answers again.
         if (this._Friend == null)
         {
+            this._Button.DoReset();
             return;
         }
         if (!ResManage.found_friend)
         {
+            this._Button.DoReset();
             return;
         }
         if (this._Friend._Flag == ControlFriendBox.FilterMode.PLAYED)
