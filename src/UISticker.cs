@@ -432,8 +432,8 @@ class UISticker : MonoBehaviour
             if (t.gameObject != null)
                 t.gameObject.transform.localScale = Vector3.one;
         }
-        // Leaving or reclicking the recent tab merges this session's stickers into it.
-        if (_CurSelectTab == 0)
+        // Opening or reclicking the recent tab merges this session's stickers into it.
+        if ((_CurSelectTab + _TabIndex) == 0)
         {
             SaveRecent();
         }
@@ -444,6 +444,9 @@ class UISticker : MonoBehaviour
 
     void DoClickTab(int idx)
     {
+        // Leaving the recent tab merges them too.
+        if ((_CurSelectTab + _TabIndex) == 0)
+            SaveRecent();
         _CurSelectTab = idx;
         UpdateStickerObjects();
     }
