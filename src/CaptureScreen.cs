@@ -55,6 +55,8 @@ public class CaptureScreen : MonoBehaviour
 			yield return new WaitForEndOfFrame ();
 		}
 		
+		Destroy (sp.sprite.texture);
+		Destroy (sp.material);
 		Destroy (sp.gameObject);
 		
 		UIObjectButton ui = this.gameObject.GetComponent<UIObjectButton> ();
