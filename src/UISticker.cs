@@ -102,7 +102,11 @@ class UISticker : MonoBehaviour
     {
         if ((_CurSelectTab + _TabIndex) < 0 || (_CurSelectTab + _TabIndex) >= _Pack.Count)
             return;
-        _ScrollBar.SetMaxRow(_Pack[_CurSelectTab + _TabIndex].cur_page_count);
+        PackData p = _Pack[_CurSelectTab + _TabIndex];
+        // The bar shows MAX_ROW rows and each row past them scrolls one page of 15 stickers, so a
+        // pack counts MAX_ROW plus one for each page after its first.
+        p.cur_page_count = MAX_ROW + (p.sticker.Count - 1) / STICKER_PAGE_COUT;
+        _ScrollBar.SetMaxRow(p.cur_page_count);
     }
 
     public int GetStickerIDBySlot(int slot)
@@ -110,8 +114,8 @@ class UISticker : MonoBehaviour
         if ((_CurSelectTab + _TabIndex) < 0 || (_CurSelectTab + _TabIndex) >= _Pack.Count)
             return -1;
         PackData p = _Pack[_CurSelectTab + _TabIndex];
-        // Slots are offset by 10 per page here, while UpdateStickerSet lays out 15 per page.
-        slot = slot + (p.cur_page_select * 10);
+        // Slots are offset by 15 per page, as UpdateStickerSet lays them out.
+        slot = slot + (p.cur_page_select * STICKER_PAGE_COUT);
         return p.sticker[slot];
     }
 
@@ -343,6 +347,7 @@ class UISticker : MonoBehaviour
 
         // Fills 15 cells starting at scroll row × 15; cells past the pack's end are hidden.
         int index = (int)_ScrollBar.getIndex;
+        p.cur_page_select = index;
         index = index * STICKER_PAGE_COUT;
         for (int i = 0; i < STICKER_PAGE_COUT; i++)
         {
@@ -427,8 +432,8 @@ class UISticker : MonoBehaviour
             if (t.gameObject != null)
                 t.gameObject.transform.localScale = Vector3.one;
         }
-        // Leaving or reclicking the recent tab merges this session's stickers into it.
-        if (_CurSelectTab == 0)
+        // Opening or reclicking the recent tab merges this session's stickers into it.
+        if ((_CurSelectTab + _TabIndex) == 0)
         {
             SaveRecent();
         }
@@ -439,6 +444,9 @@ class UISticker : MonoBehaviour
 
     void DoClickTab(int idx)
     {
+        // Leaving the recent tab merges them too.
+        if ((_CurSelectTab + _TabIndex) == 0)
+            SaveRecent();
         _CurSelectTab = idx;
         UpdateStickerObjects();
     }

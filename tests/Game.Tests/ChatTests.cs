@@ -112,6 +112,31 @@ public class ChatTests
 	}
 
 	[Fact]
+	public void APackOfMoreThanFifteenStickersScrollsToItsSecondPage()
+	{
+		World.ToLobby();
+		OpenStickers();
+		List<int> ids = Enumerable.Range(1, 20).ToList();
+		lock (World.Server.Lock)
+			World.Account.Stickers = ids;
+		StickerDB.CreateEntry("[" + string.Join(",", ids.Select(i => "{\"id\":" + i + ",\"icon\":\"s" + i + "\",\"name\":\"n" + i + "\"}")) + "]");
+		StickerPackDB.CreateEntry("[{\"id\":1,\"icon\":\"p1\",\"sticker\":[" + string.Join(",", ids) + "]}]");
+		GameNetwork.GetInstance().GetRemote().DoStickerData(ids.Select(i => new StickerData { id = i }).ToList());
+		Transform cells = GameObject.Find(Chat + "sticker_node/sticker_set").transform;
+		Assert.True(cells.Find("14").gameObject.activeSelf);
+		ScrollBar bar = UISticker._Sticker._ScrollBarObj.GetComponent<ScrollBar>();
+		bar._ScrollHeight = 300f;	// the prefab's bar height; the scene's blank bar has none
+		bar.TranslateScroll(10f);
+		Assert.Equal(1f, bar.getIndex);
+		Assert.True(cells.Find("4").gameObject.activeSelf);
+		Assert.False(cells.Find("5").gameObject.activeSelf);
+		Host.Tap(Chat + "sticker_node/sticker_set/0");
+		World.Until(() => cells.Find("0").localScale.x > 1.2f, 2f);
+		Host.Tap(Chat + "sticker_node/sticker_set/0");
+		Assert.True(World.Until(() => Lines().LastOrDefault() == "Tester: ส่งสติ๊กเกอร์ n16", 5f));
+	}
+
+	[Fact]
 	public void ShortcutSlotsTakeADraggedStickerMoveAndDeleteItAndATapSendsIt()
 	{
 		World.ToLobby();
@@ -128,6 +153,34 @@ public class ChatTests
 		Host.Drag(bar + "3", Chat + "window");
 		Assert.True(World.Until(() => Game.Instance.shortcutData[3]._Type == UIShortCut.ShortCutType.NONE, 5f));
 		Assert.Equal(new int[45], account.ShortcutId);
+	}
+
+	[Fact]
+	public void ASlotDraggedRightOffTheBarIsDeletedAsOneDraggedLeftIs()
+	{
+		World.ToLobby();
+		OpenStickers();
+		const string bar = "right_menu/node/shortcut/data/";
+		Host.Drag(Chat + "sticker_node/sticker_set/2", bar + "1");
+		Assert.True(World.Until(() => Game.Instance.shortcutData[1]._ID == 3, 5f));
+		new GameObject("right_of_bar").transform.position = GameObject.Find(bar + "1").transform.position + new Vector3(4f, 0f, 0f);
+		Host.Drag(bar + "1", "right_of_bar");
+		Assert.True(World.Until(() => Game.Instance.shortcutData[1]._Type == UIShortCut.ShortCutType.NONE, 5f));
+	}
+
+	[Fact]
+	public void AnItemSlotPagedOntoAStickersButtonSendsNoStickerWhenTapped()
+	{
+		World.ToLobby();
+		OpenStickers();
+		const string bar = "right_menu/node/shortcut";
+		Host.Drag(Chat + "sticker_node/sticker_set/2", bar + "/data/1");
+		Assert.True(World.Until(() => Game.Instance.shortcutData[1]._ID == 3, 5f));
+		GameNetwork.GetInstance().GetRemote().GetPacket().SendShortcutUpdate(6, new UIShortCut.ShortCutData { _ID = 1001, _Type = UIShortCut.ShortCutType.ITEM });
+		Assert.True(World.Until(() => Game.Instance.shortcutData[6]._ID == 1001, 5f));
+		Host.Call(bar, "UIShortCut.UpdateNext");
+		Host.Tap(bar + "/data/1");
+		Assert.False(World.Until(() => Lines().Any(l => l.Contains("ส่งสติ๊กเกอร์")), 3f));
 	}
 
 	// ---- Rules ----
