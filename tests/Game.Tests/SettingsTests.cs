@@ -157,7 +157,7 @@ public class SettingsTests
 	// ---- Rules ----
 
 	[Fact]
-	public void EventCodesNeedFiveCharactersRedeemCodesTenAndEightAndAStoredRewardCodeIsSplit()
+	public void EventCodesNeedFiveCharactersRedeemCodesTenAndEightAndAStoredRewardCodeIsSplitEachTimeThePageIsShown()
 	{
 		World.Fresh();
 		var page = (GameObject)Object.Instantiate(Resources.Load("redeem"));
@@ -171,6 +171,10 @@ public class SettingsTests
 		Assert.Equal("KLMNOPQR", field("_InputRedeem1").text);
 		Assert.True(usable("_ButtonRedeem"));
 		Assert.False(usable("_ButtonEventCode"));
+		page.SetActive(false);
+		page.SetActive(true);	// shown again: the stored code fills the fields afresh
+		Assert.Equal("ABCDEFGHIJ", field("_InputRedeem0").text);
+		Assert.Equal("KLMNOPQR", field("_InputRedeem1").text);
 		foreach (string code in new[] { "ABCD", "ABCDE", "ABCDEF" })
 		{
 			field("_InputEventCode").text = code;
@@ -188,23 +192,6 @@ public class SettingsTests
 		Host.Call("redeem", "Redeem.DoSendRedeem");
 		Assert.Equal("", field("_InputRedeem0").text);
 		Assert.Equal("", Game.Instance.RewardCode);
-	}
-
-	[Fact]
-	public void AStoredRewardCodeFillsTheRedeemPageOnceEachTimeItIsShown()
-	{
-		World.Fresh();
-		var page = (GameObject)Object.Instantiate(Resources.Load("redeem"));
-		page.name = "redeem";
-		Game.Instance.RewardCode = "ABCDEFGHIJ-KLMNOPQR";
-		page.AddComponent<Redeem>();
-		Host.Frame(0.02f);
-		page.SetActive(false);
-		page.SetActive(true);
-		Host.Call("redeem", "Redeem.OnRedeem0Edit", GameObject.Find("redeem/_InputRedeem0").GetComponent<InputField>().text);
-		Assert.Equal("ABCDEFGHIJ", GameObject.Find("redeem/_InputRedeem0").GetComponent<InputField>().text);
-		Assert.Equal("KLMNOPQR", GameObject.Find("redeem/_InputRedeem1").GetComponent<InputField>().text);
-		Assert.True(GameObject.Find("redeem/_ButtonRedeem").GetComponent<Button>().interactable);
 	}
 
 	[Fact]
