@@ -88,7 +88,7 @@ public class ControlDaily : MonoBehaviour
 		var right = transform.Find("right");
 		
 		// open card
-		float offset = (float)_Cards.Length;
+		float offset = _Cards.Length;
 		// l goes 0..2 in steps of 0.25. Up to 1 cards follow the front arc left to right; past 1
 		// they walk back with z mirrored, forming a ring.
 		float path = 2f / offset;
@@ -125,12 +125,12 @@ public class ControlDaily : MonoBehaviour
 
 	private IEnumerator TaskCardTranslate(CardTranslate card_translate, bool ready)
 	{
-		int flag = ready ? 1 : -1;
+		int direction = ready ? 1 : -1;
 		while(true)
 		{
 			if(card_translate._Card == null) yield break;
 			
-			card_translate._CurTime += Time.deltaTime * flag;
+			card_translate._CurTime += Time.deltaTime * direction;
 			
 			if(card_translate._CurTime > card_translate._Time)
 			{
