@@ -43,7 +43,7 @@ public class DailyObjectBehaviour : MonoBehaviour
 	
 	public void OpenCard()
 	{
-		tween ani = gameObject.AddComponent<tween>() as tween;
+		tween ani = gameObject.AddComponent<tween>();
 		ani.start = new System.Collections.Generic.List<string>() { "ScaleToEase" };
 		// Scales up over 0.25 seconds, then the tween calls OpenCallBack by name, so that method
 		// name must not change.
@@ -73,7 +73,7 @@ public class DailyObjectBehaviour : MonoBehaviour
 	
 	public void CloseCard()
 	{
-		tween ani = gameObject.AddComponent<tween>() as tween;
+		tween ani = gameObject.AddComponent<tween>();
 		ani.start = new System.Collections.Generic.List<string>() { "ScaleToEase" };
 		// Shrinks to zero on x and y; CloseCallBack is called by name when done.
 		ani.start_param = new System.Collections.Generic.List<string>() { "{\"x\":\"0\",\"y\":\"0\",\"z\":\"1\",\"time\":\"0.25\",\"fin\":\"CloseCallBack\"}" };
