@@ -43,8 +43,8 @@ public class FreeCookie
 												
 													if(button == 0)
 													{
-														GameObject PLAYER = GameObject.Find("PRITAZA_ADS");
-														PLAYER.GetComponent<InterstitialController>().ShowInterstitialAds();
+														GameObject ads = GameObject.Find("PRITAZA_ADS");
+														ads.GetComponent<InterstitialController>().ShowInterstitialAds();
 													}
 				});
 			}
