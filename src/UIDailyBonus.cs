@@ -28,10 +28,10 @@ public class UIDailyBonus :  MonoBehaviour
 
 	public void Init()
 	{
-		GameObject temp = GameObject.Find("PRITAZA_SLAVE_Banner");
-		if ( temp != null) 
+		GameObject bannerObject = GameObject.Find("PRITAZA_SLAVE_Banner");
+		if ( bannerObject != null) 
 		{
-			BannerController con = temp.GetComponent<BannerController> () ;
+			BannerController con = bannerObject.GetComponent<BannerController> () ;
 			con.DoShow(true);
 		}
 
@@ -60,10 +60,10 @@ public class UIDailyBonus :  MonoBehaviour
 
 	public void Final()
     {
-		GameObject temp = GameObject.Find("PRITAZA_SLAVE_Banner");
-		if ( temp != null) 
+		GameObject bannerObject = GameObject.Find("PRITAZA_SLAVE_Banner");
+		if ( bannerObject != null) 
 		{
-			BannerController banner = temp.GetComponent<BannerController> () ;
+			BannerController banner = bannerObject.GetComponent<BannerController> () ;
 			banner.DoShow(false);
 		}
 
@@ -169,7 +169,6 @@ public class UIDailyBonus :  MonoBehaviour
 	public void DailyBonusSelect()
 	{
 		// select
-		Game game = Game.GetInstance () ;
 		Remote remote = GameNetwork.GetInstance().GetRemote();
 		if (remote != null)
 		{
