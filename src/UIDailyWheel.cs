@@ -52,10 +52,10 @@ public class UIDailyWheel : MonoBehaviour
 	public void Init()
 	{
 		_IsRollEvent = true;
-		GameObject BannerDsl = GameObject.Find("PRITAZA_SLAVE_Banner");
-		if ( BannerDsl != null )
+		GameObject bannerObject = GameObject.Find("PRITAZA_SLAVE_Banner");
+		if ( bannerObject != null )
 		{
-			BannerController banner = BannerDsl.GetComponent<BannerController>();
+			BannerController banner = bannerObject.GetComponent<BannerController>();
 			banner.DoShow(true);
 		}
 		
@@ -174,10 +174,10 @@ public class UIDailyWheel : MonoBehaviour
 	{
 		SoundManager.AddBGM(false);
 		_IsRollEvent = false;
-		GameObject BannerDsl = GameObject.Find("PRITAZA_SLAVE_Banner");
-		if ( BannerDsl != null )
+		GameObject bannerObject = GameObject.Find("PRITAZA_SLAVE_Banner");
+		if ( bannerObject != null )
 		{
-			BannerController banner = BannerDsl.GetComponent<BannerController>();
+			BannerController banner = bannerObject.GetComponent<BannerController>();
 			banner.DoShow(false);
 		}
 		StartCoroutine(FinalDelay());
@@ -194,15 +194,14 @@ public class UIDailyWheel : MonoBehaviour
 
 	public void DailyBonusSelect()
 	{
-		Game game = Game.GetInstance();
-		var getRemote = GameNetwork.GetInstance().GetRemote();
-		if (getRemote != null)
+		var remote = GameNetwork.GetInstance().GetRemote();
+		if (remote != null)
 		{
-			var getPacket = getRemote.GetPacket();
-			if (getPacket != null)
+			var packet = remote.GetPacket();
+			if (packet != null)
 			{
 				
-				getPacket.SendDailyBonusSelect();
+				packet.SendDailyBonusSelect();
 			}
 		}
 	}
