@@ -35,10 +35,10 @@ public class UIEvent : IUI
 	/// </summary>
 	private void TryUpdateData()
 	{
-		Remote getRemote = GameNetwork.GetInstance().GetRemote();
-		if (getRemote != null)
+		Remote remote = GameNetwork.GetInstance().GetRemote();
+		if (remote != null)
 		{
-			getRemote.GetPacket().SendRequestEventData();
+			remote.GetPacket().SendRequestEventData();
 		}
 		UpdateData(null);
 	}
@@ -92,13 +92,13 @@ public class UIEvent : IUI
 
 				resObject.transform.Find("name").GetComponent<Text>().text = data.name;
 
-				Text time1 = resObject.transform.Find("start").GetComponent<Text>();
-				time1.text = "เริ่ม " + data.start;
-				time1.gameObject.SetActive(string.IsNullOrEmpty(data.start) ? false : true);
+				Text startText = resObject.transform.Find("start").GetComponent<Text>();
+				startText.text = "เริ่ม " + data.start;
+				startText.gameObject.SetActive(!string.IsNullOrEmpty(data.start));
 
-				Text time2 = resObject.transform.Find("end").GetComponent<Text>();
-				time2.text = "ถึง " + data.end;
-				time2.gameObject.SetActive(string.IsNullOrEmpty(data.end) ? false : true);
+				Text endText = resObject.transform.Find("end").GetComponent<Text>();
+				endText.text = "ถึง " + data.end;
+				endText.gameObject.SetActive(!string.IsNullOrEmpty(data.end));
 
 				// Each row has three requirement slots "req0".."req2"; entries past three are not
 				// shown and unused slots are hidden. Quantity is shown only above one.
