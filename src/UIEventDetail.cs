@@ -37,10 +37,10 @@ public class UIEventDetail : IUI
 
 	private void TryUpdateData()
 	{
-		Remote getRemote = GameNetwork.GetInstance().GetRemote();
-		if (getRemote != null)
+		Remote remote = GameNetwork.GetInstance().GetRemote();
+		if (remote != null)
 		{
-			getRemote.GetPacket().SendRequestEventDetailData(this._ID);
+			remote.GetPacket().SendRequestEventDetailData(this._ID);
 		}
 		UpdateData(null);
 	}
