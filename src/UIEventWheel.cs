@@ -107,14 +107,14 @@ public class UIEventWheel : IUI
 		if (theme != null)
 		{
 			string text = theme.text;
-			object obj = Pritaza.MiniJSON.jsonDecode(text);
-			System.Collections.ArrayList obj_array = obj as System.Collections.ArrayList;
-			for (int i=0; i<obj_array.Count; i++)
+			object json = Pritaza.MiniJSON.jsonDecode(text);
+			System.Collections.ArrayList events = json as System.Collections.ArrayList;
+			for (int i=0; i<events.Count; i++)
 			{
-				System.Collections.Hashtable ht_array = obj_array[i] as System.Collections.Hashtable;
-				if (ht_array[ "id" ] != null && ht_array[ "id" ].Equals( _EventID) && ht_array[ "event_detail" ] != null)
+				System.Collections.Hashtable entry = events[i] as System.Collections.Hashtable;
+				if (entry[ "id" ] != null && entry[ "id" ].Equals( _EventID) && entry[ "event_detail" ] != null)
 				{
-					_HowTo0.GetComponent<TMPro.TextMeshPro>().text = ht_array[ "event_detail" ].ToString();
+					_HowTo0.GetComponent<TMPro.TextMeshPro>().text = entry[ "event_detail" ].ToString();
 					break;
 				}
 			}
@@ -167,7 +167,7 @@ public class UIEventWheel : IUI
 
 		// Each slot is 45 degrees, so the marker is turned back by select * 45. For example, slot
 		// 3 gives -135 degrees on z. This assumes eight slots.
-		_Already.transform.localRotation = Quaternion.Euler(-new Vector3(0f, 0f, (float)(select * 45)));
+		_Already.transform.localRotation = Quaternion.Euler(-new Vector3(0f, 0f, select * 45));
 		_Already.SetActive(true);
 		_Already.GetComponent<FadeSprite>().DoFadeIn();
 
@@ -220,7 +220,6 @@ public class UIEventWheel : IUI
 			StartCoroutine(ItemChange(time, inv.item.item_id, t, q, inv.quantity));
 		}
 		/* update cond */
-		User user = Game.Instance.GetUser();
 		// There are always three requirement slots. Slots beyond cond.Count get item -1 and are
 		// hidden.
 		for (int i=0; i<3; i++)
@@ -310,7 +309,6 @@ public class UIEventWheel : IUI
 
 	void OnGet(object[] args)
 	{
-		Game game = Game.GetInstance();
 		Remote remote = GameNetwork.GetInstance().GetRemote();
 		if (remote != null)
 		{
@@ -333,7 +331,6 @@ public class UIEventWheel : IUI
 			{
 				if (button == 0)
 				{
-					Game game = Game.GetInstance();
 					Remote remote = GameNetwork.GetInstance().GetRemote();
 					if (remote != null)
 					{
@@ -354,16 +351,15 @@ public class UIEventWheel : IUI
 
 	void OnDetail(object[] args)
 	{
-		GameObject param = Instantiate(Resources.Load("Event/event_detail")) as GameObject;
-		param.transform.Find("root").GetComponent<UIEventDetail>().Setup(_EventID);
-		param.name = "event_detail";
-		param.transform.position = new Vector3(0f, 0f, this.transform.position.z - 20f);
+		GameObject detail = Instantiate(Resources.Load("Event/event_detail")) as GameObject;
+		detail.transform.Find("root").GetComponent<UIEventDetail>().Setup(_EventID);
+		detail.name = "event_detail";
+		detail.transform.position = new Vector3(0f, 0f, this.transform.position.z - 20f);
 	}
 
 	public void SendWheel()
 	{
 		StartWheel();
-		Game game = Game.GetInstance();
 
 		Remote remote = GameNetwork.GetInstance().GetRemote();
 		if (remote != null)
