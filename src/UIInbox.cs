@@ -124,8 +124,8 @@ public class UIInbox : IUI
 		// Row names hold the inbox id as text, which is what int.Parse reads back here.
 		for (int i = _InboxObjectList.Count - 1; i >= 0; i-- )
 		{
-			int _id = int.Parse(_InboxObjectList[i].name);
-			if (_id == id)
+			int rowId = int.Parse(_InboxObjectList[i].name);
+			if (rowId == id)
 				return _InboxObjectList[i];
 		}
 
@@ -174,14 +174,14 @@ public class UIInbox : IUI
 	
 	public void DoUpdateData()
 	{
-		List<Inbox> update = Game.Instance.inboxData;
+		List<Inbox> inboxes = Game.Instance.inboxData;
 		
-		if (update == null)
-			update = new List<Inbox>();
+		if (inboxes == null)
+			inboxes = new List<Inbox>();
 		
 		// Unread (read 0) first, then newest created_t first by string order, which fits only
 		// timestamps that sort as text. A null created_t sorts after the others of its read state.
-		update.Sort(delegate(Inbox a, Inbox b)
+		inboxes.Sort(delegate(Inbox a, Inbox b)
 		{
 			if (a.read != b.read)
 			{
@@ -220,9 +220,9 @@ public class UIInbox : IUI
 		_VisabledListData.Clear();
 		_VisabledListObject.Clear();
 		
-		for (int j = 0; j < update.Count; ++j)
+		for (int j = 0; j < inboxes.Count; ++j)
 		{
-			Inbox inbox = update[j];
+			Inbox inbox = inboxes[j];
 			
 			// Each row starts as an empty placeholder; UpdateDrawInboxSubject adds the "root"
 			// content only when the row is near the view.
@@ -301,13 +301,13 @@ public class UIInbox : IUI
 	
 	private Inbox GetInboxByID(int id)
 	{
-		List<Inbox> update = Game.Instance.inboxData;
-		if (update == null)
+		List<Inbox> inboxes = Game.Instance.inboxData;
+		if (inboxes == null)
 			return null;
 
-		for (int j = 0; j < update.Count; ++j)
+		for (int j = 0; j < inboxes.Count; ++j)
 		{
-			Inbox inbox = update[j];
+			Inbox inbox = inboxes[j];
 			if (inbox.inbox_id == id)
 				return inbox;
 		}
@@ -373,15 +373,15 @@ public class UIInbox : IUI
 				r._Rank = new List<string>();
 				r._Weight = new List<int>();
 
-				ArrayList _weight = result["weight"] as ArrayList;
-				ArrayList _rank = result["rank"] as ArrayList;
+				ArrayList weights = result["weight"] as ArrayList;
+				ArrayList ranks = result["rank"] as ArrayList;
 
 				// The weight and rank arrays are paired by index, so rank needs at least as many
 				// entries as weight.
-				for (int j = 0; j < _weight.Count; ++j)
+				for (int j = 0; j < weights.Count; ++j)
 				{
-					r._Weight.Add(Convert.ToInt32(_weight[j]));
-					r._Rank.Add(_rank[j].ToString());
+					r._Weight.Add(Convert.ToInt32(weights[j]));
+					r._Rank.Add(ranks[j].ToString());
 				}
 
 				results.Add(r);
@@ -459,7 +459,7 @@ public class UIInbox : IUI
 			{
 				// Builds a fresh _Object, takes its "root" child, and throws the rest of the copy
 				// away.
-				GameObject obj = Instantiate(_Object) as GameObject;
+				GameObject obj = Instantiate(_Object);
 				root = obj.transform.Find("root");
 				root.SetParent(null);
 				Destroy(obj);
