@@ -5,13 +5,13 @@ public class UIInboxSelect : MonoBehaviour
 {
 	public void OnValueChange()
 	{		
-		bool _select = GetComponent<Toggle> ().isOn;
+		bool selected = GetComponent<Toggle> ().isOn;
 		// The toggle sits two levels under the row whose name is the inbox id.
-		int _id = int.Parse(transform.parent.parent.name);
+		int id = int.Parse(transform.parent.parent.name);
 
-		if (_select)
-			ResManage.ui_inbox.SetSelect(_id, 1);
+		if (selected)
+			ResManage.ui_inbox.SetSelect(id, 1);
 		else
-			ResManage.ui_inbox.SetSelect(_id, 0);
+			ResManage.ui_inbox.SetSelect(id, 0);
 	}
 }
