@@ -185,8 +185,8 @@ public class UIInboxDetail : IUI
 		Button btnReceive = _GetItem.GetComponent<Button>();
 		btnReceive.interactable = _Detail.received;
 
-		Button EventLink = _Event.GetComponent<Button>();
-		EventLink.gameObject.SetActive(!_Detail.url.Equals(string.Empty)? true:false);
+		Button eventLink = _Event.GetComponent<Button>();
+		eventLink.gameObject.SetActive(!_Detail.url.Equals(string.Empty));
 	}
 	
 	public void GetItem()
