@@ -39,48 +39,48 @@ public class UIInfo : MonoBehaviour
 	/// </summary>
 	void Start ()
 	{
-		GameObject gameObject;
+		GameObject infoObject;
 		UIObjectButton button;
 		
-		gameObject = GameObject.Find("info/right/stock");
-		button = gameObject.GetComponent<UIObjectButton>();
+		infoObject = GameObject.Find("info/right/stock");
+		button = infoObject.GetComponent<UIObjectButton>();
 		button.SetCallBack(OnInventory);
 
-		gameObject = GameObject.Find("info/right/shop");
-		_ShopButton = gameObject.GetComponent<UIObjectButton>();
+		infoObject = GameObject.Find("info/right/shop");
+		_ShopButton = infoObject.GetComponent<UIObjectButton>();
 		_ShopButton.SetCallBack(OnShop);
 		
-		gameObject = GameObject.Find("info/right/setting");
-		button = gameObject.GetComponent<UIObjectButton>();
+		infoObject = GameObject.Find("info/right/setting");
+		button = infoObject.GetComponent<UIObjectButton>();
 		button.SetCallBack(OnSetting);
 		
-		gameObject = GameObject.Find("info/right/help");
-		button = gameObject.GetComponent<UIObjectButton>();
+		infoObject = GameObject.Find("info/right/help");
+		button = infoObject.GetComponent<UIObjectButton>();
 		button.SetCallBack(OnHelp);
 		
-		gameObject = GameObject.Find("info/left/chips");
-		_ChipsAnim = gameObject.GetComponent<Animator>();
-		_ObjectChips = gameObject.GetComponent<UIObjectButton>();
+		infoObject = GameObject.Find("info/left/chips");
+		_ChipsAnim = infoObject.GetComponent<Animator>();
+		_ObjectChips = infoObject.GetComponent<UIObjectButton>();
 		_ObjectChips.SetCallBack(OnChips);
 		
-		gameObject = GameObject.Find("info/left/energy");
-		_EnergyAnim = gameObject.GetComponent<Animator>();
-		_ObjectEnergy = gameObject.GetComponent<UIObjectButton>();
+		infoObject = GameObject.Find("info/left/energy");
+		_EnergyAnim = infoObject.GetComponent<Animator>();
+		_ObjectEnergy = infoObject.GetComponent<UIObjectButton>();
 		_ObjectEnergy.SetCallBack(OnEnergy);
 		
-		gameObject = GameObject.Find("info/left/gold");
-		_GoldAnim = gameObject.GetComponent<Animator>();
-		_ObjectGold = gameObject.GetComponent<UIObjectButton>();
+		infoObject = GameObject.Find("info/left/gold");
+		_GoldAnim = infoObject.GetComponent<Animator>();
+		_ObjectGold = infoObject.GetComponent<UIObjectButton>();
 		_ObjectGold.SetCallBack(OnGold);
 
-		gameObject = GameObject.Find("info/left/chips/chips_bar/text");
-		_Chips = gameObject.GetComponent<TMPro.TextMeshPro>();
+		infoObject = GameObject.Find("info/left/chips/chips_bar/text");
+		_Chips = infoObject.GetComponent<TMPro.TextMeshPro>();
 		
-		gameObject = GameObject.Find("info/left/gold/gold_bar/text");
-		_Gold = gameObject.GetComponent<TMPro.TextMeshPro>();
+		infoObject = GameObject.Find("info/left/gold/gold_bar/text");
+		_Gold = infoObject.GetComponent<TMPro.TextMeshPro>();
 		
-		gameObject = GameObject.Find("info/left/energy/energy_bar/text");
-		_Energy = gameObject.GetComponent<TMPro.TextMeshPro>();
+		infoObject = GameObject.Find("info/left/energy/energy_bar/text");
+		_Energy = infoObject.GetComponent<TMPro.TextMeshPro>();
 
 		UpdateInfoValue();
 	}
@@ -163,11 +163,11 @@ public class UIInfo : MonoBehaviour
 	/// <summary>
 	/// The animator reads its "play" integer when the clip restarts from layer 0.
 	/// </summary>
-	public void UpdateCookieAnim(int flag)
+	public void UpdateCookieAnim(int state)
 	{
 		if (_ChipsAnim != null)
 		{
-			_ChipsAnim.SetInteger("play", flag);
+			_ChipsAnim.SetInteger("play", state);
 			_ChipsAnim.Play(0);
 		}
 	}
@@ -197,11 +197,11 @@ public class UIInfo : MonoBehaviour
 		}
 	}
 
-	public void UpdateGoldAnim(int flag)
+	public void UpdateGoldAnim(int state)
 	{
 		if (_GoldAnim != null)
 		{
-			_GoldAnim.SetInteger("play", flag);
+			_GoldAnim.SetInteger("play", state);
 			_GoldAnim.Play(0);
 		}
 	}
@@ -231,11 +231,11 @@ public class UIInfo : MonoBehaviour
 		}
 	}
 
-	public void UpdateBonusAnim(int flag)
+	public void UpdateBonusAnim(int state)
 	{
 		if (_EnergyAnim != null)
 		{
-			_EnergyAnim.SetInteger("play", flag);
+			_EnergyAnim.SetInteger("play", state);
 			_EnergyAnim.Play(0);
 		}
 	}
@@ -271,8 +271,6 @@ public class UIInfo : MonoBehaviour
 	
 	private void OnTreasure(params object[] args)     // Treasure Button
 	{
-		Game game = Game.GetInstance();
-
 		Remote remote = GameNetwork.GetInstance().GetRemote();
 		if (remote != null)
 		{
@@ -289,17 +287,17 @@ public class UIInfo : MonoBehaviour
 	public void OnChips(params object[] args) // Add Chips Button
 	{
 		// Tab and type pairs pick the shop page to open; -1 leaves the default page.
-		OpenShop_(2, 2);
+		OpenShop(2, 2);
 	}
 	
 	private void OnEnergy(params object[] args)     // Heart Button
 	{
-		OpenShop_(-1,-1);
+		OpenShop(-1,-1);
 	}
 	
 	private void OnGold(params object[] args)      // Add Gold Button
 	{
-		OpenShop_(2, 1);
+		OpenShop(2, 1);
 	}
 	
 	private void OnInventory(params object[] args)  // Inventory Button
@@ -309,16 +307,15 @@ public class UIInfo : MonoBehaviour
 	
 	private void OnShop(params object[] args)       // Shop Button
 	{
-		OpenShop_(-1, -1);
+		OpenShop(-1, -1);
 	}
 	
-	private void OpenShop_(int tab, int type)
+	private void OpenShop(int tab, int type)
 	{
 		// Asks the server for shop data only once; the shop opens straight away and fills in when
 		// the reply comes.
 		if (Game.shopData == null)
 		{
-			Game game = Game.GetInstance();
 			if (GameNetwork.GetInstance().GetRemote() != null)			{	GameNetwork.GetInstance().GetRemote().GetPacket().SendShopOpen();			}
 		}
 		
