@@ -151,15 +151,15 @@ public class UISetting : IUI
 	}
 
 	private void OnCodeOK(params object[] args) {
-		var iden = GameObject.Find("PRITAZA_SLAVE_Redeem");
-		if(iden==null)
+		var redeemObject = GameObject.Find("PRITAZA_SLAVE_Redeem");
+		if(redeemObject==null)
 		{
 			_BCodeOK.DoReset();
 			return;
 		}
 
-		var rc = iden.GetComponent<RedeemController>();
-		if(rc==null)
+		var redeem = redeemObject.GetComponent<RedeemController>();
+		if(redeem==null)
 		{
 			_BCodeOK.DoReset();
 			return;
@@ -185,7 +185,7 @@ public class UISetting : IUI
 		}
 		else {
 			Game.EnabledWaitingState(true);
-			rc.SubmitRedeemCode(front+"-"+back);
+			redeem.SubmitRedeemCode(front+"-"+back);
 		}
 		
 		// Both fields and the cached halves are cleared after any submit.
