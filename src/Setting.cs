@@ -36,22 +36,22 @@ public class Setting : MonoBehaviour
 		//add new script to min, max buttons
 		for( int i = 0; i < _BTMax.Length; ++i )
 		{
-			Action<Toggle> onOnClickAction = null;
+			Action<Toggle> onClick = null;
 			if( i == 0 )
-				onOnClickAction = OnMasterClick;
+				onClick = OnMasterClick;
 			if( i == 1 )
-				onOnClickAction = OnMusicClick;
+				onClick = OnMusicClick;
 			if( i == 2 )
-				onOnClickAction = OnSoundClick;
+				onClick = OnSoundClick;
 			if( i == 3 )
-				onOnClickAction = OnVoiceClick;
+				onClick = OnVoiceClick;
 
 			// Min and max on each row share one toggle and the matching click handler; indices
 			// past 3 get a null handler.
 			_BTMax[i].gameObject.AddComponent<VolumeControl>().
-					Setup( this, i, VolumeControl.Type.MAX, _SWButton[i], onOnClickAction );
+					Setup( this, i, VolumeControl.Type.MAX, _SWButton[i], onClick );
 			_BTMin[i].gameObject.AddComponent<VolumeControl>().
-					Setup( this, i, VolumeControl.Type.MIN, _SWButton[i], onOnClickAction );
+					Setup( this, i, VolumeControl.Type.MIN, _SWButton[i], onClick );
 		}
 
 		//init mute varible
@@ -141,27 +141,27 @@ public class Setting : MonoBehaviour
 	public void OnValuePress( int idx, int mode )
 	{
 		var bar = _Bar[idx];
-		var val = bar.value;
+		var before = bar.value;
 
 		// Steps at half a unit per second while held, so a full sweep from 0 to 1 takes about two
 		// seconds; mode gives the direction.
-		float val2 = val + ( Time.deltaTime/2.0f ) * mode;
-		if( val2 < 0 )
+		float after = before + ( Time.deltaTime/2.0f ) * mode;
+		if( after < 0 )
 		{
-			val2 = 0;
+			after = 0;
 		}
-		else if( val2 > 1 )
+		else if( after > 1 )
 		{
-			val2 = 1;
+			after = 1;
 		}
 
-		bar.value = val2;
+		bar.value = after;
 
 		if( idx == 0 )
 		{
 			// Uses the master value from before this step; at zero there is no ratio to scale by,
 			// so the other bars are zeroed rather than divided by zero.
-			if( val <= 0 )
+			if( before <= 0 )
 			{
 				_Bar[1].value = 0;
 				_Bar[2].value = 0;
@@ -171,9 +171,9 @@ public class Setting : MonoBehaviour
 			{
 				// Keeps each bar's ratio to master: master 0.5 stepping to 0.4 takes music from
 				// 0.4 to 0.32. Once master reaches zero the ratios are lost and stay at zero.
-				_Bar[1].value = ( bar.value ) * ( _Bar[1].value ) / val;
-				_Bar[2].value = ( bar.value ) * ( _Bar[2].value ) / val;
-				_Bar[3].value = ( bar.value ) * ( _Bar[3].value ) / val;
+				_Bar[1].value = ( bar.value ) * ( _Bar[1].value ) / before;
+				_Bar[2].value = ( bar.value ) * ( _Bar[2].value ) / before;
+				_Bar[3].value = ( bar.value ) * ( _Bar[3].value ) / before;
 			}
 		}
 		
