@@ -3,8 +3,8 @@ using TMPro;
 
 public class WheelMulti : MonoBehaviour {
     void Start ( ) {
-        UIDailyWheel uidw = Camera.main.transform.GetComponent<UIDailyWheel> ();
-        UpdateMultiBoard (uidw.cur_day);;
+        UIDailyWheel wheel = Camera.main.transform.GetComponent<UIDailyWheel> ();
+        UpdateMultiBoard (wheel.cur_day);
     }
 
     /// <summary>
@@ -46,10 +46,10 @@ public class WheelMulti : MonoBehaviour {
         }
     }
 
-    private static void UpdateValue ( GameObject[] r, int[] slot, int multi ) {
-        for (int i=0; i<r.Length; i++) {
-            r[i].GetComponent<TextMeshPro>().text = Helper.changeWheelBonus (slot [i],multi);
-            iTween.PunchScale (r [i], iTween.Hash ("amount", Vector3.one));
+    private static void UpdateValue ( GameObject[] slices, int[] slot, int multi ) {
+        for (int i=0; i<slices.Length; i++) {
+            slices[i].GetComponent<TextMeshPro>().text = Helper.changeWheelBonus (slot [i],multi);
+            iTween.PunchScale (slices [i], iTween.Hash ("amount", Vector3.one));
         }
     }
 }
