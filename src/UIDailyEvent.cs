@@ -106,7 +106,7 @@ public class UIDailyEvent : IUI
 		_ScrollBar = _DailyEvent.transform.Find("scrollbar/value").GetComponent<ScrollBar>();
 		// The row count passed here is the five visible slots; the data length comes later through
 		// SetMaxRow in UpdateData.
-		_ScrollBar.SetUp((float)_Objects.Length, DrawData,true);
+		_ScrollBar.SetUp(_Objects.Length, DrawData,true);
 
 		_BClose		= _DailyEvent.transform.Find("close").GetComponent<UIObjectButton>();
 		_BClose.SetCallBack(OnClose, null);
