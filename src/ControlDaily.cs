@@ -187,11 +187,11 @@ public class ControlDaily : MonoBehaviour
 		if(! _Request)
 		{
 			_Request = true;
-			var OB_UI = Camera.main.gameObject;
-			var UIGift = OB_UI.GetComponent<UIDailyBonus>();
-	    	if(UIGift != null) 
+			var cameraObject = Camera.main.gameObject;
+			var dailyBonus = cameraObject.GetComponent<UIDailyBonus>();
+	    	if(dailyBonus != null) 
 			{
-				UIGift.DailyBonusSelect();
+				dailyBonus.DailyBonusSelect();
 			}
 		}
 	    // The select request is sent only once, but the spin starts only after the cards have
@@ -295,31 +295,31 @@ public class ControlDaily : MonoBehaviour
 			// Acceleration stops once speed reaches 810 deg/s; the speed then holds.
 			if(_V < 810f) _CurTime += Time.deltaTime;
 			_V = _StartTime + _EventA * _CurTime;
-			float V = _V * Time.deltaTime;
-			_EventCurRotLen += V;
-			transform.Rotate(new Vector3(0, -V, 0));
+			float step = _V * Time.deltaTime;
+			_EventCurRotLen += step;
+			transform.Rotate(new Vector3(0, -step, 0));
 		}else if(_EvetStep == 1){
 			// rotation end
 			_V = (_EventCurRotLen + 10f) / _CurTime;
-			float V = _V * Time.deltaTime;
-			_EventCurRotLen -= V;
+			float step = _V * Time.deltaTime;
+			_EventCurRotLen -= step;
 			
 			if(_EventCurRotLen <= 0)
 			{
 				_EvetStep = 2;
 				// Subtracts the overshoot so the final rotation lands exactly on the target angle.
-				V += _EventCurRotLen;
+				step += _EventCurRotLen;
 			}
-			transform.Rotate(new Vector3(0, -V, 0));
+			transform.Rotate(new Vector3(0, -step, 0));
 		}else if(_EvetStep == 2){
 			_EvetStep = 3;
 		}else if(_EvetStep == 3){
 			_EvetStep = 4;
-			var OB_UI = Camera.main.gameObject;
-			var UIGift = OB_UI.GetComponent<UIDailyBonus>();
-	    	if(UIGift != null) 
+			var cameraObject = Camera.main.gameObject;
+			var dailyBonus = cameraObject.GetComponent<UIDailyBonus>();
+	    	if(dailyBonus != null) 
 			{
-				UIGift.DoDailyOpenCard(_Day, _Index);
+				dailyBonus.DoDailyOpenCard(_Day, _Index);
 			}
 		}
 	}
