@@ -249,8 +249,8 @@ public class UIDailyBonus :  MonoBehaviour
 		yield return new WaitForSeconds (0.5f);
 
 		GameObject mc = Camera.main.gameObject;
-		UILobby db = mc.GetComponent<UILobby>();
-		db.ChangeSceneState(UILobby.SceneState.NONE);
+		UILobby lobby = mc.GetComponent<UILobby>();
+		lobby.ChangeSceneState(UILobby.SceneState.NONE);
 	}
 
 	public class DailyData
