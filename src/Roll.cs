@@ -295,16 +295,16 @@ public class Roll : MonoBehaviour {
         else {
             // Speed falls in proportion to the distance left. For example, with max_angle 10 and
             // 720 left the step is 5, and it never goes below 0.1.
-            float ret = max_angle * angle_left / 1440;
+            float step = max_angle * angle_left / 1440;
 
             // A short backward nudge of at least 0.05 per frame lets the arrow settle back toward
             // upright before the result is shown.
             if (angle_left < 1.0f && arrow.transform.eulerAngles.z < 355f && arrow.transform.eulerAngles.z > 270f) {
                 angle_left = -1.0f;
-                float ret2 = (360f - arrow.transform.eulerAngles.z) / 180;
-                if (ret2 < 0.05f)
-                    ret2 = 0.05f;
-                return -ret2;
+                float nudge = (360f - arrow.transform.eulerAngles.z) / 180;
+                if (nudge < 0.05f)
+                    nudge = 0.05f;
+                return -nudge;
             }
 
             if (angle_left < 0f) {
@@ -324,15 +324,15 @@ public class Roll : MonoBehaviour {
                 return 0f;
             }
 
-            if (ret > max_angle) {
-                ret = max_angle;
+            if (step > max_angle) {
+                step = max_angle;
             }
-            if (ret < 0.1f) {
-                ret = 0.1f;
+            if (step < 0.1f) {
+                step = 0.1f;
             }
-            angle_left -= ret;
+            angle_left -= step;
 
-            return ret;
+            return step;
         }
         return max_angle;
     }
