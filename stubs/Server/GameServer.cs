@@ -11,7 +11,7 @@ using WebSocketSharp;
 using WebSocketSharp.Server;
 
 /// <summary>
-/// Core of the stand-in. Each job lives in its own partial file with a method named Register...()
+/// Core of the stand-in. Each part of the game lives in its own partial file with a method named Register...()
 /// that the constructor calls, and that adds its packet handlers with On(). Handlers run one at a
 /// time under Lock, which also guards every list and account here.
 /// </summary>
