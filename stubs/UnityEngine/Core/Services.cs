@@ -79,7 +79,7 @@ namespace UnityEngine
 	{
 		static Dictionary<string, object> prefs;
 		static string FilePath => Path.Combine(Application.persistentDataPath, "playerprefs.txt");
-		static Dictionary<string, object> P
+		static Dictionary<string, object> Prefs
 		{
 			get
 			{
@@ -98,8 +98,8 @@ namespace UnityEngine
 		}
 		static string Escape(string s) => s.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n").Replace("\r", "\\r");
 		static string Unescape(string s) => System.Text.RegularExpressions.Regex.Replace(s, @"\\(.)", m => m.Groups[1].Value == "t" ? "\t" : m.Groups[1].Value == "n" ? "\n" : m.Groups[1].Value == "r" ? "\r" : m.Groups[1].Value);
-		static void Set(string key, object value) { P[key] = value; Save(); }
-		static T Get<T>(string key, T def) => P.TryGetValue(key, out var v) && v is T t ? t : def;
+		static void Set(string key, object value) { Prefs[key] = value; Save(); }
+		static T Get<T>(string key, T def) => Prefs.TryGetValue(key, out var v) && v is T t ? t : def;
 
 		public static void SetInt(string key, int value) => Set(key, value);
 		public static void SetFloat(string key, float value) => Set(key, value);
@@ -107,11 +107,11 @@ namespace UnityEngine
 		public static int GetInt(string key, int defaultValue = 0) => Get(key, defaultValue);
 		public static float GetFloat(string key, float defaultValue = 0f) => Get(key, defaultValue);
 		public static string GetString(string key, string defaultValue = "") => Get(key, defaultValue);
-		public static bool HasKey(string key) => P.ContainsKey(key);
-		public static void DeleteKey(string key) { if (P.Remove(key)) Save(); }
-		public static void DeleteAll() { P.Clear(); Save(); }
+		public static bool HasKey(string key) => Prefs.ContainsKey(key);
+		public static void DeleteKey(string key) { if (Prefs.Remove(key)) Save(); }
+		public static void DeleteAll() { Prefs.Clear(); Save(); }
 		public static void Save() =>
-			File.WriteAllLines(FilePath, P.Select(kv => Escape(kv.Key) + "\t" + (kv.Value is int ? "i" : kv.Value is float ? "f" : "s") + "\t"
+			File.WriteAllLines(FilePath, Prefs.Select(kv => Escape(kv.Key) + "\t" + (kv.Value is int ? "i" : kv.Value is float ? "f" : "s") + "\t"
 				+ Escape(Convert.ToString(kv.Value, CultureInfo.InvariantCulture))));
 	}
 
