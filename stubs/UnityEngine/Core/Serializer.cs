@@ -11,19 +11,19 @@ namespace UnityEngine
 	{
 		const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-		static bool Engine(Type t) => t.Assembly == typeof(Object).Assembly;
+		static bool IsEngineType(Type t) => t.Assembly == typeof(Object).Assembly;
 		static bool IsList(Type t) => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
 		static bool Plain(Type t) => t.IsClass && !t.IsAbstract && t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly != typeof(object).Assembly
 			&& !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null;
-		static bool Kind(Type t) => t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || t.IsValueType
-			|| (t.IsArray && t.GetArrayRank() == 1 && !t.GetElementType().IsArray && Kind(t.GetElementType()))
-			|| (IsList(t) && Kind(t.GetGenericArguments()[0])) || Plain(t);
+		static bool Serializes(Type t) => t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || t.IsValueType
+			|| (t.IsArray && t.GetArrayRank() == 1 && !t.GetElementType().IsArray && Serializes(t.GetElementType()))
+			|| (IsList(t) && Serializes(t.GetGenericArguments()[0])) || Plain(t);
 
 		static IEnumerable<FieldInfo> Fields(Type type, bool engine)
 		{
 			for (var t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(Object) && t != typeof(object); t = t.BaseType)
 				foreach (var f in t.GetFields(All))
-					if (engine || (!f.IsInitOnly && !f.IsLiteral && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && Kind(f.FieldType)))
+					if (engine || (!f.IsInitOnly && !f.IsLiteral && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && Serializes(f.FieldType)))
 						yield return f;
 		}
 
@@ -31,7 +31,7 @@ namespace UnityEngine
 		// and a blank child (or its component) for each field of an object type.
 		internal static void Fill(Component c, GameObject go)
 		{
-			if (!Engine(c.GetType())) FillObject(c, go, 0);
+			if (!IsEngineType(c.GetType())) FillObject(c, go, 0);
 		}
 		static void FillObject(object obj, GameObject go, int depth)
 		{
@@ -58,7 +58,7 @@ namespace UnityEngine
 					foreach (var c in p.go.comps) if (t.IsInstanceOfType(c)) return c;
 				if (t.IsAbstract) return null;
 			}
-			var child = go.tf.kids.FirstOrDefault(k => k.go.name == name) ?? UnityEngine.Engine.MakeBlank(name, go.tf);
+			var child = go.tf.kids.FirstOrDefault(k => k.go.name == name) ?? Engine.MakeBlank(name, go.tf);
 			return t == typeof(GameObject) ? (Object)child.go : child.go.GetComponent(t);
 		}
 
@@ -66,7 +66,7 @@ namespace UnityEngine
 		// their serialized fields deeply. References to objects inside the copied hierarchy are remapped.
 		internal static void CopyFields(object src, object dst, Dictionary<Object, Object> map)
 		{
-			bool engine = Engine(src.GetType());
+			bool engine = IsEngineType(src.GetType());
 			foreach (var f in Fields(src.GetType(), engine))
 			{
 				var v = Copy(f.GetValue(src), map, engine, 0);
