@@ -118,7 +118,7 @@ namespace UnityEngine
 		internal static void ActiveChanged(GameObject g, bool nowActive)
 		{
 			if (building) return;
-			foreach (var o in Lit(g))
+			foreach (var o in ActiveSubtree(g))
 				foreach (var m in o.comps.OfType<MonoBehaviour>().ToList())
 				{
 					if (!nowActive) { StopCoroutines(m); if (m.awoken && m.enabled) Message(m, "OnDisable"); }
@@ -126,10 +126,10 @@ namespace UnityEngine
 					else if (m.enabled) Message(m, "OnEnable");
 				}
 		}
-		static IEnumerable<GameObject> Lit(GameObject g)
+		static IEnumerable<GameObject> ActiveSubtree(GameObject g)
 		{
 			yield return g;
-			foreach (var k in g.tf.kids.ToList()) if (k.go.active) foreach (var d in Lit(k.go)) yield return d;
+			foreach (var k in g.tf.kids.ToList()) if (k.go.active) foreach (var d in ActiveSubtree(k.go)) yield return d;
 		}
 		static List<MonoBehaviour> Live() =>
 			AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.comps.OfType<MonoBehaviour>()).ToList();
