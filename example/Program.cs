@@ -91,13 +91,13 @@ static class Program
 					Host.Tap(rest);
 					break;
 				case "drag":
-					string[] pd = rest.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-					Host.Drag(pd[0], pd[1]);
+					string[] ends = rest.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+					Host.Drag(ends[0], ends[1]);
 					break;
 				case "type":
-					string[] pt = rest.Split(new[] { ' ' }, 2);
-					if (!Host.Type(pt[0], pt.Length > 1 ? pt[1] : ""))
-						Console.WriteLine("type: no input field at " + pt[0]);
+					string[] pathAndText = rest.Split(new[] { ' ' }, 2);
+					if (!Host.Type(pathAndText[0], pathAndText.Length > 1 ? pathAndText[1] : ""))
+						Console.WriteLine("type: no input field at " + pathAndText[0]);
 					break;
 				case "key":
 					Host.Key(rest);
@@ -106,8 +106,8 @@ static class Program
 					Host.Gui(rest);
 					break;
 				case "call":
-					string[] pc = rest.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-					object result = Host.Call(pc[0], pc[1], pc.Skip(2).ToArray());
+					string[] words = rest.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+					object result = Host.Call(words[0], words[1], words.Skip(2).ToArray());
 					if (result != null && !(result is System.Collections.IEnumerator))
 						Console.WriteLine(result);
 					break;
