@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Game's rules the jobs rest on: Main's start, the dialog queue and the shared widgets.
+// The game's shared rules: Main's start, the dialog queue and the shared widgets.
 public class GameTests
 {
 	static string Dialog { get { return Game.Instance.GetUIMessageBox().GetVisible() ? Host.Show("msg_box/text").Split('\n')[0].Split(new[] { ": " }, 2, System.StringSplitOptions.None)[1].Trim() : null; } }

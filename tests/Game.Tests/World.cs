@@ -1,4 +1,4 @@
-// The shared harness of the job tests: one server stand-in per test process, the settings, the example's scene table, a fresh world per test.
+// The tests' shared harness: one server stand-in per test process, the settings, the example's scene table, a fresh world per test.
 using System;
 using System.IO;
 using System.Linq;
