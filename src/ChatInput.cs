@@ -31,7 +31,7 @@ public class ChatInput : MonoBehaviour
 
 	private int _RecentIndex = 0;
 	private TouchScreenKeyboard keyboard;
-	private int xxx = 0;
+	private int _KeyboardOpenCount = 0;
 
 	private const float _TimeDelay = 5.0f;
 	private const float _TimeStickerDelay = 2.0f;
@@ -92,7 +92,7 @@ public class ChatInput : MonoBehaviour
 
 	void OnMouseDown()
 	{
-		xxx++;
+		_KeyboardOpenCount++;
 
 		print("mobile keyboard open");
 		keyboard = TouchScreenKeyboard.Open(_Text, TouchScreenKeyboardType.Default, false, false,false,false,"พิมพ์เลย !!");
@@ -376,12 +376,12 @@ public class ChatInput : MonoBehaviour
 
 		if(_Text.Length > 0)
 		{
-			string bl = ChatBlock(_Text);
-			if(bl != null)
+			string block_message = ChatBlock(_Text);
+			if(block_message != null)
 			{
 				if(_ChatText != null)
 				{
-					_ChatText.AddChat(string.Empty, bl, ChatChannel.SYSTEM);
+					_ChatText.AddChat(string.Empty, block_message, ChatChannel.SYSTEM);
 				}
 			}
 			else 
@@ -421,7 +421,7 @@ public class ChatInput : MonoBehaviour
 		_TextMesh.text = string.Empty;
 		_TextData.Clear();
 
-		float tmp = 0.0f;
+		float sum_width = 0.0f;
 		List<float> data = new List<float>();
 		for(int i=0; i<text.Length; ++i)
 		{
@@ -432,15 +432,15 @@ public class ChatInput : MonoBehaviour
 			}
 			_TextMesh.text += c;
 			_TextMesh.ForceMeshUpdate();
-			float siz = _TextMesh.bounds.size.x / transform.localScale.x;
+			float size = _TextMesh.bounds.size.x / transform.localScale.x;
 			
-			data.Add(siz - tmp);
-			tmp = siz;
+			data.Add(size - sum_width);
+			sum_width = size;
 		}
 
 		_TextMesh.text = string.Empty;
 
-		tmp = 0.0f;
+		sum_width = 0.0f;
 		int j = start_at;
 		while(--j >= 0)
 		{
@@ -448,7 +448,7 @@ public class ChatInput : MonoBehaviour
 			string new_text = text[j].ToString();
 			_TextMesh.text = new_text;
 			_TextMesh.ForceMeshUpdate();
-			tmp += data[j];
+			sum_width += data[j];
 			_TextData.Insert(0, data[j]);
 			_TextMesh.text += old_text;
 
@@ -458,7 +458,7 @@ public class ChatInput : MonoBehaviour
 				width = 0.0f;
 			}
 			
-			if(tmp > width)
+			if(sum_width > width)
 			{
 				break;
 			}
