@@ -48,7 +48,7 @@ public class ChatText : MonoBehaviour
 		GameObject mesh = (GameObject)Resources.Load("Chat/chat_text");
 		for(int i=0; i<_ROW; ++i) // row
 		{
-			GameObject tobj = (GameObject)Instantiate(mesh);
+			GameObject tobj = Instantiate(mesh);
 			_TextMesh[i] = tobj.GetComponent<TextMeshPro>();
 			tobj.name = i.ToString();
 			tobj.transform.parent = this.transform;
@@ -61,7 +61,7 @@ public class ChatText : MonoBehaviour
 
 		// ScrollBar Init
 		_ScrollBar = transform.parent.Find("scrollbar/value").GetComponent<ScrollBar>();
-		_ScrollBar.SetUp((float)_ROW, DrawChatText);
+		_ScrollBar.SetUp(_ROW, DrawChatText);
 	}
 	
 	public void AddChat(string name, string text, ChatInput.ChatChannel channel)
@@ -179,7 +179,7 @@ public class ChatText : MonoBehaviour
 					DestroyImmediate(old.gameObject);
 				}
 
-				GameObject obj = (GameObject)Instantiate(v);
+				GameObject obj = Instantiate(v);
 				obj.name = "data";
 				obj.transform.parent = get.transform;
 				obj.transform.localPosition = Vector3.zero;
@@ -354,7 +354,7 @@ public class ChatText : MonoBehaviour
 			{
 				GameObject parent = _TextMesh[j].transform.Find("sticker").gameObject;
 
-				GameObject obj = (GameObject)Instantiate(_DrawMessage[i]._Sticker);
+				GameObject obj = Instantiate(_DrawMessage[i]._Sticker);
 				obj.transform.parent = parent.transform;
 				obj.transform.localPosition = Vector3.zero;
 				obj.transform.localScale = new Vector3(0.5f, 0.5f, 1.0f);
