@@ -165,15 +165,15 @@ public class ChatText : MonoBehaviour
 			DestroyImmediate(child.gameObject);
 		}
 
-		GameObject get = new GameObject("sticker");
-		get.transform.parent = root.transform;
-		get.transform.localPosition = Vector3.zero;
-		get.transform.localRotation = Quaternion.identity;
+		GameObject preview = new GameObject("sticker");
+		preview.transform.parent = root.transform;
+		preview.transform.localPosition = Vector3.zero;
+		preview.transform.localRotation = Quaternion.identity;
 
 		StickerDB.GetObject(id, (v)=> {
-			if(get != null)
+			if(preview != null)
 			{
-				Transform old = get.transform.Find("data");
+				Transform old = preview.transform.Find("data");
 				if(old != null)
 				{
 					DestroyImmediate(old.gameObject);
@@ -181,7 +181,7 @@ public class ChatText : MonoBehaviour
 
 				GameObject obj = Instantiate(v);
 				obj.name = "data";
-				obj.transform.parent = get.transform;
+				obj.transform.parent = preview.transform;
 				obj.transform.localPosition = Vector3.zero;
 				obj.transform.localRotation = Quaternion.identity;
 			}
@@ -190,7 +190,7 @@ public class ChatText : MonoBehaviour
 		
 		// The preview is destroyed after 3 seconds, even if the asynchronous load has not
 		// finished. The null check in the callback covers that case.
-		Destroy(get, 3.0f);
+		Destroy(preview, 3.0f);
 	}
 
 	private void ClearTextMesh()
@@ -235,21 +235,21 @@ public class ChatText : MonoBehaviour
 				break;
 			}
 			
-			Message pm = _ChatMessage[(int)_CurrentChannel][i];
+			Message msg = _ChatMessage[(int)_CurrentChannel][i];
 			List<DrawMessage> list;
-			if(!_Cache.TryGetValue(pm, out list))
+			if(!_Cache.TryGetValue(msg, out list))
 			{
 				list = new List<DrawMessage>();
 
 				// _ChatColor has three entries, one for each channel value from GLOBAL to SYSTEM.
 				// A new channel needs a colour added here.
-				Color col = _ChatColor[(int)pm._Channel];
+				Color col = _ChatColor[(int)msg._Channel];
 				// A sticker message takes seven rows, with the sticker drawn on the fourth. These
 				// rows are not cached, so they are rebuilt every time.
-				if(pm._Sticker != null)
+				if(msg._Sticker != null)
 				{
 					_DrawMessage.Add(new DrawMessage() {
-						_Message = pm._Message,
+						_Message = msg._Message,
 						_Color = col,
 					});
 					_DrawMessage.Add(new DrawMessage() {
@@ -262,7 +262,7 @@ public class ChatText : MonoBehaviour
 					});
 					_DrawMessage.Add(new DrawMessage() {
 						_Message = string.Empty,
-						_Sticker = pm._Sticker,
+						_Sticker = msg._Sticker,
 						_Color = col,
 					});
 					_DrawMessage.Add(new DrawMessage() {
@@ -282,7 +282,7 @@ public class ChatText : MonoBehaviour
 				{
 					// Cutting
 					_TextMesh[0].text = string.Empty;
-					string combine_msg = pm._Message;
+					string combine_msg = msg._Message;
 					// Pieces of one message are inserted at the same index, so a later piece lands
 					// in front of an earlier one. Together with the backward walk over messages,
 					// this leaves _DrawMessage newest-first while the cache list keeps reading
@@ -320,7 +320,7 @@ public class ChatText : MonoBehaviour
 						list.Insert(0, _DrawMessage[index]);
 					}
 
-					_Cache.Add(pm, list);
+					_Cache.Add(msg, list);
 				}
 			}
 			else 
