@@ -176,42 +176,42 @@ public class ControlK : MonoBehaviour {
 		}
 
 		// ตำแหน่งที่จะต้องเลื่อนไป
-		int index2 = (index - _CurrentIndex)+step;
+		int offset_after_step = (index - _CurrentIndex)+step;
 		// สำหรับตั้งต้นใหม่
 		int movidx = 1;
-		if (index2 < 0) {
+		if (offset_after_step < 0) {
 			movidx = 0;
 		}
-		else if (index2 > 0) {
+		else if (offset_after_step > 0) {
 			movidx = 2;
 		}
 
 		// ตรวจสอบขนาด
-		Vector3 terget = Vector3.one;
-		int index3 = (index - _CurrentIndex);
+		Vector3 scale_target = Vector3.one;
+		int offset = (index - _CurrentIndex);
 		// On a positive step the item entering from beyond slot -2 starts at the left slot, the
 		// item leaving at +1 shrinks to zero, and one that would land at -2 is left alone; a
 		// negative step mirrors this.
 		if (step > 0) {
-			if (index2 == -2) {
+			if (offset_after_step == -2) {
 				return;
 			}
-			else if (index3 == -2) {
+			else if (offset == -2) {
 				movidx = 0;
 			}
-			else if (index3 == 1) {
-				terget = Vector3.zero;
+			else if (offset == 1) {
+				scale_target = Vector3.zero;
 			}
 		}
 		else if (step < 0) {
-			if (index2 == 2) {
+			if (offset_after_step == 2) {
 				return;
 			}
-			else if (index3 == 2) {
+			else if (offset == 2) {
 				movidx = 2;
 			}
-			else if (index3 == -1) {
-				terget = Vector3.zero;
+			else if (offset == -1) {
+				scale_target = Vector3.zero;
 			}
 		}
 
@@ -219,7 +219,7 @@ public class ControlK : MonoBehaviour {
 		v.move_terget = _MoveLerpSize[movidx];
 		v.text_terget = _TextLerpSize[movidx];
 		v.color_target = _ColorLerpSize[movidx];
-		v.scale_target = terget;
+		v.scale_target = scale_target;
 	}
 
 	private void UpdateMoveObjectCost(int index, float v)
@@ -324,10 +324,10 @@ public class ControlK : MonoBehaviour {
 		// A drag released before 0.35 of the way is rolled back: the step is committed, then a
 		// reverse step is started from 1 - v so the items slide back without a jump.
 		if (v > 0f && v < 0.35f) {
-			int vvv = _CustomStep * -1;
+			int reverse_step = _CustomStep * -1;
 			Finish(false);
 			Idle();
-			MoveCustom(vvv);
+			MoveCustom(reverse_step);
 			for (int i=0;i<_GameCost.Count;i++) {
 				if (_GameCost[i].cur != -1f) {
 					_GameCost[i].cur = 1f - v;
@@ -337,18 +337,18 @@ public class ControlK : MonoBehaviour {
 	}
 
 	private void Finish(bool update) {
-		int idx = 0;
+		int step = 0;
 		if (_CustomStep != 0) {
-			idx = _CustomStep;
+			step = _CustomStep;
 		}
 		else {
-			idx = _AutoMove[0];
+			step = _AutoMove[0];
 			_AutoMove.RemoveAt(0);
 		}
 
 		// Finish moves the index opposite to the step, wrapping past either end: with 5 items,
 		// index 0 and step 1 gives 4.
-		int i = _CurrentIndex - idx;
+		int i = _CurrentIndex - step;
 		if (i < 0) {
 			i = _GameCost.Count + i;
 		}
@@ -361,9 +361,9 @@ public class ControlK : MonoBehaviour {
 			_CustomStep = 0;
 
 			if (update) {
-				UILobby cct = Camera.main.GetComponent<UILobby>();
-				if (cct != null) {
-					cct.UpdateCtrateKControl();
+				UILobby lobby = Camera.main.GetComponent<UILobby>();
+				if (lobby != null) {
+					lobby.UpdateCtrateKControl();
 				}
 			}
 		}
@@ -372,17 +372,17 @@ public class ControlK : MonoBehaviour {
 	// Update is called once per frame
 	protected void Update () 
 	{
-		bool moviing = false;
+		bool moving = false;
 		for (int i=0;i<_GameCost.Count;i++) {
 
-			GameCost cc = _GameCost[i];
-			if (cc.obj == null || cc.cur == -1) {
+			GameCost cost = _GameCost[i];
+			if (cost.obj == null || cost.cur == -1) {
 				continue;
 			}
 
 			// Reaching cur == 1 ends the move; Finish runs once per move because _IsUpdateStep is
 			// cleared first, then every item snaps back to its idle layout.
-			if (cc.cur == 1f) {
+			if (cost.cur == 1f) {
 				if (_IsUpdateStep) {
 					_IsUpdateStep = false;
 					Finish(true);
@@ -390,26 +390,26 @@ public class ControlK : MonoBehaviour {
 				InitIdleObjectCost(i);
 			}
 			else {
-				moviing = true;
+				moving = true;
 				// Progress advances at twice the frame time, so a full move takes about half a
 				// second, capped at target so a drag can hold it partway.
-				cc.cur += Time.deltaTime*2;
-				if (cc.cur > cc.target) {
-					cc.cur = cc.target;
+				cost.cur += Time.deltaTime*2;
+				if (cost.cur > cost.target) {
+					cost.cur = cost.target;
 				}
 
-				cc.obj.transform.localPosition	= Vector3.Lerp(cc.move_start, cc.move_terget, cc.cur);
-				cc.obj.transform.localScale 	= Vector3.Lerp(cc.scale_start, cc.scale_target, cc.cur);
-				cc.obj.GetComponent<TMPro.TextMeshPro>().color = Color.Lerp(cc.color_start, cc.color_target, cc.cur);
-				TMPro.TextMeshPro tm = cc.obj.GetComponent<TMPro.TextMeshPro>();
-				tm.fontSize = Mathf.Lerp(cc.text_start, cc.text_terget, cc.cur);
+				cost.obj.transform.localPosition	= Vector3.Lerp(cost.move_start, cost.move_terget, cost.cur);
+				cost.obj.transform.localScale 	= Vector3.Lerp(cost.scale_start, cost.scale_target, cost.cur);
+				cost.obj.GetComponent<TMPro.TextMeshPro>().color = Color.Lerp(cost.color_start, cost.color_target, cost.cur);
+				TMPro.TextMeshPro tm = cost.obj.GetComponent<TMPro.TextMeshPro>();
+				tm.fontSize = Mathf.Lerp(cost.text_start, cost.text_terget, cost.cur);
 			}
 		}
 
 		// alway run
-		if (moviing == false && _AutoMove.Count > 0) {
-			int cccc = _AutoMove[0];
-			Move(cccc);
+		if (moving == false && _AutoMove.Count > 0) {
+			int step = _AutoMove[0];
+			Move(step);
 		}
 	}
 }
