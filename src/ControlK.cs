@@ -363,7 +363,7 @@ public class ControlK : MonoBehaviour {
 			if (update) {
 				UILobby lobby = Camera.main.GetComponent<UILobby>();
 				if (lobby != null) {
-					lobby.UpdateCtrateKControl();
+					lobby.UpdateCreateKControl();
 				}
 			}
 		}

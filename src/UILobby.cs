@@ -122,7 +122,7 @@ public class UILobby : MonoBehaviour
 		obj = GameObject.Find("create_room/k");
 		_CreateK = obj.GetComponent<ControlK>();
 		_CreateK.currentIndex = k;
-		UpdateCtrateKControl();
+		UpdateCreateKControl();
 		
 		obj = GameObject.Find("create_room/password/input");
 		_CreatePassword = obj.GetComponent<TMPro.TextMeshPro>();
@@ -257,10 +257,10 @@ public class UILobby : MonoBehaviour
 		if (Game.GetInstance().gameCost == null) {
 			return;
 		}
-		// The left button moves forward and the right button moves back. UpdateCtrateKControl
+		// The left button moves forward and the right button moves back. UpdateCreateKControl
 		// relies on this pairing: the left button marks isMin and the right button marks isMax.
 		_CreateK.MoveNext();
-		UpdateCtrateKControl();
+		UpdateCreateKControl();
 	}
 	private void OnCreateRight(object[] args)
 	{
@@ -268,13 +268,13 @@ public class UILobby : MonoBehaviour
 			return;
 		}
 		_CreateK.MovePrevious();
-		UpdateCtrateKControl();
+		UpdateCreateKControl();
 	}
 	/// <summary>
 	/// Shows the left or right button as selected when the stake is at its lower or upper end.
 	/// Nothing changes until gameCost is loaded.
 	/// </summary>
-	public void UpdateCtrateKControl()
+	public void UpdateCreateKControl()
 	{
 		if (Game.GetInstance().gameCost != null) {
 			if (_CreateK.isMin) {
@@ -390,12 +390,12 @@ public class UILobby : MonoBehaviour
 		
 		// The version string from the JSON becomes part of the redirect path. If the redirect
 		// finds no address (its last yield is then its request), NoticeSetup receives a null path.
-		var crd = LoadingController.GetRedirectURL("slave/news188/" + version + "/");
-		yield return crd;
+		var redirect = LoadingController.GetRedirectURL("slave/news188/" + version + "/");
+		yield return redirect;
 		
 		string path = null;
-		if( crd != null && crd.Current is string ){
-			path = crd.Current.ToString();
+		if( redirect != null && redirect.Current is string ){
+			path = redirect.Current.ToString();
 		}
 		NoticeSetup( path );
 	}
@@ -544,9 +544,9 @@ public class UILobby : MonoBehaviour
 		yield return new WaitForEndOfFrame();
 		Game.UpdateUIInfoData();
 		
-		Transform tran = _Lobby.transform.Find("room_data");
-		UIRoomLobby cr = tran.GetComponent<UIRoomLobby>();
-		cr.UpdateRoomData();
+		Transform room_data = _Lobby.transform.Find("room_data");
+		UIRoomLobby room_lobby = room_data.GetComponent<UIRoomLobby>();
+		room_lobby.UpdateRoomData();
 		
 		Game game = Game.GetInstance();
 		User user = game.GetUser();
