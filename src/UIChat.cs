@@ -135,8 +135,7 @@ public class UIChat : MonoBehaviour
 
 	public bool IsLikeButtonShow ()
 	{
-		bool show = true;
-		return _ButtonLike.gameObject.activeSelf == show;
+		return _ButtonLike.gameObject.activeSelf;
 	}
 
 	private void doChannelWorld (object[] args)
@@ -188,8 +187,6 @@ public class UIChat : MonoBehaviour
 	/// </summary>
 	private void doSendLike (object[] args)
 	{
-		Game game = Game.GetInstance ();
-
 		Remote remote = GameNetwork.GetInstance ().GetRemote ();
 		if (remote != null) {
 			ChatText chatText = GameObject.Find ("chat/window/chat_box").GetComponent<ChatText> ();
@@ -280,12 +277,12 @@ public class UIChat : MonoBehaviour
 
 	public void doAutoChatSticker (string displayname, int sticker_id, ChatInput.ChatChannel channel)
 	{
-		StickerEntry data = StickerDB.GetSticker (sticker_id);
+		StickerEntry sticker = StickerDB.GetSticker (sticker_id);
 		// Unknown sticker ids produce no auto-message at all.
-		if (data == null) {
+		if (sticker == null) {
 			return;
 		}
-		doAutoChat (displayname + ": ส่งสติ๊กเกอร์ " + data.name, channel);
+		doAutoChat (displayname + ": ส่งสติ๊กเกอร์ " + sticker.name, channel);
 	}
 
 	private IEnumerator doCountAutoChatTime (int id)
@@ -320,7 +317,7 @@ public class UIChat : MonoBehaviour
 
 		// Tween targets are world positions, so the grandparent x is added as an offset to the
 		// panel-relative x values.
-		float analog = _ChatInputObject.transform.parent.parent.transform.position.x;
+		float parent_x = _ChatInputObject.transform.parent.parent.transform.position.x;
 
 
 		tween obj = _ChatInputObject.GetComponent<tween> ();
@@ -338,7 +335,7 @@ public class UIChat : MonoBehaviour
 			"MoveToEase"
 		};
 		obj.in_param = new List<string> () {
-			"{\"x\":\"" + (-4.5f + analog) + "\",\"y\":\"" + -3.595 + "\",\"z\":\"" + -510 + "\",\"time2\":\"0.25\",\"ease\":\"easeOutBack\"}"
+			"{\"x\":\"" + (-4.5f + parent_x) + "\",\"y\":\"" + -3.595 + "\",\"z\":\"" + -510 + "\",\"time2\":\"0.25\",\"ease\":\"easeOutBack\"}"
 		};
 		obj.in_obj = new List<GameObject> () {
 			_ChatInputObject
@@ -347,7 +344,7 @@ public class UIChat : MonoBehaviour
 			"MoveToEase"
 		};
 		obj.out_param = new List<string> () {
-			"{\"x\":\"" + (-9f + analog) + "\",\"y\":\"" + -3.595 + "\",\"z\":\"" + -510 + "\",\"time\":\"0.25\",\"time2\":\"0.25\",\"ease\":\"easeInBack\"}"
+			"{\"x\":\"" + (-9f + parent_x) + "\",\"y\":\"" + -3.595 + "\",\"z\":\"" + -510 + "\",\"time\":\"0.25\",\"time2\":\"0.25\",\"ease\":\"easeInBack\"}"
 		};
 		obj.out_obj = new List<GameObject> () {
 			_ChatInputObject
@@ -367,7 +364,7 @@ public class UIChat : MonoBehaviour
 			"MoveToEase"
 		};
 		obj.in_param = new List<string> () {
-			"{\"x\":\"" + (-4.5275f + analog) + "\",\"y\":\"" + -3.54 + "\",\"z\":\"" + -500 + "\",\"time\":\"0.25\",\"time2\":\"0.25\",\"ease\":\"easeOutCirc\"}"
+			"{\"x\":\"" + (-4.5275f + parent_x) + "\",\"y\":\"" + -3.54 + "\",\"z\":\"" + -500 + "\",\"time\":\"0.25\",\"time2\":\"0.25\",\"ease\":\"easeOutCirc\"}"
 		};
 		obj.in_obj = new List<GameObject> () {
 			_ChatWindow
@@ -376,7 +373,7 @@ public class UIChat : MonoBehaviour
 			"MoveToEase"
 		};
 		obj.out_param = new List<string> () {
-			"{\"x\":\"" + (-4.5275f + analog) + "\",\"y\":\"" + -9.92 + "\",\"z\":\"" + -500 + "\",\"time2\":\"0.25\",\"ease\":\"easeInCirc\"}"
+			"{\"x\":\"" + (-4.5275f + parent_x) + "\",\"y\":\"" + -9.92 + "\",\"z\":\"" + -500 + "\",\"time2\":\"0.25\",\"ease\":\"easeInCirc\"}"
 		};
 		obj.out_obj = new List<GameObject> () {
 			_ChatWindow
