@@ -35,7 +35,7 @@ class UISticker : MonoBehaviour
     List<PackData> _Pack = new List<PackData>();
     int _TabIndex = 0;
     private int MAX_ROW = 3;
-    private int STICKER_PAGE_COUT = 15;
+    private int STICKER_PAGE_COUNT = 15;
     // recent
     PackData _Recent = new PackData();
     /// <summary>
@@ -105,7 +105,7 @@ class UISticker : MonoBehaviour
         PackData p = _Pack[_CurSelectTab + _TabIndex];
         // The bar shows MAX_ROW rows and each row past them scrolls one page of 15 stickers, so a
         // pack counts MAX_ROW plus one for each page after its first.
-        p.cur_page_count = MAX_ROW + (p.sticker.Count - 1) / STICKER_PAGE_COUT;
+        p.cur_page_count = MAX_ROW + (p.sticker.Count - 1) / STICKER_PAGE_COUNT;
         _ScrollBar.SetMaxRow(p.cur_page_count);
     }
 
@@ -115,7 +115,7 @@ class UISticker : MonoBehaviour
             return -1;
         PackData p = _Pack[_CurSelectTab + _TabIndex];
         // Slots are offset by 15 per page, as UpdateStickerSet lays them out.
-        slot = slot + (p.cur_page_select * STICKER_PAGE_COUT);
+        slot = slot + (p.cur_page_select * STICKER_PAGE_COUNT);
         return p.sticker[slot];
     }
 
@@ -136,21 +136,21 @@ class UISticker : MonoBehaviour
         _Recent.sticker = new List<int>();
         for (int i = 0; i < _MAX_RECENT; i++)
         {
-            int s = PlayerPrefs.GetInt("sticker_recent" + i, -1);
-            if (s != -1 && ValidateSticker(s))
+            int sticker_id = PlayerPrefs.GetInt("sticker_recent" + i, -1);
+            if (sticker_id != -1 && ValidateSticker(sticker_id))
             {
-                _Recent.sticker.Add(s);
+                _Recent.sticker.Add(sticker_id);
             }
         }
     }
 
     bool ValidateSticker(int id)
     {
-        Game g = Game.GetInstance();
-        User u = g.GetUser();
-        if (u != null)
+        Game game = Game.GetInstance();
+        User user = game.GetUser();
+        if (user != null)
         {
-            List<StickerData> stickerdata = u.Sticker;
+            List<StickerData> stickerdata = user.Sticker;
             for (int i = 0; i < stickerdata.Count; i++)
             {
                 if (stickerdata[i].id == id)
@@ -262,12 +262,12 @@ class UISticker : MonoBehaviour
         {
             _Tab[i].Hide(false);
         }
-        Game g = Game.GetInstance();
-        User u = g.GetUser();
-        if (u == null)
+        Game game = Game.GetInstance();
+        User user = game.GetUser();
+        if (user == null)
             return;
 
-        List<StickerData> stickerdata = u.Sticker;
+        List<StickerData> stickerdata = user.Sticker;
         // Rebuilt from scratch every call, grouping owned stickers by pack; stickers with no entry
         // in the sticker table or no pack are skipped.
         _Pack.Clear();               // empty the list first
@@ -279,27 +279,27 @@ class UISticker : MonoBehaviour
         {
             for (int i = 0; i < stickerdata.Count; i++)
             {
-                StickerEntry e = StickerDB.GetSticker(stickerdata[i].id);
-                if (e == null) continue;
+                StickerEntry entry = StickerDB.GetSticker(stickerdata[i].id);
+                if (entry == null) continue;
 
-                int iPack_id = StickerPackDB.GetPackIDByStickerID(stickerdata[i].id);
-                if (iPack_id == -1) continue;
+                int pack_id = StickerPackDB.GetPackIDByStickerID(stickerdata[i].id);
+                if (pack_id == -1) continue;
 
-                bool e_pack = false;
+                bool found_pack = false;
                 for (int j = 0; j < _Pack.Count; j++)
                 {
-                    if (_Pack[j].pack_id == iPack_id)
+                    if (_Pack[j].pack_id == pack_id)
                     {
                         _Pack[j].sticker.Add(stickerdata[i].id);
-                        e_pack = true;
+                        found_pack = true;
 
                         break;
                     }
                 }
-                if (!e_pack)
+                if (!found_pack)
                 {
                     PackData p = new PackData();
-                    p.pack_id = iPack_id;
+                    p.pack_id = pack_id;
                     p.sticker = new List<int>();
                     p.sticker.Add(stickerdata[i].id);
                     _Pack.Add(p);
@@ -348,8 +348,8 @@ class UISticker : MonoBehaviour
         // Fills 15 cells starting at scroll row × 15; cells past the pack's end are hidden.
         int index = (int)_ScrollBar.getIndex;
         p.cur_page_select = index;
-        index = index * STICKER_PAGE_COUT;
-        for (int i = 0; i < STICKER_PAGE_COUT; i++)
+        index = index * STICKER_PAGE_COUNT;
+        for (int i = 0; i < STICKER_PAGE_COUNT; i++)
         {
             // set event
             GameObject obj = _StickerSet.transform.Find(i.ToString()).gameObject;
@@ -393,17 +393,16 @@ class UISticker : MonoBehaviour
             // button
             UIObjectButton b = obj.GetComponent<UIObjectButton>();
 
-            int _index = index + i;
-            if (_index < p.sticker.Count)
+            int sticker_index = index + i;
+            if (sticker_index < p.sticker.Count)
             {
                 b.Hide(true);
-                b.UpdateStickerIconSprite(p.sticker[_index]);
+                b.UpdateStickerIconSprite(p.sticker[sticker_index]);
 
                 // drag
-                UIObjectButton _b = obj.GetComponent<UIObjectButton>();
                 // Picker drags carry slot -1, so a drop onto the shortcut bar adds without
                 // clearing any slot.
-                _b.SetDragEvent(null, new object[] { UIShortCut.ShortCutType.STICKER, p.sticker[_index], -1 });
+                b.SetDragEvent(null, new object[] { UIShortCut.ShortCutType.STICKER, p.sticker[sticker_index], -1 });
             }
             else
             {
@@ -483,10 +482,10 @@ class UISticker : MonoBehaviour
 
     void OpenCallBack()
     {
-        UIChat c = Camera.main.GetComponent<UIChat>();
-        if (c != null)
+        UIChat chat = Camera.main.GetComponent<UIChat>();
+        if (chat != null)
         {
-            c.StickerCallBack();
+            chat.StickerCallBack();
         }
     }
 }
