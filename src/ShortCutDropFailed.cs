@@ -28,8 +28,8 @@ class ShortCutDropFailed : MonoBehaviour
 		    _StartMousePosition.y != Input.mousePosition.y )
 		{
 			// Distances, so movement past 140 pixels counts whichever way it goes.
-			float dx = (float)_StartMousePosition.x / 100f - (float)Input.mousePosition.x / 100f;
-			float dy = (float)_StartMousePosition.y / 100f - (float)Input.mousePosition.y / 100f;
+			float dx = _StartMousePosition.x / 100f - Input.mousePosition.x / 100f;
+			float dy = _StartMousePosition.y / 100f - Input.mousePosition.y / 100f;
 
 			if( Mathf.Abs(dx) > 1.4f ||
 			    Mathf.Abs(dy) > 1.4f )
