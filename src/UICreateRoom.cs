@@ -29,12 +29,12 @@ public class UICreateRoom : MonoBehaviour
 		if (special > 0)
 		{
 			// Cookie count is item 401's quantity; with no user or no such item it shows 0.
-			User koki = Game.Instance.GetUser() ;
+			User user = Game.Instance.GetUser() ;
 			int num_cookies = 0;
 
-			if ( koki != null )
+			if ( user != null )
 			{
-				User.InventoryData data = koki.GetItemInventoryByID(401);
+				User.InventoryData data = user.GetItemInventoryByID(401);
 				if ( data != null )
 					num_cookies = data.quantity;
 			}
