@@ -24,12 +24,12 @@ public class StickerObject : MonoBehaviour
             gameObject.SendMessage("PlayIn");
         else
         {
-            int pos = int.Parse(name);
+            int slot = int.Parse(name);
             UISticker uisticker = UISticker._Sticker;
             if (uisticker == null)
                 return;
 
-            int sticker_id = uisticker.GetStickerIDBySlot(pos);
+            int sticker_id = uisticker.GetStickerIDBySlot(slot);
 
             UIChat chat = Camera.main.GetComponent<UIChat>();
             if (chat != null)
@@ -64,7 +64,6 @@ public class StickerObject : MonoBehaviour
         }
         else
         {
-            Game game = Game.GetInstance();
             Remote remote = GameNetwork.GetInstance().GetRemote();
             if (remote != null)
             {
