@@ -14,9 +14,9 @@ public class SocialManage {
 
 	static int _ParamEndGameAutoShare = 0;
 
-	static bool _IsAlreadyRequesrToken = false;
+	static bool _IsAlreadyRequestToken = false;
 
-	#region FackbookShare
+	#region FacebookShare
 
 	/// <summary>
 	/// End Game
@@ -49,7 +49,6 @@ public class SocialManage {
 	{
 		if(result != null) {
 			if (result.Error == null) {
-				Game game = Game.GetInstance();
 				Remote remote = GameNetwork.GetInstance().GetRemote();
 				if(remote != null) {
 					// Reset only once the server can be told of the success. Without a remote the
@@ -111,7 +110,6 @@ public class SocialManage {
 	{
 		if(result != null) {
 			if (result.Error == null) {
-				Game game = Game.GetInstance();
 				Remote remote = GameNetwork.GetInstance().GetRemote();
 				if(remote != null) {
 					// Send Share Success
@@ -167,7 +165,6 @@ public class SocialManage {
 	{
 		if(result != null) {
 			if (result.Error == null) {
-				Game game = Game.GetInstance();
 				Remote remote = GameNetwork.GetInstance().GetRemote();
 				if(remote != null) {
 					// Send Share Success
@@ -274,8 +271,7 @@ public class SocialManage {
 		if(to == null) {
 			return null;
 		}
-		string[] tos = to.Split(new char[]{','});
-		return tos;
+		return to.Split(new char[]{','});
 	}
 
 	/// <summary>
@@ -290,8 +286,8 @@ public class SocialManage {
 			if(result != null) {
 				if(!result.Cancelled) {
 					IDictionary<string, object> rdict = result.ResultDictionary;
-					string[] frirnd_ids = ReadFriendIDS(rdict);
-					if(frirnd_ids != null) {
+					string[] friend_ids = ReadFriendIDS(rdict);
+					if(friend_ids != null) {
 						Game game = Game.GetInstance();
 						User user = game.GetUser();
 						if(user != null) {
@@ -306,7 +302,7 @@ public class SocialManage {
 
 							Remote remote = GameNetwork.GetInstance().GetRemote();
 							if(remote != null) {
-								remote.GetPacket().SendInvite(frirnd_ids); // เก็บเข้า receive ด้วย อยากให้เพื่อนเล่น
+								remote.GetPacket().SendInvite(friend_ids); // เก็บเข้า receive ด้วย อยากให้เพื่อนเล่น
 							}
 						}
 					}
@@ -451,10 +447,10 @@ public class SocialManage {
 
 		// Only one token request may be in flight. DoShareLink clears the flag, and until then a
 		// repeat tap only shows the wait message.
-		if(_IsAlreadyRequesrToken == false) {
+		if(_IsAlreadyRequestToken == false) {
 			Remote remote = GameNetwork.GetInstance().GetRemote();
 			if(remote != null) {
-				_IsAlreadyRequesrToken = true;
+				_IsAlreadyRequestToken = true;
 				remote.GetPacket().SendFBShareGetToken();
 			}
 		} else {
@@ -465,7 +461,7 @@ public class SocialManage {
 	public static void DoShareLink(string token){ // !!!! LINK
 		// The token is kept so the post can be repeated with it after a permission login.
 		_ShareLinkCurToken = token;
-		_IsAlreadyRequesrToken = false;
+		_IsAlreadyRequestToken = false;
 
 		User user = Game.GetInstance().GetUser();
 
