@@ -171,11 +171,11 @@ public class UIFriend : IUI
 	{
 		float value = _Scrollbar.value;
 		int offset = (int)((1f - value) * _VisabledListData.Count);
-		int sta = 0;
+		int start = 0;
 		int end = _VisabledListData.Count;
 		if (offset - _ItemCreateCount > 0)
 		{
-			sta = offset - _ItemCreateCount;
+			start = offset - _ItemCreateCount;
 		}
 		if (offset + _ItemCreateCount < _VisabledListData.Count)
 		{
@@ -183,7 +183,7 @@ public class UIFriend : IUI
 		}
 
 		List< GameObject > list = new List<GameObject>();
-		for (int i=sta; i<end; i++)
+		for (int i=start; i<end; i++)
 		{
 			User.FacebookFriend friend = _VisabledListData[i];
 			GameObject obj = _FriendsObjectList[i];
@@ -195,18 +195,18 @@ public class UIFriend : IUI
 				root.SetParent(null);
 				Destroy(model);
 				root.Find("name").GetComponent<Text>().text = friend._Name;
-				bool ischeck = false;
+				bool is_checked = false;
 				if (friend._Flag == User.FacebookFriend.FilterMode.UNPLAYED)
 				{
-					ischeck = FindInvite(friend._ID);
+					is_checked = FindInvite(friend._ID);
 				}
 				else if (friend._Flag == User.FacebookFriend.FilterMode.PLAYED)
 				{
-					ischeck = FindSendHeart(friend._ID);
+					is_checked = FindSendHeart(friend._ID);
 				}
 				// Content is recreated when a row scrolls back into view, so the check state is
 				// restored from the selection lists.
-				root.Find("mark").GetComponent<Toggle>().isOn = ischeck;
+				root.Find("mark").GetComponent<Toggle>().isOn = is_checked;
 				
 				friend.RetrieveFacebookImage((Texture t)=>
 				{
@@ -279,7 +279,7 @@ public class UIFriend : IUI
 	{
 		string id = tog.transform.parent.parent.name;
 		bool check = tog.isOn;
-		if ((int)_CurTabIndex == (int)TabIndex.UNPLAYED)
+		if (_CurTabIndex == TabIndex.UNPLAYED)
 		{
 			if (check)
 			{
@@ -387,7 +387,7 @@ public class UIFriend : IUI
 
 	public void DoSendInvite()
 	{
-		if ((int)_CurTabIndex == (int)TabIndex.UNPLAYED)
+		if (_CurTabIndex == TabIndex.UNPLAYED)
 		{
 			if (_ListInvite.Count > 0)
 			{
@@ -428,7 +428,7 @@ public class UIFriend : IUI
 	void UpdateDisplaySelected()
 	{
 		int selected = 0;
-		if ((int)_CurTabIndex == (int)TabIndex.UNPLAYED)
+		if (_CurTabIndex == TabIndex.UNPLAYED)
 		{
 			selected = _ListInvite.Count;
 		}
