@@ -75,7 +75,6 @@ public class UIRanking : IUI
         string _username = d._Username;
         string _displayname = d._Displayname;
         int _honor = d._Honor;
-        User _user = d._User;
 
         GameObject obj = null;
         
@@ -141,15 +140,15 @@ public class UIRanking : IUI
             return;
         }
 
-        List<User.UserRanking> _FriendsRanking = u.FriendsRanking;
-        if (_FriendsRanking != null)
+        List<User.UserRanking> friends_ranking = u.FriendsRanking;
+        if (friends_ranking != null)
         {
-            for (int i = 0; i < (_FriendsRanking).Count; ++i)
+            for (int i = 0; i < friends_ranking.Count; ++i)
             {
-                Transform t = _Rect[1].transform.GetChild(0).Find((_FriendsRanking)[i]._Username);
+                Transform t = _Rect[1].transform.GetChild(0).Find(friends_ranking[i]._Username);
                 if (t != null)
                 {
-                    t.SetSiblingIndex((_FriendsRanking)[i]._Rank);
+                    t.SetSiblingIndex(friends_ranking[i]._Rank);
                 }
             }
         }
@@ -161,7 +160,6 @@ public class UIRanking : IUI
         string _username = d._Username;
         string _displayname = d._Displayname;
         int _honor = d._Honor;
-        User _user = d._User;
 
         // Only ranks 1 to 3 have podium slots; any other rank is ignored here.
         if (_rank < 1 || _rank > 3)
@@ -180,9 +178,9 @@ public class UIRanking : IUI
         {
             if (v != null)
             {
-                GameObject tgo = _TopObjectAvatar[index];
-                Image tgo_img = tgo.GetComponent<Image>();
-                tgo_img.sprite = Helper.GetSprite((Texture2D)v);
+                GameObject avatar = _TopObjectAvatar[index];
+                Image avatar_image = avatar.GetComponent<Image>();
+                avatar_image.sprite = Helper.GetSprite((Texture2D)v);
             }
         });
     }
@@ -235,18 +233,18 @@ public class UIRanking : IUI
         if (data_top != null)
         {
             ResetObjectsRankTop();
-            for (int i = 0; i < (data_top).Count; ++i)
+            for (int i = 0; i < data_top.Count; ++i)
             {
-                AddObjectRankTop((data_top)[i]);
+                AddObjectRankTop(data_top[i]);
             }
         }
 
         if (data != null)
         {
             ResetObjectsRank(0);
-            for (int i = 0; i < (data).Count; ++i)
+            for (int i = 0; i < data.Count; ++i)
             {
-                AddObjectRank(0, (data)[i]);
+                AddObjectRank(0, data[i]);
             }
         }
     }
@@ -308,8 +306,8 @@ public class UIRanking : IUI
     {
         // Counts down from the value captured in init using real time, so it ignores timeScale; it
         // goes negative once the reset passes until init runs again.
-        long _countdown = (long)(_RemainTime - (Time.realtimeSinceStartup - _FirstInitTime));
-        return Helper.NumberBigTime(_countdown);
+        long countdown = (long)(_RemainTime - (Time.realtimeSinceStartup - _FirstInitTime));
+        return Helper.NumberBigTime(countdown);
     }
 
     /// <summary>
@@ -347,18 +345,18 @@ public class UIRanking : IUI
             return;
         }
 
-        List<User.UserRanking> srt = u.ServerTopRank;
+        List<User.UserRanking> top_ranks = u.ServerTopRank;
         // rank is 1-based; a rank of 0 or less would index out of range here.
-        if (srt == null || rank > srt.Count)
+        if (top_ranks == null || rank > top_ranks.Count)
         {
             return;
         }
 
-        User.UserRanking urt = srt[rank-1];
+        User.UserRanking top_rank = top_ranks[rank-1];
         UIUserInfo info = UIUserInfo.Instance();
         if (info == null)
         {
-            UIUserInfo.OpenTopRankUser(urt._User);
+            UIUserInfo.OpenTopRankUser(top_rank._User);
             return;
         }
 
