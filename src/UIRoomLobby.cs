@@ -70,15 +70,15 @@ public class UIRoomLobby : MonoBehaviour
 	public void AddRoomObject(int k, RoomObjectBehaviour room_obj) {
 		_RoomObject[k] = room_obj;
 
-		bool ret = true;
+		bool all_set = true;
 		for(int i=0; i<_RoomObject.Length; i++) {
 			if(_RoomObject[i]==null) {
-				ret = false;
+				all_set = false;
 				break;
 			}
 		}
 
-		if(ret) {
+		if(all_set) {
 			Init();
 		}
 	}
@@ -87,24 +87,24 @@ public class UIRoomLobby : MonoBehaviour
 		UpdateDot();
 		UpdateArrowVisual();
 
-		int idx = 0;
-		int pp = _room_per_page;
+		int slot = 0;
+		int per_page = _room_per_page;
 		// First room index on the page, e.g. page 2 with 6 per page starts at room 12.
-		int ss = _PageData.cur_page_select * pp;
+		int first_room = _PageData.cur_page_select * per_page;
 
 		// Every slot is hidden first so a short last page leaves the unused slots blank.
 		for(int i=0; i<_RoomObject.Length; i++)
 			_RoomObject[i].gameObject.SetActive(false);
 
 		for(int i=0; i<_PageData._RoomData.Count; i++) {
-			if(i>=ss) {
-				if(_RoomObject[idx]!=null) {
-					_RoomObject[idx].gameObject.SetActive(true);
-					_RoomObject[idx].UpdateDisplay(i, _PageData._RoomData[i]);
+			if(i>=first_room) {
+				if(_RoomObject[slot]!=null) {
+					_RoomObject[slot].gameObject.SetActive(true);
+					_RoomObject[slot].UpdateDisplay(i, _PageData._RoomData[i]);
 				}
-				idx++;
+				slot++;
 			}
-			if(idx>=pp)
+			if(slot>=per_page)
 				break;
 		}
 	}
@@ -122,7 +122,7 @@ public class UIRoomLobby : MonoBehaviour
 		if(page_count<=0)
 			page_count = 1;
 
-		int idx = 0;
+		int selected = 0;
 		if(pd!=null) {
 			pd.cur_page_count = page_count;
 			// A shrinking room list can leave the selection past the end, so it falls back to the
@@ -131,7 +131,7 @@ public class UIRoomLobby : MonoBehaviour
 				pd.cur_page_select = 0;
 			}
 
-			idx = pd.cur_page_select;
+			selected = pd.cur_page_select;
 		}
 
 		List<Transform> list = new List<Transform>();
@@ -152,23 +152,23 @@ public class UIRoomLobby : MonoBehaviour
 		
 		// Dots spread evenly across 3.4 units starting at -1.7, e.g. 3 pages put them at -1.7, 0
 		// and 1.7.
-		float w = page_count>1 ? width/(page_count-1) : 0f;
+		float step = page_count>1 ? width/(page_count-1) : 0f;
 		for(int i=0; i<page_count; i++) {
-			GameObject rr = Instantiate(Resources.Load("Lobby/non_selected")) as GameObject;
-			rr.name = i.ToString();
-			rr.transform.parent = _Dot.transform;
-			rr.transform.localPosition = new Vector3(offset+i*w, 0, 0);
-			rr.transform.localScale = Vector3.one;
+			GameObject dot = Instantiate(Resources.Load("Lobby/non_selected")) as GameObject;
+			dot.name = i.ToString();
+			dot.transform.parent = _Dot.transform;
+			dot.transform.localPosition = new Vector3(offset+i*step, 0, 0);
+			dot.transform.localScale = Vector3.one;
 		}
 
 		// The selected marker is parented to the dot named by the page index, so dot names must
 		// stay the page numbers.
-		GameObject dor = _Dot.transform.Find(idx.ToString()).gameObject;
-		GameObject rr2 = Instantiate(Resources.Load("Lobby/selected")) as GameObject;
-		rr2.name = idx.ToString();
-		rr2.transform.parent = dor.transform;
-		rr2.transform.localPosition = new Vector3(0, 0, -1f);
-		rr2.transform.localScale = Vector3.one;
+		GameObject selected_dot = _Dot.transform.Find(selected.ToString()).gameObject;
+		GameObject marker = Instantiate(Resources.Load("Lobby/selected")) as GameObject;
+		marker.name = selected.ToString();
+		marker.transform.parent = selected_dot.transform;
+		marker.transform.localPosition = new Vector3(0, 0, -1f);
+		marker.transform.localScale = Vector3.one;
 	}
 
 	public bool TapDot(float v) {
