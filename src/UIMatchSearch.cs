@@ -112,18 +112,18 @@ public class UIMatchSearch : IUI
 
 		for(int i=0; i<list.Count; i++)
 		{
-			int data = list[i];
+			int cost_index = list[i];
 
-			GameObject asset_ins = (GameObject)Instantiate(Resources.Load("MatchSearch/room")) as GameObject;
-			asset_ins.name = data.ToString();
-			asset_ins.transform.SetParent(_Content.transform, false);
+			GameObject room = (GameObject)Instantiate(Resources.Load("MatchSearch/room"));
+			room.name = cost_index.ToString();
+			room.transform.SetParent(_Content.transform, false);
 
-			Text cost = asset_ins.transform.Find("cost").GetComponent<Text>();
+			Text cost = room.transform.Find("cost").GetComponent<Text>();
 			// Each list value is used as an index into gameCost, so it must be within that
 			// collection's range.
-			cost.text = Helper.Number(Game.Instance.gameCost[data]);
+			cost.text = Helper.Number(Game.Instance.gameCost[cost_index]);
 
-			_SubjectIns.Add(asset_ins);
+			_SubjectIns.Add(room);
 		}
 
 		StartCoroutine(UpdateScroll());
