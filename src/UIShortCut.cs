@@ -81,14 +81,14 @@ public class UIShortCut : MonoBehaviour
         }
 
         ShortCutData d;
-        int n = 0;
+        int button_index = 0;
         for (int i = 0; i < data.Length; i++) {
             // On page 2, start is 10, so entries 10 to 14 map to buttons 0 to 4.
             int start = _CurTabIndex * _ROW;
             if (i >= start && i < (start + _ROW)) {
 
                 d = data[i];
-                UIObjectButton b = transform.Find("data/" + n).GetComponent<UIObjectButton>();
+                UIObjectButton b = transform.Find("data/" + button_index).GetComponent<UIObjectButton>();
                 // The drop handler captures start and the button b, and derives the target slot
                 // from the button's name, so children under "data" must be named by their in-page
                 // number.
@@ -97,21 +97,21 @@ public class UIShortCut : MonoBehaviour
                     // type, id, shortcut_slot
                     int type = (int)drag_data[0];
                     int id = (int)drag_data[1];
-                    int ori_slot = (int)drag_data[2];
+                    int source_slot = (int)drag_data[2];
 
                     Remote remote = GameNetwork.GetInstance().GetRemote();
                     if (remote != null) {
                         // A drag from another slot carries its slot index and that slot is cleared
                         // first, which makes the drop a move; picker drags carry -1 and only fill
                         // the target.
-                        if (ori_slot != -1) {
-                            remote.GetPacket().SendShortcutUpdate(ori_slot, new ShortCutData() { _ID = 0, _Type = ShortCutType.NONE });
+                        if (source_slot != -1) {
+                            remote.GetPacket().SendShortcutUpdate(source_slot, new ShortCutData() { _ID = 0, _Type = ShortCutType.NONE });
                         }
                         remote.GetPacket().SendShortcutUpdate(start + int.Parse(b.name), new ShortCutData() { _ID = id, _Type = (ShortCutType)type });
                     }
                 }, false);
 
-                n++;
+                button_index++;
                 UpdateShortcutVisual(i, b, d);
             }
         }
@@ -122,14 +122,14 @@ public class UIShortCut : MonoBehaviour
     void UpdateShortcutVisual(int index, UIObjectButton b, ShortCutData d) {
         // Any type above NONE gets a drag payload of type, id and absolute slot index, which the
         // drop handler above reads back by position.
-        if (d != null && d._Type > 0) {
+        if (d != null && d._Type > ShortCutType.NONE) {
             if (d._Type == ShortCutType.STICKER) {
                         // Only stickers get a tap action, sending the sticker to the chat's
                         // current channel; item slots just show their icon and drop any earlier tap.
                         b.SetCallBack(delegate(object[] args) {
-				            UIChat c = Camera.main.GetComponent<UIChat>();
-				            if (c != null) {
-                                StickerObject.SendSticker(d._ID, c.current_channel);
+				            UIChat chat = Camera.main.GetComponent<UIChat>();
+				            if (chat != null) {
+                                StickerObject.SendSticker(d._ID, chat.current_channel);
 				            }
 			            });
 		            b.UpdateStickerIconSprite(d._ID);
@@ -142,10 +142,10 @@ public class UIShortCut : MonoBehaviour
             b.SetDragEvent(null, new object[] { d._Type, d._ID, index }, delegate(object[] drag_data) {
                 if (drag_data == null) return;
                 
-                ShortCutDropFailed s = b.GetComponent<ShortCutDropFailed>();
+                ShortCutDropFailed drop_check = b.GetComponent<ShortCutDropFailed>();
                 // A drag that ends with a failed drop counts as a delete and clears the source
                 // slot on the server.
-                if (s != null && s.IsDropFailed()) {
+                if (drop_check != null && drop_check.IsDropFailed()) {
                     // 表示刪除動作
                     int shortcut_slot = (int)drag_data[2];
                     Remote remote = GameNetwork.GetInstance().GetRemote();
