@@ -28,12 +28,11 @@ public class UIBeginner : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDr
     string desc                                       = string.Empty;
     // When the json asset is present it must hold "invite_desc". When it is absent the description
     // is left empty.
-    TextAsset bin                                     = Game.Instance.loader.Load<TextAsset>("json", "beginner");
-    if(bin != null) {
-      string json                                     = bin.text;
-      object _obj                                     = Pritaza.MiniJSON.jsonDecode(json);
-      Hashtable _obj2                                 = _obj as Hashtable;
-      desc                                            = _obj2["invite_desc"].ToString();
+    TextAsset asset                                   = Game.Instance.loader.Load<TextAsset>("json", "beginner");
+    if(asset != null) {
+      string json                                     = asset.text;
+      Hashtable data                                  = Pritaza.MiniJSON.jsonDecode(json) as Hashtable;
+      desc                                            = data["invite_desc"].ToString();
     }
     transform.Find("0/text_desc").GetComponent<Text>().text = desc;
 
