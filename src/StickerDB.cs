@@ -20,9 +20,9 @@ public class StickerDB {
     }
 
     public static StickerEntry GetSticker(int id) {
-        StickerEntry obj;
-        if(db_sticker.TryGetValue(id, out obj)) {
-            return obj;
+        StickerEntry entry;
+        if(db_sticker.TryGetValue(id, out entry)) {
+            return entry;
         }
         // An unknown id returns the fallback entry at index 0 rather than null, so callers always
         // get an entry.
@@ -57,9 +57,9 @@ public class StickerDB {
     /// sprite and later replaces ren.sprite from the coroutine. Id 0 and unknown ids return null.
     /// </summary>
     public static Sprite GetIcon(int id, SpriteRenderer ren) {
-        StickerEntry obj;
-        if(db_sticker.TryGetValue(id, out obj) && id > 0) {
-            Texture2D tex = Game.Instance.loader.Load<Texture2D>("stickers", obj.icon + "_icon");
+        StickerEntry entry;
+        if(db_sticker.TryGetValue(id, out entry) && id > 0) {
+            Texture2D tex = Game.Instance.loader.Load<Texture2D>("stickers", entry.icon + "_icon");
             if(tex != null) {
                 return Sprite.Create(tex, new Rect(0,0,tex.width, tex.height), new Vector2(0.5f, 0.5f));
             } 
@@ -70,7 +70,7 @@ public class StickerDB {
             // Pulls the spinner 0.1 units toward the camera along local z so it draws in front of
             // the icon.
             go.transform.localPosition = new Vector3(v.x,v.y,v.z - 0.1f);
-            Game.getMain().StartCoroutine(LoadIcon(obj.icon + "_icon", ren, go));
+            Game.getMain().StartCoroutine(LoadIcon(entry.icon + "_icon", ren, go));
             return Resources.Load<Sprite>("Sticker/loading_icon");
         }
         
