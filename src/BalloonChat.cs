@@ -90,13 +90,13 @@ class BalloonChat : MonoBehaviour
                     // the lookup runs in the same frame.
                     DestroyImmediate(data_object.gameObject);
                 }
-                GameObject goa = Instantiate(sticker_obj);
-                goa.name = "data";
-                Vector3 p = goa.transform.localPosition;
+                GameObject sticker_copy = Instantiate(sticker_obj);
+                sticker_copy.name = "data";
+                Vector3 p = sticker_copy.transform.localPosition;
                 // Local position is saved and restored so reparenting keeps the prefab offset
                 // relative to the new parent.
-                goa.transform.parent = sticker_root.transform;
-                goa.transform.localPosition = p;
+                sticker_copy.transform.parent = sticker_root.transform;
+                sticker_copy.transform.localPosition = p;
             }
         });
 
