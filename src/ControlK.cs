@@ -124,8 +124,8 @@ public class ControlK : MonoBehaviour {
 
 	private void InitIdleObjectCost(int index)
 	{
-		GameCost v = GetGameCost(index);
-		if (v == null) {
+		GameCost cost = GetGameCost(index);
+		if (cost == null) {
 			return;
 		}
 
@@ -140,26 +140,26 @@ public class ControlK : MonoBehaviour {
 			movidx = 2;
 		}
 
-		if (v.obj == null) {
-			v.obj = Instantiate(Resources.Load("Lobby/k")) as GameObject;
+		if (cost.obj == null) {
+			cost.obj = Instantiate(Resources.Load("Lobby/k")) as GameObject;
 		}
-		v.obj.transform.SetParent(transform, false);
+		cost.obj.transform.SetParent(transform, false);
 
-		v.obj.transform.localPosition	= _MoveLerpSize[movidx];
+		cost.obj.transform.localPosition	= _MoveLerpSize[movidx];
 
 		// ตรวจสอบขนาด
-		v.obj.transform.localScale 	= diffidx <= 1 ? Vector3.one : Vector3.zero;
+		cost.obj.transform.localScale 	= diffidx <= 1 ? Vector3.one : Vector3.zero;
 
 		// cur of -1 marks an item as idle so Update skips it.
-		v.cur = -1;
-		v.target = 1;
-		v.text_start = _TextLerpSize[movidx];
-		v.move_start = v.obj.transform.localPosition;
-		v.scale_start = v.obj.transform.localScale;
-		v.color_start = _ColorLerpSize[movidx];
+		cost.cur = -1;
+		cost.target = 1;
+		cost.text_start = _TextLerpSize[movidx];
+		cost.move_start = cost.obj.transform.localPosition;
+		cost.scale_start = cost.obj.transform.localScale;
+		cost.color_start = _ColorLerpSize[movidx];
 
-		TMPro.TextMeshPro tm = v.obj.GetComponent<TMPro.TextMeshPro>();
-		tm.text = v.value;
+		TMPro.TextMeshPro tm = cost.obj.GetComponent<TMPro.TextMeshPro>();
+		tm.text = cost.value;
 		tm.fontSize = _TextLerpSize[movidx];
 		tm.color = _ColorLerpSize[movidx];
 	}
@@ -167,11 +167,11 @@ public class ControlK : MonoBehaviour {
 	// ให้เลื่อนตำน่งของเทรน
 	private void InitMoveObjectCost(int index, int step)
 	{
-		GameCost v = GetGameCost(index);
+		GameCost cost = GetGameCost(index);
 		int diffidx = Mathf.Abs((index - _CurrentIndex)+step);
 		// Only items within two slots of the centre after the step take part; the rest keep their
 		// idle state.
-		if (v == null || diffidx > 2) {
+		if (cost == null || diffidx > 2) {
 			return;
 		}
 
@@ -215,11 +215,11 @@ public class ControlK : MonoBehaviour {
 			}
 		}
 
-		v.cur = 0;
-		v.move_terget = _MoveLerpSize[movidx];
-		v.text_terget = _TextLerpSize[movidx];
-		v.color_target = _ColorLerpSize[movidx];
-		v.scale_target = scale_target;
+		cost.cur = 0;
+		cost.move_terget = _MoveLerpSize[movidx];
+		cost.text_terget = _TextLerpSize[movidx];
+		cost.color_target = _ColorLerpSize[movidx];
+		cost.scale_target = scale_target;
 	}
 
 	private void UpdateMoveObjectCost(int index, float v)
