@@ -48,13 +48,13 @@ public class ChatText : MonoBehaviour
 		GameObject mesh = (GameObject)Resources.Load("Chat/chat_text");
 		for(int i=0; i<_ROW; ++i) // row
 		{
-			GameObject tobj = Instantiate(mesh);
-			_TextMesh[i] = tobj.GetComponent<TextMeshPro>();
-			tobj.name = i.ToString();
-			tobj.transform.parent = this.transform;
+			GameObject row = Instantiate(mesh);
+			_TextMesh[i] = row.GetComponent<TextMeshPro>();
+			row.name = i.ToString();
+			row.transform.parent = this.transform;
 			// Each row sits 0.19 units above the one before it, starting from the prefab's own
 			// position.
-			tobj.transform.localPosition = new Vector3(mesh.transform.localPosition.x, mesh.transform.localPosition.y + i*0.19f, mesh.transform.localPosition.z);
+			row.transform.localPosition = new Vector3(mesh.transform.localPosition.x, mesh.transform.localPosition.y + i*0.19f, mesh.transform.localPosition.z);
 		}
 
 		ClearTextMesh();
