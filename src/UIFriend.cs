@@ -450,7 +450,7 @@ public class UIFriend : IUI
 		int current = _VisabledListData.Count;
 		// Shows the friends listed under the current filter and search against the total across
 		// both tabs.
-		_DisplayFriendCount.text = (current) + "/" + totalCount;
+		_DisplayFriendCount.text = current + "/" + totalCount;
 	}
 
 	void AutoCheck(TabIndex tab)
