@@ -6,10 +6,10 @@ class ControlLobbyDotChoose : MonoBehaviour {
 	protected void OnMouseUpAsButton() {
 		
 		
-		UIRoomLobby rl = GetComponentInParent<UIRoomLobby>();
-		bool value = rl.SelectDot(int.Parse(transform.name));
+		UIRoomLobby room_lobby = GetComponentInParent<UIRoomLobby>();
+		bool changed = room_lobby.SelectDot(int.Parse(transform.name));
 		
-		if (value) {
+		if (changed) {
 			SoundManager.PlayAudioClip(SoundManager.SFXType.BUTTON_FLIP, Camera.main.transform.position, 1f);
 		}
 	}
