@@ -20,15 +20,15 @@ internal class ControlTapK : MonoBehaviour
 
 			if (move != 0) 
 			{
-				float CORD = 0.2f;
+				float limit = 0.2f;
 				
-				if (move < -CORD)
+				if (move < -limit)
 				{
-					move = -CORD;
+					move = -limit;
 				}
-				else if (move > CORD)
+				else if (move > limit)
 				{
-					move = CORD;
+					move = limit;
 				}
 				
 				ControlK control = GetComponent<ControlK>();
@@ -36,7 +36,7 @@ internal class ControlTapK : MonoBehaviour
 				{
 					// For example a 10 pixel drag gives move 0.1 and angle 0.5; 30 pixels clamps
 					// to 1.
-					float angle = move / CORD;
+					float angle = move / limit;
 					
 					bool result = control.MoveCustom(angle);
 					if (result)
