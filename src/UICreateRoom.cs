@@ -16,13 +16,13 @@ public class UICreateRoom : MonoBehaviour
 		_Normal.SetActive(special <= 0);
 		_Special.SetActive(special > 0);
 
-		GameObject temp = transform.Find("" + special).gameObject;
+		GameObject layout = transform.Find("" + special).gameObject;
 
-		GameObject obj = temp.transform.Find("close").gameObject;
+		GameObject obj = layout.transform.Find("close").gameObject;
 		_Close = obj.GetComponent<UIObjectButton>();
 		_Close.SetCallBack(close);
 
-		obj = temp.transform.Find("create").gameObject;
+		obj = layout.transform.Find("create").gameObject;
 		_Create = obj.GetComponent<UIObjectButton>();
 		_Create.SetCallBack(create);
 
@@ -38,7 +38,7 @@ public class UICreateRoom : MonoBehaviour
 				if ( data != null )
 					num_cookies = data.quantity;
 			}
-			obj = temp.transform.Find("text").gameObject;
+			obj = layout.transform.Find("text").gameObject;
 			TMPro.TextMeshPro tm = obj.GetComponent<TMPro.TextMeshPro>();
 			tm.text = Helper.Number(num_cookies);
 		}
