@@ -134,13 +134,13 @@ public class UIRanking : IUI
     /// </summary>
     public void SortFriendRanking()
     {
-        User u = Game.Instance.GetUser();
-        if (u == null)
+        User user = Game.Instance.GetUser();
+        if (user == null)
         {
             return;
         }
 
-        List<User.UserRanking> friends_ranking = u.FriendsRanking;
+        List<User.UserRanking> friends_ranking = user.FriendsRanking;
         if (friends_ranking != null)
         {
             for (int i = 0; i < friends_ranking.Count; ++i)
@@ -265,8 +265,8 @@ public class UIRanking : IUI
             return;
         }
 
-        User u = Game.GetInstance().GetUser();
-        if (u == null)
+        User user = Game.GetInstance().GetUser();
+        if (user == null)
         {
             return;
         }
@@ -339,13 +339,13 @@ public class UIRanking : IUI
 
     public void DoShowStat(int rank)
     {
-        User u = Game.Instance.GetUser();
-        if (u == null)
+        User user = Game.Instance.GetUser();
+        if (user == null)
         {
             return;
         }
 
-        List<User.UserRanking> top_ranks = u.ServerTopRank;
+        List<User.UserRanking> top_ranks = user.ServerTopRank;
         // rank is 1-based; a rank of 0 or less would index out of range here.
         if (top_ranks == null || rank > top_ranks.Count)
         {
