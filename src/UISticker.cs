@@ -354,40 +354,40 @@ class UISticker : MonoBehaviour
             // set event
             GameObject obj = _StickerSet.transform.Find(i.ToString()).gameObject;
 
-            tween t_twin = obj.GetComponent<tween>();
-            if (t_twin == null)
+            tween hover_tween = obj.GetComponent<tween>();
+            if (hover_tween == null)
             {
                 // The hover scale tween is added once per cell, on first display, and then reused.
-                t_twin = obj.AddComponent<tween>();
-                t_twin.start = new List<string>();
-                t_twin.start_param = new List<string>();
-                t_twin.start_obj = new List<GameObject>();
-                t_twin.mouse_param = new List<string>();
-                t_twin.in_ = new List<string>()
+                hover_tween = obj.AddComponent<tween>();
+                hover_tween.start = new List<string>();
+                hover_tween.start_param = new List<string>();
+                hover_tween.start_obj = new List<GameObject>();
+                hover_tween.mouse_param = new List<string>();
+                hover_tween.in_ = new List<string>()
                 {
                     "ScaleToEase",
                 };
-                t_twin.in_param = new List<string>()
+                hover_tween.in_param = new List<string>()
                 {
                     "{\"x\":\"1.25\",\"y\":\"1.25\",\"z\":\"1.25\",\"time\":\"0.25\",\"fin\":\"\",\"ease\":\"easeOutBack\"}",
                 };
-                t_twin.in_obj = new List<GameObject>()
+                hover_tween.in_obj = new List<GameObject>()
                 {   
                    obj 
                 };
-                t_twin.out_ = new List<string>()
+                hover_tween.out_ = new List<string>()
                 {
                     "ScaleToEase",
                 };
-                t_twin.out_param = new List<string>()
+                hover_tween.out_param = new List<string>()
                 {
                     "{\"x\":\"1\",\"y\":\"1\",\"z\":\"1\",\"time\":\"0.25\",\"fin\":\"\",\"ease\":\"easeInBack\"}",
                 };
-                t_twin.out_obj = new List<GameObject>()
+                hover_tween.out_obj = new List<GameObject>()
                 {   
                    obj 
                 };
-                t_twin.init();
+                hover_tween.init();
             }
             
             // button
