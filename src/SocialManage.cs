@@ -285,8 +285,8 @@ public class SocialManage {
 		FacebookDelegate<IAppRequestResult> call_back = delegate(IAppRequestResult result) { // เรียกเล่นใน facebook
 			if(result != null) {
 				if(!result.Cancelled) {
-					IDictionary<string, object> rdict = result.ResultDictionary;
-					string[] friend_ids = ReadFriendIDS(rdict);
+					IDictionary<string, object> result_dict = result.ResultDictionary;
+					string[] friend_ids = ReadFriendIDS(result_dict);
 					if(friend_ids != null) {
 						Game game = Game.GetInstance();
 						User user = game.GetUser();
