@@ -16,29 +16,29 @@ public class UICreateRoom : MonoBehaviour
 		_Normal.SetActive(special <= 0);
 		_Special.SetActive(special > 0);
 
-		GameObject temp = transform.Find("" + special).gameObject;
+		GameObject layout = transform.Find("" + special).gameObject;
 
-		GameObject obj = temp.transform.Find("close").gameObject;
+		GameObject obj = layout.transform.Find("close").gameObject;
 		_Close = obj.GetComponent<UIObjectButton>();
 		_Close.SetCallBack(close);
 
-		obj = temp.transform.Find("create").gameObject;
+		obj = layout.transform.Find("create").gameObject;
 		_Create = obj.GetComponent<UIObjectButton>();
 		_Create.SetCallBack(create);
 
 		if (special > 0)
 		{
 			// Cookie count is item 401's quantity; with no user or no such item it shows 0.
-			User koki = Game.Instance.GetUser() ;
+			User user = Game.Instance.GetUser() ;
 			int num_cookies = 0;
 
-			if ( koki != null )
+			if ( user != null )
 			{
-				User.InventoryData data = koki.GetItemInventoryByID(401);
+				User.InventoryData data = user.GetItemInventoryByID(401);
 				if ( data != null )
 					num_cookies = data.quantity;
 			}
-			obj = temp.transform.Find("text").gameObject;
+			obj = layout.transform.Find("text").gameObject;
 			TMPro.TextMeshPro tm = obj.GetComponent<TMPro.TextMeshPro>();
 			tm.text = Helper.Number(num_cookies);
 		}
