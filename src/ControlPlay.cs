@@ -390,7 +390,7 @@ public class ControlPlay : MonoBehaviour {
         // The hand width scales with card count against a full hand of 13, and the result is
         // centred in the draw area. For example, 13 cards fill 6.5 units from -3.25. 5 cards use
         // 2.5 units starting at -3.25 + 2.0 = -1.25.
-        float area  = ((float)count / 13f) * AREA_DRAW_CARD;
+        float area  = (count / 13f) * AREA_DRAW_CARD;
         float delta = AREA_DRAW_CARD - area;
 
         ret.scale = 1f;
@@ -552,10 +552,10 @@ public class ControlPlay : MonoBehaviour {
             v.x += 0.002f;
             v.y -= 0.002f;
 
-            GameObject go_out_card = Instantiate(cards[hands[i]], v, Quaternion.identity) as GameObject;
+            GameObject go_out_card = Instantiate(cards[hands[i]], v, Quaternion.identity);
             CardObjectBehaviour cob = go_out_card.GetComponent<CardObjectBehaviour>();
             // Sort order -i keeps the deal order in the draw stack.
-            cob.Initialize((int)hands[i], -i, 1f);
+            cob.Initialize(hands[i], -i, 1f);
 
             moving_state.card.Add(cob);
             moving_state.end_point.Add(new Vector3(dt.start + v.x, START_DRAW_CARD_Y+v.y, 0f));
@@ -594,9 +594,9 @@ public class ControlPlay : MonoBehaviour {
             // positions as new cards.
             if (_Hand.TryGetValue(hands[i], out cob) == false)
             {
-                copy_cards = Instantiate(cards[hands[i]], start, Quaternion.identity) as GameObject;
+                copy_cards = Instantiate(cards[hands[i]], start, Quaternion.identity);
                 cob = copy_cards.GetComponent<CardObjectBehaviour>();
-                cob.Initialize((int)hands[i], -i, v);
+                cob.Initialize(hands[i], -i, v);
                 cob.SetNewCard();
 
                 _Hand[cob.card_id] = cob;
@@ -650,7 +650,7 @@ public class ControlPlay : MonoBehaviour {
 		
 		if (VerifyInputCard())
 		{
-			Remote r = (Remote)gn.GetRemote();
+			Remote r = gn.GetRemote();
 			if (r != null)
 			{
 				Packet p = r.GetPacket();
@@ -690,7 +690,7 @@ public class ControlPlay : MonoBehaviour {
 
         GameNetwork gn = GameNetwork.GetInstance();
 
-        Remote r = (Remote)gn.GetRemote();
+        Remote r = gn.GetRemote();
         if (r != null)
         {
             Packet p = r.GetPacket();
@@ -710,7 +710,7 @@ public class ControlPlay : MonoBehaviour {
         }
         
         GameNetwork gn = GameNetwork.GetInstance();
-        Remote r = (Remote)gn.GetRemote();
+        Remote r = gn.GetRemote();
         if (r == null)
         {
             return false;
@@ -1151,7 +1151,7 @@ public class ControlPlay : MonoBehaviour {
         {
             GameObject p_card = inst_cards[cards[i]];
             CardObjectBehaviour p_cob = p_card.GetComponent<CardObjectBehaviour>();
-            GameObject c_card = Instantiate(p_card, start_pos, Quaternion.identity) as GameObject;
+            GameObject c_card = Instantiate(p_card, start_pos, Quaternion.identity);
             CardObjectBehaviour c_cob = c_card.GetComponent<CardObjectBehaviour>();
             c_cob.Initialize(p_cob.card_id, -i, 0f);
             r.Add(c_cob);
@@ -1340,7 +1340,7 @@ public class ControlPlay : MonoBehaviour {
         Game g = Game.GetInstance();
         Room room = g.GetRoom();
         GameNetwork gn = GameNetwork.GetInstance();
-        Remote r = (Remote)gn.GetRemote();
+        Remote r = gn.GetRemote();
         
 		User.ResumeData rd = g.resumeData;
 
