@@ -812,11 +812,11 @@ public class ControlPlay : MonoBehaviour {
     public void UpdateCardCanPlay()
     {
 
-        int _chair = FindChair(_PlayingSeat);
-        if ( _chair == 0)
+        int chair = FindChair(_PlayingSeat);
+        if ( chair == 0)
         {
-            bool enabled = Card.UpdateCardCanDownList(_Hand, GetCardRequire());
-            if (enabled == false)
+            bool can_play = Card.UpdateCardCanDownList(_Hand, GetCardRequire());
+            if (can_play == false)
             {
                 _UIPlay.DoHidePlay();
                 _UIPlay.DoPassCenter();
@@ -826,16 +826,16 @@ public class ControlPlay : MonoBehaviour {
             // every higher id is disabled.
             if (round == 1 && _Table.Count <= 0)
             {
-                bool enabled2 = false;
+                bool has_card1 = false;
                 foreach (KeyValuePair<int, CardObjectBehaviour> v in _Hand)
                 {
                     if (v.Key == 1)
                     {
-                        enabled2 = true;
+                        has_card1 = true;
                         break;
                     }
                 }
-                if (enabled2)
+                if (has_card1)
                 {
                     foreach (KeyValuePair<int, CardObjectBehaviour> v in _Hand)
                     {
@@ -1299,15 +1299,13 @@ public class ControlPlay : MonoBehaviour {
 		if (r == null)
 			return -1;
 		
-		int ret = r.MySeat;
 		// Inverse of FindChair: MySeat 2 and chair 3 give (2 + 3) % 4 = 1.
-		return (ret + chair) % 4;
+		return (r.MySeat + chair) % 4;
     }
 
 	public Vector3 GetObjectPos(int chair)
 	{
-        GameObject obj = Camera.main.gameObject;
-        UIPlay p = obj.GetComponent<UIPlay>();
+        UIPlay p = Camera.main.GetComponent<UIPlay>();
         if (p == null)
             return Vector3.zero;
         
@@ -1323,15 +1321,13 @@ public class ControlPlay : MonoBehaviour {
 
     public void DoPrepareNewRound()
     { 
-        GameObject obj = Camera.main.gameObject;
-        UIPlay p = obj.GetComponent<UIPlay>();
+        UIPlay p = Camera.main.GetComponent<UIPlay>();
         p.DoPrepareNewRound();
     }
 
     public void DoEndExchange()
     {
-        GameObject obj = Camera.main.gameObject;
-        UIPlay p = obj.GetComponent<UIPlay>();
+        UIPlay p = Camera.main.GetComponent<UIPlay>();
         p.DoEndExchange();
     }
 
@@ -1367,8 +1363,7 @@ public class ControlPlay : MonoBehaviour {
             MoveDownCard(_DownCardSeat, downs);
         }
 
-        GameObject obj = Camera.main.gameObject;
-        UIPlay p = obj.GetComponent<UIPlay>();
+        UIPlay p = Camera.main.GetComponent<UIPlay>();
         for (int i = 0; i < rd._Rank.Count; i++)
         {
 			User.Rank crank = rd._Rank[i];
@@ -1423,8 +1418,7 @@ public class ControlPlay : MonoBehaviour {
         {
             return new List<CardObjectBehaviour> ();
         }
-        List<CardObjectBehaviour> p = _Table[_Table.Count - 1];
-        return p;
+        return _Table[_Table.Count - 1];
     }
 
     public List<CardObjectBehaviour> GetHandCardObjectByID(List<int> card)
