@@ -437,7 +437,7 @@ public class ControlPlay : MonoBehaviour {
 
             DoGameCollect(1, 1);
             List<int> hand_card = new List<int>();
-            for (int i = 1; i <= 52; i++)
+            for (int i = 1; i <= Card.MAX_CARD; i++)
             {
                 hand_card.Add(i);
             }
@@ -1275,13 +1275,13 @@ public class ControlPlay : MonoBehaviour {
 			// Walks seats clockwise from MySeat until it meets the given seat, so the local player
 			// is always chair 0. For example, MySeat 2 and seat 1 give chair 3 after stepping 2,
 			// 3, 0, 1. A seat outside 0..3 never matches and yields 4.
-			for (ret = 0; ret < 4; ret ++)
+			for (ret = 0; ret < Room.MAX_PLAYER; ret ++)
 			{
 				if (b == seat)
 				{
 					break;
 				}
-				b = (b + 1) % 4;
+				b = (b + 1) % Room.MAX_PLAYER;
 			}
 		}
 		else
@@ -1300,7 +1300,7 @@ public class ControlPlay : MonoBehaviour {
 			return -1;
 		
 		// Inverse of FindChair: MySeat 2 and chair 3 give (2 + 3) % 4 = 1.
-		return (r.MySeat + chair) % 4;
+		return (r.MySeat + chair) % Room.MAX_PLAYER;
     }
 
 	public Vector3 GetObjectPos(int chair)

@@ -70,7 +70,7 @@ public class UIPlay : MonoBehaviour
 		69f,
 		282f
 	};
-	private int[] _ContinueStatus = new int[4];
+	private int[] _ContinueStatus = new int[Room.MAX_PLAYER];
 
 
 	private AudioSource _ExchangeTimeSound;
@@ -646,11 +646,11 @@ public class UIPlay : MonoBehaviour
 		Room room = Game.GetInstance().GetRoom();
 		int iter = room.MySeat;
 		
-		for(int i = 0; i < 4; i++) {
+		for(int i = 0; i < Room.MAX_PLAYER; i++) {
 			RemoveSeatData(i);
 		}
 
-		for(int i = 0; i < 4; i++) {
+		for(int i = 0; i < Room.MAX_PLAYER; i++) {
 			User user = room.GetSeatUser(iter);
 
 			// Chair 0 is skipped because AddSeatData ignores chair 0 and the local player has no
@@ -659,7 +659,7 @@ public class UIPlay : MonoBehaviour
 				AddSeatData(i, user);
 			}
 
-			iter = (iter+1) % 4;
+			iter = (iter+1) % Room.MAX_PLAYER;
 		}
 	}
 
