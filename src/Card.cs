@@ -122,7 +122,7 @@ internal class Card
             int card = 0;
             for (int j = 0; j < pair; ++j)
             {
-                int i = (hand[k + j] - 1) / 4;
+                int i = (hand[k + j] - 1) / CARD_SUIT;
                 if (hand[k + j] > card)
                 {
                     card = hand[k + j];
@@ -172,7 +172,7 @@ internal class Card
 
             for (int i = 0; i < hand.Count; ++i)
             {
-                if( (hand[i] - 1) / 4 >= (table[0] - 1) / 4 )
+                if( (hand[i] - 1) / CARD_SUIT >= (table[0] - 1) / CARD_SUIT )
                 {
                     p1 = i;
                     break;
@@ -509,10 +509,10 @@ internal class Card
             return true;
         }
 
-        int wanted_type = (select[0].card_id - 1) / 4;
+        int wanted_type = (select[0].card_id - 1) / CARD_SUIT;
         for (int i = 1; i < select.Count; ++i)
         {
-            if ( wanted_type != (select[i].card_id - 1) / 4 )
+            if ( wanted_type != (select[i].card_id - 1) / CARD_SUIT )
             {
                 return false;
             }
@@ -587,11 +587,11 @@ internal class Card
     public static List<int> GetCardInGroup(List<int> hand, int card)
     {
         List<int> l = new List<int>();
-        int type = (card - 1) / 4;
+        int type = (card - 1) / CARD_SUIT;
 
         for (int i = 0; i < hand.Count; ++i)
         {
-            int t2 = (hand[i] - 1) / 4;
+            int t2 = (hand[i] - 1) / CARD_SUIT;
             if (type == t2)
             {
                 l.Add(hand[i]);
@@ -605,11 +605,11 @@ internal class Card
 
     public static bool CheckCardInGroup(List<int> hand, int card)
     {
-        int type = (card - 1) / 4;
+        int type = (card - 1) / CARD_SUIT;
 
         for (int i = 0; i < hand.Count; ++i)
         {
-            int t2 = (hand[i] - 1) / 4;
+            int t2 = (hand[i] - 1) / CARD_SUIT;
             if (type == t2 )
             {
                 return true;
@@ -622,11 +622,11 @@ internal class Card
 
     public static bool CheckCardInGroup(List<CardObjectBehaviour> hand, int card)
     {
-        int type = (card - 1) / 4;
+        int type = (card - 1) / CARD_SUIT;
 
         for (int i = 0; i < hand.Count; ++i)
         {
-            int t2 = (hand[i].card_id - 1) / 4;
+            int t2 = (hand[i].card_id - 1) / CARD_SUIT;
             if (type == t2)
             {
                 return true;
