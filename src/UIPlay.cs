@@ -62,7 +62,7 @@ public class UIPlay : MonoBehaviour
 	private Vector3 _PosPass = Vector3.zero;
 	private GameObject _BGButton;
 	private GameObject _Exchange;
-	private int i;
+	private int _DebugBonusValue;
 
 	private float[] _EndGameEffRot = { 
 		247f,
@@ -420,8 +420,8 @@ public class UIPlay : MonoBehaviour
 				_ControlPlay.round = 2;
 				UpdateObjectRank(0, "slave", false);
 			} else if(Input.GetKeyDown(KeyCode.B)) {
-				i++;
-				DoBonusVisual(UnityEngine.Random.Range(1,8),i,0);
+				_DebugBonusValue++;
+				DoBonusVisual(UnityEngine.Random.Range(1,8),_DebugBonusValue,0);
 			} else if(Input.GetKeyDown(KeyCode.C)) {
 				UIResult.TestResult();
 			}
@@ -430,16 +430,14 @@ public class UIPlay : MonoBehaviour
         // The countdown runs only while it is non-zero and is clamped at 0, so it stops once it
         // reaches 0. The tick sound is kept in _ExchangeTimeSound while it runs (started again when
         // its clip has played out) and is stopped once the countdown stops.
-        ControlPlay controlPlay = _ControlPlay;
-
-		if(controlPlay.gameState == ControlPlay.GameStateType.PLAYING && controlPlay.waitingTime != 0f) {
-			controlPlay.waitingTime -= Time.deltaTime;
+		if(_ControlPlay.gameState == ControlPlay.GameStateType.PLAYING && _ControlPlay.waitingTime != 0f) {
+			_ControlPlay.waitingTime -= Time.deltaTime;
 
 			if(_ExchangeTimeSound == null)
 				_ExchangeTimeSound = SoundManager.PlayAudioClip(SoundManager.SFXType.DOWN_TIME, Camera.main.transform.position, 1f, true);
 
-			if(controlPlay.waitingTime < 0f)
-				controlPlay.waitingTime = 0f;
+			if(_ControlPlay.waitingTime < 0f)
+				_ControlPlay.waitingTime = 0f;
 
 			UpdateExchangeTime();
 		} else if(_ExchangeTimeSound != null) {
@@ -1251,11 +1249,11 @@ public class UIPlay : MonoBehaviour
 	private void DoBonusUI(int bonus_id, int bonus_value) {
 		_BonusImage = Resources.Load<Sprite>("Play/EventIcon/" + _BonusImageName[bonus_id]);
 
-		GameObject obj = GameObject.Find("bonus_menu/root/bonus_value") as GameObject;
+		GameObject obj = GameObject.Find("bonus_menu/root/bonus_value");
 		SpriteNumber s = obj.GetComponent<SpriteNumber>();
 		s.Set("x" + bonus_value, 1);
 
-		obj = GameObject.Find("bonus_menu/root/bonus_icon") as GameObject;
+		obj = GameObject.Find("bonus_menu/root/bonus_icon");
 		SpriteRenderer sp = obj.GetComponent<SpriteRenderer>();
 		sp.sprite = _BonusImage;
 	}
@@ -1295,10 +1293,10 @@ public class UIPlay : MonoBehaviour
 			}
 
 			int id = _ListBonusVisual[0].id;
-			int num = _ListBonusVisual[0].value;
+			int bonus_value = _ListBonusVisual[0].value;
 			int voice = _ListBonusVisual[0].voice;
 
-			string number = num.ToString();
+			string number = bonus_value.ToString();
 			/* Remove Top Bonus */
 			_ListBonusVisual.RemoveAt(0);
 
@@ -1337,7 +1335,7 @@ public class UIPlay : MonoBehaviour
 
 			Destroy(obj, t);
 
-			StartCoroutine(DoBonusUIDelay(id, num, voice, real_t));
+			StartCoroutine(DoBonusUIDelay(id, bonus_value, voice, real_t));
 
 			yield return new WaitForSeconds(1f);
 		}
@@ -1349,7 +1347,7 @@ public class UIPlay : MonoBehaviour
 	/// </summary>
 	private IEnumerator DoBonusUIDelay(int bonus_id, int bonus_value, int voice, float t) {
 		yield return new WaitForSeconds(t);
-		GameObject obj = GameObject.Find("bonus_menu/root/bonus_value") as GameObject;
+		GameObject obj = GameObject.Find("bonus_menu/root/bonus_value");
 
 		float cur_t = 0f;
 		float size = 0.5f; 
@@ -1402,7 +1400,7 @@ public class UIPlay : MonoBehaviour
 		if(room != null)
 			cost = room.GetGameCost();
 
-		GameObject k = GameObject.Find("bonus_menu/root/k") as GameObject;
+		GameObject k = GameObject.Find("bonus_menu/root/k");
 		if(tran) {
 			TextMeshTrans t = k.GetComponent<TextMeshTrans>();
 			t.text = Helper.Number(cost * bonus);
