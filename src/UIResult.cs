@@ -38,9 +38,9 @@ public class UIResult : MonoBehaviour
             return;
         }
 
-        for (int i = 0; i < (result).Count; ++i)
+        for (int i = 0; i < result.Count; ++i)
         {
-            Room.Result v = (result)[i];
+            Room.Result v = result[i];
             if (v._User != null)
             {
                 if (v._UserName.Equals(username))
@@ -67,15 +67,15 @@ public class UIResult : MonoBehaviour
         {
             int seat = result[i]._Seat;
             // Status 0 or below means no choice yet, so the seat keeps its current image.
-            int ss = continue_satus[seat];
-            if (ss <= 0)
+            int status = continue_satus[seat];
+            if (status <= 0)
             {
                 continue;
             }
 
             Transform img_rank = transform.Find("seat/" + i + "/status/img");
             SpriteRenderer img_rank_src = img_rank.GetComponent<SpriteRenderer>();
-            img_rank_src.sprite = Resources.Load<Sprite>("Result/" + _ContinueStatusImage[ss-1]);
+            img_rank_src.sprite = Resources.Load<Sprite>("Result/" + _ContinueStatusImage[status-1]);
 
             Animator img_anims = img_rank.GetComponent<Animator>();
             img_anims.enabled = true;
@@ -215,13 +215,13 @@ public class UIResult : MonoBehaviour
         {
             int af = 0;
             int bf = 0;
-            for (int i = 0; i < (a)._Weight.Count; ++i)
+            for (int i = 0; i < a._Weight.Count; ++i)
             {
-                af += (a)._Weight[i];
+                af += a._Weight[i];
             }
-            for (int i = 0; i < (b)._Weight.Count; ++i)
+            for (int i = 0; i < b._Weight.Count; ++i)
             {
-                bf += (b)._Weight[i];
+                bf += b._Weight[i];
             }
             if (af > bf)
             {
@@ -287,9 +287,9 @@ public class UIResult : MonoBehaviour
         bool is_bot_game = true;
         int max_chip = 0;
 
-        for (int i = 0; i < (result).Count; ++i)
+        for (int i = 0; i < result.Count; ++i)
         {
-            Room.Result v = (result)[i];
+            Room.Result v = result[i];
             Transform ts = result_obj.transform.Find("root/seat/" + i + "/sw");
             TextMeshPro tsm = ts.GetComponent<TextMeshPro>();
             tsm.text = string.Empty;
@@ -343,36 +343,36 @@ public class UIResult : MonoBehaviour
             ClipMesh av = tav.GetComponent<ClipMesh>();
             av.texture = Helper.GetImageAvatar(v._User);
             
-            int __sum = 0;
-            for (int j = 0; j < (v._Weight).Count; ++j)
+            int sum = 0;
+            for (int j = 0; j < v._Weight.Count; ++j)
             {
                 Transform w = result_obj.transform.Find("root/seat/" + i + "/w" + (j + 1));
                 TextMeshPro wm = w.GetComponent<TextMeshPro>();
                 wm.color = GetFontColor(v._Weight[j]);
                 wm.text = Helper.Number(v._Weight[j]);
-                __sum += v._Weight[j];
+                sum += v._Weight[j];
 
                 Transform r = result_obj.transform.Find("root/seat/" + i + "/r" + (j + 1));
                 SpriteRenderer sp = r.GetComponent<SpriteRenderer>();
-                List<string> _rank = v._Rank;
-                string _rank_round = _rank[j];
-                Sprite _sprite = GetResultRank(_rank, j + 1);
+                List<string> rank = v._Rank;
+                string rank_round = rank[j];
+                Sprite sprite = GetResultRank(rank, j + 1);
 
                 // A king defeat effect plays when a player is king in round two but not in round
                 // one, showing the round-one rank prefab.
                 if (j == 1) 
                 {
-                    if (_rank_round.Equals("king") && !_rank[0].Equals("king"))
+                    if (rank_round.Equals("king") && !rank[0].Equals("king"))
                     {
-                        ui.StartCoroutine(AddKingDefeat(ui, result_obj, _rank[0]));
+                        ui.StartCoroutine(AddKingDefeat(ui, result_obj, rank[0]));
                     }
                 }
 
-                sp.sprite = _sprite;
+                sp.sprite = sprite;
             }
 
-            tsm.color = GetFontColor(__sum);
-            tsm.text = Helper.Number(__sum);
+            tsm.color = GetFontColor(sum);
+            tsm.text = Helper.Number(sum);
 
             Transform chip = result_obj.transform.Find("root/seat/" + i + "/chip");
             TextMeshPro chip_mesh = chip.GetComponent<TextMeshPro>();
@@ -475,8 +475,7 @@ public class UIResult : MonoBehaviour
     {
         yield return new WaitForSeconds(0.5f);
 
-        string prefab_name = rank; 
-        GameObject effect_rank = Instantiate(Resources.Load("Result/" + prefab_name)) as GameObject;
+        GameObject effect_rank = Instantiate(Resources.Load("Result/" + rank)) as GameObject;
 
         Transform rank_effect_obj = result_obj.transform.Find("root");
         effect_rank.transform.parent = rank_effect_obj.transform;
@@ -609,8 +608,7 @@ public class UIResult : MonoBehaviour
             yield break;
         }
 
-        string short_cookie = Helper.ShortNumber(cookie);
-        tt.text = short_cookie;
+        tt.text = Helper.ShortNumber(cookie);
 
         string add_obj_name = "win";
         if (cookie < 0)
@@ -647,8 +645,7 @@ public class UIResult : MonoBehaviour
             yield break;
         }
 
-        string short_cookie = Helper.ShortNumber(cookie);
-        tt.text = "+" + short_cookie;
+        tt.text = "+" + Helper.ShortNumber(cookie);
     }
 
     public static void TestResult()
