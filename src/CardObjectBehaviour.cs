@@ -202,7 +202,7 @@ public class CardObjectBehaviour : MonoBehaviour {
     public void SetNewCard()
     {
         _IsNew = true;
-        StartCoroutine(KamibCard());
+        StartCoroutine(BlinkCard());
     }
 
     public void CancelSelectAndHover()
@@ -248,7 +248,7 @@ public class CardObjectBehaviour : MonoBehaviour {
     /// Blinks between a yellow tint and the current colour every 0.5 s for up to 60 toggles (about
     /// 30 s), or until hovering clears _IsNew, then restores the current colour.
     /// </summary>
-    IEnumerator KamibCard()
+    IEnumerator BlinkCard()
     {
         int i = 1;
         bool state = false;
@@ -483,10 +483,10 @@ public class CardObjectBehaviour : MonoBehaviour {
 
         foreach(Transform child in transform)
         {
-            var texts = child.GetComponent<SpriteRenderer>();
-            if (texts != null)
+            var child_renderer = child.GetComponent<SpriteRenderer>();
+            if (child_renderer != null)
             {
-                texts.enabled = false;
+                child_renderer.enabled = false;
             }
         }
     }
