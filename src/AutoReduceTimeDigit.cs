@@ -18,7 +18,7 @@ public class AutoReduceTimeDigit : MonoBehaviour
 		if (_Value <= 0)
 			return;
 		
-		_Value -= (double) Time.deltaTime;
+		_Value -= Time.deltaTime;
 		// Clamped to zero so the callback runs exactly once per Set.
 		if (_Value <= 0) {
 			_Value = 0;

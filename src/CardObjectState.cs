@@ -162,8 +162,7 @@ public class CardObjectState
                 card.RemoveComponentCollider();
             }
 
-            var end_point = _EndPoint[i];
-            card.Setup(end_point, this);
+            card.Setup(_EndPoint[i], this);
         }
 
         is_setup = true;
