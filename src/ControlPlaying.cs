@@ -7,20 +7,20 @@ internal class ControlPlaying : MonoBehaviour
 	public ControlPlaying() {}
 	
 	/// <summary>
-	/// Shows the ready effect on this seat when it matches val and removes it otherwise; the
+	/// Shows the ready effect on this seat when it matches chair and removes it otherwise; the
 	/// "effect" child name is what keeps it to one instance.
 	/// </summary>
-	public void DoGamePlayingEnabled(int val)
+	public void DoGamePlayingEnabled(int chair)
 	{
-		if (_Seat == val)
+		if (_Seat == chair)
 		{
 			if (transform.Find("effect") == null)
 			{
-				GameObject scale = Instantiate(Resources.Load("Play/PlayEffect/play_effect_ready")) as GameObject;
-				scale.name = "effect";
-				scale.transform.parent = transform;
-				scale.transform.localPosition = Vector3.zero;
-				scale.transform.rotation = Quaternion.identity;
+				GameObject effect = Instantiate(Resources.Load("Play/PlayEffect/play_effect_ready")) as GameObject;
+				effect.name = "effect";
+				effect.transform.parent = transform;
+				effect.transform.localPosition = Vector3.zero;
+				effect.transform.rotation = Quaternion.identity;
 			}
 			
 			// Only seat 0 plays the warning sound, so it is heard once per turn and not for every

@@ -16,7 +16,7 @@ internal class ControlTime : MonoBehaviour
 	/// Chair index comes from the parent object's name, so that name must parse as an int or
 	/// int.Parse throws.
 	/// </summary>
-	public void DoGameTurnEnabled(ControlPlay.Dtime val)
+	public void DoGameTurnEnabled(ControlPlay.Dtime turn)
 	{
 		Room room = Game.GetInstance().GetRoom();
 		if (room == null) return;
@@ -25,12 +25,12 @@ internal class ControlTime : MonoBehaviour
 		_BarObj = transform.Find("root");
 		_Text = transform.Find("root/bar_acc/text").GetComponent<TextMeshPro>();
 		
-		if (_Chair == val._Chair)
+		if (_Chair == turn._Chair)
 		{
 			_IsEnabled = true;
 			DoEnabled(true);
 			
-			_Time = val._Time;
+			_Time = turn._Time;
 			UpdateTime(_Time);
 		}
 		else

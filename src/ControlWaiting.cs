@@ -14,11 +14,11 @@ internal class ControlWaiting : MonoBehaviour
 	
 	public void DoGameWaitingReset()
 	{
-		Data val = new Data();
-		val._Chair = -1;
-		val._Enabled = false;
+		Data data = new Data();
+		data._Chair = -1;
+		data._Enabled = false;
 		
-		DoGameWaitingEnabled(val);
+		DoGameWaitingEnabled(data);
 	}
 	
 	public void DoGameWaitingEnabled(Data data)
