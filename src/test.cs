@@ -90,19 +90,19 @@ public class Test : MonoBehaviour
         }
         if (Input.GetKeyDown(KeyCode.A))
         {
-            StartCoroutine(T1());
+            StartCoroutine(StackHand());
         }
         if (Input.GetKeyDown(KeyCode.S))
         {
-            StartCoroutine(T2());
+            StartCoroutine(FanHand());
         }
         if (Input.GetKeyDown(KeyCode.D))
         {
-            StartCoroutine(T3());
+            StartCoroutine(SwapCards());
         }
         if (Input.GetKeyDown(KeyCode.F))
         {
-            StartCoroutine(T4());
+            StartCoroutine(GatherHand());
         }
     }
 
@@ -110,7 +110,7 @@ public class Test : MonoBehaviour
     /// This step moves every card onto its stack position. Clearing is_new ends any blink loop on
     /// its next tick, and clearing is_play lets a later swap start blinking again.
     /// </summary>
-    private IEnumerator T1()
+    private IEnumerator StackHand()
     {
         bool finish = false;
         float t = 0.25f;
@@ -135,11 +135,11 @@ public class Test : MonoBehaviour
         }
 
         if (cont) { 
-            StartCoroutine(T2());
+            StartCoroutine(FanHand());
         }
     }
     
-    private IEnumerator T2()
+    private IEnumerator FanHand()
     {
         bool finish = false;
         float t = 0.25f;
@@ -175,7 +175,7 @@ public class Test : MonoBehaviour
         }
     }
 
-    private IEnumerator T3()
+    private IEnumerator SwapCards()
     {
         bool finish = false;
         float t = 0.25f;
@@ -228,19 +228,19 @@ public class Test : MonoBehaviour
         _CardIns[c1.index].is_new = true;
         _CardIns[c2.index].is_new = true;
         // The is_play flag keeps a second blink loop from starting on the same entry.
-        StartCoroutine(wap(_CardIns[c1.index]));
-        StartCoroutine(wap(_CardIns[c2.index]));
+        StartCoroutine(BlinkCard(_CardIns[c1.index]));
+        StartCoroutine(BlinkCard(_CardIns[c2.index]));
 
         // These are the hand instances that just reached _P3. The prefabs themselves stay
         // referenced in _Card2.
         DestroyImmediate(c1.obj);
         DestroyImmediate(c2.obj);        
         if (cont2) { 
-            StartCoroutine(T4());
+            StartCoroutine(GatherHand());
         }
     }
 
-    private IEnumerator T4()
+    private IEnumerator GatherHand()
     {
         bool finish = false;
         float t = 0.25f;
@@ -258,7 +258,7 @@ public class Test : MonoBehaviour
             yield return new WaitForEndOfFrame();
         }
         if (cont2) { 
-            StartCoroutine(T2());
+            StartCoroutine(FanHand());
         }
     }
 
@@ -336,7 +336,7 @@ public class Test : MonoBehaviour
         return hc;
     }
 
-    private IEnumerator wap(CardData d)
+    private IEnumerator BlinkCard(CardData d)
     {
         if (d.is_play) { yield break; }
         d.is_play = true;
