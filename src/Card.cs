@@ -42,8 +42,7 @@ internal class Card
         {
             int k = UnityEngine.Random.Range(0, j + 1);
             int temp = MyIntList[j];
-            int temp1 = MyIntList[k];
-            MyIntList[j] = temp1;
+            MyIntList[j] = MyIntList[k];
             MyIntList[k] = temp;
         }
 

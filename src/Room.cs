@@ -415,8 +415,7 @@ public class Room
                 return;
         }
 
-        GameObject go = Camera.main.gameObject;
-        UIPlay ui = go.GetComponent<UIPlay>();
+        UIPlay ui = Camera.main.GetComponent<UIPlay>();
         if (ui != null)
         {
             if (user.ProfileImage == null)
