@@ -390,7 +390,7 @@ public class ControlPlay : MonoBehaviour {
         // The hand width scales with card count against a full hand of 13, and the result is
         // centred in the draw area. For example, 13 cards fill 6.5 units from -3.25. 5 cards use
         // 2.5 units starting at -3.25 + 2.0 = -1.25.
-        float area  = ((float)count / 13f) * AREA_DRAW_CARD;
+        float area  = (count / 13f) * AREA_DRAW_CARD;
         float delta = AREA_DRAW_CARD - area;
 
         ret.scale = 1f;
@@ -437,7 +437,7 @@ public class ControlPlay : MonoBehaviour {
 
             DoGameCollect(1, 1);
             List<int> hand_card = new List<int>();
-            for (int i = 1; i <= 52; i++)
+            for (int i = 1; i <= Card.MAX_CARD; i++)
             {
                 hand_card.Add(i);
             }
@@ -552,10 +552,10 @@ public class ControlPlay : MonoBehaviour {
             v.x += 0.002f;
             v.y -= 0.002f;
 
-            GameObject go_out_card = Instantiate(cards[hands[i]], v, Quaternion.identity) as GameObject;
+            GameObject go_out_card = Instantiate(cards[hands[i]], v, Quaternion.identity);
             CardObjectBehaviour cob = go_out_card.GetComponent<CardObjectBehaviour>();
             // Sort order -i keeps the deal order in the draw stack.
-            cob.Initialize((int)hands[i], -i, 1f);
+            cob.Initialize(hands[i], -i, 1f);
 
             moving_state.card.Add(cob);
             moving_state.end_point.Add(new Vector3(dt.start + v.x, START_DRAW_CARD_Y+v.y, 0f));
@@ -594,9 +594,9 @@ public class ControlPlay : MonoBehaviour {
             // positions as new cards.
             if (_Hand.TryGetValue(hands[i], out cob) == false)
             {
-                copy_cards = Instantiate(cards[hands[i]], start, Quaternion.identity) as GameObject;
+                copy_cards = Instantiate(cards[hands[i]], start, Quaternion.identity);
                 cob = copy_cards.GetComponent<CardObjectBehaviour>();
-                cob.Initialize((int)hands[i], -i, v);
+                cob.Initialize(hands[i], -i, v);
                 cob.SetNewCard();
 
                 _Hand[cob.card_id] = cob;
@@ -650,7 +650,7 @@ public class ControlPlay : MonoBehaviour {
 		
 		if (VerifyInputCard())
 		{
-			Remote r = (Remote)gn.GetRemote();
+			Remote r = gn.GetRemote();
 			if (r != null)
 			{
 				Packet p = r.GetPacket();
@@ -690,7 +690,7 @@ public class ControlPlay : MonoBehaviour {
 
         GameNetwork gn = GameNetwork.GetInstance();
 
-        Remote r = (Remote)gn.GetRemote();
+        Remote r = gn.GetRemote();
         if (r != null)
         {
             Packet p = r.GetPacket();
@@ -710,7 +710,7 @@ public class ControlPlay : MonoBehaviour {
         }
         
         GameNetwork gn = GameNetwork.GetInstance();
-        Remote r = (Remote)gn.GetRemote();
+        Remote r = gn.GetRemote();
         if (r == null)
         {
             return false;
@@ -812,11 +812,11 @@ public class ControlPlay : MonoBehaviour {
     public void UpdateCardCanPlay()
     {
 
-        int _chair = FindChair(_PlayingSeat);
-        if ( _chair == 0)
+        int chair = FindChair(_PlayingSeat);
+        if ( chair == 0)
         {
-            bool enabled = Card.UpdateCardCanDownList(_Hand, GetCardRequire());
-            if (enabled == false)
+            bool can_play = Card.UpdateCardCanDownList(_Hand, GetCardRequire());
+            if (can_play == false)
             {
                 _UIPlay.DoHidePlay();
                 _UIPlay.DoPassCenter();
@@ -826,16 +826,16 @@ public class ControlPlay : MonoBehaviour {
             // every higher id is disabled.
             if (round == 1 && _Table.Count <= 0)
             {
-                bool enabled2 = false;
+                bool has_card1 = false;
                 foreach (KeyValuePair<int, CardObjectBehaviour> v in _Hand)
                 {
                     if (v.Key == 1)
                     {
-                        enabled2 = true;
+                        has_card1 = true;
                         break;
                     }
                 }
-                if (enabled2)
+                if (has_card1)
                 {
                     foreach (KeyValuePair<int, CardObjectBehaviour> v in _Hand)
                     {
@@ -1151,7 +1151,7 @@ public class ControlPlay : MonoBehaviour {
         {
             GameObject p_card = inst_cards[cards[i]];
             CardObjectBehaviour p_cob = p_card.GetComponent<CardObjectBehaviour>();
-            GameObject c_card = Instantiate(p_card, start_pos, Quaternion.identity) as GameObject;
+            GameObject c_card = Instantiate(p_card, start_pos, Quaternion.identity);
             CardObjectBehaviour c_cob = c_card.GetComponent<CardObjectBehaviour>();
             c_cob.Initialize(p_cob.card_id, -i, 0f);
             r.Add(c_cob);
@@ -1275,13 +1275,13 @@ public class ControlPlay : MonoBehaviour {
 			// Walks seats clockwise from MySeat until it meets the given seat, so the local player
 			// is always chair 0. For example, MySeat 2 and seat 1 give chair 3 after stepping 2,
 			// 3, 0, 1. A seat outside 0..3 never matches and yields 4.
-			for (ret = 0; ret < 4; ret ++)
+			for (ret = 0; ret < Room.MAX_PLAYER; ret ++)
 			{
 				if (b == seat)
 				{
 					break;
 				}
-				b = (b + 1) % 4;
+				b = (b + 1) % Room.MAX_PLAYER;
 			}
 		}
 		else
@@ -1299,15 +1299,13 @@ public class ControlPlay : MonoBehaviour {
 		if (r == null)
 			return -1;
 		
-		int ret = r.MySeat;
 		// Inverse of FindChair: MySeat 2 and chair 3 give (2 + 3) % 4 = 1.
-		return (ret + chair) % 4;
+		return (r.MySeat + chair) % Room.MAX_PLAYER;
     }
 
 	public Vector3 GetObjectPos(int chair)
 	{
-        GameObject obj = Camera.main.gameObject;
-        UIPlay p = obj.GetComponent<UIPlay>();
+        UIPlay p = Camera.main.GetComponent<UIPlay>();
         if (p == null)
             return Vector3.zero;
         
@@ -1323,15 +1321,13 @@ public class ControlPlay : MonoBehaviour {
 
     public void DoPrepareNewRound()
     { 
-        GameObject obj = Camera.main.gameObject;
-        UIPlay p = obj.GetComponent<UIPlay>();
+        UIPlay p = Camera.main.GetComponent<UIPlay>();
         p.DoPrepareNewRound();
     }
 
     public void DoEndExchange()
     {
-        GameObject obj = Camera.main.gameObject;
-        UIPlay p = obj.GetComponent<UIPlay>();
+        UIPlay p = Camera.main.GetComponent<UIPlay>();
         p.DoEndExchange();
     }
 
@@ -1340,7 +1336,7 @@ public class ControlPlay : MonoBehaviour {
         Game g = Game.GetInstance();
         Room room = g.GetRoom();
         GameNetwork gn = GameNetwork.GetInstance();
-        Remote r = (Remote)gn.GetRemote();
+        Remote r = gn.GetRemote();
         
 		User.ResumeData rd = g.resumeData;
 
@@ -1367,8 +1363,7 @@ public class ControlPlay : MonoBehaviour {
             MoveDownCard(_DownCardSeat, downs);
         }
 
-        GameObject obj = Camera.main.gameObject;
-        UIPlay p = obj.GetComponent<UIPlay>();
+        UIPlay p = Camera.main.GetComponent<UIPlay>();
         for (int i = 0; i < rd._Rank.Count; i++)
         {
 			User.Rank crank = rd._Rank[i];
@@ -1423,8 +1418,7 @@ public class ControlPlay : MonoBehaviour {
         {
             return new List<CardObjectBehaviour> ();
         }
-        List<CardObjectBehaviour> p = _Table[_Table.Count - 1];
-        return p;
+        return _Table[_Table.Count - 1];
     }
 
     public List<CardObjectBehaviour> GetHandCardObjectByID(List<int> card)
