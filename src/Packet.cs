@@ -253,139 +253,139 @@ internal class Packet : PacketManager
 	/// </summary>
 	private void PacketMapper()
 	{
-		_Mapper[0] = RecvDialog;
-		_Mapper[7] = RecvDialogError;
-		_Mapper[8] = RecvForceUpdate;
-		_Mapper[1] = RecvDialogCode;
-		_Mapper[2] = RecvError;
-		_Mapper[3] = RecvErrorCode;
-		_Mapper[4] = RecvAnnounce;
-		_Mapper[5] = RecvLUAResult;
-		_Mapper[6] = RecvLUAError;
-		_Mapper[16] = RecvUserData;
-		_Mapper[17] = RecvUserEnterLobby;
-		_Mapper[18] = RecvUpdateChip;
-		_Mapper[19] = RecvUpdateGold;
-		_Mapper[20] = RecvUpdateLevel;
-		_Mapper[21] = RecvUpdateEXP;
-		_Mapper[22] = RecvUpdateEXPMax;
-		_Mapper[23] = RecvUpdateVIP;
-		_Mapper[24] = RecvUpdateConfig;
-		_Mapper[25] = RecvUpdateConfigMatchSearch;
-		_Mapper[32] = RecvRoomList;
-		_Mapper[33] = RecvRoomUpdate;
-		_Mapper[34] = RecvRoomAdd;
-		_Mapper[35] = RecvRoomRemove;
-		_Mapper[36] = RecvRoomEnter;
-		_Mapper[39] = RecvRoomEnterEx;
-		_Mapper[40] = RecvPlayerCount;
-		_Mapper[41] = RecvRoomConfig;
-		_Mapper[42] = RecvRoomMatchSearch;
-		_Mapper[37] = RecvRoomStatus;
-		_Mapper[38] = RecvRoomUpdateOwner;
-		_Mapper[43] = RecvRoomContinue;
-		_Mapper[48] = RecvSeatSit;
-		_Mapper[52] = RecvSeatSitEx;
-		_Mapper[49] = RecvSeatStand;
-		_Mapper[50] = RecvSeatReady;
-		_Mapper[51] = RecvUserInfo;
-		_Mapper[64] = RecvGameResume;
-		_Mapper[65] = RecvGameRound;
-		_Mapper[83] = RecvGameStartRound;
-		_Mapper[66] = RecvGameTurn;
-		_Mapper[67] = RecvGamePlay;
-		_Mapper[68] = RecvGameCollect;
-		_Mapper[82] = RecvGameCollectHand;
-		_Mapper[69] = RecvGameSuspend;
-		_Mapper[70] = RecvGameRotate;
-		_Mapper[71] = RecvGameRank;
-		_Mapper[74] = RecvGameScore;
-		_Mapper[75] = RecvGameSummary;
-		_Mapper[76] = RecvGameExchange;
-		_Mapper[77] = RecvGameAskForCard;
-		_Mapper[78] = RecvGameWaitingExchange;
-		_Mapper[79] = RecvGamePass;
-		_Mapper[80] = RecvGameResult;
-		_Mapper[81] = RecvGameBonus;
-		_Mapper[84] = RecvGameContinueTime;
-		_Mapper[85] = RecvGameContinueStatus;
-		_Mapper[86] = RecvGameResultEx;
-		_Mapper[96] = RecvChat;
-		_Mapper[97] = RecvEmotion;
-		_Mapper[98] = RecvSysMessage;
-		_Mapper[99] = RecvSysCode;
-		_Mapper[100] = RecvSticker;
-		_Mapper[113] = RecvTreasureBonusReward;
-		_Mapper[114] = RecvUpdateTreasureBonusTime;
-		_Mapper[115] = RecvDailyBonusReward;
-		_Mapper[116] = RecvDailyBonusForceReceive;
-		_Mapper[117] = RecvDailyEventData;
-		_Mapper[118] = RecvDailyEventUpdate;
-		_Mapper[119] = RecvBeginnerPoint;
-		_Mapper[120] = RecvShortCutData;
-		_Mapper[121] = RecvShortCutUpdate;
-		_Mapper[128] = RecvUserStat;
-		_Mapper[129] = RecvUpdatePlayAll;
-		_Mapper[130] = RecvUpdatePlayWin;
-		_Mapper[131] = RecvUpdatePlayWinCombo;
-		_Mapper[132] = RecvUpdatePlayMoo;
-		_Mapper[133] = RecvUpdatePlayMooCombo;
-		_Mapper[134] = RecvUpdatePlayLeave;
-		_Mapper[135] = RecvUpdateChipMax;
-		_Mapper[136] = RecvUpdateHonor;
-		_Mapper[137] = RecvUpdateBonus;
-		_Mapper[145] = RecvShopData;
-		_Mapper[144] = RecvShopDataEx;
-		_Mapper[162] = RecvInventoryData;
-		_Mapper[163] = RecvInventoryUpdate;
-		_Mapper[178] = RecvEquipmentData;
-		_Mapper[179] = RecvEquipmentUpdate;
-		_Mapper[192] = RecvStickerData;
-		_Mapper[193] = RecvStickerUpdate;
-		_Mapper[208] = RecvUpdateFriendRanking;
-		_Mapper[210] = RecvUpdateServerRanking;
-		_Mapper[211] = RecvUpdateFacebookFriend;
-		_Mapper[4105] = RecvUpdateEventDetail;
-		_Mapper[209] = RecvNewUser;
-		_Mapper[224] = RecvFriendList;
-		_Mapper[225] = RecvFriendAdd;
-		_Mapper[226] = RecvFriendRemove;
-		_Mapper[227] = RecvFriendStatus;
-		_Mapper[228] = RecvFriendRequest;
-		_Mapper[240] = RecvFreeCookie;
-		_Mapper[241] = RecvUpdateAchievement;
-		_Mapper[242] = RecvReview;
-		_Mapper[243] = RecvUpdateInboxNotify;
-		_Mapper[244] = RecvUpdateInbox;
-		_Mapper[245] = RecvRoomListFlag;
-		_Mapper[246] = RecvRoomConfigEx;
-		_Mapper[247] = RecvUpdateUserPerm;
-		_Mapper[4102] = RecvNoticeItem;
-		_Mapper[249] = RecvPingConfig;
-		_Mapper[250] = RecvPingTime;
-		_Mapper[251] = RecvDailyCookie;
-		_Mapper[4106] = RecvBuyLimit;
-		_Mapper[4103] = RecvEventData;
-		_Mapper[4104] = RecvUpdateEventWheel;
-		_Mapper[255] = RecvRewardEventWheel;
-		_Mapper[4096] = RecvEventTracking;
-		_Mapper[4097] = RecvUIMemoData;
-		_Mapper[4098] = RecvUIMemoUpdate;
-		_Mapper[4099] = RecvUIMemoClose;
-		_Mapper[4100] = RecvBuyFirstx2;
-		_Mapper[4101] = RecvBuyAlready;
-		_Mapper[4112] = RecvFBShareToken;
-		_Mapper[4114] = RecvFBShareUpdate;
-		_Mapper[4113] = RecvFBShareConfig;
-		_Mapper[4128] = RecvBuffData;
-		_Mapper[4129] = RecvBuffAdd;
-		_Mapper[4130] = RecvBuffRemove;
-		_Mapper[4131] = RecvBuffUpdate;
+		_Mapper[(int)PacketId.SC_DIALOG] = RecvDialog;
+		_Mapper[(int)PacketId.SC_DIALOG_ERROR] = RecvDialogError;
+		_Mapper[(int)PacketId.SC_FORCE_UPDATE] = RecvForceUpdate;
+		_Mapper[(int)PacketId.SC_DIALOG_CODE] = RecvDialogCode;
+		_Mapper[(int)PacketId.SC_ERROR] = RecvError;
+		_Mapper[(int)PacketId.SC_ERROR_CODE] = RecvErrorCode;
+		_Mapper[(int)PacketId.SC_ANNOUNCE] = RecvAnnounce;
+		_Mapper[(int)PacketId.SC_LUA_RESULT] = RecvLUAResult;
+		_Mapper[(int)PacketId.SC_LUA_ERROR] = RecvLUAError;
+		_Mapper[(int)PacketId.SC_USER_DATA] = RecvUserData;
+		_Mapper[(int)PacketId.SC_USER_ENTER_LOBBY] = RecvUserEnterLobby;
+		_Mapper[(int)PacketId.SC_UPDATE_CHIP] = RecvUpdateChip;
+		_Mapper[(int)PacketId.SC_UPDATE_GOLD] = RecvUpdateGold;
+		_Mapper[(int)PacketId.SC_UPDATE_LEVEL] = RecvUpdateLevel;
+		_Mapper[(int)PacketId.SC_UPDATE_EXP] = RecvUpdateEXP;
+		_Mapper[(int)PacketId.SC_UPDATE_EXP_MAX] = RecvUpdateEXPMax;
+		_Mapper[(int)PacketId.SC_UPDATE_VIP] = RecvUpdateVIP;
+		_Mapper[(int)PacketId.SC_UPDATE_CONFIG] = RecvUpdateConfig;
+		_Mapper[(int)PacketId.SC_UPDATE_CONFIG_MATCH_SEARCH] = RecvUpdateConfigMatchSearch;
+		_Mapper[(int)PacketId.SC_ROOM_LIST] = RecvRoomList;
+		_Mapper[(int)PacketId.SC_ROOM_UPDATE] = RecvRoomUpdate;
+		_Mapper[(int)PacketId.SC_ROOM_ADD] = RecvRoomAdd;
+		_Mapper[(int)PacketId.SC_ROOM_REMOVE] = RecvRoomRemove;
+		_Mapper[(int)PacketId.SC_ROOM_ENTER] = RecvRoomEnter;
+		_Mapper[(int)PacketId.SC_ROOM_ENTER_EX] = RecvRoomEnterEx;
+		_Mapper[(int)PacketId.SC_PLAYER_COUNT] = RecvPlayerCount;
+		_Mapper[(int)PacketId.SC_ROOM_CONFIG] = RecvRoomConfig;
+		_Mapper[(int)PacketId.SC_ROOM_MATCH_SEARCH] = RecvRoomMatchSearch;
+		_Mapper[(int)PacketId.SC_ROOM_STATUS] = RecvRoomStatus;
+		_Mapper[(int)PacketId.SC_ROOM_UPDATE_OWNER] = RecvRoomUpdateOwner;
+		_Mapper[(int)PacketId.SC_ROOM_CONTINUE] = RecvRoomContinue;
+		_Mapper[(int)PacketId.SC_SEAT_SIT] = RecvSeatSit;
+		_Mapper[(int)PacketId.SC_SEAT_SIT_EX] = RecvSeatSitEx;
+		_Mapper[(int)PacketId.SC_SEAT_STAND] = RecvSeatStand;
+		_Mapper[(int)PacketId.SC_SEAT_READY] = RecvSeatReady;
+		_Mapper[(int)PacketId.SC_USERINFO] = RecvUserInfo;
+		_Mapper[(int)PacketId.SC_GAME_RESUME] = RecvGameResume;
+		_Mapper[(int)PacketId.SC_GAME_ROUND] = RecvGameRound;
+		_Mapper[(int)PacketId.SC_GAME_START_ROUND] = RecvGameStartRound;
+		_Mapper[(int)PacketId.SC_GAME_TURN] = RecvGameTurn;
+		_Mapper[(int)PacketId.SC_GAME_PLAY] = RecvGamePlay;
+		_Mapper[(int)PacketId.SC_GAME_COLLECT] = RecvGameCollect;
+		_Mapper[(int)PacketId.SC_GAME_COLLECT_HAND] = RecvGameCollectHand;
+		_Mapper[(int)PacketId.SC_GAME_SUSPEND] = RecvGameSuspend;
+		_Mapper[(int)PacketId.SC_GAME_ROTATE] = RecvGameRotate;
+		_Mapper[(int)PacketId.SC_GAME_RANK] = RecvGameRank;
+		_Mapper[(int)PacketId.SC_GAME_SCORE] = RecvGameScore;
+		_Mapper[(int)PacketId.SC_GAME_SUMMARY] = RecvGameSummary;
+		_Mapper[(int)PacketId.SC_GAME_EXCHANGE] = RecvGameExchange;
+		_Mapper[(int)PacketId.SC_GAME_ASK_FOR_CARD] = RecvGameAskForCard;
+		_Mapper[(int)PacketId.SC_GAME_WAITING_EXCHANGE] = RecvGameWaitingExchange;
+		_Mapper[(int)PacketId.SC_GAME_PASS] = RecvGamePass;
+		_Mapper[(int)PacketId.SC_GAME_RESULT] = RecvGameResult;
+		_Mapper[(int)PacketId.SC_GAME_BONUS] = RecvGameBonus;
+		_Mapper[(int)PacketId.SC_GAME_CONTINUE_TIME] = RecvGameContinueTime;
+		_Mapper[(int)PacketId.SC_GAME_CONTINUE_STATUS] = RecvGameContinueStatus;
+		_Mapper[(int)PacketId.SC_GAME_RESULT_EX] = RecvGameResultEx;
+		_Mapper[(int)PacketId.SC_CHAT] = RecvChat;
+		_Mapper[(int)PacketId.SC_EMOTION] = RecvEmotion;
+		_Mapper[(int)PacketId.SC_SYSMSG] = RecvSysMessage;
+		_Mapper[(int)PacketId.SC_SYSCODE] = RecvSysCode;
+		_Mapper[(int)PacketId.SC_STICKER] = RecvSticker;
+		_Mapper[(int)PacketId.SC_TREASURE_BONUS_REWARD] = RecvTreasureBonusReward;
+		_Mapper[(int)PacketId.SC_UPDATE_TREASURE_BONUS_TIME] = RecvUpdateTreasureBonusTime;
+		_Mapper[(int)PacketId.SC_DAILY_BONUS_REWARD] = RecvDailyBonusReward;
+		_Mapper[(int)PacketId.SC_DAILY_BONUS_FORCE_RECEIVE] = RecvDailyBonusForceReceive;
+		_Mapper[(int)PacketId.SC_DAILY_EVENT_DATA] = RecvDailyEventData;
+		_Mapper[(int)PacketId.SC_DAILY_EVENT_UPDATE] = RecvDailyEventUpdate;
+		_Mapper[(int)PacketId.SC_UPDATE_BEGINNER_POINT] = RecvBeginnerPoint;
+		_Mapper[(int)PacketId.SC_SHORTCUT_DATA] = RecvShortCutData;
+		_Mapper[(int)PacketId.SC_SHORTCUT_UPDATE] = RecvShortCutUpdate;
+		_Mapper[(int)PacketId.SC_USER_STAT] = RecvUserStat;
+		_Mapper[(int)PacketId.SC_UPDATE_PLAY_ALL] = RecvUpdatePlayAll;
+		_Mapper[(int)PacketId.SC_UPDATE_PLAY_WIN] = RecvUpdatePlayWin;
+		_Mapper[(int)PacketId.SC_UPDATE_PLAY_WIN_COMBO] = RecvUpdatePlayWinCombo;
+		_Mapper[(int)PacketId.SC_UPDATE_PLAY_MOO] = RecvUpdatePlayMoo;
+		_Mapper[(int)PacketId.SC_UPDATE_PLAY_MOO_COMBO] = RecvUpdatePlayMooCombo;
+		_Mapper[(int)PacketId.SC_UPDATE_PLAY_LEAVE] = RecvUpdatePlayLeave;
+		_Mapper[(int)PacketId.SC_UPDATE_CHIP_MAX] = RecvUpdateChipMax;
+		_Mapper[(int)PacketId.SC_UPDATE_HONOR] = RecvUpdateHonor;
+		_Mapper[(int)PacketId.SC_UPDATE_BONUS] = RecvUpdateBonus;
+		_Mapper[(int)PacketId.SC_SHOP_DATA] = RecvShopData;
+		_Mapper[(int)PacketId.SC_SHOP_DATA_EX] = RecvShopDataEx;
+		_Mapper[(int)PacketId.SC_INVENTORY_DATA_EX] = RecvInventoryData;
+		_Mapper[(int)PacketId.SC_INVENTORY_UPDATE_EX] = RecvInventoryUpdate;
+		_Mapper[(int)PacketId.SC_EQUIPMENT_DATA_EX] = RecvEquipmentData;
+		_Mapper[(int)PacketId.SC_EQUIPMENT_UPDATE_EX] = RecvEquipmentUpdate;
+		_Mapper[(int)PacketId.SC_STICKER_DATA] = RecvStickerData;
+		_Mapper[(int)PacketId.SC_STICKER_UPDATE] = RecvStickerUpdate;
+		_Mapper[(int)PacketId.SC_UPDATE_FRIEND_RANKING] = RecvUpdateFriendRanking;
+		_Mapper[(int)PacketId.SC_UPDATE_SERVER_RANKING] = RecvUpdateServerRanking;
+		_Mapper[(int)PacketId.SC_UPDATE_FACEBOOK_FRIEND] = RecvUpdateFacebookFriend;
+		_Mapper[(int)PacketId.SC_UPDATE_EVENT_DETAIL_EX] = RecvUpdateEventDetail;
+		_Mapper[(int)PacketId.SC_NEW_USER] = RecvNewUser;
+		_Mapper[(int)PacketId.SC_FRIEND_LIST] = RecvFriendList;
+		_Mapper[(int)PacketId.SC_FRIEND_ADD] = RecvFriendAdd;
+		_Mapper[(int)PacketId.SC_FRIEND_REMOVE] = RecvFriendRemove;
+		_Mapper[(int)PacketId.SC_FRIEND_STATUS] = RecvFriendStatus;
+		_Mapper[(int)PacketId.SC_FRIEND_REQUEST] = RecvFriendRequest;
+		_Mapper[(int)PacketId.SC_FREE_COOKIE] = RecvFreeCookie;
+		_Mapper[(int)PacketId.SC_UPDATE_ACHIEVEMENT] = RecvUpdateAchievement;
+		_Mapper[(int)PacketId.SC_REVIEW] = RecvReview;
+		_Mapper[(int)PacketId.SC_UPDATE_INBOX_NOTIFY] = RecvUpdateInboxNotify;
+		_Mapper[(int)PacketId.SC_UPDATE_INBOX] = RecvUpdateInbox;
+		_Mapper[(int)PacketId.SC_ROOM_LIST_FLAG] = RecvRoomListFlag;
+		_Mapper[(int)PacketId.SC_ROOM_CONFIG_EX] = RecvRoomConfigEx;
+		_Mapper[(int)PacketId.SC_UPDATE_USER_PERM] = RecvUpdateUserPerm;
+		_Mapper[(int)PacketId.SC_NOTICE_ITEM_EX] = RecvNoticeItem;
+		_Mapper[(int)PacketId.SC_PING_CONFIG] = RecvPingConfig;
+		_Mapper[(int)PacketId.SC_PING_TIME] = RecvPingTime;
+		_Mapper[(int)PacketId.SC_UPDATE_DAILY_COOKIE] = RecvDailyCookie;
+		_Mapper[(int)PacketId.SC_BUY_LIMIT_EX] = RecvBuyLimit;
+		_Mapper[(int)PacketId.SC_EVENT_DATA_EX] = RecvEventData;
+		_Mapper[(int)PacketId.SC_UPDATE_EVENT_WHEEL_EX] = RecvUpdateEventWheel;
+		_Mapper[(int)PacketId.SC_REWARD_EVENT_WHEEL] = RecvRewardEventWheel;
+		_Mapper[(int)PacketId.SC_EVENT_TRACKING] = RecvEventTracking;
+		_Mapper[(int)PacketId.SC_UI_MEMO_DATA] = RecvUIMemoData;
+		_Mapper[(int)PacketId.SC_UI_MEMO_UPDATE] = RecvUIMemoUpdate;
+		_Mapper[(int)PacketId.SC_UI_MEMO_CLOSE] = RecvUIMemoClose;
+		_Mapper[(int)PacketId.SC_BUY_FIRST_X2] = RecvBuyFirstx2;
+		_Mapper[(int)PacketId.SC_BUY_ALREADY] = RecvBuyAlready;
+		_Mapper[(int)PacketId.SC_FB_SHARE_TOKEN] = RecvFBShareToken;
+		_Mapper[(int)PacketId.SC_FB_SHARE_UPDATE] = RecvFBShareUpdate;
+		_Mapper[(int)PacketId.SC_FB_SHARE_CONFIG] = RecvFBShareConfig;
+		_Mapper[(int)PacketId.SC_BUFF_DATA] = RecvBuffData;
+		_Mapper[(int)PacketId.SC_BUFF_ADD] = RecvBuffAdd;
+		_Mapper[(int)PacketId.SC_BUFF_REMOVE] = RecvBuffRemove;
+		_Mapper[(int)PacketId.SC_BUFF_UPDATE] = RecvBuffUpdate;
 	}
 
 	public void SendLogin(string user, string passwd, string first_name, string middle_name, string last_name, string platform, string gender, int force, LoginController.ComeFrom come_from)
 	{
-		PacketWriter packetWriter = BeginSend(0);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_LOGIN);
 		// Every login variant writes the same leading byte before the platform string, and the
 		// server reads the fields in exactly this order.
 		packetWriter.WriteUInt8(2);
@@ -408,7 +408,7 @@ internal class Packet : PacketManager
 
 	public void SendLoginGuest(string guest, string platform, int force)
 	{
-		PacketWriter packetWriter = BeginSend(1);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_LOGIN_GUEST);
 		packetWriter.WriteUInt8(2);
 		packetWriter.WriteString(platform);
 		packetWriter.WriteString(guest);
@@ -420,7 +420,7 @@ internal class Packet : PacketManager
 
 	public void SendLoginGuestBind(string guest, string user, string passwd, string first_name, string middle_name, string last_name, string platform, int force)
 	{
-		PacketWriter packetWriter = BeginSend(3);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_LOGIN_GUEST_BIND);
 		packetWriter.WriteUInt8(2);
 		packetWriter.WriteString(platform);
 		packetWriter.WriteString(guest);
@@ -437,7 +437,7 @@ internal class Packet : PacketManager
 
 	public void SendLoginGuestDevice(string user, string passwd, string first_name, string middle_name, string last_name, string platform, int force, LoginController.ComeFrom come_from)
 	{
-		PacketWriter packetWriter = BeginSend(4);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_LOGIN_GUEST_DEVICE);
 		packetWriter.WriteUInt8(2);
 		packetWriter.WriteString(platform);
 		packetWriter.WriteString(user);
@@ -455,20 +455,20 @@ internal class Packet : PacketManager
 	public void SendPingTime()
 	{
 		// A ping has an empty body, and the reply is matched by RecvPingTime, which reads nothing.
-		BeginSend(5);
+		BeginSend((int)PacketId.CS_PING_TIME);
 		EndSend();
 	}
 
 	public void SendLUA(string lua)
 	{
-		PacketWriter packetWriter = BeginSend(2);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_LUA);
 		packetWriter.WriteString(lua);
 		EndSend();
 	}
 
 	public void SendRoomCreate(string room_name, int type, int cost, int time, string pwd, int slot)
 	{
-		PacketWriter packetWriter = BeginSend(32);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_ROOM_CREATE);
 		packetWriter.WriteString(room_name);
 		// The server expects 1-based indices for type, cost, time and slot. A client index of 0 is
 		// sent as 1, so an index of 255 or more no longer fits the 8-bit field.
@@ -482,7 +482,7 @@ internal class Packet : PacketManager
 
 	public void SendRoomJoin(int room_id, string pwd)
 	{
-		PacketWriter packetWriter = BeginSend(33);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_ROOM_JOIN);
 		packetWriter.WriteUInt32(room_id);
 		packetWriter.WriteString(pwd);
 		EndSend();
@@ -490,87 +490,87 @@ internal class Packet : PacketManager
 
 	public void SendRoomQuickJoin()
 	{
-		BeginSend(34);
+		BeginSend((int)PacketId.CS_ROOM_QUICK_JOIN);
 		EndSend();
 	}
 
 	public void SendRoomQuickJoinSearch(int cost_index)
 	{
-		PacketWriter packetWriter = BeginSend(35);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_ROOM_QUICK_JOIN_SEARCH);
 		packetWriter.WriteUInt8(cost_index + 1);
 		EndSend();
 	}
 
 	public void SendRoomMatchSearch()
 	{
-		BeginSend(36);
+		BeginSend((int)PacketId.CS_ROOM_MATCH_SEARCH);
 		EndSend();
 	}
 
 	public void SendSeatReady(bool ready)
 	{
-		PacketWriter packetWriter = BeginSend(48);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_SEAT_READY);
 		packetWriter.WriteUInt8(ready ? 1 : 0);
 		EndSend();
 	}
 
 	public void SendSeatGo()
 	{
-		BeginSend(49);
+		BeginSend((int)PacketId.CS_SEAT_GO);
 		EndSend();
 	}
 
 	public void SendSeatInvite(int user_id)
 	{
-		PacketWriter packetWriter = BeginSend(50);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_SEAT_INVITE);
 		packetWriter.WriteUInt32(user_id);
 		EndSend();
 	}
 
 	public void SendSeatKick(int seat)
 	{
-		PacketWriter packetWriter = BeginSend(51);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_SEAT_KICK);
 		packetWriter.WriteUInt8(seat + 1);
 		EndSend();
 	}
 
 	public void SendSeatLeave()
 	{
-		BeginSend(52);
+		BeginSend((int)PacketId.CS_SEAT_LEAVE);
 		EndSend();
 	}
 
 	public void SendSeatMove(int seat)
 	{
-		PacketWriter packetWriter = BeginSend(53);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_SEAT_MOVE);
 		packetWriter.WriteUInt8(seat + 1);
 		EndSend();
 	}
 
 	public void SendRequestUserInfo(int seat)
 	{
-		PacketWriter packetWriter = BeginSend(54);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_REQUEST_USERINFO);
 		packetWriter.WriteUInt8(seat + 1);
 		EndSend();
 	}
 
 	public void SendGamefocus(int flag)
 	{
-		PacketWriter packetWriter = BeginSend(55);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_GAME_FOCUS);
 		packetWriter.WriteUInt8(flag);
 		EndSend();
 	}
 
 	public void SendRequestTopRankingUserInfo(int user_id)
 	{
-		PacketWriter packetWriter = BeginSend(56);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_REQUEST_TOPRANKING_USERINFO);
 		packetWriter.WriteUInt32(user_id);
 		EndSend();
 	}
 
 	public void SendPlay(List<int> cards)
 	{
-		PacketWriter packetWriter = BeginSend(64);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_PLAY);
 		// The count is a single byte, so a list of more than 255 cards does not fit the length
 		// field.
 		packetWriter.WriteUInt8(cards.Count);
@@ -597,7 +597,7 @@ internal class Packet : PacketManager
 
 	public void SendExchange(List<int> cards)
 	{
-		PacketWriter packetWriter = BeginSend(65);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_EXCHANGE);
 		packetWriter.WriteUInt8(cards.Count);
 		for (int i = 0; i < cards.Count; i++)
 		{
@@ -608,7 +608,7 @@ internal class Packet : PacketManager
 
 	public void SendEndGame(int cmd)
 	{
-		PacketWriter packetWriter = BeginSend(66);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_END_GAME);
 		packetWriter.WriteUInt8(cmd);
 		EndSend();
 	}
@@ -629,7 +629,7 @@ internal class Packet : PacketManager
 
 	public void SendChat(int channel, string message)
 	{
-		PacketWriter packetWriter = BeginSend(80);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_CHAT);
 		packetWriter.WriteUInt8(channel + 1);
 		packetWriter.WriteString(message);
 		EndSend();
@@ -637,14 +637,14 @@ internal class Packet : PacketManager
 
 	public void SendEmotion(int emo_id)
 	{
-		PacketWriter packetWriter = BeginSend(81);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_EMOTION);
 		packetWriter.WriteUInt16(emo_id);
 		EndSend();
 	}
 
 	public void SendSticker(int channel, int sticker_id)
 	{
-		PacketWriter packetWriter = BeginSend(82);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_STICKER);
 		packetWriter.WriteUInt8(channel + 1);
 		packetWriter.WriteUInt16(sticker_id);
 		EndSend();
@@ -652,33 +652,33 @@ internal class Packet : PacketManager
 
 	public void SendTreasureBonusSelect()
 	{
-		BeginSend(96);
+		BeginSend((int)PacketId.CS_TREASURE_BONUS_SELECT);
 		EndSend();
 	}
 
 	public void SendDailyBonusSelect()
 	{
-		BeginSend(97);
+		BeginSend((int)PacketId.CS_DAILY_BONUS_SELECT);
 		EndSend();
 	}
 
 	public void SendDayEventReceive(string key)
 	{
-		PacketWriter packetWriter = BeginSend(98);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_DAY_EVENT_RECEIVE);
 		packetWriter.WriteString(key);
 		EndSend();
 	}
 
 	public void SendBotAllow(int res)
 	{
-		PacketWriter packetWriter = BeginSend(99);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_BOT_ALLOW);
 		packetWriter.WriteUInt8(res);
 		EndSend();
 	}
 
 	public void SendShortcutUpdate(int slot, UIShortCut.ShortCutData data)
 	{
-		PacketWriter packetWriter = BeginSend(100);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_SHORTCUT_UPDATE);
 		// The shortcut slot is sent as is. It is not shifted to 1-based like the seat and shop
 		// indices.
 		packetWriter.WriteUInt8(slot);
@@ -689,34 +689,34 @@ internal class Packet : PacketManager
 
 	public void SendReview()
 	{
-		BeginSend(101);
+		BeginSend((int)PacketId.CS_REVIEW);
 		EndSend();
 	}
 
 	public void SendRequestInbox(int page)
 	{
-		PacketWriter packetWriter = BeginSend(102);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_REQUEST_INBOX);
 		packetWriter.WriteUInt8(page);
 		EndSend();
 	}
 
 	public void SendReadInbox(int inbox_id)
 	{
-		PacketWriter packetWriter = BeginSend(103);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_READ_INBOX);
 		packetWriter.WriteUInt32(inbox_id);
 		EndSend();
 	}
 
 	public void SendEventCode(string code)
 	{
-		PacketWriter packetWriter = BeginSend(104);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_SEND_EVENT_CODE);
 		packetWriter.WriteString(code);
 		EndSend();
 	}
 
 	public void SendDeleteInbox(List<int> delete)
 	{
-		PacketWriter packetWriter = BeginSend(105);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_DELETE_INBOX);
 		// The delete count is 16-bit, which allows up to 65535 ids per request.
 		packetWriter.WriteUInt16(delete.Count);
 		for (int i = 0; i < delete.Count; i++)
@@ -728,26 +728,26 @@ internal class Packet : PacketManager
 
 	public void SendGetInboxItem(int inbox_id)
 	{
-		PacketWriter packetWriter = BeginSend(106);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_GET_INBOX_ITEM);
 		packetWriter.WriteUInt32(inbox_id);
 		EndSend();
 	}
 
 	public void SendShopOpen()
 	{
-		BeginSend(114);
+		BeginSend((int)PacketId.CS_SHOP_OPEN);
 		EndSend();
 	}
 
 	public void SendShopOpenEx()
 	{
-		BeginSend(112);
+		BeginSend((int)PacketId.CS_SHOP_OPEN_EX);
 		EndSend();
 	}
 
 	public void SendShopBuy(int tab, int index)
 	{
-		PacketWriter packetWriter = BeginSend(113);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_SHOP_BUY);
 		packetWriter.WriteUInt8(tab + 1);
 		packetWriter.WriteUInt8(index + 1);
 		EndSend();
@@ -755,14 +755,14 @@ internal class Packet : PacketManager
 
 	public void SendUnequipItem(int slot)
 	{
-		PacketWriter packetWriter = BeginSend(130);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_ITEM_UNEQUIP_EX);
 		packetWriter.WriteUInt8(slot + 1);
 		EndSend();
 	}
 
 	public void SendItemUse(int slot, int seat)
 	{
-		PacketWriter packetWriter = BeginSend(146);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_ITEM_USE_EX);
 		// The slot is 1-based and 16-bit here, but the seat is sent as is, with no offset.
 		packetWriter.WriteUInt16(slot + 1);
 		packetWriter.WriteUInt8(seat);
@@ -771,14 +771,14 @@ internal class Packet : PacketManager
 
 	public void SendShare(SocialManage.ShareType type)
 	{
-		PacketWriter packetWriter = BeginSend(161);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_SHARE_BONUS);
 		packetWriter.WriteUInt8((int)type);
 		EndSend();
 	}
 
 	public void SendInvite(string[] data)
 	{
-		PacketWriter packetWriter = BeginSend(162);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_INVITE_BONUS);
 		// The count is one byte, so at most 255 invites fit in one message.
 		packetWriter.WriteUInt8(data.Length);
 		for (int i = 0; i < data.Length; i++)
@@ -790,27 +790,27 @@ internal class Packet : PacketManager
 
 	public void SendInviteAccept(string username)
 	{
-		PacketWriter packetWriter = BeginSend(163);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_INVITE_BONUS_ACCEPT);
 		packetWriter.WriteString(username);
 		EndSend();
 	}
 
 	public void SendRequestFriendRanking(string username)
 	{
-		PacketWriter packetWriter = BeginSend(164);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_REQUEST_FRIEND_RANKING);
 		packetWriter.WriteString(username);
 		EndSend();
 	}
 
 	public void SendRequestServerRanking()
 	{
-		BeginSend(165);
+		BeginSend((int)PacketId.CS_REQUEST_SERVER_RANKING);
 		EndSend();
 	}
 
 	public void SendBonusSendHeart(List<string> data)
 	{
-		PacketWriter packetWriter = BeginSend(166);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_BONUS_SEND_HEART);
 		packetWriter.WriteUInt8(data.Count);
 		for (int i = 0; i < data.Count; i++)
 		{
@@ -821,46 +821,46 @@ internal class Packet : PacketManager
 
 	public void SendDailyCookie(string cmd)
 	{
-		PacketWriter packetWriter = BeginSend(167);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_DAILY_COOKIE);
 		packetWriter.WriteString(cmd);
 		EndSend();
 	}
 
 	public void SendRequestEventData()
 	{
-		BeginSend(168);
+		BeginSend((int)PacketId.CS_REQUEST_EVENT_DATA);
 		EndSend();
 	}
 
 	public void SendRequestEventDetailData(string id)
 	{
-		PacketWriter packetWriter = BeginSend(170);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_REQUEST_EVENT_DETAIL_DATA);
 		packetWriter.WriteString(id);
 		EndSend();
 	}
 
 	public void SendFBShareGetToken()
 	{
-		BeginSend(192);
+		BeginSend((int)PacketId.CS_FB_SHARE_GET_TOKEN);
 		EndSend();
 	}
 
 	public void SendFBShareVerify(string token)
 	{
-		PacketWriter packetWriter = BeginSend(193);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_FB_SHARE_VERIFY);
 		packetWriter.WriteString(token);
 		EndSend();
 	}
 
 	public void SendFBShareRequestData()
 	{
-		BeginSend(194);
+		BeginSend((int)PacketId.CS_FB_SHARE_REQUEST_DATA);
 		EndSend();
 	}
 
 	public void SendEventWheel(string id, string cmd)
 	{
-		PacketWriter packetWriter = BeginSend(169);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_EVENT_WHEEL);
 		packetWriter.WriteString(id);
 		packetWriter.WriteString(cmd);
 		EndSend();
