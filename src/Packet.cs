@@ -871,15 +871,15 @@ internal class Packet : PacketManager
 		int id = pr.ReadUInt32();
 		string name = pr.ReadString();
 		string owner = pr.ReadString();
-		int queue = pr.ReadUInt8();
-		int slot = pr.ReadUInt16();
-		int betting_limit = pr.ReadUInt32();
-		int betting = pr.ReadUInt32();
-		int timer_limit = pr.ReadUInt8();
+		int pwd_length = pr.ReadUInt8();
+		int game_type = pr.ReadUInt16();
+		int game_cost = pr.ReadUInt32();
+		int game_time = pr.ReadUInt32();
+		int player_count = pr.ReadUInt8();
 
 		int status = pr.ReadUInt8();
 
-		RoomLobby data = new RoomLobby(id, name, owner, queue, slot, betting_limit, betting, timer_limit, status);
+		RoomLobby data = new RoomLobby(id, name, owner, pwd_length, game_type, game_cost, game_time, player_count, status);
 		return data;
 	}
 
@@ -1172,16 +1172,16 @@ internal class Packet : PacketManager
 		}
 		data._RequireSeat = pr.ReadUInt8();
 		data._Rank = new List<User.Rank>();
-		int num = pr.ReadUInt8();
-		for (int i = 0; i < num; i++)
+		int count = pr.ReadUInt8();
+		for (int i = 0; i < count; i++)
 		{
 			User.Rank dataRank = new User.Rank();
 			// The rank seat is read as signed, unlike the other seat fields, so negative values
 			// come through as they are.
 			dataRank._Seat = pr.ReadInt8();
 			dataRank._Rank = new List<string>();
-			int num2 = pr.ReadUInt8();
-			for (int j = 0; j < num2; j++)
+			int rank_count = pr.ReadUInt8();
+			for (int j = 0; j < rank_count; j++)
 			{
 				dataRank._Rank.Add(pr.ReadString());
 			}
@@ -1296,11 +1296,11 @@ internal class Packet : PacketManager
 
 	private void RecvForceUpdate(int packet_id, PacketReader pr)
 	{
-		string version = pr.ReadString();
+		string message = pr.ReadString();
 		string url = pr.ReadString();
 		pr.VerifyReadEnd();
 
-		_Remote.DoDialogForceUpdate(version, url);
+		_Remote.DoDialogForceUpdate(message, url);
 	}
 
 	private void RecvDialogCode(int packet_id, PacketReader pr)
@@ -1393,50 +1393,50 @@ internal class Packet : PacketManager
 
 	private void RecvUserEnterLobby(int packet_id, PacketReader pr)
 	{
-		int num = pr.ReadUInt8();
+		int ads = pr.ReadUInt8();
 		pr.VerifyReadEnd();
 
-		_Remote.DoUserEnterLobby(num);
+		_Remote.DoUserEnterLobby(ads);
 	}
 
 	private void RecvUpdateChip(int packet_id, PacketReader pr)
 	{
-		int num = pr.ReadUInt32();
+		int chip = pr.ReadUInt32();
 		pr.VerifyReadEnd();
 
-		_Remote.DoUpdateChip(num);
+		_Remote.DoUpdateChip(chip);
 	}
 
 	private void RecvUpdateGold(int packet_id, PacketReader pr)
 	{
-		int num = pr.ReadUInt32();
+		int gold = pr.ReadUInt32();
 		pr.VerifyReadEnd();
 
-		_Remote.DoUpdateGold(num);
+		_Remote.DoUpdateGold(gold);
 	}
 
 	private void RecvUpdateLevel(int packet_id, PacketReader pr)
 	{
-		int num = pr.ReadUInt8();
+		int level = pr.ReadUInt8();
 		pr.VerifyReadEnd();
 
-		_Remote.DoUpdateLevel(num);
+		_Remote.DoUpdateLevel(level);
 	}
 
 	private void RecvUpdateEXP(int packet_id, PacketReader pr)
 	{
-		int num = pr.ReadUInt32();
+		int exp = pr.ReadUInt32();
 		pr.VerifyReadEnd();
 
-		_Remote.DoUpdateEXP(num);
+		_Remote.DoUpdateEXP(exp);
 	}
 
 	private void RecvUpdateEXPMax(int packet_id, PacketReader pr)
 	{
-		int num = pr.ReadUInt32();
+		int exp_max = pr.ReadUInt32();
 		pr.VerifyReadEnd();
 
-		_Remote.DoUpdateEXPMax(num);
+		_Remote.DoUpdateEXPMax(exp_max);
 	}
 
 	private void RecvUpdateVIP(int packet_id, PacketReader pr)
@@ -1499,13 +1499,13 @@ internal class Packet : PacketManager
 
 	private void RecvRoomUpdate(int packet_id, PacketReader pr)
 	{
-		int num = pr.ReadUInt32();
-		int num2 = pr.ReadUInt8();
-		int num3 = pr.ReadUInt8();
+		int room_slot = pr.ReadUInt32();
+		int player_count = pr.ReadUInt8();
+		int status = pr.ReadUInt8();
 		pr.VerifyReadEnd();
 
 		// Room positions are 1-based on the wire, so position 1 is handed on as index 0.
-		_Remote.DoRoomUpdate(num - 1, num2, num3);
+		_Remote.DoRoomUpdate(room_slot - 1, player_count, status);
 	}
 
 	private void RecvRoomUpdateOwner(int packet_id, PacketReader pr)
@@ -1518,57 +1518,57 @@ internal class Packet : PacketManager
 
 	private void RecvRoomAdd(int packet_id, PacketReader pr)
 	{
-		int num = pr.ReadUInt32();
+		int slot = pr.ReadUInt32();
 		RoomLobby data = ReadDataRoomLobby(pr);
 		pr.VerifyReadEnd();
 
-		_Remote.DoRoomAdd(num - 1, data);
+		_Remote.DoRoomAdd(slot - 1, data);
 	}
 
 	private void RecvRoomRemove(int packet_id, PacketReader pr)
 	{
-		int num = pr.ReadUInt32();
+		int slot = pr.ReadUInt32();
 		pr.VerifyReadEnd();
 
-		_Remote.DoRoomRemove(num - 1);
+		_Remote.DoRoomRemove(slot - 1);
 	}
 
 	private void RecvRoomEnter(int packet_id, PacketReader pr)
 	{
 		int id = pr.ReadUInt32();
 		int slot = pr.ReadUInt16();
-		int betting_limit = pr.ReadUInt32();
-		int betting_api = pr.ReadUInt16();
-		int timer_remain = pr.ReadUInt32();
-		int betting = pr.ReadUInt32();
-		int queue = pr.ReadUInt32();
-		// The status is 1-based on the wire and 0-based in the client.
-		int status = pr.ReadUInt8() - 1;
+		int owner_id = pr.ReadUInt32();
+		int game_type = pr.ReadUInt16();
+		int game_cost = pr.ReadUInt32();
+		int game_time = pr.ReadUInt32();
+		int game_max_time = pr.ReadUInt32();
+		// My seat is 1-based on the wire and 0-based in the client.
+		int my_seat = pr.ReadUInt8() - 1;
 		List<User> users = ReadDataSeats(pr);
 		pr.VerifyReadEnd();
 		// This message does not carry a room name, so a fixed name is shown. RecvRoomEnterEx reads
 		// the name from the wire instead.
 		string room_name = "เล่นสลาฟในป่า";
-		_Remote.DoRoomEnter(new Room(id, slot, room_name, betting_limit, betting_api, timer_remain, betting, queue, status), users);
+		_Remote.DoRoomEnter(new Room(id, slot, room_name, owner_id, game_type, game_cost, game_time, game_max_time, my_seat), users);
 	}
 
 	private void RecvRoomEnterEx(int packet_id, PacketReader pr)
 	{
 		int id = pr.ReadUInt32();
 		int slot = pr.ReadUInt16();
-		int betting_limit = pr.ReadUInt32();
-		int betting_api = pr.ReadUInt16();
-		int timer_remain = pr.ReadUInt32();
-		int betting = pr.ReadUInt32();
-		int queue = pr.ReadUInt32();
-		int status = pr.ReadUInt8() - 1;
+		int owner_id = pr.ReadUInt32();
+		int game_type = pr.ReadUInt16();
+		int game_cost = pr.ReadUInt32();
+		int game_time = pr.ReadUInt32();
+		int game_max_time = pr.ReadUInt32();
+		int my_seat = pr.ReadUInt8() - 1;
 		List<User> users = ReadDataSeatsEx(pr);
 		// The room name comes after all four seat records, so it can only be read once the seats
 		// are decoded.
 		string name = pr.ReadString();
 		pr.VerifyReadEnd();
 
-		_Remote.DoRoomEnter(new Room(id, slot, name, betting_limit, betting_api, timer_remain, betting, queue, status), users);
+		_Remote.DoRoomEnter(new Room(id, slot, name, owner_id, game_type, game_cost, game_time, game_max_time, my_seat), users);
 	}
 
 	private void RecvRoomContinue(int packet_id, PacketReader pr)
@@ -1582,10 +1582,10 @@ internal class Packet : PacketManager
 
 	private void RecvPlayerCount(int packet_id, PacketReader pr)
 	{
-		int num = pr.ReadUInt32();
+		int count = pr.ReadUInt32();
 		pr.VerifyReadEnd();
 
-		_Remote.DoPlayerCount(num);
+		_Remote.DoPlayerCount(count);
 	}
 
 	private void RecvRoomConfig(int packet_id, PacketReader pr)
@@ -1667,11 +1667,11 @@ internal class Packet : PacketManager
 	{
 		int interval = pr.ReadUInt16();
 		int danger = pr.ReadUInt16();
-		// The sensitivity field is signed, while the interval and danger fields are unsigned.
-		int sensitive = pr.ReadInt16();
+		// The timeout field is signed, while the interval and danger fields are unsigned.
+		int timeout = pr.ReadInt16();
 		pr.VerifyReadEnd();
 
-		_Remote.DoPingConfig(interval, danger, sensitive);
+		_Remote.DoPingConfig(interval, danger, timeout);
 	}
 
 	private void RecvPingTime(int packet_id, PacketReader pr)
@@ -1682,11 +1682,11 @@ internal class Packet : PacketManager
 
 	private void RecvDailyCookie(int packet_id, PacketReader pr)
 	{
-		bool result = pr.ReadUInt8() == 1;
-		int cookie = pr.ReadUInt32();
+		bool received = pr.ReadUInt8() == 1;
+		int day = pr.ReadUInt32();
 		string cmd = pr.ReadString();
 		pr.VerifyReadEnd();
-		_Remote.DoDailyCookie(result, cookie, cmd);
+		_Remote.DoDailyCookie(received, day, cmd);
 	}
 
 	private void RecvBuyLimit(int packet_id, PacketReader pr)
@@ -1743,10 +1743,10 @@ internal class Packet : PacketManager
 	private void RecvRewardEventWheel(int packet_id, PacketReader pr)
 	{
 		string id = pr.ReadString();
-		int index = pr.ReadUInt8();
-		int item = pr.ReadUInt32();
+		int wheel = pr.ReadUInt8();
+		int cost = pr.ReadUInt32();
 		pr.VerifyReadEnd();
-		_Remote.DoRewardEventWheel(id, index, item);
+		_Remote.DoRewardEventWheel(id, wheel, cost);
 	}
 
 	private void RecvRoomStatus(int packet_id, PacketReader pr)
@@ -1800,13 +1800,13 @@ internal class Packet : PacketManager
 		info._DisplayName = pr.ReadString();
 		info._Level = pr.ReadUInt16();
 		info._Honor = pr.ReadUInt32();
-		int num = pr.ReadUInt16();
-		int num2 = pr.ReadUInt16();
-		int num3 = pr.ReadUInt16();
-		int num4 = pr.ReadUInt16();
-		int num5 = pr.ReadUInt16();
+		int king = pr.ReadUInt16();
+		int queen = pr.ReadUInt16();
+		int people = pr.ReadUInt16();
+		int vslave = pr.ReadUInt16();
+		int slave = pr.ReadUInt16();
 		info._PlayAll = pr.ReadUInt32();
-		info._UserStat = new User.UserStatValue(num, num2, num3, num4, num5);
+		info._UserStat = new User.UserStatValue(king, queen, people, vslave, slave);
 		info._Username = pr.ReadString();
 		info._VIPLevel = pr.ReadUInt32();
 		pr.VerifyReadEnd();
@@ -1847,24 +1847,24 @@ internal class Packet : PacketManager
 
 	private void RecvGameRound(int packet_id, PacketReader pr)
 	{
-		int turn_seat = pr.ReadUInt8();
+		int round_no = pr.ReadUInt8();
 		List<int> cards = ReadDataCards(pr);
 		List<ControlPlay.SeatCard> seatCards = ReadDataSeatCards(pr);
 		pr.VerifyReadEnd();
 
-		// Only the turn seat is handed on. The cards and seat cards are still read here so that
+		// Only the round number is handed on. The cards and seat cards are still read here so that
 		// the rest of the payload is consumed.
-		_Remote.DoGameRound(turn_seat);
+		_Remote.DoGameRound(round_no);
 	}
 
 	private void RecvGameStartRound(int packet_id, PacketReader pr)
 	{
-		int turn_seat = pr.ReadUInt8();
+		int round_no = pr.ReadUInt8();
 		List<int> cards = ReadDataCards(pr);
 		List<ControlPlay.SeatCard> seatCards = ReadDataSeatCards(pr);
 		pr.VerifyReadEnd();
 
-		_Remote.DoGameStartRound(turn_seat, cards, seatCards);
+		_Remote.DoGameStartRound(round_no, cards, seatCards);
 	}
 
 	private void RecvGameContinueTime(int packet_id, PacketReader pr)
@@ -1874,7 +1874,7 @@ internal class Packet : PacketManager
 
 		// The continue time arrives in milliseconds and is handed on in seconds, so 4500 becomes
 		// 4.5.
-		_Remote.DoGameContinueTime((float)time / 1000.0F);
+		_Remote.DoGameContinueTime(time / 1000.0F);
 	}
 
 	private void RecvGameContinueStatus(int packet_id, PacketReader pr)
@@ -1888,12 +1888,12 @@ internal class Packet : PacketManager
 
 	private void RecvGameTurn(int packet_id, PacketReader pr)
 	{
-		int num = pr.ReadUInt8();
+		int seat = pr.ReadUInt8();
 		int time = pr.ReadUInt32();
 		// The turn seat and time are forwarded as read, with no offset.
 		pr.VerifyReadEnd();
 
-		_Remote.DoGameTurn(num, time);
+		_Remote.DoGameTurn(seat, time);
 	}
 
 	private void RecvGamePlay(int packet_id, PacketReader pr)
@@ -1912,11 +1912,11 @@ internal class Packet : PacketManager
 
 	private void RecvGameCollect(int packet_id, PacketReader pr)
 	{
-		int num = pr.ReadUInt8();
-		int num2 = pr.ReadUInt8();
+		int seat = pr.ReadUInt8();
+		int flag = pr.ReadUInt8();
 		pr.VerifyReadEnd();
 
-		_Remote.DoGameCollect(num, num2);
+		_Remote.DoGameCollect(seat, flag);
 	}
 
 	private void RecvGameCollectHand(int packet_id, PacketReader pr)
@@ -1966,8 +1966,8 @@ internal class Packet : PacketManager
 	private void RecvGameExchange(int packet_id, PacketReader pr)
 	{
 		List<int> cards = new List<int>();
-		int seat = pr.ReadUInt8();
-		int num = pr.ReadUInt8();
+		int send = pr.ReadUInt8();
+		int receive = pr.ReadUInt8();
 		int size = pr.ReadUInt8();
 		for (int i = 0; i < size; i++)
 		{
@@ -1975,7 +1975,7 @@ internal class Packet : PacketManager
 		}
 		pr.VerifyReadEnd();
 
-		_Remote.DoGameExchange(seat, cards, num);
+		_Remote.DoGameExchange(send, cards, receive);
 	}
 
 	private void RecvGameAskForCard(int packet_id, PacketReader pr)
@@ -1988,25 +1988,25 @@ internal class Packet : PacketManager
 
 	private void RecvGameWaitingExchange(int packet_id, PacketReader pr)
 	{
-		int num = pr.ReadUInt8();
+		int state = pr.ReadUInt8();
 		int time = 0;
-		// The time field is present only when the count is above zero. With a zero count the
+		// The time field is present only when the state is above zero. With a zero state the
 		// message ends after one byte and the time stays 0.
-		if (num > 0)
+		if (state > 0)
 		{
 			time = pr.ReadUInt16();
 		}
 		pr.VerifyReadEnd();
 
-		_Remote.DoWaitingExchange(num, time);
+		_Remote.DoWaitingExchange(state, time);
 	}
 
 	private void RecvGamePass(int packet_id, PacketReader pr)
 	{
-		int num = pr.ReadUInt8();
+		int seat = pr.ReadUInt8();
 		pr.VerifyReadEnd();
 
-		_Remote.DoGamePass(num);
+		_Remote.DoGamePass(seat);
 	}
 
 	private void RecvGameResult(int packet_id, PacketReader pr)
@@ -2051,13 +2051,13 @@ internal class Packet : PacketManager
 
 	private void RecvGameBonus(int packet_id, PacketReader pr)
 	{
-		int seat = pr.ReadUInt8();
-		int chip = pr.ReadUInt32();
-        int count = 0;
-        // The count byte is optional. A message without it leaves count at 0 after logging.
+		int bonus_id = pr.ReadUInt8();
+		int bonus = pr.ReadUInt32();
+        int seat = 0;
+        // The seat byte is optional. A message without it leaves seat at 0 after logging.
         try
         {
-        	count = pr.ReadUInt8();
+        	seat = pr.ReadUInt8();
 		}
 		catch (Exception e)
 		{
@@ -2065,7 +2065,7 @@ internal class Packet : PacketManager
 		}
 		pr.VerifyReadEnd();
 
-		_Remote.DoGameBonus(seat, chip, count);
+		_Remote.DoGameBonus(bonus_id, bonus, seat);
 	}
 
 	private void RecvChat(int packet_id, PacketReader pr)
@@ -2186,9 +2186,9 @@ internal class Packet : PacketManager
 		for (int i = 0; i < size; i++)
 		{
 			User.DailyEvent e = new User.DailyEvent();
-			int num = pr.ReadUInt8();
+			int index = pr.ReadUInt8();
 			// Event indices are 1-based on the wire, so wire value 1 becomes index 0.
-			e._Index = num - 1;
+			e._Index = index - 1;
 			e._Val = pr.ReadUInt8();
 			e._ValMax = pr.ReadUInt8();
 			events.Add(e);
@@ -2201,12 +2201,12 @@ internal class Packet : PacketManager
 
 	private void RecvDailyEventUpdate(int packet_id, PacketReader pr)
 	{
-		int num = pr.ReadUInt8();
+		int index = pr.ReadUInt8();
 		int val = pr.ReadUInt8();
 		int max = pr.ReadUInt8();
 		pr.VerifyReadEnd();
 
-		_Remote.DoDailyEventUpdate(num - 1, val, max);
+		_Remote.DoDailyEventUpdate(index - 1, val, max);
 	}
 
 	private void RecvBeginnerPoint(int packet_id, PacketReader pr)
@@ -2225,19 +2225,19 @@ internal class Packet : PacketManager
 	{
 		// The shortcut block has a fixed size of 45 entries with no count prefix. A change in the
 		// server's slot count shifts every field after it.
-		int num = 45;
-		UIShortCut.ShortCutData[] array = new UIShortCut.ShortCutData[num];
-		for (int i = 0; i < num; i++)
+		int count = 45;
+		UIShortCut.ShortCutData[] shortcuts = new UIShortCut.ShortCutData[count];
+		for (int i = 0; i < count; i++)
 		{
 			UIShortCut.ShortCutData shortCutData = new UIShortCut.ShortCutData();
 			// The type byte is cast directly to the enum, so values outside the enum pass through
 			// unchecked.
 			shortCutData._Type = (UIShortCut.ShortCutType)pr.ReadUInt8();
 			shortCutData._ID = pr.ReadUInt32();
-			array[i] = shortCutData;
+			shortcuts[i] = shortCutData;
 		}
 		pr.VerifyReadEnd();
-		_Remote.DoUpdateShortData(array);
+		_Remote.DoUpdateShortData(shortcuts);
 	}
 
 	private void RecvShortCutUpdate(int packet_id, PacketReader pr)
@@ -2279,74 +2279,74 @@ internal class Packet : PacketManager
 
 	private void RecvUpdatePlayAll(int packet_id, PacketReader pr)
 	{
-		int num = pr.ReadUInt32();
+		int all = pr.ReadUInt32();
 		pr.VerifyReadEnd();
 
-		_Remote.DoUpdatePlayAll(num);
+		_Remote.DoUpdatePlayAll(all);
 	}
 
 	private void RecvUpdatePlayWin(int packet_id, PacketReader pr)
 	{
-		int num = pr.ReadUInt16();
+		int win = pr.ReadUInt16();
 		pr.VerifyReadEnd();
 
-		_Remote.DoUpdatePlayWin(num);
+		_Remote.DoUpdatePlayWin(win);
 	}
 
 	private void RecvUpdatePlayWinCombo(int packet_id, PacketReader pr)
 	{
-		int num = pr.ReadUInt8();
+		int win_combo = pr.ReadUInt8();
 		pr.VerifyReadEnd();
 
-		_Remote.DoUpdatePlayWinCombo(num);
+		_Remote.DoUpdatePlayWinCombo(win_combo);
 	}
 
 	private void RecvUpdatePlayMoo(int packet_id, PacketReader pr)
 	{
-		int num = pr.ReadUInt16();
+		int moo = pr.ReadUInt16();
 		pr.VerifyReadEnd();
 
-		_Remote.DoUpdatePlayMoo(num);
+		_Remote.DoUpdatePlayMoo(moo);
 	}
 
 	private void RecvUpdatePlayMooCombo(int packet_id, PacketReader pr)
 	{
-		int num = pr.ReadUInt8();
+		int moo_combo = pr.ReadUInt8();
 		pr.VerifyReadEnd();
 
-		_Remote.DoUpdatePlayMooCombo(num);
+		_Remote.DoUpdatePlayMooCombo(moo_combo);
 	}
 
 	private void RecvUpdatePlayLeave(int packet_id, PacketReader pr)
 	{
-		int num = pr.ReadUInt16();
+		int leave = pr.ReadUInt16();
 		pr.VerifyReadEnd();
 
-		_Remote.DoUpdatePlayLeave(num);
+		_Remote.DoUpdatePlayLeave(leave);
 	}
 
 	private void RecvUpdateChipMax(int packet_id, PacketReader pr)
 	{
-		long num = pr.ReadUInt64();
+		long chip_max = pr.ReadUInt64();
 		pr.VerifyReadEnd();
 
-		_Remote.DoUpdateChipMax(num);
+		_Remote.DoUpdateChipMax(chip_max);
 	}
 
 	private void RecvUpdateHonor(int packet_id, PacketReader pr)
 	{
-		int num = pr.ReadUInt32();
+		int honor = pr.ReadUInt32();
 		pr.VerifyReadEnd();
 
-		_Remote.DoUpdateHonor(num);
+		_Remote.DoUpdateHonor(honor);
 	}
 
 	private void RecvUpdateBonus(int packet_id, PacketReader pr)
 	{
-		int num = pr.ReadUInt32();
+		int bonus = pr.ReadUInt32();
 		pr.VerifyReadEnd();
 
-		_Remote.DoUpdateBonus(num);
+		_Remote.DoUpdateBonus(bonus);
 	}
 
 	private void RecvShopData(int packet_id, PacketReader pr)
@@ -2425,10 +2425,10 @@ internal class Packet : PacketManager
 	private void RecvStickerUpdate(int packet_id, PacketReader pr)
 	{
 		int id = pr.ReadUInt16();
-		int num = pr.ReadUInt8();
+		int flag = pr.ReadUInt8();
 		pr.VerifyReadEnd();
 
-		_Remote.DoStickerUpdate(id, num);
+		_Remote.DoStickerUpdate(id, flag);
 	}
 
 	private void RecvUpdateFriendRanking(int packet_id, PacketReader pr)
@@ -2445,8 +2445,8 @@ internal class Packet : PacketManager
 	{
 		List<User.UserRanking> rankings = new List<User.UserRanking>();
 
-		int num = pr.ReadUInt8();
-		for (int i = 0; i < num; i++)
+		int count = pr.ReadUInt8();
+		for (int i = 0; i < count; i++)
 		{
 			User.UserRanking ranking = new User.UserRanking();
 			ranking._Rank = pr.ReadUInt32();
@@ -2455,54 +2455,54 @@ internal class Packet : PacketManager
 			rankings.Add(ranking);
 		}
 
-		List<User.UserRanking> rankings2 = new List<User.UserRanking>();
+		List<User.UserRanking> top_rankings = new List<User.UserRanking>();
 
-		int num2 = pr.ReadUInt8();
-		for (int j = 0; j < num2; j++)
+		int top_count = pr.ReadUInt8();
+		for (int j = 0; j < top_count; j++)
 		{
-			User.UserRanking ranking2 = new User.UserRanking();
-			ranking2._Rank = pr.ReadUInt32();
-			ranking2._Username = pr.ReadString();
-			ranking2._Honor = pr.ReadInt32();
-			rankings2.Add(ranking2);
+			User.UserRanking top_ranking = new User.UserRanking();
+			top_ranking._Rank = pr.ReadUInt32();
+			top_ranking._Username = pr.ReadString();
+			top_ranking._Honor = pr.ReadInt32();
+			top_rankings.Add(top_ranking);
 		}
 
 		// The server sends the user id and display name of every ranking entry only after both
 		// lists. This pass fills them in by index, so it must run after both lists are read, and
 		// in the same order: first list, then second.
-		for (int k = 0; k < num; k++)
+		for (int k = 0; k < count; k++)
 		{
 			User.UserRanking cur = rankings[k];
 			cur._UserID = pr.ReadUInt32();
 			cur._Displayname = pr.ReadString();
 		}
 
-		for (int l = 0; l < num2; l++)
+		for (int l = 0; l < top_count; l++)
 		{
-			User.UserRanking cur2 = rankings2[l];
-			cur2._UserID = pr.ReadUInt32();
-			cur2._Displayname = pr.ReadString();
+			User.UserRanking top_cur = top_rankings[l];
+			top_cur._UserID = pr.ReadUInt32();
+			top_cur._Displayname = pr.ReadString();
 		}
 
-		_Remote.DoUpdateServerRanking(rankings, rankings2);
+		_Remote.DoUpdateServerRanking(rankings, top_rankings);
 	}
 
 	private void RecvUpdateFacebookFriend(int packet_id, PacketReader pr)
 	{
 		// The two name lists each carry their own 16-bit count and are read one after the other.
-		int num = pr.ReadUInt16();
-		string[] array = new string[num];
-		for (int i = 0; i < num; i++)
+		int count = pr.ReadUInt16();
+		string[] invite_username = new string[count];
+		for (int i = 0; i < count; i++)
 		{
-			array[i] = pr.ReadString();
+			invite_username[i] = pr.ReadString();
 		}
-		num = pr.ReadUInt16();
-		string[] array2 = new string[num];
-		for (int j = 0; j < num; j++)
+		count = pr.ReadUInt16();
+		string[] request_username = new string[count];
+		for (int j = 0; j < count; j++)
 		{
-			array2[j] = pr.ReadString();
+			request_username[j] = pr.ReadString();
 		}
-		_Remote.DoUpdateFacebookFriends(array, array2);
+		_Remote.DoUpdateFacebookFriends(invite_username, request_username);
 	}
 
 	private void RecvUpdateEventDetail(int packet_id, PacketReader pr)
@@ -2548,39 +2548,39 @@ internal class Packet : PacketManager
 	private void RecvFreeCookie(int packet_id, PacketReader pr)
 	{
 		// Each of the four values is one byte, read in this fixed order.
-		int play_happy = (int)pr.ReadUInt8();
-		int play = (int)pr.ReadUInt8();
-		int happy = (int)pr.ReadUInt8();
-		int like = (int)pr.ReadUInt8();
-		_Remote.DoFreeCookie(play_happy, play, happy, like);
+		int shop = pr.ReadUInt8();
+		int friend = pr.ReadUInt8();
+		int bankrupt = pr.ReadUInt8();
+		int end_game = pr.ReadUInt8();
+		_Remote.DoFreeCookie(shop, friend, bankrupt, end_game);
 	}
 
 	private void RecvUpdateAchievement(int packet_id, PacketReader pr)
 	{
-		string adv = pr.ReadString();
-		int successTime = (int)pr.ReadUInt32();
+		string key = pr.ReadString();
+		int progress = pr.ReadUInt32();
 		// The achievement time is sent in hundredths, so 1234 is passed on as 12.34.
-		_Remote.DoUpdateAchievement(adv, (double)successTime / 100.0);
+		_Remote.DoUpdateAchievement(key, progress / 100.0);
 	}
 
 	private void RecvReview(int packet_id, PacketReader pr)
 	{
-		int num = (int)pr.ReadUInt8();
-		_Remote.DoUpdateReview(num);
+		int review = pr.ReadUInt8();
+		_Remote.DoUpdateReview(review);
 	}
 
 	private void RecvUpdateInboxNotify(int packet_id, PacketReader pr)
 	{
-		int num = (int)pr.ReadUInt8();
-		int arg = (int)pr.ReadUInt8();
-		_Remote.DoUpdateInboxNotify(num, arg);
+		int unread = pr.ReadUInt8();
+		int max = pr.ReadUInt8();
+		_Remote.DoUpdateInboxNotify(unread, max);
 	}
 
 	private void RecvUpdateInbox(int packet_id, PacketReader pr)
 	{
 		List<UIInbox.Inbox> list = new List<UIInbox.Inbox>();
-		int num = (int)pr.ReadUInt8();
-		for (int i = 0; i < num; i++)
+		int count = pr.ReadUInt8();
+		for (int i = 0; i < count; i++)
 		{
 			UIInbox.Inbox inbox = new UIInbox.Inbox();
 			inbox.inbox_id = pr.ReadUInt32();
@@ -2595,8 +2595,8 @@ internal class Packet : PacketManager
 		}
 		// A trailing 32-bit value follows the inbox entries and is passed to the handler together
 		// with the list.
-		int num2 = pr.ReadUInt32();
-		_Remote.DoUpdateInbox(list, num2);
+		int max = pr.ReadUInt32();
+		_Remote.DoUpdateInbox(list, max);
 	}
 
 	private void RecvEventTracking(int packet_id, PacketReader pr)
@@ -2609,29 +2609,29 @@ internal class Packet : PacketManager
 
 	private void RecvUIMemoData(int packet_id, PacketReader pr)
 	{
-		// The open index is 1-based on the wire, so a wire value of 0 becomes -1.
-		int open = (int)pr.ReadUInt8() - 1;
-		int num = (int)pr.ReadUInt8();
-		List<int> list = new List<int>();
-		for (int i = 0; i < num; i++)
+		// The card type is 1-based on the wire, so a wire value of 0 becomes -1.
+		int card_type = pr.ReadUInt8() - 1;
+		int count = pr.ReadUInt8();
+		List<int> points = new List<int>();
+		for (int i = 0; i < count; i++)
 		{
-			list.Add((int)pr.ReadUInt8());
+			points.Add(pr.ReadUInt8());
 		}
 		pr.VerifyReadEnd();
-		_Remote.DoUIMemoData(open, list);
+		_Remote.DoUIMemoData(card_type, points);
 	}
 
 	private void RecvUIMemoUpdate(int packet_id, PacketReader pr)
 	{
-		int num = (int)pr.ReadUInt8() - 1;
-		int num2 = (int)pr.ReadUInt8();
+		int card_type = pr.ReadUInt8() - 1;
+		int card_point = pr.ReadUInt8();
 		pr.VerifyReadEnd();
-		_Remote.DoUIMemoUpdate(num, num2);
+		_Remote.DoUIMemoUpdate(card_type, card_point);
 	}
 
 	private void RecvBuyFirstx2(int packet_id, PacketReader pr)
 	{
-		int size = (int)pr.ReadUInt8();
+		int size = pr.ReadUInt8();
 		Dictionary<int, bool> newData = new Dictionary<int, bool>();
 
 		for (int i = 0; i < size; i++)
@@ -2647,7 +2647,7 @@ internal class Packet : PacketManager
 
 	private void RecvBuyAlready(int packet_id, PacketReader pr)
 	{
-		int size = (int)pr.ReadUInt8();
+		int size = pr.ReadUInt8();
 		Dictionary<int, bool> newData = new Dictionary<int, bool>();
 
 		for (int i = 0; i < size; i++)
@@ -2663,9 +2663,9 @@ internal class Packet : PacketManager
 
 	private void RecvUIMemoClose(int packet_id, PacketReader pr)
 	{
-		int num = (int)pr.ReadUInt8() - 1;
+		int card_type = pr.ReadUInt8() - 1;
 		pr.VerifyReadEnd();
-		_Remote.DoUIMemoClose(num);
+		_Remote.DoUIMemoClose(card_type);
 	}
 
 	private void RecvFBShareToken(int packet_id, PacketReader pr)
@@ -2677,11 +2677,11 @@ internal class Packet : PacketManager
 
 	private void RecvFBShareConfig(int packet_id, PacketReader pr)
 	{
-		int interval_reset = (int)pr.ReadUInt32();
-		int interval_try = (int)pr.ReadUInt32();
-		int cookie = (int)pr.ReadUInt32();
-		int limit = (int)pr.ReadUInt8();
-		int current = (int)pr.ReadUInt8();
+		int interval_reset = pr.ReadUInt32();
+		int interval_try = pr.ReadUInt32();
+		int cookie = pr.ReadUInt32();
+		int limit = pr.ReadUInt8();
+		int current = pr.ReadUInt8();
 		pr.VerifyReadEnd();
 		_Remote.DoFBShareConfig(interval_reset, interval_try, cookie, limit, current);
 	}
@@ -2714,10 +2714,10 @@ internal class Packet : PacketManager
 
 	private void RecvBuffRemove(int packet_id, PacketReader pr)
 	{
-		int it_id = pr.ReadUInt32();
+		int buff_id = pr.ReadUInt32();
 
 		pr.VerifyReadEnd();
-		_Remote.DoBuffRemove(it_id);
+		_Remote.DoBuffRemove(buff_id);
 	}
 
 	private void RecvBuffUpdate(int packet_id, PacketReader pr)
