@@ -879,8 +879,7 @@ internal class Packet : PacketManager
 
 		int status = pr.ReadUInt8();
 
-		RoomLobby data = new RoomLobby(id, name, owner, pwd_length, game_type, game_cost, game_time, player_count, status);
-		return data;
+		return new RoomLobby(id, name, owner, pwd_length, game_type, game_cost, game_time, player_count, status);
 	}
 
 	private RoomLobby[] ReadDataRoomLobbys(PacketReader pr)
@@ -1058,8 +1057,7 @@ internal class Packet : PacketManager
 		// flag. An empty seat yields a null entry, so the list always has length four.
 		for (int i = 0; i < 4; i++)
 		{
-			User seat = ReadDataSeat(pr);
-			seats.Add(seat);
+			seats.Add(ReadDataSeat(pr));
 		}
 
 		return seats;
@@ -1071,8 +1069,7 @@ internal class Packet : PacketManager
 
 		for (int i = 0; i < 4; i++)
 		{
-			User seat = ReadDataSeatEx(pr);
-			seats.Add(seat);
+			seats.Add(ReadDataSeatEx(pr));
 		}
 
 		return seats;
@@ -1131,8 +1128,7 @@ internal class Packet : PacketManager
 		int size = pr.ReadUInt8();
 		for (int i = 0; i < size; i++)
 		{
-			int card_id = pr.ReadUInt8();
-			cards.Add(card_id);
+			cards.Add(pr.ReadUInt8());
 		}
 
 		return cards;
@@ -1196,8 +1192,7 @@ internal class Packet : PacketManager
 		int size = pr.ReadUInt8();
 		for (int i = 0; i < size; i++)
 		{
-			int score = pr.ReadInt32();
-			scores.Add(score);
+			scores.Add(pr.ReadInt32());
 		}
 		return scores;
 	}
@@ -1208,8 +1203,7 @@ internal class Packet : PacketManager
 		int size = pr.ReadUInt8();
 		for (int i = 0; i < size; i++)
 		{
-			int chip = pr.ReadUInt32();
-			chips.Add(chip);
+			chips.Add(pr.ReadUInt32());
 		}
 		return chips;
 	}
@@ -1825,8 +1819,7 @@ internal class Packet : PacketManager
 		int size = pr.ReadUInt8();
 		for (int i = 0; i < size; i++)
 		{
-			List<int> cards = ReadDataCards(pr);
-			data._Table.Add(cards);
+			data._Table.Add(ReadDataCards(pr));
 		}
 
 		size = pr.ReadUInt8();
