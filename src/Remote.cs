@@ -1058,7 +1058,7 @@ class Remote
 			Pending.Add("Play", "DoWaitingExchange", state, time);
 			return;
 		}
-		float sec = (float)time / 100.0f;
+		float sec = time / 100.0f;
 		GameObject cam = Camera.main.gameObject;
 		ControlPlay play = cam.GetComponent<ControlPlay>();
 		play.exchangeCard = (state == 0) ? false : true;
@@ -1248,7 +1248,7 @@ class Remote
 			}
 			Game.GetInstance().treasureEnabled = true;
 		}
-		Game.GetInstance().treasureBonusTime = (float)time / 100.0f;
+		Game.GetInstance().treasureBonusTime = time / 100.0f;
 	}
 
 	/// <summary>
@@ -1585,7 +1585,7 @@ class Remote
 		if(user != null) {
 
 			bool bUpdate = false;
-			var data = (User.UserRanking)null;
+			User.UserRanking data = null;
 
 			if(user.FriendsRanking == null)
 				user.FriendsRanking = new List<User.UserRanking>();
