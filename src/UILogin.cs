@@ -38,7 +38,7 @@ public class UILogin : MonoBehaviour {
 
 		// The prefab is named "login" so GetAvatar can find "login/root/bg_ui/avatar" by path;
 		// renaming either breaks the avatar lookup.
-		GameObject root = (GameObject)Instantiate(Resources.Load("Login/" + path)) as GameObject;
+		GameObject root = (GameObject)Instantiate(Resources.Load("Login/" + path));
 		root.name = "login";
 
 		Transform tsf;
@@ -88,7 +88,7 @@ public class UILogin : MonoBehaviour {
 		_BLogout.SetCallBack(doLogout);
 
 		GameObject bottom_left = GameObject.Find("bottom_menu/left");
-		GameObject asset_ins = (GameObject)Instantiate(Resources.Load("selderio")) as GameObject;
+		GameObject asset_ins = (GameObject)Instantiate(Resources.Load("selderio"));
 		asset_ins.name = "selderio";
 
 		Vector3 pos = asset_ins.transform.localPosition;
@@ -98,7 +98,7 @@ public class UILogin : MonoBehaviour {
 		asset_ins.transform.localPosition = pos;
 		asset_ins.GetComponent<UIObjectButton>().SetCallBack(OnSeldeRio);
     
-		asset_ins = (GameObject)Instantiate(Resources.Load("valtanor")) as GameObject;
+		asset_ins = (GameObject)Instantiate(Resources.Load("valtanor"));
 		asset_ins.name = "valtanor";
 
 		pos = asset_ins.transform.localPosition;
@@ -106,7 +106,7 @@ public class UILogin : MonoBehaviour {
 		asset_ins.transform.localPosition = pos;
 		asset_ins.GetComponent<UIObjectButton>().SetCallBack(OnValtanor);
       
-		asset_ins = (GameObject)Instantiate(Resources.Load("omg")) as GameObject;
+		asset_ins = (GameObject)Instantiate(Resources.Load("omg"));
 		asset_ins.name = "omg";
 
 		pos = asset_ins.transform.localPosition;
@@ -253,7 +253,7 @@ public class UILogin : MonoBehaviour {
 		icon.sprite = Sprite.Create
 				(
 					(Texture2D)tex,
-					new Rect (0f, 0f, (float)tex.width, (float)tex.height),
+					new Rect (0f, 0f, tex.width, tex.height),
 					new Vector2 (0.5f, 0.5f)
 				);
 	}
@@ -326,7 +326,7 @@ public class UILogin : MonoBehaviour {
 		// Guard against stacking a second popup on repeated taps.
 		if (IsPopupLoginExists ())
 			return;
-				GameObject popup_obj = (GameObject)Instantiate (Resources.Load ("Login/popup_login")) as GameObject;
+				GameObject popup_obj = (GameObject)Instantiate (Resources.Load ("Login/popup_login"));
 				popup_obj.name = "popup_login";
 				popup_obj.transform.Find ("root/facebook").GetComponent<UIObjectButton> ().SetCallBack (DoLoginFaceBook);
 				popup_obj.transform.Find ("root/guest").GetComponent<UIObjectButton> ().SetCallBack (DoLoginGuest);
