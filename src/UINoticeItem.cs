@@ -198,25 +198,25 @@ public class UINoticeItem : MonoBehaviour
 
 			float time = 3.0f;
 			
-			GameObject root = (GameObject)Instantiate(Resources.Load("NoticeItem/notice_item")) as GameObject;
+			GameObject root = (GameObject)Instantiate(Resources.Load("NoticeItem/notice_item"));
 
-			UINoticeItem component = root.transform.Find("root").GetComponent<UINoticeItem>();
-			if(component != null)
+			UINoticeItem notice = root.transform.Find("root").GetComponent<UINoticeItem>();
+			if(notice != null)
 			{
 				if(data.type == UINoticeItem.Type.ITEM)
 				{
 					User.InventoryData inventory_data = data.obj as User.InventoryData;
-					component.AddItem(time, inventory_data.item.item_id, inventory_data.quantity);
+					notice.AddItem(time, inventory_data.item.item_id, inventory_data.quantity);
 				}
 				else if(data.type == UINoticeItem.Type.GOLD)
 				{
 					int gold = (int)data.obj;
-					component.AddGold(time, gold);
+					notice.AddGold(time, gold);
 				}
 				else if(data.type == UINoticeItem.Type.COOKIE)
 				{
 					int cookie = (int)data.obj;
-					component.AddCookie(time, cookie);
+					notice.AddCookie(time, cookie);
 				}
 			}
 
