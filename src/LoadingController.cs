@@ -143,9 +143,7 @@ public class LoadingController : MonoBehaviour {
 
 	private static int GetBundleMode()
 	{
-		int mode = 2;
-
-		return mode;
+		return 2;
 	}
 
 	public static Pritaza.IBundleLoader GetBundleLoader(string path) {
@@ -192,7 +190,7 @@ public class LoadingController : MonoBehaviour {
 		GoNextScene();
 	}
 
-	private void ProgressLoad(float progress, int c, int t, string name)
+	private void ProgressLoad(float progress, int count, int total, string name)
 	{
 		string debug_str = string.Empty;
 		if (GameDebug.enabled) {
@@ -210,14 +208,14 @@ public class LoadingController : MonoBehaviour {
 		}
 
 		// Zero progress with zero total means the check phase before any download.
-		if (progress == 0 && t == 0) {
+		if (progress == 0 && total == 0) {
 			_UILoading.Show(-1, string.Format("กำลังตรวจสอบ{0}", debug_str));
 		}
-		else if (c == t) {
+		else if (count == total) {
 			_UILoading.Show(-1, string.Format("กำลังเริ่มเกม{0}", debug_str));
 		}
 		else {
-			_UILoading.Show(progress, string.Format("โหลดข้อมูล {3} {0}/{1}{2}", c, t, debug_str, name));
+			_UILoading.Show(progress, string.Format("โหลดข้อมูล {3} {0}/{1}{2}", count, total, debug_str, name));
 		}
 	}
 
