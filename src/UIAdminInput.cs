@@ -68,7 +68,7 @@ public class UIAdminInput : MonoBehaviour {
       return "คุณไม่มีสิทธิใช้งาน";
     }
     Hashtable permission                                      = user.userPerm;
-    if((object)permission == null) {
+    if(permission == null) {
       return "คุณไม่มีสิทธิใช้งาน";
     }
 
