@@ -50,11 +50,11 @@ public class Co : MonoBehaviour {
 		{
 			if (co_pending_.Count > 0) 
 			{
-				IEnumerator zip = co_pending_[0].Value;
+				IEnumerator running = co_pending_[0].Value;
 				// Removed before stepping, so removeCo cannot cancel the running one. Nested
 				// yields are passed through to Unity.
 				co_pending_.RemoveAt(0);
-				while (zip.MoveNext()) yield return zip.Current;
+				while (running.MoveNext()) yield return running.Current;
 			}
 			else 
 			{
