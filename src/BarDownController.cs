@@ -50,9 +50,9 @@ public class BarDownController : MonoBehaviour {
             System.String str = null;
             for (int i = 0; i < count;++i){
                 str = bar_show[i];
-                Transform createdTrans = _Content.transform.Find(str);
-                if (createdTrans != null){
-                    createdTrans.gameObject.SetActive(true);
+                Transform icon = _Content.transform.Find(str);
+                if (icon != null){
+                    icon.gameObject.SetActive(true);
                 }
             }
         }
@@ -62,9 +62,9 @@ public class BarDownController : MonoBehaviour {
 
     private void UpdateBG(int count)
     {
-        RectTransform _RectTrans = _BG.GetComponent<RectTransform>();
+        RectTransform bg = _BG.GetComponent<RectTransform>();
         // Background width is 120 plus 87 per icon: 3 icons give 381.
-        _RectTrans.sizeDelta = new Vector2(start + icon_size * count, _RectTrans.sizeDelta.y);
+        bg.sizeDelta = new Vector2(start + icon_size * count, bg.sizeDelta.y);
     }
 
     public void UpdateBarDown(List<string> bar_show)
