@@ -256,13 +256,13 @@ public class UIUserInfo : IUI
 			return;
 		}
 
-		ClipMesh playerST = form.GetComponent<ClipMesh>();
-		if (playerST == null)
+		ClipMesh avatar = form.GetComponent<ClipMesh>();
+		if (avatar == null)
 		{
 			return;
 		}
 
-		playerST.texture = Helper.GetImageAvatar(data._User);
+		avatar.texture = Helper.GetImageAvatar(data._User);
 	}
 
 	public void UpdateData(int user_id)
