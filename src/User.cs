@@ -177,7 +177,7 @@ public class User {
         private int _UserID;
         private UpdateUIStartImage _UpdateUIStartImage;
 
-        public UserProfile ( int user_id, string useranme, string dp, string fn, string mn, string ln ) {
+        public UserProfile ( int user_id, string username, string dp, string fn, string mn, string ln ) {
             _UserID = user_id;
             full_name = dp;
             first_name = fn;
