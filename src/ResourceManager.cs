@@ -24,20 +24,20 @@ class ResourceManager
             // 53 slots: index 0 stays null and ids 1..52 hold the cards, so callers can index
             // directly by card_id.
             _PrefebCard = new GameObject[53];
-            GameObject gameObject = null;
+            GameObject prefab = null;
             CardObjectBehaviour cardObject = null;
             for (int i = 0; i < CARD_COUNT; i++)
             {
                 for (int j = 0; j < SUIT_COUNT; j++)
                 {
-                    gameObject = Resources.Load(CARD_FOLDER[j] + CARD_NAME[i], typeof(GameObject)) as GameObject;
-                    cardObject = gameObject.GetComponent<CardObjectBehaviour>();
+                    prefab = Resources.Load(CARD_FOLDER[j] + CARD_NAME[i], typeof(GameObject)) as GameObject;
+                    cardObject = prefab.GetComponent<CardObjectBehaviour>();
                     // Ids are ordered by rank then suit (3 up to 2; club, diamond, heart, spade).
                     // For example, 3 of clubs is 1, 3 of spades is 4, 4 of clubs is 5, and 2 of
                     // spades is 1 + 12*4 + 3 = 52. This writes into the shared prefab asset, not a
                     // copy.
                     cardObject.card_id = 1 + i * SUIT_COUNT + j;
-                    _PrefebCard[cardObject.card_id] = gameObject;
+                    _PrefebCard[cardObject.card_id] = prefab;
                 }
             }
         }
