@@ -64,8 +64,8 @@ public class UILogin : MonoBehaviour {
 			_BLogin.SetCallBack(DoLoginAlt);
 		}
 
-		Image p = _BLogin.GetComponent<Image>();
-		p.sprite = Resources.Load<Sprite>("Login/play");
+		Image play_image = _BLogin.GetComponent<Image>();
+		play_image.sprite = Resources.Load<Sprite>("Login/play");
 
 		tsf = root.transform.Find("root/bg_bar/help");
 		_BHelp = tsf.GetComponent<UIObjectButton>();
@@ -125,7 +125,7 @@ public class UILogin : MonoBehaviour {
 			// only when Facebook login is in use, as DoLoginAlt decides.
 			if(platform.Equals("web") || LoginController.IsUserFacebookLogin())
 			{
-				p.sprite = Resources.Load<Sprite>("Login/play_facebook");
+				play_image.sprite = Resources.Load<Sprite>("Login/play_facebook");
 
 				load_fb_image = true;
 				LoadFacebookImage(user_name);
@@ -134,11 +134,11 @@ public class UILogin : MonoBehaviour {
 			{
 				if(platform.Equals("android"))
 				{
-					p.sprite = Resources.Load<Sprite>("Login/play_gpgs");
+					play_image.sprite = Resources.Load<Sprite>("Login/play_gpgs");
 				}
 				else if(platform.Equals("ios"))
 				{
-					p.sprite = Resources.Load<Sprite>("Login/play_gamecenter");
+					play_image.sprite = Resources.Load<Sprite>("Login/play_gamecenter");
 				}
 
 				GameSocialController.TryUpdateGuestLoginTexture();
@@ -388,8 +388,8 @@ public class UILogin : MonoBehaviour {
 		DoLogout();
 		Reset();
 
-		Image p = _BLogin.GetComponent<Image>();
-		p.sprite = Resources.Load<Sprite>("Login/play");
+		Image play_image = _BLogin.GetComponent<Image>();
+		play_image.sprite = Resources.Load<Sprite>("Login/play");
 		Info.Clear();
 
 	}
