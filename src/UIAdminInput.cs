@@ -78,26 +78,26 @@ public class UIAdminInput : MonoBehaviour {
 
     // The first word splitting on single spaces is the command. Doubled spaces make empty words,
     // which fail the int parse.
-    string[] ch                                               = str.Split(' ');
+    string[] words                                            = str.Split(' ');
 
     // Permission
-    if(permission.ContainsKey("gm") && permission["gm"].Equals(true) && ch[0].Equals("show_item")) {
+    if(permission.ContainsKey("gm") && permission["gm"].Equals(true) && words[0].Equals("show_item")) {
       // Five or more words are refused before any parsing.
-      if(ch.Length > 4) {
+      if(words.Length > 4) {
         return "คุณใส่พารามิเตอร์มากเกินกว่าที่กำหนด";
       }
 
-      if(ch.Length.Equals(4)) {
+      if(words.Length.Equals(4)) {
         int v;
-        bool _a                                               = int.TryParse(ch[1], out v);
-        bool _b                                               = int.TryParse(ch[2], out v);
-        bool _c                                               = int.TryParse(ch[3], out v);
+        bool _a                                               = int.TryParse(words[1], out v);
+        bool _b                                               = int.TryParse(words[2], out v);
+        bool _c                                               = int.TryParse(words[3], out v);
         // TryParse is used only to check the words. The values are then read again with
         // Convert.ToInt32, which gives the same numbers.
         if(_a && _b && _c) {
-          int a                                               = System.Convert.ToInt32(ch[1]);
-          int b                                               = System.Convert.ToInt32(ch[2]);
-          int c                                               = System.Convert.ToInt32(ch[3]);
+          int a                                               = System.Convert.ToInt32(words[1]);
+          int b                                               = System.Convert.ToInt32(words[2]);
+          int c                                               = System.Convert.ToInt32(words[3]);
 
           return ShowItemList(a, b, c);
         }
@@ -105,13 +105,13 @@ public class UIAdminInput : MonoBehaviour {
           return "คุณใส่พารามิเตอร์ไม่ถูกต้อง";
         }
       }
-      else if(ch.Length.Equals(3)) {
+      else if(words.Length.Equals(3)) {
         int v;
-        bool _a                                               = int.TryParse(ch[1], out v);
-        bool _b                                               = int.TryParse(ch[2], out v);
+        bool _a                                               = int.TryParse(words[1], out v);
+        bool _b                                               = int.TryParse(words[2], out v);
         if(_a && _b) {
-          int a                                               = System.Convert.ToInt32(ch[1]);
-          int b                                               = System.Convert.ToInt32(ch[2]);
+          int a                                               = System.Convert.ToInt32(words[1]);
+          int b                                               = System.Convert.ToInt32(words[2]);
 
           return ShowItemList(a, b);
         }
@@ -119,11 +119,11 @@ public class UIAdminInput : MonoBehaviour {
           return "คุณใส่พารามิเตอร์ไม่ถูกต้อง";
         }
       }
-      else if(ch.Length.Equals(2)) {
+      else if(words.Length.Equals(2)) {
         int v;
-        bool _a                                               = int.TryParse(ch[1], out v);
+        bool _a                                               = int.TryParse(words[1], out v);
         if(_a) {
-          int a                                               = System.Convert.ToInt32(ch[1]);
+          int a                                               = System.Convert.ToInt32(words[1]);
           return ShowItemList(a);
         }
         else {
@@ -136,7 +136,7 @@ public class UIAdminInput : MonoBehaviour {
       }
     }
     // Permission
-    else if(permission.ContainsKey("gm") && permission["gm"].Equals(true) && ch[0].Equals("show_equipment")) {
+    else if(permission.ContainsKey("gm") && permission["gm"].Equals(true) && words[0].Equals("show_equipment")) {
       return ShowEquipmentList();
     }
 
