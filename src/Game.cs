@@ -177,7 +177,7 @@ internal class Game
 	// The login progress text, at the bottom of the screen.
 	public void OnGUI()
 	{
-		string text = getLoginController().stringBuffer;
+		string text = getLoginController().progressText;
 		if (!string.IsNullOrEmpty(text))
 			GUIEx.Label(new Rect(0f, GAME_HEIGHT - 40f, GAME_WIDTH, 40f), text);
 	}
@@ -277,7 +277,7 @@ internal class Game
 	/// </summary>
 	public static void SetLoginDisplayDialog(string text)
 	{
-		getLoginController().stringBuffer = text;
+		getLoginController().progressText = text;
 		if (_Progress == null && Instance.IsScenePlay())
 			return;
 		if (_Progress == null) {

@@ -10,15 +10,15 @@ public class LoginController : MonoBehaviour
 	private int _TryConnectMax = 1;
 	private float _TryConnectTime = 3f;
 
-	public string stringBuffer {
-		get { return _SB; }
-		set { _SB = value; }
+	public string progressText {
+		get { return _ProgressText; }
+		set { _ProgressText = value; }
 	}
 
 	public static string _Version;
 
 	private string _LoadStr = "กำลังโหลดข้อมูล";
-	private string _SB;
+	private string _ProgressText;
 	private int _TryConnect;
 
 	private static string _AppID;
@@ -145,7 +145,7 @@ public class LoginController : MonoBehaviour
 	}
 
 	public void DoLogin(string mode) {
-		_SB = _LoadStr;
+		_ProgressText = _LoadStr;
 		Login(mode);
 	}
 
@@ -421,7 +421,7 @@ public class LoginController : MonoBehaviour
 				ServerLogin(0);
 			}
 			else {
-				_SB = "Json Deserialize Error: " + result.RawResult;
+				_ProgressText = "Json Deserialize Error: " + result.RawResult;
 			}
 		} else {
 			DoShowErrorDialog("ไม่สามารถเชื่อมต่อได้ กรุณาตรวจสอบอินเตอร์เน็ต\nแล้วลองใหม่อีกครั้งค่ะ [1]", 1);
@@ -429,7 +429,7 @@ public class LoginController : MonoBehaviour
 	}
 
 	protected void WebAndEditorLogin() {
-		_SB = "กำลังล๊อคอิน";
+		_ProgressText = "กำลังล๊อคอิน";
 
 		if (!Application.isEditor) {
 			RequireLoginArgumentFromJavascript ();
@@ -442,7 +442,7 @@ public class LoginController : MonoBehaviour
 
 	protected void LoginGuest() {
 
-		_SB = "กำลังล๊อคอิน";
+		_ProgressText = "กำลังล๊อคอิน";
 		string id = string.Empty;
 		string name = string.Empty;
 		
@@ -507,7 +507,7 @@ public class LoginController : MonoBehaviour
 				ServerLogin(0);
 			}
 			else {
-				_SB = "Json Deserialize Error: " + args;
+				_ProgressText = "Json Deserialize Error: " + args;
 			}
 		}
 	}
@@ -521,7 +521,7 @@ public class LoginController : MonoBehaviour
 
 	private IEnumerator ConnectCoroutine(string user, string pwd, string first_name, string middle_name, string last_name, string gender, int force)
 	{
-		_SB = "กำลังติดต่อเซิฟเวอร์";
+		_ProgressText = "กำลังติดต่อเซิฟเวอร์";
 		Game game = Game.GetInstance();
 		GameNetwork.GetInstance().ClearRemote();
 		Remote remote = new Remote();
@@ -541,7 +541,7 @@ public class LoginController : MonoBehaviour
 				}
 				StartCoroutine(ConnectCoroutine(game.Username, game.Password, game.FirstName, game.MiddleName, game.LastName, game.Gender, force));
 			} else {
-				_SB = null;
+				_ProgressText = null;
 				game.DisconnectBox ("ไม่สามารถติดต่อเซิฟเวอร์ได้ ตรวจสอบการเชื่อมต่อ\nแล้วลองใหม่อีกครั้ง");
 			}
 		}
@@ -560,7 +560,7 @@ public class LoginController : MonoBehaviour
 			StartCoroutine(ClearMessageBox());
 		}
 
-		_SB = "รอรับข้อมูลจากเซิฟเวอร์";
+		_ProgressText = "รอรับข้อมูลจากเซิฟเวอร์";
 		Packet packet = remote.GetPacket();
 
 		if (IsGuestLogin()) {
@@ -616,7 +616,7 @@ public class LoginController : MonoBehaviour
 
 	protected void OnLevelWasLoaded()
 	{
-		_SB = null;
+		_ProgressText = null;
 	}
 
 	public void OnDeepLink()
