@@ -48,10 +48,10 @@ public class UIIntermission : MonoBehaviour
 			}
 		}
 		
-		string temp = GetRandTipText();
+		string tip_text = GetRandTipText();
 
 		Text tip = _TipObject.GetComponent<Text>();
-		tip.text = temp;
+		tip.text = tip_text;
 
 		UpdateTipPosition();
 	}
