@@ -253,139 +253,139 @@ internal class Packet : PacketManager
 	/// </summary>
 	private void PacketMapper()
 	{
-		_Mapper[0] = RecvDialog;
-		_Mapper[7] = RecvDialogError;
-		_Mapper[8] = RecvForceUpdate;
-		_Mapper[1] = RecvDialogCode;
-		_Mapper[2] = RecvError;
-		_Mapper[3] = RecvErrorCode;
-		_Mapper[4] = RecvAnnounce;
-		_Mapper[5] = RecvLUAResult;
-		_Mapper[6] = RecvLUAError;
-		_Mapper[16] = RecvUserData;
-		_Mapper[17] = RecvUserEnterLobby;
-		_Mapper[18] = RecvUpdateChip;
-		_Mapper[19] = RecvUpdateGold;
-		_Mapper[20] = RecvUpdateLevel;
-		_Mapper[21] = RecvUpdateEXP;
-		_Mapper[22] = RecvUpdateEXPMax;
-		_Mapper[23] = RecvUpdateVIP;
-		_Mapper[24] = RecvUpdateConfig;
-		_Mapper[25] = RecvUpdateConfigMatchSearch;
-		_Mapper[32] = RecvRoomList;
-		_Mapper[33] = RecvRoomUpdate;
-		_Mapper[34] = RecvRoomAdd;
-		_Mapper[35] = RecvRoomRemove;
-		_Mapper[36] = RecvRoomEnter;
-		_Mapper[39] = RecvRoomEnterEx;
-		_Mapper[40] = RecvPlayerCount;
-		_Mapper[41] = RecvRoomConfig;
-		_Mapper[42] = RecvRoomMatchSearch;
-		_Mapper[37] = RecvRoomStatus;
-		_Mapper[38] = RecvRoomUpdateOwner;
-		_Mapper[43] = RecvRoomContinue;
-		_Mapper[48] = RecvSeatSit;
-		_Mapper[52] = RecvSeatSitEx;
-		_Mapper[49] = RecvSeatStand;
-		_Mapper[50] = RecvSeatReady;
-		_Mapper[51] = RecvUserInfo;
-		_Mapper[64] = RecvGameResume;
-		_Mapper[65] = RecvGameRound;
-		_Mapper[83] = RecvGameStartRound;
-		_Mapper[66] = RecvGameTurn;
-		_Mapper[67] = RecvGamePlay;
-		_Mapper[68] = RecvGameCollect;
-		_Mapper[82] = RecvGameCollectHand;
-		_Mapper[69] = RecvGameSuspend;
-		_Mapper[70] = RecvGameRotate;
-		_Mapper[71] = RecvGameRank;
-		_Mapper[74] = RecvGameScore;
-		_Mapper[75] = RecvGameSummary;
-		_Mapper[76] = RecvGameExchange;
-		_Mapper[77] = RecvGameAskForCard;
-		_Mapper[78] = RecvGameWaitingExchange;
-		_Mapper[79] = RecvGamePass;
-		_Mapper[80] = RecvGameResult;
-		_Mapper[81] = RecvGameBonus;
-		_Mapper[84] = RecvGameContinueTime;
-		_Mapper[85] = RecvGameContinueStatus;
-		_Mapper[86] = RecvGameResultEx;
-		_Mapper[96] = RecvChat;
-		_Mapper[97] = RecvEmotion;
-		_Mapper[98] = RecvSysMessage;
-		_Mapper[99] = RecvSysCode;
-		_Mapper[100] = RecvSticker;
-		_Mapper[113] = RecvTreasureBonusReward;
-		_Mapper[114] = RecvUpdateTreasureBonusTime;
-		_Mapper[115] = RecvDailyBonusReward;
-		_Mapper[116] = RecvDailyBonusForceReceive;
-		_Mapper[117] = RecvDailyEventData;
-		_Mapper[118] = RecvDailyEventUpdate;
-		_Mapper[119] = RecvBeginnerPoint;
-		_Mapper[120] = RecvShortCutData;
-		_Mapper[121] = RecvShortCutUpdate;
-		_Mapper[128] = RecvUserStat;
-		_Mapper[129] = RecvUpdatePlayAll;
-		_Mapper[130] = RecvUpdatePlayWin;
-		_Mapper[131] = RecvUpdatePlayWinCombo;
-		_Mapper[132] = RecvUpdatePlayMoo;
-		_Mapper[133] = RecvUpdatePlayMooCombo;
-		_Mapper[134] = RecvUpdatePlayLeave;
-		_Mapper[135] = RecvUpdateChipMax;
-		_Mapper[136] = RecvUpdateHonor;
-		_Mapper[137] = RecvUpdateBonus;
-		_Mapper[145] = RecvShopData;
-		_Mapper[144] = RecvShopDataEx;
-		_Mapper[162] = RecvInventoryData;
-		_Mapper[163] = RecvInventoryUpdate;
-		_Mapper[178] = RecvEquipmentData;
-		_Mapper[179] = RecvEquipmentUpdate;
-		_Mapper[192] = RecvStickerData;
-		_Mapper[193] = RecvStickerUpdate;
-		_Mapper[208] = RecvUpdateFriendRanking;
-		_Mapper[210] = RecvUpdateServerRanking;
-		_Mapper[211] = RecvUpdateFacebookFriend;
-		_Mapper[4105] = RecvUpdateEventDetail;
-		_Mapper[209] = RecvNewUser;
-		_Mapper[224] = RecvFriendList;
-		_Mapper[225] = RecvFriendAdd;
-		_Mapper[226] = RecvFriendRemove;
-		_Mapper[227] = RecvFriendStatus;
-		_Mapper[228] = RecvFriendRequest;
-		_Mapper[240] = RecvFreeCookie;
-		_Mapper[241] = RecvUpdateAchievement;
-		_Mapper[242] = RecvReview;
-		_Mapper[243] = RecvUpdateInboxNotify;
-		_Mapper[244] = RecvUpdateInbox;
-		_Mapper[245] = RecvRoomListFlag;
-		_Mapper[246] = RecvRoomConfigEx;
-		_Mapper[247] = RecvUpdateUserPerm;
-		_Mapper[4102] = RecvNoticeItem;
-		_Mapper[249] = RecvPingConfig;
-		_Mapper[250] = RecvPingTime;
-		_Mapper[251] = RecvDailyCookie;
-		_Mapper[4106] = RecvBuyLimit;
-		_Mapper[4103] = RecvEventData;
-		_Mapper[4104] = RecvUpdateEventWheel;
-		_Mapper[255] = RecvRewardEventWheel;
-		_Mapper[4096] = RecvEventTracking;
-		_Mapper[4097] = RecvUIMemoData;
-		_Mapper[4098] = RecvUIMemoUpdate;
-		_Mapper[4099] = RecvUIMemoClose;
-		_Mapper[4100] = RecvBuyFirstx2;
-		_Mapper[4101] = RecvBuyAlready;
-		_Mapper[4112] = RecvFBShareToken;
-		_Mapper[4114] = RecvFBShareUpdate;
-		_Mapper[4113] = RecvFBShareConfig;
-		_Mapper[4128] = RecvBuffData;
-		_Mapper[4129] = RecvBuffAdd;
-		_Mapper[4130] = RecvBuffRemove;
-		_Mapper[4131] = RecvBuffUpdate;
+		_Mapper[(int)PacketId.SC_DIALOG] = RecvDialog;
+		_Mapper[(int)PacketId.SC_DIALOG_ERROR] = RecvDialogError;
+		_Mapper[(int)PacketId.SC_FORCE_UPDATE] = RecvForceUpdate;
+		_Mapper[(int)PacketId.SC_DIALOG_CODE] = RecvDialogCode;
+		_Mapper[(int)PacketId.SC_ERROR] = RecvError;
+		_Mapper[(int)PacketId.SC_ERROR_CODE] = RecvErrorCode;
+		_Mapper[(int)PacketId.SC_ANNOUNCE] = RecvAnnounce;
+		_Mapper[(int)PacketId.SC_LUA_RESULT] = RecvLUAResult;
+		_Mapper[(int)PacketId.SC_LUA_ERROR] = RecvLUAError;
+		_Mapper[(int)PacketId.SC_USER_DATA] = RecvUserData;
+		_Mapper[(int)PacketId.SC_USER_ENTER_LOBBY] = RecvUserEnterLobby;
+		_Mapper[(int)PacketId.SC_UPDATE_CHIP] = RecvUpdateChip;
+		_Mapper[(int)PacketId.SC_UPDATE_GOLD] = RecvUpdateGold;
+		_Mapper[(int)PacketId.SC_UPDATE_LEVEL] = RecvUpdateLevel;
+		_Mapper[(int)PacketId.SC_UPDATE_EXP] = RecvUpdateEXP;
+		_Mapper[(int)PacketId.SC_UPDATE_EXP_MAX] = RecvUpdateEXPMax;
+		_Mapper[(int)PacketId.SC_UPDATE_VIP] = RecvUpdateVIP;
+		_Mapper[(int)PacketId.SC_UPDATE_CONFIG] = RecvUpdateConfig;
+		_Mapper[(int)PacketId.SC_UPDATE_CONFIG_MATCH_SEARCH] = RecvUpdateConfigMatchSearch;
+		_Mapper[(int)PacketId.SC_ROOM_LIST] = RecvRoomList;
+		_Mapper[(int)PacketId.SC_ROOM_UPDATE] = RecvRoomUpdate;
+		_Mapper[(int)PacketId.SC_ROOM_ADD] = RecvRoomAdd;
+		_Mapper[(int)PacketId.SC_ROOM_REMOVE] = RecvRoomRemove;
+		_Mapper[(int)PacketId.SC_ROOM_ENTER] = RecvRoomEnter;
+		_Mapper[(int)PacketId.SC_ROOM_ENTER_EX] = RecvRoomEnterEx;
+		_Mapper[(int)PacketId.SC_PLAYER_COUNT] = RecvPlayerCount;
+		_Mapper[(int)PacketId.SC_ROOM_CONFIG] = RecvRoomConfig;
+		_Mapper[(int)PacketId.SC_ROOM_MATCH_SEARCH] = RecvRoomMatchSearch;
+		_Mapper[(int)PacketId.SC_ROOM_STATUS] = RecvRoomStatus;
+		_Mapper[(int)PacketId.SC_ROOM_UPDATE_OWNER] = RecvRoomUpdateOwner;
+		_Mapper[(int)PacketId.SC_ROOM_CONTINUE] = RecvRoomContinue;
+		_Mapper[(int)PacketId.SC_SEAT_SIT] = RecvSeatSit;
+		_Mapper[(int)PacketId.SC_SEAT_SIT_EX] = RecvSeatSitEx;
+		_Mapper[(int)PacketId.SC_SEAT_STAND] = RecvSeatStand;
+		_Mapper[(int)PacketId.SC_SEAT_READY] = RecvSeatReady;
+		_Mapper[(int)PacketId.SC_USERINFO] = RecvUserInfo;
+		_Mapper[(int)PacketId.SC_GAME_RESUME] = RecvGameResume;
+		_Mapper[(int)PacketId.SC_GAME_ROUND] = RecvGameRound;
+		_Mapper[(int)PacketId.SC_GAME_START_ROUND] = RecvGameStartRound;
+		_Mapper[(int)PacketId.SC_GAME_TURN] = RecvGameTurn;
+		_Mapper[(int)PacketId.SC_GAME_PLAY] = RecvGamePlay;
+		_Mapper[(int)PacketId.SC_GAME_COLLECT] = RecvGameCollect;
+		_Mapper[(int)PacketId.SC_GAME_COLLECT_HAND] = RecvGameCollectHand;
+		_Mapper[(int)PacketId.SC_GAME_SUSPEND] = RecvGameSuspend;
+		_Mapper[(int)PacketId.SC_GAME_ROTATE] = RecvGameRotate;
+		_Mapper[(int)PacketId.SC_GAME_RANK] = RecvGameRank;
+		_Mapper[(int)PacketId.SC_GAME_SCORE] = RecvGameScore;
+		_Mapper[(int)PacketId.SC_GAME_SUMMARY] = RecvGameSummary;
+		_Mapper[(int)PacketId.SC_GAME_EXCHANGE] = RecvGameExchange;
+		_Mapper[(int)PacketId.SC_GAME_ASK_FOR_CARD] = RecvGameAskForCard;
+		_Mapper[(int)PacketId.SC_GAME_WAITING_EXCHANGE] = RecvGameWaitingExchange;
+		_Mapper[(int)PacketId.SC_GAME_PASS] = RecvGamePass;
+		_Mapper[(int)PacketId.SC_GAME_RESULT] = RecvGameResult;
+		_Mapper[(int)PacketId.SC_GAME_BONUS] = RecvGameBonus;
+		_Mapper[(int)PacketId.SC_GAME_CONTINUE_TIME] = RecvGameContinueTime;
+		_Mapper[(int)PacketId.SC_GAME_CONTINUE_STATUS] = RecvGameContinueStatus;
+		_Mapper[(int)PacketId.SC_GAME_RESULT_EX] = RecvGameResultEx;
+		_Mapper[(int)PacketId.SC_CHAT] = RecvChat;
+		_Mapper[(int)PacketId.SC_EMOTION] = RecvEmotion;
+		_Mapper[(int)PacketId.SC_SYSMSG] = RecvSysMessage;
+		_Mapper[(int)PacketId.SC_SYSCODE] = RecvSysCode;
+		_Mapper[(int)PacketId.SC_STICKER] = RecvSticker;
+		_Mapper[(int)PacketId.SC_TREASURE_BONUS_REWARD] = RecvTreasureBonusReward;
+		_Mapper[(int)PacketId.SC_UPDATE_TREASURE_BONUS_TIME] = RecvUpdateTreasureBonusTime;
+		_Mapper[(int)PacketId.SC_DAILY_BONUS_REWARD] = RecvDailyBonusReward;
+		_Mapper[(int)PacketId.SC_DAILY_BONUS_FORCE_RECEIVE] = RecvDailyBonusForceReceive;
+		_Mapper[(int)PacketId.SC_DAILY_EVENT_DATA] = RecvDailyEventData;
+		_Mapper[(int)PacketId.SC_DAILY_EVENT_UPDATE] = RecvDailyEventUpdate;
+		_Mapper[(int)PacketId.SC_UPDATE_BEGINNER_POINT] = RecvBeginnerPoint;
+		_Mapper[(int)PacketId.SC_SHORTCUT_DATA] = RecvShortCutData;
+		_Mapper[(int)PacketId.SC_SHORTCUT_UPDATE] = RecvShortCutUpdate;
+		_Mapper[(int)PacketId.SC_USER_STAT] = RecvUserStat;
+		_Mapper[(int)PacketId.SC_UPDATE_PLAY_ALL] = RecvUpdatePlayAll;
+		_Mapper[(int)PacketId.SC_UPDATE_PLAY_WIN] = RecvUpdatePlayWin;
+		_Mapper[(int)PacketId.SC_UPDATE_PLAY_WIN_COMBO] = RecvUpdatePlayWinCombo;
+		_Mapper[(int)PacketId.SC_UPDATE_PLAY_MOO] = RecvUpdatePlayMoo;
+		_Mapper[(int)PacketId.SC_UPDATE_PLAY_MOO_COMBO] = RecvUpdatePlayMooCombo;
+		_Mapper[(int)PacketId.SC_UPDATE_PLAY_LEAVE] = RecvUpdatePlayLeave;
+		_Mapper[(int)PacketId.SC_UPDATE_CHIP_MAX] = RecvUpdateChipMax;
+		_Mapper[(int)PacketId.SC_UPDATE_HONOR] = RecvUpdateHonor;
+		_Mapper[(int)PacketId.SC_UPDATE_BONUS] = RecvUpdateBonus;
+		_Mapper[(int)PacketId.SC_SHOP_DATA] = RecvShopData;
+		_Mapper[(int)PacketId.SC_SHOP_DATA_EX] = RecvShopDataEx;
+		_Mapper[(int)PacketId.SC_INVENTORY_DATA_EX] = RecvInventoryData;
+		_Mapper[(int)PacketId.SC_INVENTORY_UPDATE_EX] = RecvInventoryUpdate;
+		_Mapper[(int)PacketId.SC_EQUIPMENT_DATA_EX] = RecvEquipmentData;
+		_Mapper[(int)PacketId.SC_EQUIPMENT_UPDATE_EX] = RecvEquipmentUpdate;
+		_Mapper[(int)PacketId.SC_STICKER_DATA] = RecvStickerData;
+		_Mapper[(int)PacketId.SC_STICKER_UPDATE] = RecvStickerUpdate;
+		_Mapper[(int)PacketId.SC_UPDATE_FRIEND_RANKING] = RecvUpdateFriendRanking;
+		_Mapper[(int)PacketId.SC_UPDATE_SERVER_RANKING] = RecvUpdateServerRanking;
+		_Mapper[(int)PacketId.SC_UPDATE_FACEBOOK_FRIEND] = RecvUpdateFacebookFriend;
+		_Mapper[(int)PacketId.SC_UPDATE_EVENT_DETAIL_EX] = RecvUpdateEventDetail;
+		_Mapper[(int)PacketId.SC_NEW_USER] = RecvNewUser;
+		_Mapper[(int)PacketId.SC_FRIEND_LIST] = RecvFriendList;
+		_Mapper[(int)PacketId.SC_FRIEND_ADD] = RecvFriendAdd;
+		_Mapper[(int)PacketId.SC_FRIEND_REMOVE] = RecvFriendRemove;
+		_Mapper[(int)PacketId.SC_FRIEND_STATUS] = RecvFriendStatus;
+		_Mapper[(int)PacketId.SC_FRIEND_REQUEST] = RecvFriendRequest;
+		_Mapper[(int)PacketId.SC_FREE_COOKIE] = RecvFreeCookie;
+		_Mapper[(int)PacketId.SC_UPDATE_ACHIEVEMENT] = RecvUpdateAchievement;
+		_Mapper[(int)PacketId.SC_REVIEW] = RecvReview;
+		_Mapper[(int)PacketId.SC_UPDATE_INBOX_NOTIFY] = RecvUpdateInboxNotify;
+		_Mapper[(int)PacketId.SC_UPDATE_INBOX] = RecvUpdateInbox;
+		_Mapper[(int)PacketId.SC_ROOM_LIST_FLAG] = RecvRoomListFlag;
+		_Mapper[(int)PacketId.SC_ROOM_CONFIG_EX] = RecvRoomConfigEx;
+		_Mapper[(int)PacketId.SC_UPDATE_USER_PERM] = RecvUpdateUserPerm;
+		_Mapper[(int)PacketId.SC_NOTICE_ITEM_EX] = RecvNoticeItem;
+		_Mapper[(int)PacketId.SC_PING_CONFIG] = RecvPingConfig;
+		_Mapper[(int)PacketId.SC_PING_TIME] = RecvPingTime;
+		_Mapper[(int)PacketId.SC_UPDATE_DAILY_COOKIE] = RecvDailyCookie;
+		_Mapper[(int)PacketId.SC_BUY_LIMIT_EX] = RecvBuyLimit;
+		_Mapper[(int)PacketId.SC_EVENT_DATA_EX] = RecvEventData;
+		_Mapper[(int)PacketId.SC_UPDATE_EVENT_WHEEL_EX] = RecvUpdateEventWheel;
+		_Mapper[(int)PacketId.SC_REWARD_EVENT_WHEEL] = RecvRewardEventWheel;
+		_Mapper[(int)PacketId.SC_EVENT_TRACKING] = RecvEventTracking;
+		_Mapper[(int)PacketId.SC_UI_MEMO_DATA] = RecvUIMemoData;
+		_Mapper[(int)PacketId.SC_UI_MEMO_UPDATE] = RecvUIMemoUpdate;
+		_Mapper[(int)PacketId.SC_UI_MEMO_CLOSE] = RecvUIMemoClose;
+		_Mapper[(int)PacketId.SC_BUY_FIRST_X2] = RecvBuyFirstx2;
+		_Mapper[(int)PacketId.SC_BUY_ALREADY] = RecvBuyAlready;
+		_Mapper[(int)PacketId.SC_FB_SHARE_TOKEN] = RecvFBShareToken;
+		_Mapper[(int)PacketId.SC_FB_SHARE_UPDATE] = RecvFBShareUpdate;
+		_Mapper[(int)PacketId.SC_FB_SHARE_CONFIG] = RecvFBShareConfig;
+		_Mapper[(int)PacketId.SC_BUFF_DATA] = RecvBuffData;
+		_Mapper[(int)PacketId.SC_BUFF_ADD] = RecvBuffAdd;
+		_Mapper[(int)PacketId.SC_BUFF_REMOVE] = RecvBuffRemove;
+		_Mapper[(int)PacketId.SC_BUFF_UPDATE] = RecvBuffUpdate;
 	}
 
 	public void SendLogin(string user, string passwd, string first_name, string middle_name, string last_name, string platform, string gender, int force, LoginController.ComeFrom come_from)
 	{
-		PacketWriter packetWriter = BeginSend(0);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_LOGIN);
 		// Every login variant writes the same leading byte before the platform string, and the
 		// server reads the fields in exactly this order.
 		packetWriter.WriteUInt8(2);
@@ -408,7 +408,7 @@ internal class Packet : PacketManager
 
 	public void SendLoginGuest(string guest, string platform, int force)
 	{
-		PacketWriter packetWriter = BeginSend(1);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_LOGIN_GUEST);
 		packetWriter.WriteUInt8(2);
 		packetWriter.WriteString(platform);
 		packetWriter.WriteString(guest);
@@ -420,7 +420,7 @@ internal class Packet : PacketManager
 
 	public void SendLoginGuestBind(string guest, string user, string passwd, string first_name, string middle_name, string last_name, string platform, int force)
 	{
-		PacketWriter packetWriter = BeginSend(3);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_LOGIN_GUEST_BIND);
 		packetWriter.WriteUInt8(2);
 		packetWriter.WriteString(platform);
 		packetWriter.WriteString(guest);
@@ -437,7 +437,7 @@ internal class Packet : PacketManager
 
 	public void SendLoginGuestDevice(string user, string passwd, string first_name, string middle_name, string last_name, string platform, int force, LoginController.ComeFrom come_from)
 	{
-		PacketWriter packetWriter = BeginSend(4);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_LOGIN_GUEST_DEVICE);
 		packetWriter.WriteUInt8(2);
 		packetWriter.WriteString(platform);
 		packetWriter.WriteString(user);
@@ -455,20 +455,20 @@ internal class Packet : PacketManager
 	public void SendPingTime()
 	{
 		// A ping has an empty body, and the reply is matched by RecvPingTime, which reads nothing.
-		BeginSend(5);
+		BeginSend((int)PacketId.CS_PING_TIME);
 		EndSend();
 	}
 
 	public void SendLUA(string lua)
 	{
-		PacketWriter packetWriter = BeginSend(2);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_LUA);
 		packetWriter.WriteString(lua);
 		EndSend();
 	}
 
 	public void SendRoomCreate(string room_name, int type, int cost, int time, string pwd, int slot)
 	{
-		PacketWriter packetWriter = BeginSend(32);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_ROOM_CREATE);
 		packetWriter.WriteString(room_name);
 		// The server expects 1-based indices for type, cost, time and slot. A client index of 0 is
 		// sent as 1, so an index of 255 or more no longer fits the 8-bit field.
@@ -482,7 +482,7 @@ internal class Packet : PacketManager
 
 	public void SendRoomJoin(int room_id, string pwd)
 	{
-		PacketWriter packetWriter = BeginSend(33);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_ROOM_JOIN);
 		packetWriter.WriteUInt32(room_id);
 		packetWriter.WriteString(pwd);
 		EndSend();
@@ -490,87 +490,87 @@ internal class Packet : PacketManager
 
 	public void SendRoomQuickJoin()
 	{
-		BeginSend(34);
+		BeginSend((int)PacketId.CS_ROOM_QUICK_JOIN);
 		EndSend();
 	}
 
 	public void SendRoomQuickJoinSearch(int cost_index)
 	{
-		PacketWriter packetWriter = BeginSend(35);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_ROOM_QUICK_JOIN_SEARCH);
 		packetWriter.WriteUInt8(cost_index + 1);
 		EndSend();
 	}
 
 	public void SendRoomMatchSearch()
 	{
-		BeginSend(36);
+		BeginSend((int)PacketId.CS_ROOM_MATCH_SEARCH);
 		EndSend();
 	}
 
 	public void SendSeatReady(bool ready)
 	{
-		PacketWriter packetWriter = BeginSend(48);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_SEAT_READY);
 		packetWriter.WriteUInt8(ready ? 1 : 0);
 		EndSend();
 	}
 
 	public void SendSeatGo()
 	{
-		BeginSend(49);
+		BeginSend((int)PacketId.CS_SEAT_GO);
 		EndSend();
 	}
 
 	public void SendSeatInvite(int user_id)
 	{
-		PacketWriter packetWriter = BeginSend(50);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_SEAT_INVITE);
 		packetWriter.WriteUInt32(user_id);
 		EndSend();
 	}
 
 	public void SendSeatKick(int seat)
 	{
-		PacketWriter packetWriter = BeginSend(51);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_SEAT_KICK);
 		packetWriter.WriteUInt8(seat + 1);
 		EndSend();
 	}
 
 	public void SendSeatLeave()
 	{
-		BeginSend(52);
+		BeginSend((int)PacketId.CS_SEAT_LEAVE);
 		EndSend();
 	}
 
 	public void SendSeatMove(int seat)
 	{
-		PacketWriter packetWriter = BeginSend(53);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_SEAT_MOVE);
 		packetWriter.WriteUInt8(seat + 1);
 		EndSend();
 	}
 
 	public void SendRequestUserInfo(int seat)
 	{
-		PacketWriter packetWriter = BeginSend(54);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_REQUEST_USERINFO);
 		packetWriter.WriteUInt8(seat + 1);
 		EndSend();
 	}
 
 	public void SendGamefocus(int flag)
 	{
-		PacketWriter packetWriter = BeginSend(55);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_GAME_FOCUS);
 		packetWriter.WriteUInt8(flag);
 		EndSend();
 	}
 
 	public void SendRequestTopRankingUserInfo(int user_id)
 	{
-		PacketWriter packetWriter = BeginSend(56);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_REQUEST_TOPRANKING_USERINFO);
 		packetWriter.WriteUInt32(user_id);
 		EndSend();
 	}
 
 	public void SendPlay(List<int> cards)
 	{
-		PacketWriter packetWriter = BeginSend(64);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_PLAY);
 		// The count is a single byte, so a list of more than 255 cards does not fit the length
 		// field.
 		packetWriter.WriteUInt8(cards.Count);
@@ -597,7 +597,7 @@ internal class Packet : PacketManager
 
 	public void SendExchange(List<int> cards)
 	{
-		PacketWriter packetWriter = BeginSend(65);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_EXCHANGE);
 		packetWriter.WriteUInt8(cards.Count);
 		for (int i = 0; i < cards.Count; i++)
 		{
@@ -608,7 +608,7 @@ internal class Packet : PacketManager
 
 	public void SendEndGame(int cmd)
 	{
-		PacketWriter packetWriter = BeginSend(66);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_END_GAME);
 		packetWriter.WriteUInt8(cmd);
 		EndSend();
 	}
@@ -629,7 +629,7 @@ internal class Packet : PacketManager
 
 	public void SendChat(int channel, string message)
 	{
-		PacketWriter packetWriter = BeginSend(80);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_CHAT);
 		packetWriter.WriteUInt8(channel + 1);
 		packetWriter.WriteString(message);
 		EndSend();
@@ -637,14 +637,14 @@ internal class Packet : PacketManager
 
 	public void SendEmotion(int emo_id)
 	{
-		PacketWriter packetWriter = BeginSend(81);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_EMOTION);
 		packetWriter.WriteUInt16(emo_id);
 		EndSend();
 	}
 
 	public void SendSticker(int channel, int sticker_id)
 	{
-		PacketWriter packetWriter = BeginSend(82);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_STICKER);
 		packetWriter.WriteUInt8(channel + 1);
 		packetWriter.WriteUInt16(sticker_id);
 		EndSend();
@@ -652,33 +652,33 @@ internal class Packet : PacketManager
 
 	public void SendTreasureBonusSelect()
 	{
-		BeginSend(96);
+		BeginSend((int)PacketId.CS_TREASURE_BONUS_SELECT);
 		EndSend();
 	}
 
 	public void SendDailyBonusSelect()
 	{
-		BeginSend(97);
+		BeginSend((int)PacketId.CS_DAILY_BONUS_SELECT);
 		EndSend();
 	}
 
 	public void SendDayEventReceive(string key)
 	{
-		PacketWriter packetWriter = BeginSend(98);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_DAY_EVENT_RECEIVE);
 		packetWriter.WriteString(key);
 		EndSend();
 	}
 
 	public void SendBotAllow(int res)
 	{
-		PacketWriter packetWriter = BeginSend(99);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_BOT_ALLOW);
 		packetWriter.WriteUInt8(res);
 		EndSend();
 	}
 
 	public void SendShortcutUpdate(int slot, UIShortCut.ShortCutData data)
 	{
-		PacketWriter packetWriter = BeginSend(100);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_SHORTCUT_UPDATE);
 		// The shortcut slot is sent as is. It is not shifted to 1-based like the seat and shop
 		// indices.
 		packetWriter.WriteUInt8(slot);
@@ -689,34 +689,34 @@ internal class Packet : PacketManager
 
 	public void SendReview()
 	{
-		BeginSend(101);
+		BeginSend((int)PacketId.CS_REVIEW);
 		EndSend();
 	}
 
 	public void SendRequestInbox(int page)
 	{
-		PacketWriter packetWriter = BeginSend(102);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_REQUEST_INBOX);
 		packetWriter.WriteUInt8(page);
 		EndSend();
 	}
 
 	public void SendReadInbox(int inbox_id)
 	{
-		PacketWriter packetWriter = BeginSend(103);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_READ_INBOX);
 		packetWriter.WriteUInt32(inbox_id);
 		EndSend();
 	}
 
 	public void SendEventCode(string code)
 	{
-		PacketWriter packetWriter = BeginSend(104);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_SEND_EVENT_CODE);
 		packetWriter.WriteString(code);
 		EndSend();
 	}
 
 	public void SendDeleteInbox(List<int> delete)
 	{
-		PacketWriter packetWriter = BeginSend(105);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_DELETE_INBOX);
 		// The delete count is 16-bit, which allows up to 65535 ids per request.
 		packetWriter.WriteUInt16(delete.Count);
 		for (int i = 0; i < delete.Count; i++)
@@ -728,26 +728,26 @@ internal class Packet : PacketManager
 
 	public void SendGetInboxItem(int inbox_id)
 	{
-		PacketWriter packetWriter = BeginSend(106);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_GET_INBOX_ITEM);
 		packetWriter.WriteUInt32(inbox_id);
 		EndSend();
 	}
 
 	public void SendShopOpen()
 	{
-		BeginSend(114);
+		BeginSend((int)PacketId.CS_SHOP_OPEN);
 		EndSend();
 	}
 
 	public void SendShopOpenEx()
 	{
-		BeginSend(112);
+		BeginSend((int)PacketId.CS_SHOP_OPEN_EX);
 		EndSend();
 	}
 
 	public void SendShopBuy(int tab, int index)
 	{
-		PacketWriter packetWriter = BeginSend(113);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_SHOP_BUY);
 		packetWriter.WriteUInt8(tab + 1);
 		packetWriter.WriteUInt8(index + 1);
 		EndSend();
@@ -755,14 +755,14 @@ internal class Packet : PacketManager
 
 	public void SendUnequipItem(int slot)
 	{
-		PacketWriter packetWriter = BeginSend(130);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_ITEM_UNEQUIP_EX);
 		packetWriter.WriteUInt8(slot + 1);
 		EndSend();
 	}
 
 	public void SendItemUse(int slot, int seat)
 	{
-		PacketWriter packetWriter = BeginSend(146);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_ITEM_USE_EX);
 		// The slot is 1-based and 16-bit here, but the seat is sent as is, with no offset.
 		packetWriter.WriteUInt16(slot + 1);
 		packetWriter.WriteUInt8(seat);
@@ -771,14 +771,14 @@ internal class Packet : PacketManager
 
 	public void SendShare(SocialManage.ShareType type)
 	{
-		PacketWriter packetWriter = BeginSend(161);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_SHARE_BONUS);
 		packetWriter.WriteUInt8((int)type);
 		EndSend();
 	}
 
 	public void SendInvite(string[] data)
 	{
-		PacketWriter packetWriter = BeginSend(162);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_INVITE_BONUS);
 		// The count is one byte, so at most 255 invites fit in one message.
 		packetWriter.WriteUInt8(data.Length);
 		for (int i = 0; i < data.Length; i++)
@@ -790,27 +790,27 @@ internal class Packet : PacketManager
 
 	public void SendInviteAccept(string username)
 	{
-		PacketWriter packetWriter = BeginSend(163);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_INVITE_BONUS_ACCEPT);
 		packetWriter.WriteString(username);
 		EndSend();
 	}
 
 	public void SendRequestFriendRanking(string username)
 	{
-		PacketWriter packetWriter = BeginSend(164);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_REQUEST_FRIEND_RANKING);
 		packetWriter.WriteString(username);
 		EndSend();
 	}
 
 	public void SendRequestServerRanking()
 	{
-		BeginSend(165);
+		BeginSend((int)PacketId.CS_REQUEST_SERVER_RANKING);
 		EndSend();
 	}
 
 	public void SendBonusSendHeart(List<string> data)
 	{
-		PacketWriter packetWriter = BeginSend(166);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_BONUS_SEND_HEART);
 		packetWriter.WriteUInt8(data.Count);
 		for (int i = 0; i < data.Count; i++)
 		{
@@ -821,46 +821,46 @@ internal class Packet : PacketManager
 
 	public void SendDailyCookie(string cmd)
 	{
-		PacketWriter packetWriter = BeginSend(167);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_DAILY_COOKIE);
 		packetWriter.WriteString(cmd);
 		EndSend();
 	}
 
 	public void SendRequestEventData()
 	{
-		BeginSend(168);
+		BeginSend((int)PacketId.CS_REQUEST_EVENT_DATA);
 		EndSend();
 	}
 
 	public void SendRequestEventDetailData(string id)
 	{
-		PacketWriter packetWriter = BeginSend(170);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_REQUEST_EVENT_DETAIL_DATA);
 		packetWriter.WriteString(id);
 		EndSend();
 	}
 
 	public void SendFBShareGetToken()
 	{
-		BeginSend(192);
+		BeginSend((int)PacketId.CS_FB_SHARE_GET_TOKEN);
 		EndSend();
 	}
 
 	public void SendFBShareVerify(string token)
 	{
-		PacketWriter packetWriter = BeginSend(193);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_FB_SHARE_VERIFY);
 		packetWriter.WriteString(token);
 		EndSend();
 	}
 
 	public void SendFBShareRequestData()
 	{
-		BeginSend(194);
+		BeginSend((int)PacketId.CS_FB_SHARE_REQUEST_DATA);
 		EndSend();
 	}
 
 	public void SendEventWheel(string id, string cmd)
 	{
-		PacketWriter packetWriter = BeginSend(169);
+		PacketWriter packetWriter = BeginSend((int)PacketId.CS_EVENT_WHEEL);
 		packetWriter.WriteString(id);
 		packetWriter.WriteString(cmd);
 		EndSend();
@@ -871,16 +871,15 @@ internal class Packet : PacketManager
 		int id = pr.ReadUInt32();
 		string name = pr.ReadString();
 		string owner = pr.ReadString();
-		int queue = pr.ReadUInt8();
-		int slot = pr.ReadUInt16();
-		int betting_limit = pr.ReadUInt32();
-		int betting = pr.ReadUInt32();
-		int timer_limit = pr.ReadUInt8();
+		int pwd_length = pr.ReadUInt8();
+		int game_type = pr.ReadUInt16();
+		int game_cost = pr.ReadUInt32();
+		int game_time = pr.ReadUInt32();
+		int player_count = pr.ReadUInt8();
 
 		int status = pr.ReadUInt8();
 
-		RoomLobby data = new RoomLobby(id, name, owner, queue, slot, betting_limit, betting, timer_limit, status);
-		return data;
+		return new RoomLobby(id, name, owner, pwd_length, game_type, game_cost, game_time, player_count, status);
 	}
 
 	private RoomLobby[] ReadDataRoomLobbys(PacketReader pr)
@@ -1058,8 +1057,7 @@ internal class Packet : PacketManager
 		// flag. An empty seat yields a null entry, so the list always has length four.
 		for (int i = 0; i < 4; i++)
 		{
-			User seat = ReadDataSeat(pr);
-			seats.Add(seat);
+			seats.Add(ReadDataSeat(pr));
 		}
 
 		return seats;
@@ -1071,8 +1069,7 @@ internal class Packet : PacketManager
 
 		for (int i = 0; i < 4; i++)
 		{
-			User seat = ReadDataSeatEx(pr);
-			seats.Add(seat);
+			seats.Add(ReadDataSeatEx(pr));
 		}
 
 		return seats;
@@ -1131,8 +1128,7 @@ internal class Packet : PacketManager
 		int size = pr.ReadUInt8();
 		for (int i = 0; i < size; i++)
 		{
-			int card_id = pr.ReadUInt8();
-			cards.Add(card_id);
+			cards.Add(pr.ReadUInt8());
 		}
 
 		return cards;
@@ -1172,16 +1168,16 @@ internal class Packet : PacketManager
 		}
 		data._RequireSeat = pr.ReadUInt8();
 		data._Rank = new List<User.Rank>();
-		int num = pr.ReadUInt8();
-		for (int i = 0; i < num; i++)
+		int count = pr.ReadUInt8();
+		for (int i = 0; i < count; i++)
 		{
 			User.Rank dataRank = new User.Rank();
 			// The rank seat is read as signed, unlike the other seat fields, so negative values
 			// come through as they are.
 			dataRank._Seat = pr.ReadInt8();
 			dataRank._Rank = new List<string>();
-			int num2 = pr.ReadUInt8();
-			for (int j = 0; j < num2; j++)
+			int rank_count = pr.ReadUInt8();
+			for (int j = 0; j < rank_count; j++)
 			{
 				dataRank._Rank.Add(pr.ReadString());
 			}
@@ -1196,8 +1192,7 @@ internal class Packet : PacketManager
 		int size = pr.ReadUInt8();
 		for (int i = 0; i < size; i++)
 		{
-			int score = pr.ReadInt32();
-			scores.Add(score);
+			scores.Add(pr.ReadInt32());
 		}
 		return scores;
 	}
@@ -1208,8 +1203,7 @@ internal class Packet : PacketManager
 		int size = pr.ReadUInt8();
 		for (int i = 0; i < size; i++)
 		{
-			int chip = pr.ReadUInt32();
-			chips.Add(chip);
+			chips.Add(pr.ReadUInt32());
 		}
 		return chips;
 	}
@@ -1296,11 +1290,11 @@ internal class Packet : PacketManager
 
 	private void RecvForceUpdate(int packet_id, PacketReader pr)
 	{
-		string version = pr.ReadString();
+		string message = pr.ReadString();
 		string url = pr.ReadString();
 		pr.VerifyReadEnd();
 
-		_Remote.DoDialogForceUpdate(version, url);
+		_Remote.DoDialogForceUpdate(message, url);
 	}
 
 	private void RecvDialogCode(int packet_id, PacketReader pr)
@@ -1393,50 +1387,50 @@ internal class Packet : PacketManager
 
 	private void RecvUserEnterLobby(int packet_id, PacketReader pr)
 	{
-		int num = pr.ReadUInt8();
+		int ads = pr.ReadUInt8();
 		pr.VerifyReadEnd();
 
-		_Remote.DoUserEnterLobby(num);
+		_Remote.DoUserEnterLobby(ads);
 	}
 
 	private void RecvUpdateChip(int packet_id, PacketReader pr)
 	{
-		int num = pr.ReadUInt32();
+		int chip = pr.ReadUInt32();
 		pr.VerifyReadEnd();
 
-		_Remote.DoUpdateChip(num);
+		_Remote.DoUpdateChip(chip);
 	}
 
 	private void RecvUpdateGold(int packet_id, PacketReader pr)
 	{
-		int num = pr.ReadUInt32();
+		int gold = pr.ReadUInt32();
 		pr.VerifyReadEnd();
 
-		_Remote.DoUpdateGold(num);
+		_Remote.DoUpdateGold(gold);
 	}
 
 	private void RecvUpdateLevel(int packet_id, PacketReader pr)
 	{
-		int num = pr.ReadUInt8();
+		int level = pr.ReadUInt8();
 		pr.VerifyReadEnd();
 
-		_Remote.DoUpdateLevel(num);
+		_Remote.DoUpdateLevel(level);
 	}
 
 	private void RecvUpdateEXP(int packet_id, PacketReader pr)
 	{
-		int num = pr.ReadUInt32();
+		int exp = pr.ReadUInt32();
 		pr.VerifyReadEnd();
 
-		_Remote.DoUpdateEXP(num);
+		_Remote.DoUpdateEXP(exp);
 	}
 
 	private void RecvUpdateEXPMax(int packet_id, PacketReader pr)
 	{
-		int num = pr.ReadUInt32();
+		int exp_max = pr.ReadUInt32();
 		pr.VerifyReadEnd();
 
-		_Remote.DoUpdateEXPMax(num);
+		_Remote.DoUpdateEXPMax(exp_max);
 	}
 
 	private void RecvUpdateVIP(int packet_id, PacketReader pr)
@@ -1499,13 +1493,13 @@ internal class Packet : PacketManager
 
 	private void RecvRoomUpdate(int packet_id, PacketReader pr)
 	{
-		int num = pr.ReadUInt32();
-		int num2 = pr.ReadUInt8();
-		int num3 = pr.ReadUInt8();
+		int room_slot = pr.ReadUInt32();
+		int player_count = pr.ReadUInt8();
+		int status = pr.ReadUInt8();
 		pr.VerifyReadEnd();
 
 		// Room positions are 1-based on the wire, so position 1 is handed on as index 0.
-		_Remote.DoRoomUpdate(num - 1, num2, num3);
+		_Remote.DoRoomUpdate(room_slot - 1, player_count, status);
 	}
 
 	private void RecvRoomUpdateOwner(int packet_id, PacketReader pr)
@@ -1518,57 +1512,57 @@ internal class Packet : PacketManager
 
 	private void RecvRoomAdd(int packet_id, PacketReader pr)
 	{
-		int num = pr.ReadUInt32();
+		int slot = pr.ReadUInt32();
 		RoomLobby data = ReadDataRoomLobby(pr);
 		pr.VerifyReadEnd();
 
-		_Remote.DoRoomAdd(num - 1, data);
+		_Remote.DoRoomAdd(slot - 1, data);
 	}
 
 	private void RecvRoomRemove(int packet_id, PacketReader pr)
 	{
-		int num = pr.ReadUInt32();
+		int slot = pr.ReadUInt32();
 		pr.VerifyReadEnd();
 
-		_Remote.DoRoomRemove(num - 1);
+		_Remote.DoRoomRemove(slot - 1);
 	}
 
 	private void RecvRoomEnter(int packet_id, PacketReader pr)
 	{
 		int id = pr.ReadUInt32();
 		int slot = pr.ReadUInt16();
-		int betting_limit = pr.ReadUInt32();
-		int betting_api = pr.ReadUInt16();
-		int timer_remain = pr.ReadUInt32();
-		int betting = pr.ReadUInt32();
-		int queue = pr.ReadUInt32();
-		// The status is 1-based on the wire and 0-based in the client.
-		int status = pr.ReadUInt8() - 1;
+		int owner_id = pr.ReadUInt32();
+		int game_type = pr.ReadUInt16();
+		int game_cost = pr.ReadUInt32();
+		int game_time = pr.ReadUInt32();
+		int game_max_time = pr.ReadUInt32();
+		// My seat is 1-based on the wire and 0-based in the client.
+		int my_seat = pr.ReadUInt8() - 1;
 		List<User> users = ReadDataSeats(pr);
 		pr.VerifyReadEnd();
 		// This message does not carry a room name, so a fixed name is shown. RecvRoomEnterEx reads
 		// the name from the wire instead.
 		string room_name = "เล่นสลาฟในป่า";
-		_Remote.DoRoomEnter(new Room(id, slot, room_name, betting_limit, betting_api, timer_remain, betting, queue, status), users);
+		_Remote.DoRoomEnter(new Room(id, slot, room_name, owner_id, game_type, game_cost, game_time, game_max_time, my_seat), users);
 	}
 
 	private void RecvRoomEnterEx(int packet_id, PacketReader pr)
 	{
 		int id = pr.ReadUInt32();
 		int slot = pr.ReadUInt16();
-		int betting_limit = pr.ReadUInt32();
-		int betting_api = pr.ReadUInt16();
-		int timer_remain = pr.ReadUInt32();
-		int betting = pr.ReadUInt32();
-		int queue = pr.ReadUInt32();
-		int status = pr.ReadUInt8() - 1;
+		int owner_id = pr.ReadUInt32();
+		int game_type = pr.ReadUInt16();
+		int game_cost = pr.ReadUInt32();
+		int game_time = pr.ReadUInt32();
+		int game_max_time = pr.ReadUInt32();
+		int my_seat = pr.ReadUInt8() - 1;
 		List<User> users = ReadDataSeatsEx(pr);
 		// The room name comes after all four seat records, so it can only be read once the seats
 		// are decoded.
 		string name = pr.ReadString();
 		pr.VerifyReadEnd();
 
-		_Remote.DoRoomEnter(new Room(id, slot, name, betting_limit, betting_api, timer_remain, betting, queue, status), users);
+		_Remote.DoRoomEnter(new Room(id, slot, name, owner_id, game_type, game_cost, game_time, game_max_time, my_seat), users);
 	}
 
 	private void RecvRoomContinue(int packet_id, PacketReader pr)
@@ -1582,10 +1576,10 @@ internal class Packet : PacketManager
 
 	private void RecvPlayerCount(int packet_id, PacketReader pr)
 	{
-		int num = pr.ReadUInt32();
+		int count = pr.ReadUInt32();
 		pr.VerifyReadEnd();
 
-		_Remote.DoPlayerCount(num);
+		_Remote.DoPlayerCount(count);
 	}
 
 	private void RecvRoomConfig(int packet_id, PacketReader pr)
@@ -1667,11 +1661,11 @@ internal class Packet : PacketManager
 	{
 		int interval = pr.ReadUInt16();
 		int danger = pr.ReadUInt16();
-		// The sensitivity field is signed, while the interval and danger fields are unsigned.
-		int sensitive = pr.ReadInt16();
+		// The timeout field is signed, while the interval and danger fields are unsigned.
+		int timeout = pr.ReadInt16();
 		pr.VerifyReadEnd();
 
-		_Remote.DoPingConfig(interval, danger, sensitive);
+		_Remote.DoPingConfig(interval, danger, timeout);
 	}
 
 	private void RecvPingTime(int packet_id, PacketReader pr)
@@ -1682,11 +1676,11 @@ internal class Packet : PacketManager
 
 	private void RecvDailyCookie(int packet_id, PacketReader pr)
 	{
-		bool result = pr.ReadUInt8() == 1;
-		int cookie = pr.ReadUInt32();
+		bool received = pr.ReadUInt8() == 1;
+		int day = pr.ReadUInt32();
 		string cmd = pr.ReadString();
 		pr.VerifyReadEnd();
-		_Remote.DoDailyCookie(result, cookie, cmd);
+		_Remote.DoDailyCookie(received, day, cmd);
 	}
 
 	private void RecvBuyLimit(int packet_id, PacketReader pr)
@@ -1743,10 +1737,10 @@ internal class Packet : PacketManager
 	private void RecvRewardEventWheel(int packet_id, PacketReader pr)
 	{
 		string id = pr.ReadString();
-		int index = pr.ReadUInt8();
-		int item = pr.ReadUInt32();
+		int wheel = pr.ReadUInt8();
+		int cost = pr.ReadUInt32();
 		pr.VerifyReadEnd();
-		_Remote.DoRewardEventWheel(id, index, item);
+		_Remote.DoRewardEventWheel(id, wheel, cost);
 	}
 
 	private void RecvRoomStatus(int packet_id, PacketReader pr)
@@ -1800,13 +1794,13 @@ internal class Packet : PacketManager
 		info._DisplayName = pr.ReadString();
 		info._Level = pr.ReadUInt16();
 		info._Honor = pr.ReadUInt32();
-		int num = pr.ReadUInt16();
-		int num2 = pr.ReadUInt16();
-		int num3 = pr.ReadUInt16();
-		int num4 = pr.ReadUInt16();
-		int num5 = pr.ReadUInt16();
+		int king = pr.ReadUInt16();
+		int queen = pr.ReadUInt16();
+		int people = pr.ReadUInt16();
+		int vslave = pr.ReadUInt16();
+		int slave = pr.ReadUInt16();
 		info._PlayAll = pr.ReadUInt32();
-		info._UserStat = new User.UserStatValue(num, num2, num3, num4, num5);
+		info._UserStat = new User.UserStatValue(king, queen, people, vslave, slave);
 		info._Username = pr.ReadString();
 		info._VIPLevel = pr.ReadUInt32();
 		pr.VerifyReadEnd();
@@ -1825,8 +1819,7 @@ internal class Packet : PacketManager
 		int size = pr.ReadUInt8();
 		for (int i = 0; i < size; i++)
 		{
-			List<int> cards = ReadDataCards(pr);
-			data._Table.Add(cards);
+			data._Table.Add(ReadDataCards(pr));
 		}
 
 		size = pr.ReadUInt8();
@@ -1847,24 +1840,24 @@ internal class Packet : PacketManager
 
 	private void RecvGameRound(int packet_id, PacketReader pr)
 	{
-		int turn_seat = pr.ReadUInt8();
+		int round_no = pr.ReadUInt8();
 		List<int> cards = ReadDataCards(pr);
 		List<ControlPlay.SeatCard> seatCards = ReadDataSeatCards(pr);
 		pr.VerifyReadEnd();
 
-		// Only the turn seat is handed on. The cards and seat cards are still read here so that
+		// Only the round number is handed on. The cards and seat cards are still read here so that
 		// the rest of the payload is consumed.
-		_Remote.DoGameRound(turn_seat);
+		_Remote.DoGameRound(round_no);
 	}
 
 	private void RecvGameStartRound(int packet_id, PacketReader pr)
 	{
-		int turn_seat = pr.ReadUInt8();
+		int round_no = pr.ReadUInt8();
 		List<int> cards = ReadDataCards(pr);
 		List<ControlPlay.SeatCard> seatCards = ReadDataSeatCards(pr);
 		pr.VerifyReadEnd();
 
-		_Remote.DoGameStartRound(turn_seat, cards, seatCards);
+		_Remote.DoGameStartRound(round_no, cards, seatCards);
 	}
 
 	private void RecvGameContinueTime(int packet_id, PacketReader pr)
@@ -1874,7 +1867,7 @@ internal class Packet : PacketManager
 
 		// The continue time arrives in milliseconds and is handed on in seconds, so 4500 becomes
 		// 4.5.
-		_Remote.DoGameContinueTime((float)time / 1000.0F);
+		_Remote.DoGameContinueTime(time / 1000.0F);
 	}
 
 	private void RecvGameContinueStatus(int packet_id, PacketReader pr)
@@ -1888,12 +1881,12 @@ internal class Packet : PacketManager
 
 	private void RecvGameTurn(int packet_id, PacketReader pr)
 	{
-		int num = pr.ReadUInt8();
+		int seat = pr.ReadUInt8();
 		int time = pr.ReadUInt32();
 		// The turn seat and time are forwarded as read, with no offset.
 		pr.VerifyReadEnd();
 
-		_Remote.DoGameTurn(num, time);
+		_Remote.DoGameTurn(seat, time);
 	}
 
 	private void RecvGamePlay(int packet_id, PacketReader pr)
@@ -1912,11 +1905,11 @@ internal class Packet : PacketManager
 
 	private void RecvGameCollect(int packet_id, PacketReader pr)
 	{
-		int num = pr.ReadUInt8();
-		int num2 = pr.ReadUInt8();
+		int seat = pr.ReadUInt8();
+		int flag = pr.ReadUInt8();
 		pr.VerifyReadEnd();
 
-		_Remote.DoGameCollect(num, num2);
+		_Remote.DoGameCollect(seat, flag);
 	}
 
 	private void RecvGameCollectHand(int packet_id, PacketReader pr)
@@ -1966,8 +1959,8 @@ internal class Packet : PacketManager
 	private void RecvGameExchange(int packet_id, PacketReader pr)
 	{
 		List<int> cards = new List<int>();
-		int seat = pr.ReadUInt8();
-		int num = pr.ReadUInt8();
+		int send = pr.ReadUInt8();
+		int receive = pr.ReadUInt8();
 		int size = pr.ReadUInt8();
 		for (int i = 0; i < size; i++)
 		{
@@ -1975,7 +1968,7 @@ internal class Packet : PacketManager
 		}
 		pr.VerifyReadEnd();
 
-		_Remote.DoGameExchange(seat, cards, num);
+		_Remote.DoGameExchange(send, cards, receive);
 	}
 
 	private void RecvGameAskForCard(int packet_id, PacketReader pr)
@@ -1988,25 +1981,25 @@ internal class Packet : PacketManager
 
 	private void RecvGameWaitingExchange(int packet_id, PacketReader pr)
 	{
-		int num = pr.ReadUInt8();
+		int state = pr.ReadUInt8();
 		int time = 0;
-		// The time field is present only when the count is above zero. With a zero count the
+		// The time field is present only when the state is above zero. With a zero state the
 		// message ends after one byte and the time stays 0.
-		if (num > 0)
+		if (state > 0)
 		{
 			time = pr.ReadUInt16();
 		}
 		pr.VerifyReadEnd();
 
-		_Remote.DoWaitingExchange(num, time);
+		_Remote.DoWaitingExchange(state, time);
 	}
 
 	private void RecvGamePass(int packet_id, PacketReader pr)
 	{
-		int num = pr.ReadUInt8();
+		int seat = pr.ReadUInt8();
 		pr.VerifyReadEnd();
 
-		_Remote.DoGamePass(num);
+		_Remote.DoGamePass(seat);
 	}
 
 	private void RecvGameResult(int packet_id, PacketReader pr)
@@ -2051,13 +2044,13 @@ internal class Packet : PacketManager
 
 	private void RecvGameBonus(int packet_id, PacketReader pr)
 	{
-		int seat = pr.ReadUInt8();
-		int chip = pr.ReadUInt32();
-        int count = 0;
-        // The count byte is optional. A message without it leaves count at 0 after logging.
+		int bonus_id = pr.ReadUInt8();
+		int bonus = pr.ReadUInt32();
+        int seat = 0;
+        // The seat byte is optional. A message without it leaves seat at 0 after logging.
         try
         {
-        	count = pr.ReadUInt8();
+        	seat = pr.ReadUInt8();
 		}
 		catch (Exception e)
 		{
@@ -2065,7 +2058,7 @@ internal class Packet : PacketManager
 		}
 		pr.VerifyReadEnd();
 
-		_Remote.DoGameBonus(seat, chip, count);
+		_Remote.DoGameBonus(bonus_id, bonus, seat);
 	}
 
 	private void RecvChat(int packet_id, PacketReader pr)
@@ -2186,9 +2179,9 @@ internal class Packet : PacketManager
 		for (int i = 0; i < size; i++)
 		{
 			User.DailyEvent e = new User.DailyEvent();
-			int num = pr.ReadUInt8();
+			int index = pr.ReadUInt8();
 			// Event indices are 1-based on the wire, so wire value 1 becomes index 0.
-			e._Index = num - 1;
+			e._Index = index - 1;
 			e._Val = pr.ReadUInt8();
 			e._ValMax = pr.ReadUInt8();
 			events.Add(e);
@@ -2201,12 +2194,12 @@ internal class Packet : PacketManager
 
 	private void RecvDailyEventUpdate(int packet_id, PacketReader pr)
 	{
-		int num = pr.ReadUInt8();
+		int index = pr.ReadUInt8();
 		int val = pr.ReadUInt8();
 		int max = pr.ReadUInt8();
 		pr.VerifyReadEnd();
 
-		_Remote.DoDailyEventUpdate(num - 1, val, max);
+		_Remote.DoDailyEventUpdate(index - 1, val, max);
 	}
 
 	private void RecvBeginnerPoint(int packet_id, PacketReader pr)
@@ -2225,19 +2218,19 @@ internal class Packet : PacketManager
 	{
 		// The shortcut block has a fixed size of 45 entries with no count prefix. A change in the
 		// server's slot count shifts every field after it.
-		int num = 45;
-		UIShortCut.ShortCutData[] array = new UIShortCut.ShortCutData[num];
-		for (int i = 0; i < num; i++)
+		int count = 45;
+		UIShortCut.ShortCutData[] shortcuts = new UIShortCut.ShortCutData[count];
+		for (int i = 0; i < count; i++)
 		{
 			UIShortCut.ShortCutData shortCutData = new UIShortCut.ShortCutData();
 			// The type byte is cast directly to the enum, so values outside the enum pass through
 			// unchecked.
 			shortCutData._Type = (UIShortCut.ShortCutType)pr.ReadUInt8();
 			shortCutData._ID = pr.ReadUInt32();
-			array[i] = shortCutData;
+			shortcuts[i] = shortCutData;
 		}
 		pr.VerifyReadEnd();
-		_Remote.DoUpdateShortData(array);
+		_Remote.DoUpdateShortData(shortcuts);
 	}
 
 	private void RecvShortCutUpdate(int packet_id, PacketReader pr)
@@ -2279,74 +2272,74 @@ internal class Packet : PacketManager
 
 	private void RecvUpdatePlayAll(int packet_id, PacketReader pr)
 	{
-		int num = pr.ReadUInt32();
+		int all = pr.ReadUInt32();
 		pr.VerifyReadEnd();
 
-		_Remote.DoUpdatePlayAll(num);
+		_Remote.DoUpdatePlayAll(all);
 	}
 
 	private void RecvUpdatePlayWin(int packet_id, PacketReader pr)
 	{
-		int num = pr.ReadUInt16();
+		int win = pr.ReadUInt16();
 		pr.VerifyReadEnd();
 
-		_Remote.DoUpdatePlayWin(num);
+		_Remote.DoUpdatePlayWin(win);
 	}
 
 	private void RecvUpdatePlayWinCombo(int packet_id, PacketReader pr)
 	{
-		int num = pr.ReadUInt8();
+		int win_combo = pr.ReadUInt8();
 		pr.VerifyReadEnd();
 
-		_Remote.DoUpdatePlayWinCombo(num);
+		_Remote.DoUpdatePlayWinCombo(win_combo);
 	}
 
 	private void RecvUpdatePlayMoo(int packet_id, PacketReader pr)
 	{
-		int num = pr.ReadUInt16();
+		int moo = pr.ReadUInt16();
 		pr.VerifyReadEnd();
 
-		_Remote.DoUpdatePlayMoo(num);
+		_Remote.DoUpdatePlayMoo(moo);
 	}
 
 	private void RecvUpdatePlayMooCombo(int packet_id, PacketReader pr)
 	{
-		int num = pr.ReadUInt8();
+		int moo_combo = pr.ReadUInt8();
 		pr.VerifyReadEnd();
 
-		_Remote.DoUpdatePlayMooCombo(num);
+		_Remote.DoUpdatePlayMooCombo(moo_combo);
 	}
 
 	private void RecvUpdatePlayLeave(int packet_id, PacketReader pr)
 	{
-		int num = pr.ReadUInt16();
+		int leave = pr.ReadUInt16();
 		pr.VerifyReadEnd();
 
-		_Remote.DoUpdatePlayLeave(num);
+		_Remote.DoUpdatePlayLeave(leave);
 	}
 
 	private void RecvUpdateChipMax(int packet_id, PacketReader pr)
 	{
-		long num = pr.ReadUInt64();
+		long chip_max = pr.ReadUInt64();
 		pr.VerifyReadEnd();
 
-		_Remote.DoUpdateChipMax(num);
+		_Remote.DoUpdateChipMax(chip_max);
 	}
 
 	private void RecvUpdateHonor(int packet_id, PacketReader pr)
 	{
-		int num = pr.ReadUInt32();
+		int honor = pr.ReadUInt32();
 		pr.VerifyReadEnd();
 
-		_Remote.DoUpdateHonor(num);
+		_Remote.DoUpdateHonor(honor);
 	}
 
 	private void RecvUpdateBonus(int packet_id, PacketReader pr)
 	{
-		int num = pr.ReadUInt32();
+		int bonus = pr.ReadUInt32();
 		pr.VerifyReadEnd();
 
-		_Remote.DoUpdateBonus(num);
+		_Remote.DoUpdateBonus(bonus);
 	}
 
 	private void RecvShopData(int packet_id, PacketReader pr)
@@ -2425,10 +2418,10 @@ internal class Packet : PacketManager
 	private void RecvStickerUpdate(int packet_id, PacketReader pr)
 	{
 		int id = pr.ReadUInt16();
-		int num = pr.ReadUInt8();
+		int flag = pr.ReadUInt8();
 		pr.VerifyReadEnd();
 
-		_Remote.DoStickerUpdate(id, num);
+		_Remote.DoStickerUpdate(id, flag);
 	}
 
 	private void RecvUpdateFriendRanking(int packet_id, PacketReader pr)
@@ -2445,8 +2438,8 @@ internal class Packet : PacketManager
 	{
 		List<User.UserRanking> rankings = new List<User.UserRanking>();
 
-		int num = pr.ReadUInt8();
-		for (int i = 0; i < num; i++)
+		int count = pr.ReadUInt8();
+		for (int i = 0; i < count; i++)
 		{
 			User.UserRanking ranking = new User.UserRanking();
 			ranking._Rank = pr.ReadUInt32();
@@ -2455,54 +2448,54 @@ internal class Packet : PacketManager
 			rankings.Add(ranking);
 		}
 
-		List<User.UserRanking> rankings2 = new List<User.UserRanking>();
+		List<User.UserRanking> top_rankings = new List<User.UserRanking>();
 
-		int num2 = pr.ReadUInt8();
-		for (int j = 0; j < num2; j++)
+		int top_count = pr.ReadUInt8();
+		for (int j = 0; j < top_count; j++)
 		{
-			User.UserRanking ranking2 = new User.UserRanking();
-			ranking2._Rank = pr.ReadUInt32();
-			ranking2._Username = pr.ReadString();
-			ranking2._Honor = pr.ReadInt32();
-			rankings2.Add(ranking2);
+			User.UserRanking top_ranking = new User.UserRanking();
+			top_ranking._Rank = pr.ReadUInt32();
+			top_ranking._Username = pr.ReadString();
+			top_ranking._Honor = pr.ReadInt32();
+			top_rankings.Add(top_ranking);
 		}
 
 		// The server sends the user id and display name of every ranking entry only after both
 		// lists. This pass fills them in by index, so it must run after both lists are read, and
 		// in the same order: first list, then second.
-		for (int k = 0; k < num; k++)
+		for (int k = 0; k < count; k++)
 		{
 			User.UserRanking cur = rankings[k];
 			cur._UserID = pr.ReadUInt32();
 			cur._Displayname = pr.ReadString();
 		}
 
-		for (int l = 0; l < num2; l++)
+		for (int l = 0; l < top_count; l++)
 		{
-			User.UserRanking cur2 = rankings2[l];
-			cur2._UserID = pr.ReadUInt32();
-			cur2._Displayname = pr.ReadString();
+			User.UserRanking top_cur = top_rankings[l];
+			top_cur._UserID = pr.ReadUInt32();
+			top_cur._Displayname = pr.ReadString();
 		}
 
-		_Remote.DoUpdateServerRanking(rankings, rankings2);
+		_Remote.DoUpdateServerRanking(rankings, top_rankings);
 	}
 
 	private void RecvUpdateFacebookFriend(int packet_id, PacketReader pr)
 	{
 		// The two name lists each carry their own 16-bit count and are read one after the other.
-		int num = pr.ReadUInt16();
-		string[] array = new string[num];
-		for (int i = 0; i < num; i++)
+		int count = pr.ReadUInt16();
+		string[] invite_username = new string[count];
+		for (int i = 0; i < count; i++)
 		{
-			array[i] = pr.ReadString();
+			invite_username[i] = pr.ReadString();
 		}
-		num = pr.ReadUInt16();
-		string[] array2 = new string[num];
-		for (int j = 0; j < num; j++)
+		count = pr.ReadUInt16();
+		string[] request_username = new string[count];
+		for (int j = 0; j < count; j++)
 		{
-			array2[j] = pr.ReadString();
+			request_username[j] = pr.ReadString();
 		}
-		_Remote.DoUpdateFacebookFriends(array, array2);
+		_Remote.DoUpdateFacebookFriends(invite_username, request_username);
 	}
 
 	private void RecvUpdateEventDetail(int packet_id, PacketReader pr)
@@ -2548,39 +2541,39 @@ internal class Packet : PacketManager
 	private void RecvFreeCookie(int packet_id, PacketReader pr)
 	{
 		// Each of the four values is one byte, read in this fixed order.
-		int play_happy = (int)pr.ReadUInt8();
-		int play = (int)pr.ReadUInt8();
-		int happy = (int)pr.ReadUInt8();
-		int like = (int)pr.ReadUInt8();
-		_Remote.DoFreeCookie(play_happy, play, happy, like);
+		int shop = pr.ReadUInt8();
+		int friend = pr.ReadUInt8();
+		int bankrupt = pr.ReadUInt8();
+		int end_game = pr.ReadUInt8();
+		_Remote.DoFreeCookie(shop, friend, bankrupt, end_game);
 	}
 
 	private void RecvUpdateAchievement(int packet_id, PacketReader pr)
 	{
-		string adv = pr.ReadString();
-		int successTime = (int)pr.ReadUInt32();
+		string key = pr.ReadString();
+		int progress = pr.ReadUInt32();
 		// The achievement time is sent in hundredths, so 1234 is passed on as 12.34.
-		_Remote.DoUpdateAchievement(adv, (double)successTime / 100.0);
+		_Remote.DoUpdateAchievement(key, progress / 100.0);
 	}
 
 	private void RecvReview(int packet_id, PacketReader pr)
 	{
-		int num = (int)pr.ReadUInt8();
-		_Remote.DoUpdateReview(num);
+		int review = pr.ReadUInt8();
+		_Remote.DoUpdateReview(review);
 	}
 
 	private void RecvUpdateInboxNotify(int packet_id, PacketReader pr)
 	{
-		int num = (int)pr.ReadUInt8();
-		int arg = (int)pr.ReadUInt8();
-		_Remote.DoUpdateInboxNotify(num, arg);
+		int unread = pr.ReadUInt8();
+		int max = pr.ReadUInt8();
+		_Remote.DoUpdateInboxNotify(unread, max);
 	}
 
 	private void RecvUpdateInbox(int packet_id, PacketReader pr)
 	{
 		List<UIInbox.Inbox> list = new List<UIInbox.Inbox>();
-		int num = (int)pr.ReadUInt8();
-		for (int i = 0; i < num; i++)
+		int count = pr.ReadUInt8();
+		for (int i = 0; i < count; i++)
 		{
 			UIInbox.Inbox inbox = new UIInbox.Inbox();
 			inbox.inbox_id = pr.ReadUInt32();
@@ -2595,8 +2588,8 @@ internal class Packet : PacketManager
 		}
 		// A trailing 32-bit value follows the inbox entries and is passed to the handler together
 		// with the list.
-		int num2 = pr.ReadUInt32();
-		_Remote.DoUpdateInbox(list, num2);
+		int max = pr.ReadUInt32();
+		_Remote.DoUpdateInbox(list, max);
 	}
 
 	private void RecvEventTracking(int packet_id, PacketReader pr)
@@ -2609,29 +2602,29 @@ internal class Packet : PacketManager
 
 	private void RecvUIMemoData(int packet_id, PacketReader pr)
 	{
-		// The open index is 1-based on the wire, so a wire value of 0 becomes -1.
-		int open = (int)pr.ReadUInt8() - 1;
-		int num = (int)pr.ReadUInt8();
-		List<int> list = new List<int>();
-		for (int i = 0; i < num; i++)
+		// The card type is 1-based on the wire, so a wire value of 0 becomes -1.
+		int card_type = pr.ReadUInt8() - 1;
+		int count = pr.ReadUInt8();
+		List<int> points = new List<int>();
+		for (int i = 0; i < count; i++)
 		{
-			list.Add((int)pr.ReadUInt8());
+			points.Add(pr.ReadUInt8());
 		}
 		pr.VerifyReadEnd();
-		_Remote.DoUIMemoData(open, list);
+		_Remote.DoUIMemoData(card_type, points);
 	}
 
 	private void RecvUIMemoUpdate(int packet_id, PacketReader pr)
 	{
-		int num = (int)pr.ReadUInt8() - 1;
-		int num2 = (int)pr.ReadUInt8();
+		int card_type = pr.ReadUInt8() - 1;
+		int card_point = pr.ReadUInt8();
 		pr.VerifyReadEnd();
-		_Remote.DoUIMemoUpdate(num, num2);
+		_Remote.DoUIMemoUpdate(card_type, card_point);
 	}
 
 	private void RecvBuyFirstx2(int packet_id, PacketReader pr)
 	{
-		int size = (int)pr.ReadUInt8();
+		int size = pr.ReadUInt8();
 		Dictionary<int, bool> newData = new Dictionary<int, bool>();
 
 		for (int i = 0; i < size; i++)
@@ -2647,7 +2640,7 @@ internal class Packet : PacketManager
 
 	private void RecvBuyAlready(int packet_id, PacketReader pr)
 	{
-		int size = (int)pr.ReadUInt8();
+		int size = pr.ReadUInt8();
 		Dictionary<int, bool> newData = new Dictionary<int, bool>();
 
 		for (int i = 0; i < size; i++)
@@ -2663,9 +2656,9 @@ internal class Packet : PacketManager
 
 	private void RecvUIMemoClose(int packet_id, PacketReader pr)
 	{
-		int num = (int)pr.ReadUInt8() - 1;
+		int card_type = pr.ReadUInt8() - 1;
 		pr.VerifyReadEnd();
-		_Remote.DoUIMemoClose(num);
+		_Remote.DoUIMemoClose(card_type);
 	}
 
 	private void RecvFBShareToken(int packet_id, PacketReader pr)
@@ -2677,11 +2670,11 @@ internal class Packet : PacketManager
 
 	private void RecvFBShareConfig(int packet_id, PacketReader pr)
 	{
-		int interval_reset = (int)pr.ReadUInt32();
-		int interval_try = (int)pr.ReadUInt32();
-		int cookie = (int)pr.ReadUInt32();
-		int limit = (int)pr.ReadUInt8();
-		int current = (int)pr.ReadUInt8();
+		int interval_reset = pr.ReadUInt32();
+		int interval_try = pr.ReadUInt32();
+		int cookie = pr.ReadUInt32();
+		int limit = pr.ReadUInt8();
+		int current = pr.ReadUInt8();
 		pr.VerifyReadEnd();
 		_Remote.DoFBShareConfig(interval_reset, interval_try, cookie, limit, current);
 	}
@@ -2714,10 +2707,10 @@ internal class Packet : PacketManager
 
 	private void RecvBuffRemove(int packet_id, PacketReader pr)
 	{
-		int it_id = pr.ReadUInt32();
+		int buff_id = pr.ReadUInt32();
 
 		pr.VerifyReadEnd();
-		_Remote.DoBuffRemove(it_id);
+		_Remote.DoBuffRemove(buff_id);
 	}
 
 	private void RecvBuffUpdate(int packet_id, PacketReader pr)
