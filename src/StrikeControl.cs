@@ -9,34 +9,34 @@ public class StrikeControl : MonoBehaviour {
   /// null.
   /// </summary>
   public void DoUpdate(string digit) {
-    LineRenderer v                            = GetComponent<LineRenderer>();
-    Transform ov                              = transform.Find("sale_icon");
+    LineRenderer line                         = GetComponent<LineRenderer>();
+    Transform sale_icon                       = transform.Find("sale_icon");
     if(digit == null) {
-      v.enabled                               = false;
-      if(ov != null) {
-        ov.GetComponent<SpriteRenderer>().enabled = false;
+      line.enabled                            = false;
+      if(sale_icon != null) {
+        sale_icon.GetComponent<SpriteRenderer>().enabled = false;
       }
       return;
     }
-    v.SetPosition(0, _Pos[0]);
-    Vector3 am                                = _Pos[1];
-    string lp                                 = string.Empty;
-    int ry                                    = 0;
+    line.SetPosition(0, _Pos[0]);
+    Vector3 end                               = _Pos[1];
+    string digits                             = string.Empty;
+    int commas                                = 0;
     // Commas are counted apart from the other characters, because each one adds less width than a
     // digit.
-    for(int w = 0; w < digit.Length; w++) {
-      if(digit[w].Equals(',')) {
-        ry                                    = ry + 1;
+    for(int i = 0; i < digit.Length; i++) {
+      if(digit[i].Equals(',')) {
+        commas                                = commas + 1;
         continue;
       }
-      lp                                      = lp + digit[w].ToString();
+      digits                                  = digits + digit[i].ToString();
     }
     // Each character after the first adds 0.14 and each comma adds 0.02, so "1,250" gives 0.14 +
     // 3*0.14 + 0.02 = 0.58.
-    v.SetPosition(1, new Vector3(am.x + ((lp.Length - 1) * 0.1400f) + (ry * 0.02f), am.y, am.z));
-    v.enabled                                 = true;
-    if(ov != null) {
-      ov.GetComponent<SpriteRenderer>().enabled         = true;
+    line.SetPosition(1, new Vector3(end.x + ((digits.Length - 1) * 0.1400f) + (commas * 0.02f), end.y, end.z));
+    line.enabled                              = true;
+    if(sale_icon != null) {
+      sale_icon.GetComponent<SpriteRenderer>().enabled  = true;
     }
   }
 }

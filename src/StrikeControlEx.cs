@@ -8,24 +8,24 @@ public class StrikeControlEx : MonoBehaviour {
   /// Same strike-through as StrikeControl but with a coarser scale and no sale icon.
   /// </summary>
   public void DoUpdate(string digit) {
-    LineRenderer v                        = GetComponent<LineRenderer>();
+    LineRenderer line                     = GetComponent<LineRenderer>();
     if(digit == null) {
-      v.enabled                           = false;
+      line.enabled                        = false;
       return;
     }
-    v.SetPosition(0, _Pos[0]);
-    Vector3 am                            = _Pos[1];
-    string lp                             = string.Empty;
-    int ry                                = 0;
-    for(int w = 0; w < digit.Length; w++) {
-      if(digit[w].Equals(',')) {
-        ry                                = ry + 1;
+    line.SetPosition(0, _Pos[0]);
+    Vector3 end                           = _Pos[1];
+    string digits                         = string.Empty;
+    int commas                            = 0;
+    for(int i = 0; i < digit.Length; i++) {
+      if(digit[i].Equals(',')) {
+        commas                            = commas + 1;
         continue;
       }
-      lp                                  = lp + digit[w].ToString();
+      digits                              = digits + digit[i].ToString();
     }
     // Commas add nothing here, so "1,250" gives 9 + 3*9 = 36.
-    v.SetPosition(1, new Vector3(am.x + ((lp.Length - 1) * (9)) + (ry * 0), am.y, am.z));
-    v.enabled                             = true;
+    line.SetPosition(1, new Vector3(end.x + ((digits.Length - 1) * (9)) + (commas * 0), end.y, end.z));
+    line.enabled                          = true;
   }
 }
