@@ -25,21 +25,21 @@ public class TabObject : MonoBehaviour {
 
     // Mouse events are passed on to the sibling "sticker_set", so dragging on a tab also drags
     // that set.
-    ControlSticker v                                    = transform.parent.Find("sticker_set").GetComponent<ControlSticker>();
-    v.OnMouseDrag();
+    ControlSticker sticker_set                          = transform.parent.Find("sticker_set").GetComponent<ControlSticker>();
+    sticker_set.OnMouseDrag();
   }
 
   protected void OnMouseDown() {
     _Pos                                                = Input.mousePosition;
 
-    ControlSticker v                                    = transform.parent.Find("sticker_set").GetComponent<ControlSticker>();
-    v.OnMouseDown();
+    ControlSticker sticker_set                          = transform.parent.Find("sticker_set").GetComponent<ControlSticker>();
+    sticker_set.OnMouseDown();
   }
 
   protected void OnMouseUp() {
     _IsCancle                                           = false;
 
-    ControlSticker v                                    = transform.parent.Find("sticker_set").GetComponent<ControlSticker>();
-    v.OnMouseUp();
+    ControlSticker sticker_set                          = transform.parent.Find("sticker_set").GetComponent<ControlSticker>();
+    sticker_set.OnMouseUp();
   }
 }
