@@ -45,9 +45,9 @@ public class TextMeshTrans : MonoBehaviour {
   private IEnumerator Transition() {
     float cur_t                       = (0.000f);
     float size                        = (0.500f);
-    float v                           = (3.000f);
+    float speed                       = (3.000f);
     while(cur_t != size) {
-      cur_t                           = cur_t + (Time.deltaTime * v);
+      cur_t                           = cur_t + (Time.deltaTime * speed);
       if(cur_t >= size) {
         cur_t                         = size;
       }
@@ -56,7 +56,7 @@ public class TextMeshTrans : MonoBehaviour {
     }
 
     while(cur_t != 0.000f) {
-      cur_t                           = cur_t - (Time.deltaTime * v);
+      cur_t                           = cur_t - (Time.deltaTime * speed);
       if(cur_t < 0.000f) {
         cur_t = 0.000f;
       }
