@@ -42,10 +42,10 @@ public class FoiBehaviour : MonoBehaviour
 	{
 		if (_Image == null) return;
 		
-		float deltaDime = Time.deltaTime;
+		float deltaTime = Time.deltaTime;
 		
 		// Each colour pair blends over _MapTime, 0.33 seconds, then both indices move up one.
-		_Cur += (deltaDime) / _MapTime;
+		_Cur += deltaTime / _MapTime;
 		if (_Cur > 1f)
 		{
 			_Cur = 1f;
@@ -56,13 +56,13 @@ public class FoiBehaviour : MonoBehaviour
 		_HSBC = HSBColor.FromColor(color);
 		// The hue offset is taken from this frame's time only, so it nudges each frame and does
 		// not accumulate.
-		_HSBC.h = (_HSBC.h + deltaDime / _HueTime) % 1f;
+		_HSBC.h = (_HSBC.h + deltaTime / _HueTime) % 1f;
 		
 		color = HSBColor.ToColor(_HSBC);
 		
 		// Alpha rises and falls over 0 to 0.7 at 1/2.75 per second, so one way takes about 1.9
 		// seconds.
-		_CurAlpha += deltaDime / _AlphaTime * _Dir;
+		_CurAlpha += deltaTime / _AlphaTime * _Dir;
 		if (_CurAlpha > 0.7f)
 		{
 			_CurAlpha = 0.7f;
