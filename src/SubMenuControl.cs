@@ -26,18 +26,18 @@ public class SubMenuControl : MonoBehaviour, IPointerClickHandler {
     _Object = new List<GameObject>();
     for(int i = 0; i < _Name.Length; i++) {
 
-      Transform _t = _Root.transform.Find(_Name[i]);
-      if(_t != null) {
-        _t.gameObject.SetActive(false);
-        _t.gameObject.transform.localScale  = new Vector3(_t.gameObject.transform.localScale.x, 0, _t.gameObject.transform.localScale.z);
-        _Object.Add(_t.gameObject);
+      Transform child = _Root.transform.Find(_Name[i]);
+      if(child != null) {
+        child.gameObject.SetActive(false);
+        child.gameObject.transform.localScale  = new Vector3(child.gameObject.transform.localScale.x, 0, child.gameObject.transform.localScale.z);
+        _Object.Add(child.gameObject);
       }
     }
   }
 
   public void OnPointerClick(PointerEventData eventData) {
     // _Object stays null when _Name was null at Start, and clicks are then ignored.
-    if((object)_Object == null) {
+    if(_Object == null) {
       return;
     }
     _Show = !_Show;
