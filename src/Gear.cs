@@ -90,7 +90,7 @@ class Gear : MonoBehaviour
         UpdateGear(data._UserID);
 
         // Check outfit
-        bool isFeitchoisit = false;
+        bool isFullOutfit = false;
         for (int i = 0; i < equipment.Count; i++)
         {
             if (i == 1) // Down
@@ -98,7 +98,7 @@ class Gear : MonoBehaviour
                 if (equipment[1].item_id - equipment[5].item_id == 2 &&
                     equipment[1].item_id - equipment[0].item_id == 1)
                 {
-                    isFeitchoisit = true;
+                    isFullOutfit = true;
                     break;
                 }
             }
@@ -107,7 +107,7 @@ class Gear : MonoBehaviour
                 if (equipment[0].item_id - equipment[5].item_id == 1 &&
                     equipment[1].item_id - equipment[0].item_id == 1)
                 {
-                    isFeitchoisit = true;
+                    isFullOutfit = true;
                     break;
                 }
             }
@@ -116,12 +116,12 @@ class Gear : MonoBehaviour
                 if (equipment[0].item_id - equipment[5].item_id == 1 &&
                     equipment[1].item_id - equipment[5].item_id == 2)
                 {
-                    isFeitchoisit = true;
+                    isFullOutfit = true;
                     break;
                 }
             }
         }
-        if (isFeitchoisit)
+        if (isFullOutfit)
         {
             Pritaza.GameSocial.UpdateAchievementHelper("com.selderio.slaveth.fashionista", 100.0, null);
         }
