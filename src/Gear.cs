@@ -170,13 +170,13 @@ class Gear : MonoBehaviour
                 return;
 
             int frame = equipment[5].item_id;
-            ItemsDB.GetEquipment(frame, (tx) =>
+            ItemsDB.GetEquipment(frame, (prefab) =>
             {
                 if (_Frame != null)
                 {
-                    if (tx != null)
+                    if (prefab != null)
                     {
-                        UpdateObject(tx, _Frame);
+                        UpdateObject(prefab, _Frame);
                         if (_CFrame != null) _CFrame.enabled = true;
                     }
                     else
@@ -188,13 +188,13 @@ class Gear : MonoBehaviour
             });
 
             int top = equipment[0].item_id;
-            ItemsDB.GetEquipment(top, (tx) =>
+            ItemsDB.GetEquipment(top, (prefab) =>
             {
                 if (_Top != null)
                 {
-                    if (tx != null)
+                    if (prefab != null)
                     {
-                        UpdateObject(tx, _Top);
+                        UpdateObject(prefab, _Top);
                         if (_CTop != null) _CTop.enabled = true;
                     }
                     else
@@ -206,13 +206,13 @@ class Gear : MonoBehaviour
             });
 
             int left = equipment[2].item_id;
-            ItemsDB.GetEquipment(left, (tx) =>
+            ItemsDB.GetEquipment(left, (prefab) =>
             {
                 if (_Left != null)
                 {
-                    if (tx != null)
+                    if (prefab != null)
                     {
-                        UpdateObject(tx, _Left);
+                        UpdateObject(prefab, _Left);
                         if (_CLeft != null) _CLeft.enabled = true;
                     }
                     else
@@ -224,13 +224,13 @@ class Gear : MonoBehaviour
             });
 
             int right = equipment[3].item_id;
-            ItemsDB.GetEquipment(right, (tx) =>
+            ItemsDB.GetEquipment(right, (prefab) =>
             {
                 if (_Right != null)
                 {
-                    if (tx != null)
+                    if (prefab != null)
                     {
-                        UpdateObject(tx, _Right);
+                        UpdateObject(prefab, _Right);
                         if (_CRight != null) _CRight.enabled = true;
                     }
                     else
@@ -242,13 +242,13 @@ class Gear : MonoBehaviour
             });
 
             int down = equipment[1].item_id;
-            ItemsDB.GetEquipment(down, (tx) =>
+            ItemsDB.GetEquipment(down, (prefab) =>
             {
                 if (_Down != null)
                 {
-                    if (tx != null)
+                    if (prefab != null)
                     {
-                        UpdateObject(tx, _Down);
+                        UpdateObject(prefab, _Down);
                         if (_CDown != null) _CDown.enabled = true;
                     }
                     else
@@ -275,51 +275,51 @@ class Gear : MonoBehaviour
                 return;
 
             int frame = equipment[5].item_id;
-            ItemsDB.GetEquipment(frame, (tx) =>
+            ItemsDB.GetEquipment(frame, (prefab) =>
             {
-                if (_Frame != null && tx != null)
+                if (_Frame != null && prefab != null)
                 {
-                    UpdateObject(tx, _Frame);
+                    UpdateObject(prefab, _Frame);
                     if (_CFrame != null) _CFrame.enabled = true;
                 }
             });
 
             int top = equipment[0].item_id;
-            ItemsDB.GetEquipment(top, (tx) =>
+            ItemsDB.GetEquipment(top, (prefab) =>
             {
-                if (_Top != null && tx != null)
+                if (_Top != null && prefab != null)
                 {
-                    UpdateObject(tx, _Top);
+                    UpdateObject(prefab, _Top);
                     if (_CTop != null) _CTop.enabled = true;
                 }
             });
 
             int left = equipment[2].item_id;
-            ItemsDB.GetEquipment(left, (tx) =>
+            ItemsDB.GetEquipment(left, (prefab) =>
             {
-                if (_Left != null && tx != null)
+                if (_Left != null && prefab != null)
                 {
-                    UpdateObject(tx, _Left);
+                    UpdateObject(prefab, _Left);
                     if (_CLeft != null) _CLeft.enabled = true;
                 }
             });
 
             int right = equipment[3].item_id;
-            ItemsDB.GetEquipment(right, (tx) =>
+            ItemsDB.GetEquipment(right, (prefab) =>
             {
-                if (_Right != null && tx != null)
+                if (_Right != null && prefab != null)
                 {
-                    UpdateObject(tx, _Right);
+                    UpdateObject(prefab, _Right);
                     if (_CRight != null) _CRight.enabled = true;
                 }
             });
 
             int down = equipment[1].item_id;
-            ItemsDB.GetEquipment(down, (tx) =>
+            ItemsDB.GetEquipment(down, (prefab) =>
             {
-                if (_Down != null && tx != null)
+                if (_Down != null && prefab != null)
                 {
-                    UpdateObject(tx, _Down);
+                    UpdateObject(prefab, _Down);
                     if (_CDown != null) _CDown.enabled = true;
                 }
             });
