@@ -212,8 +212,8 @@ public class SoundManager
             int base_count = i * (int)VoiceType.MAX;
             for (int j = 0; j < (int)VoiceType.MAX; ++j)
             {
-                int ary_num = base_count + j;
-                _SoundVoice[ary_num] = new SoundVoice();
+                int slot = base_count + j;
+                _SoundVoice[slot] = new SoundVoice();
                 // A single clip at the path is preferred. If none exists, the path is treated as a
                 // folder of random variants.
                 AudioClip sound = Resources.Load("Sound/Voice/" + _VoiceCharList[i] + "/" + _VoiceStr[j]) as AudioClip;
@@ -222,15 +222,15 @@ public class SoundManager
                     // Every asset in the folder is cast to AudioClip, so a non-audio asset there
                     // throws during static construction.
                     Object[] res = Resources.LoadAll("Sound/Voice/" + _VoiceCharList[i] + "/" + _VoiceStr[j] + "/");
-                    _SoundVoice[ary_num]._AllClip = new AudioClip[res.Length];
+                    _SoundVoice[slot]._AllClip = new AudioClip[res.Length];
                     for (int k = 0; k < res.Length; ++k)
                     {
-                        _SoundVoice[ary_num]._AllClip[k] = (AudioClip)res[k];
+                        _SoundVoice[slot]._AllClip[k] = (AudioClip)res[k];
                     }
                 }
                 else
                 {
-                    _SoundVoice[ary_num]._AllClip = new AudioClip[] { sound };
+                    _SoundVoice[slot]._AllClip = new AudioClip[] { sound };
                 }
             }
         }
@@ -271,7 +271,7 @@ public class SoundManager
     {
         if (sound_type == GameVoiceType.NONE)
             return null;
-        return _SoundVoice[(int)VoiceType.MAX*(int)_VoiceCharList.Length + (int)sound_type].clip;
+        return _SoundVoice[(int)VoiceType.MAX*_VoiceCharList.Length + (int)sound_type].clip;
     }
 
     public static AudioSource PlayAudioClip(SFXType sound_type, Vector3 position, float volume, bool destroy_on_load)
@@ -359,7 +359,7 @@ public class SoundManager
             Object.DontDestroyOnLoad(go);
         }
 
-        AudioSource source = (AudioSource)go.AddComponent<AudioSource>();
+        AudioSource source = go.AddComponent<AudioSource>();
         source.clip = clip;
         // The final gain is the category volume from settings times the per-call volume. For
         // example, 0.8 * 0.5 gives 0.4.
@@ -394,7 +394,7 @@ public class SoundManager
         // restarting.
         Object.DontDestroyOnLoad(obj);
 
-        AudioSource audio = (AudioSource)obj.AddComponent<AudioSource>();
+        AudioSource audio = obj.AddComponent<AudioSource>();
         audio.clip = Game.Instance.loader.Load<AudioClip>(Game.Instance.UsingTheme, "bgm_" + name);
         obj.transform.position = Camera.main.transform.position;
         audio.loop = true;
