@@ -56,10 +56,10 @@ public class SoundManager
     };
 
     /// <summary>
-    /// Sized for 10 voices per character plus 5 shared game voices, which is 35 slots for 3
-    /// characters. The 10 and 5 must follow VoiceType.MAX and GameVoiceType.MAX.
+    /// Sized for VoiceType.MAX (10) voices per character plus GameVoiceType.MAX (5) shared game
+    /// voices, which is 35 slots for 3 characters.
     /// </summary>
-    private static SoundVoice[] _SoundVoice = new SoundVoice[10 * _VoiceCharList.Length + 5];
+    private static SoundVoice[] _SoundVoice = new SoundVoice[(int)VoiceType.MAX * _VoiceCharList.Length + (int)GameVoiceType.MAX];
 
     /// <summary>
     /// Fade rate in normalized volume per second. A full 0 to 1 fade takes 0.8 s.
