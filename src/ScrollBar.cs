@@ -75,7 +75,7 @@ public class ScrollBar : MonoBehaviour
     private int LineByPx(float px)
     {
         float back = (_ScrollHeight - (_ScrollHeight * _CurScrollSize));
-        return (int)Mathf.Ceil(px * (float)(_CurMaxRow - _MaxRow) / (float)(back / 100));
+        return (int)Mathf.Ceil(px * (_CurMaxRow - _MaxRow) / (back / 100));
     }
 
     private void UpdateIndex()
@@ -84,9 +84,9 @@ public class ScrollBar : MonoBehaviour
         {
             // Number of scroll steps; e.g. 25 rows, 10 visible, step 1 gives 15 steps and a thumb
             // size of 1 - 1.5, clamped to 0.1.
-            float cc = Mathf.Ceil((_CurMaxRow - _MaxRow) / _MovePoint);
+            float steps = Mathf.Ceil((_CurMaxRow - _MaxRow) / _MovePoint);
 
-            _CurScrollSize = 1 - (cc * 0.1f);
+            _CurScrollSize = 1 - (steps * 0.1f);
             if (_CurScrollSize < 0.1f)
                 _CurScrollSize = 0.1f;
 
@@ -104,7 +104,7 @@ public class ScrollBar : MonoBehaviour
             {
                 // Rounds position up to a step and scales back to rows, e.g. y at half travel with
                 // 15 steps gives row 8.
-                _CurSelectRow = Mathf.Ceil(cc * (y / max)) * _MovePoint;
+                _CurSelectRow = Mathf.Ceil(steps * (y / max)) * _MovePoint;
                 // Callback must be set by SetUp before rows exceed the visible count.
                 _CallBack();
             }
@@ -120,21 +120,21 @@ public class ScrollBar : MonoBehaviour
 
     protected void Update()
     {
-        float w = Input.GetAxis("Mouse ScrollWheel");
-        if (w != 0 && _CurMaxRow > _MaxRow)
+        float wheel = Input.GetAxis("Mouse ScrollWheel");
+        if (wheel != 0 && _CurMaxRow > _MaxRow)
         {
-            TranslateScroll(w);
+            TranslateScroll(wheel);
         }
     }
 
-    public void TranslateScroll(float w)
+    public void TranslateScroll(float delta)
     {
         float max = (_ScrollHeight - (_ScrollHeight * _CurScrollSize));
         max /= 100;
 
         if (max > 0)
         {
-            float y = transform.localPosition.y + w;
+            float y = transform.localPosition.y + delta;
 
             // Inverse bars travel downward from 0 to -max, normal ones upward from 0 to max.
             if (_InverseScroll)
