@@ -77,11 +77,11 @@ public class SpriteNumber : MonoBehaviour
             LoadSprite();
         }
 
-        Sprite o = null;
+        Sprite sprite = null;
         string sprite_key = "T" + (pack + 1) + "_";
 
-        _Sprite.TryGetValue(sprite_key + number, out o);
-        return o;
+        _Sprite.TryGetValue(sprite_key + number, out sprite);
+        return sprite;
     }
 
     /// <summary>
@@ -92,8 +92,8 @@ public class SpriteNumber : MonoBehaviour
         float width = 0f;
         for (int i = 0; i < number.Length; ++i)
         {
-            string num = number.Substring(i, 1);
-            Sprite sp = GetSprite(num, pack);
+            string glyph = number.Substring(i, 1);
+            Sprite sp = GetSprite(glyph, pack);
             width += sp.texture.width;
         }
         return width;
@@ -118,10 +118,10 @@ public class SpriteNumber : MonoBehaviour
         float width = 0f;
         for (int i = 0; i < numbers; ++i)
         {
-            string num = number.Substring(i, 1);
-            Sprite sp = GetSprite(num, pack);
+            string glyph = number.Substring(i, 1);
+            Sprite sp = GetSprite(glyph, pack);
 
-            GameObject obj = new GameObject(num.ToString());
+            GameObject obj = new GameObject(glyph);
 
             if (!GetComponent<RectTransform>())
             {
