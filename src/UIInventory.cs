@@ -294,9 +294,9 @@ public class UIInventory : IUI
 		if (inventory != null) {
 			for (int i = 0; i < inventory.Count; i++) {
 				
-				User.InventoryData dv = inventory[i];
+				User.InventoryData inventory_data = inventory[i];
 				
-				int item_id = dv.item.item_id;
+				int item_id = inventory_data.item.item_id;
 				
 				Item.ItemInfo item_info = new Item.ItemInfo();
 				ItemEntry entry = ItemsDB.GetItem(item_id);
@@ -306,8 +306,8 @@ public class UIInventory : IUI
 					item_info._En = entry;
 					item_info._Name = entry.name;
 					item_info._Desc = entry.desc;
-					item_info._Quantity = dv.quantity;
-					item_info._Item = dv.item;
+					item_info._Quantity = inventory_data.quantity;
+					item_info._Item = inventory_data.item;
 
 					string type_str = "etc";
 					// Id ranges take priority over entry type: 301 to 400 are "cookie", 501 to
@@ -361,16 +361,16 @@ public class UIInventory : IUI
 				element.transform.Find("head").GetComponent<Image>().sprite = Resources.Load<Sprite>("Shop/Head/" + item._TypeString);
 				element.transform.Find("bg").GetComponent<Image>().sprite = bg_item;
 				element.transform.Find("head/Text").GetComponent<Text>().text = item._Name;
-				Transform q = element.transform.Find("quantity");
-				q.GetChild(0).GetComponent<Text>().text = item._Quantity > 1 ? item._Quantity.Number() : string.Empty;
-				if (item._Quantity > 1) q.gameObject.SetActive(true);
-				else q.gameObject.SetActive(false);
+				Transform quantity = element.transform.Find("quantity");
+				quantity.GetChild(0).GetComponent<Text>().text = item._Quantity > 1 ? item._Quantity.Number() : string.Empty;
+				if (item._Quantity > 1) quantity.gameObject.SetActive(true);
+				else quantity.gameObject.SetActive(false);
 
-				Transform t = element.transform.Find("autouse");
+				Transform autouse = element.transform.Find("autouse");
 				if (IsItemStillUse(item._ID)) {
-					t.gameObject.SetActive(true);
+					autouse.gameObject.SetActive(true);
 				} else {
-					t.gameObject.SetActive(false);
+					autouse.gameObject.SetActive(false);
 				}
 
 				element.transform.Find("icon").GetComponent<Image>().sprite = ItemsDB.GetIcon(item._ID, element.transform.Find("icon").GetComponent<Image>());
@@ -463,7 +463,7 @@ public class UIInventory : IUI
 		}
 	}
 
-	private void FilterItem(int sell_type, string type_string)
+	private void FilterItem(int tab, string type_string)
 	{
 		// Old filler slots are removed at once so they are not parsed as item rows below.
 		for(int i = 0; i < _BG.Count; ++i)
@@ -471,13 +471,13 @@ public class UIInventory : IUI
 		_BG.Clear();
 
 		int count = 0;
-		print(sell_type + "/" + type_string);
+		print(tab + "/" + type_string);
 		foreach(Transform obj in _Content.transform) {
 			string[] name = obj.gameObject.name.Split('_');
-			int sell_type_num = int.Parse(name[0]);
+			int row_tab = int.Parse(name[0]);
 			int idx = int.Parse(name[1]);
-			Item.ItemInfo cur_item = _ItemInfo[sell_type_num][idx];
-			if (sell_type_num == sell_type) {
+			Item.ItemInfo cur_item = _ItemInfo[row_tab][idx];
+			if (row_tab == tab) {
 				if (type_string.Equals("equipment")) {
 					if (cur_item._TypeString != null
 						&& cur_item._TypeString.Length >= 9
