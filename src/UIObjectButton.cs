@@ -420,7 +420,7 @@ public class UIObjectButton : MonoBehaviour, IPointerDownHandler, IPointerEnterH
 		
 		if(_ObjectNormal != null)
 		{
-			_ObjectNormal.transform.localScale = _ScaleNormal;;
+			_ObjectNormal.transform.localScale = _ScaleNormal;
 		}
 		
 		if(_ObjectHover != null)
