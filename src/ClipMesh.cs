@@ -225,41 +225,41 @@ public class ClipMesh : MonoBehaviour
 		if(transform.Find("up") != null) return;
 
 		// vertical
-		GameObject go1 = new GameObject("up");
-		go1.transform.parent = transform;
+		GameObject go_up = new GameObject("up");
+		go_up.transform.parent = transform;
 
-		GameObject go2 = new GameObject("down");
-		go2.transform.parent = transform;
+		GameObject go_down = new GameObject("down");
+		go_down.transform.parent = transform;
 
-		GameObject go3 = new GameObject("left");
-		go3.transform.parent = transform;
+		GameObject go_left = new GameObject("left");
+		go_left.transform.parent = transform;
 
-		GameObject go4 = new GameObject("right");
-		go4.transform.parent = transform;
+		GameObject go_right = new GameObject("right");
+		go_right.transform.parent = transform;
 
 		// corner
-		GameObject go5 = new GameObject("upleft");
-		go5.transform.parent = transform;
+		GameObject go_up_left = new GameObject("upleft");
+		go_up_left.transform.parent = transform;
 		
-		GameObject go6 = new GameObject("upright");
-		go6.transform.parent = transform;
+		GameObject go_up_right = new GameObject("upright");
+		go_up_right.transform.parent = transform;
 		
-		GameObject go7 = new GameObject("downleft");
-		go7.transform.parent = transform;
+		GameObject go_down_left = new GameObject("downleft");
+		go_down_left.transform.parent = transform;
 		
-		GameObject go8 = new GameObject("downright");
-		go8.transform.parent = transform;
+		GameObject go_down_right = new GameObject("downright");
+		go_down_right.transform.parent = transform;
 
 
-		clip_up = go1.AddComponent<ClipMesh>();
-		clip_down = go2.AddComponent<ClipMesh>();
-		clip_left = go3.AddComponent<ClipMesh>();
-		clip_right = go4.AddComponent<ClipMesh>();
+		clip_up = go_up.AddComponent<ClipMesh>();
+		clip_down = go_down.AddComponent<ClipMesh>();
+		clip_left = go_left.AddComponent<ClipMesh>();
+		clip_right = go_right.AddComponent<ClipMesh>();
 
-		clip_up_left = go5.AddComponent<ClipMesh>();
-		clip_up_right = go6.AddComponent<ClipMesh>();
-		clip_down_left = go7.AddComponent<ClipMesh>();
-		clip_down_right = go8.AddComponent<ClipMesh>();
+		clip_up_left = go_up_left.AddComponent<ClipMesh>();
+		clip_up_right = go_up_right.AddComponent<ClipMesh>();
+		clip_down_left = go_down_left.AddComponent<ClipMesh>();
+		clip_down_right = go_down_right.AddComponent<ClipMesh>();
 
 
 		UpdateTextureStaveRect();
