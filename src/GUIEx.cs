@@ -27,9 +27,9 @@ public class GUIEx
     /// Must run before UpdateScreen; with GAME_WIDTH or GAME_HEIGHT still zero the scale divides by
     /// zero.
     /// </summary>
-    static void SetupScreen(float game_witdh, float game_height)
+    static void SetupScreen(float game_width, float game_height)
     {
-        GAME_WIDTH = game_witdh;
+        GAME_WIDTH = game_width;
         GAME_HEIGHT = game_height;
     }
 
