@@ -64,9 +64,9 @@ public class SelectBox
         return _Texts[_Cursor];
     }
 
-    public void SetTexts( System.Collections.Generic.List<string> l )
+    public void SetTexts( System.Collections.Generic.List<string> texts )
     {
-        _Texts = l;
+        _Texts = texts;
     }
 
     public void AddText( string name )
@@ -93,28 +93,28 @@ public class SelectBox
 
         if (GUIEx.Button(new UnityEngine.Rect(30, 0, r.height, r.height), string.Empty, left))
         {
-            int l = _Texts == null ? 0 : _Texts.Count;
-            if (l > 0)
+            int count = _Texts == null ? 0 : _Texts.Count;
+            if (count > 0)
             {
                 // With loop off the cursor stops at the first entry instead of wrapping to the
                 // last.
                 if (loop || _Cursor > 0)
                 {
-                    // Adding l before the modulo keeps the result non-negative: cursor 0 with 3
+                    // Adding count before the modulo keeps the result non-negative: cursor 0 with 3
                     // items gives 2.
-                    _Cursor = ((_Cursor + l - 1) % l);
+                    _Cursor = ((_Cursor + count - 1) % count);
                 }
             }
         }
 
         if (GUIEx.Button(new UnityEngine.Rect(r.width - (r.height + 10), 0, r.height, r.height), string.Empty, right))
         {
-            int l = _Texts == null ? 0 : _Texts.Count;
-            if (l > 0)
+            int count = _Texts == null ? 0 : _Texts.Count;
+            if (count > 0)
             {
-                if (loop || _Cursor < l - 1)
+                if (loop || _Cursor < count - 1)
                 {
-                    _Cursor = ((_Cursor + 1) % l);
+                    _Cursor = ((_Cursor + 1) % count);
                 }
             }
         }
