@@ -225,9 +225,9 @@ public class UIShop: IUI
     /// </summary>
     private static void TryUpdateGear() {
 		if (ResManage.ui_shop != null) {
-			User u = Game.GetInstance().GetUser();
-			if (u != null) {
-				ResManage.ui_shop.gameObject.BroadcastMessage("UpdateGear", u.Data.user_id, SendMessageOptions.DontRequireReceiver);
+			User user = Game.GetInstance().GetUser();
+			if (user != null) {
+				ResManage.ui_shop.gameObject.BroadcastMessage("UpdateGear", user.Data.user_id, SendMessageOptions.DontRequireReceiver);
 				Game.UpdateIconEquip();
 			}
 		}
@@ -485,9 +485,9 @@ public class UIShop: IUI
         for(int i = 0; i < _ShopInfo.Length; i++){
 
             List<Shop.ShopInfo> data_arr = _ShopInfo[i];
-            string s = _SellTypeString[i];
+            string sell_type = _SellTypeString[i];
 
-            Sprite bg = Resources.Load<Sprite>("Shop/bg_" + s);
+            Sprite bg = Resources.Load<Sprite>("Shop/bg_" + sell_type);
 
             for(int j = 0; j < data_arr.Count; j++){
 
@@ -622,18 +622,18 @@ public class UIShop: IUI
 
     public void BCUpdateSelectType(object[] args){
 
-        string args_0 = args[0].ToString();
+        string type = args[0].ToString();
 
         // An unknown category name leaves the remembered index unchanged but is still used for
         // filtering.
         for(int i = 0; i < _TypeString[type_cat].Length; i++){
-            if(args_0.Equals(_TypeString[type_cat][i])){
+            if(type.Equals(_TypeString[type_cat][i])){
                 type_selected[type_cat] = i;
                 break;
             }
         }
 
-        FilterItem(tab_selected, args_0);
+        FilterItem(tab_selected, type);
 
     }
 
