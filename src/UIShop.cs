@@ -392,13 +392,13 @@ public class UIShop: IUI
                         // _SellTypeInt stays at its default and the item lands in that tab.
                         if(data._Cookie != 0){
 
-                            info_data._SellTypeInt = 0;
+                            info_data._SellTypeInt = (int)Shop.SellType.COOKIE;
                             UpdateCheckPrice(info_data, data._Cookie, data._Fake);
 
                         }
                         else if(data._Gold != 0){
 
-                            info_data._SellTypeInt = 1;
+                            info_data._SellTypeInt = (int)Shop.SellType.GOLD;
                             UpdateCheckPrice(info_data, data._Gold, data._Fake);
 
 
