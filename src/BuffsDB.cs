@@ -143,10 +143,10 @@ public class BuffsDB
 	public static List<BuffEntry> BuildEntry(string json_str)
 	{
 		List<BuffEntry> lst = new List<BuffEntry>();
-		object _json = Pritaza.MiniJSON.jsonDecode(json_str);
+		object json = Pritaza.MiniJSON.jsonDecode(json_str);
 		// The JSON must decode to an array of objects; anything else leaves json_list null and the
 		// loop throws.
-		ArrayList json_list = _json as ArrayList;
+		ArrayList json_list = json as ArrayList;
 
 		lst.Add(new BuffEntry() {
 			id = 0,
@@ -157,21 +157,21 @@ public class BuffsDB
 		});
 
 		for(int i = 0; i < json_list.Count; i++) {
-			Hashtable t = json_list[i] as Hashtable;
+			Hashtable row = json_list[i] as Hashtable;
 
 			BuffEntry entry = new BuffEntry();
 			// Convert.ToInt32 turns a missing id or type into 0; name, desc and icon stay null
 			// when absent.
-			entry.id = Convert.ToInt32(t["id"]);
-			entry.type = Convert.ToInt32(t["type"]);
-			if (t["name"] != null) {
-				entry.name = t["name"].ToString();
+			entry.id = Convert.ToInt32(row["id"]);
+			entry.type = Convert.ToInt32(row["type"]);
+			if (row["name"] != null) {
+				entry.name = row["name"].ToString();
 			}
-			if (t["desc"] != null) {
-				entry.desc = t["desc"].ToString();
+			if (row["desc"] != null) {
+				entry.desc = row["desc"].ToString();
 			}
-			if (t["icon"] != null) {
-				entry.icon = t["icon"].ToString();
+			if (row["icon"] != null) {
+				entry.icon = row["icon"].ToString();
 			}
 
 			lst.Add(entry);

@@ -361,8 +361,8 @@ public class ItemsDB
 	public static List<ItemEntry> BuildEntry(string json_str)
 	{
 		List<ItemEntry> lst = new List<ItemEntry>();
-		object _json = Pritaza.MiniJSON.jsonDecode(json_str);
-		ArrayList json_list = _json as ArrayList;
+		object json = Pritaza.MiniJSON.jsonDecode(json_str);
+		ArrayList json_list = json as ArrayList;
 
 		// Index 0 always holds this placeholder, which GetItem returns for unknown ids.
 		lst.Add(new ItemEntry() {
@@ -376,26 +376,26 @@ public class ItemsDB
 		});
 
 		for(int i = 0; i < json_list.Count; i++) {
-			Hashtable t = json_list[i] as Hashtable;
+			Hashtable row = json_list[i] as Hashtable;
 
 			ItemEntry entry = new ItemEntry();
-			entry.id = Convert.ToInt32(t["id"]);
-			entry.type = Convert.ToInt32(t["type"]);
+			entry.id = Convert.ToInt32(row["id"]);
+			entry.type = Convert.ToInt32(row["type"]);
 			// Missing sub_type or slot become 0, which has no label and matches no equipment slot.
-			entry.sub_type = Convert.ToInt32(t["sub_type"]);
-			entry.slot = Convert.ToInt32(t["slot"]);
-			if (t["name"] != null) {
-				entry.name = t["name"].ToString();
+			entry.sub_type = Convert.ToInt32(row["sub_type"]);
+			entry.slot = Convert.ToInt32(row["slot"]);
+			if (row["name"] != null) {
+				entry.name = row["name"].ToString();
 			}
-			if (t["desc"] != null) {
-				entry.desc = t["desc"].ToString();
+			if (row["desc"] != null) {
+				entry.desc = row["desc"].ToString();
 			}
-			if (t["icon"] != null) {
-				entry.icon = t["icon"].ToString();
+			if (row["icon"] != null) {
+				entry.icon = row["icon"].ToString();
 			}
-			if (t["auto"] != null) {
+			if (row["auto"] != null) {
 				// Only set when present, so auto defaults to false.
-				entry.auto = Convert.ToBoolean(t["auto"]);
+				entry.auto = Convert.ToBoolean(row["auto"]);
 			}
 
 			lst.Add(entry);
