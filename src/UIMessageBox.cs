@@ -150,13 +150,13 @@ public class UIMessageBox
         _CallbackFunc = func;
         _Message = message;
 
-        int l = choice.Length;
-        if( l >= 1 && choice[0] != null )
+        int count = choice.Length;
+        if( count >= 1 && choice[0] != null )
         {
             _Choice[0] = choice[0];
         }
 
-        if (l >= 2 && choice[1] != null)
+        if (count >= 2 && choice[1] != null)
         {
             _Choice[1] = choice[1];
         }
