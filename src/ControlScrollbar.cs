@@ -22,8 +22,8 @@ internal class ControlScrollbar : MonoBehaviour
 			// Start minus current, so dragging up by 50 pixels passes -0.5.
 			float move_y = (_StartMousePosition.y / 100.0f) - (Input.mousePosition.y / 100.0f);
 			
-			ScrollBar s = _ScrollBar.GetComponent<ScrollBar>();
-			s.TranslateScroll(move_y);
+			ScrollBar scroll_bar = _ScrollBar.GetComponent<ScrollBar>();
+			scroll_bar.TranslateScroll(move_y);
 			
 			_StartMousePosition = Input.mousePosition;
 		}
