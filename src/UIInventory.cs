@@ -138,8 +138,8 @@ public class UIInventory : IUI
 			// Timed items use the "desc_t" block with a countdown; the other block is hidden so
 			// only one description shows.
 			if (data._Item.duration > 0) {
-				AutoReduceTimeDigit t = _DetailObject.transform.Find("desc_t/time").GetComponent<AutoReduceTimeDigit>();
-				t.Set(data._Item.duration);
+				AutoReduceTimeDigit countdown = _DetailObject.transform.Find("desc_t/time").GetComponent<AutoReduceTimeDigit>();
+				countdown.Set(data._Item.duration);
 				_DetailObject.transform.Find("desc_t/desc").GetComponent<Text>().text = data._Desc;
 			} else {
 				_DetailObject.transform.Find("desc/desc").GetComponent<Text>().text = data._Desc;
