@@ -67,9 +67,9 @@ public class UIInventoryTheme : IUI
 	{
 		bool isOn = obj.transform.Find("Toggle").GetComponent<Toggle>().isOn;
 		if (!isOn) return;
-		int idx = int.Parse(obj.name);
+		int theme_id = int.Parse(obj.name);
 		
-		ItemEntry entry = ItemsDB.GetItem(idx);
+		ItemEntry entry = ItemsDB.GetItem(theme_id);
 		if (entry == null) return;
 
 		User user = Game.GetInstance().GetUser();
@@ -150,8 +150,8 @@ public class UIInventoryTheme : IUI
 			bool active = ivd.duration > 0;
 			duration.gameObject.SetActive(active);
 			if (active) {
-				AutoReduceTimeDigit t = duration.transform.Find("value").GetComponent<AutoReduceTimeDigit>();
-				t.Set(ivd.duration);
+				AutoReduceTimeDigit countdown = duration.transform.Find("value").GetComponent<AutoReduceTimeDigit>();
+				countdown.Set(ivd.duration);
 			}
 
 			obj.transform.SetParent(_Content.transform, false);
