@@ -562,7 +562,7 @@ public class UIShop: IUI
                     // with sale value 100 gives (1 - 80/100) * 100 = 20, shown as "ลด 20%". This
                     // only runs when _SaleStr is set, which UpdateCheckPrice does only for a sale
                     // value above zero.
-                    float percent = (1f - ((float)data._Price / (float)data._Sale)) * 100f;
+                    float percent = (1f - ((float)data._Price / data._Sale)) * 100f;
 
                     item.transform.Find("sale").GetChild(0).GetComponent<Text>().text = string.Format("ลด {0}%", Mathf.Floor(percent).ToString());
 
