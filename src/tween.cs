@@ -60,41 +60,41 @@ public class tween : MonoBehaviour {
 		// as long.
 		for(int i = 0; i < start_param.Count; ++i) {
 			IDictionary p = MiniJSON.Json.Deserialize(start_param[i]) as IDictionary;
-			EventFunction obj = new EventFunction();
-			obj.func = start[i];
-			obj.param = p;
-			obj.obj = start_obj[i];
-			sp.Add(obj);
+			EventFunction action = new EventFunction();
+			action.func = start[i];
+			action.param = p;
+			action.obj = start_obj[i];
+			sp.Add(action);
 		}
 		
 		mp = new List<EventFunction>();
 		for(int i = 0; i < mouse_param.Count; ++i) {
 			IDictionary p = MiniJSON.Json.Deserialize(mouse_param[i]) as IDictionary;
-			EventFunction obj = new EventFunction();
-			obj.func = mouse[i];
-			obj.param = p;
-			obj.obj = mouse_obj[i];
-			mp.Add(obj);
+			EventFunction action = new EventFunction();
+			action.func = mouse[i];
+			action.param = p;
+			action.obj = mouse_obj[i];
+			mp.Add(action);
 		}
 		
 		ip = new List<EventFunction>();
 		for(int i = 0; i < in_param.Count; ++i) {
 			IDictionary p = MiniJSON.Json.Deserialize(in_param[i]) as IDictionary;
-			EventFunction obj = new EventFunction();
-			obj.func = in_[i];
-			obj.param = p;
-			obj.obj = in_obj[i];
-			ip.Add(obj);
+			EventFunction action = new EventFunction();
+			action.func = in_[i];
+			action.param = p;
+			action.obj = in_obj[i];
+			ip.Add(action);
 		}
 		
 		op = new List<EventFunction>();
 		for(int i = 0; i < out_param.Count; ++i) {
 			IDictionary p = MiniJSON.Json.Deserialize(out_param[i]) as IDictionary;
-			EventFunction obj = new EventFunction();
-			obj.func = out_[i];
-			obj.param = p;
-			obj.obj = out_obj[i];
-			op.Add(obj);
+			EventFunction action = new EventFunction();
+			action.func = out_[i];
+			action.param = p;
+			action.obj = out_obj[i];
+			op.Add(action);
 		}
 		
 		// Start actions run only on the first initialisation, including when it is triggered early
