@@ -7,7 +7,7 @@ public class TextMeshTrans2 : MonoBehaviour {
 
   private TextMeshPro _Mesh;
   private bool _StateFinish                     = false;
-  private string _Suff                          = string.Empty;
+  private string _Pref                          = string.Empty;
   private int _RunCount                         = 10;
 
   public bool stateFinish {
@@ -37,7 +37,7 @@ public class TextMeshTrans2 : MonoBehaviour {
   }
 
   /// <summary>
-  /// A leading '-' is kept as _Suff and counted with the number, so the shown steps carry their own
+  /// A leading '-' is kept as _Pref and counted with the number, so the shown steps carry their own
   /// sign. An empty string throws on number[0].
   /// </summary>
   private void UpdateText(string number) {
@@ -46,11 +46,11 @@ public class TextMeshTrans2 : MonoBehaviour {
     }
 
     if(number[0].Equals('-')) {
-      _Suff                                     = "-";
+      _Pref                                     = "-";
       number                                    = number.Substring(1, number.Length - 1);
     }
     else {
-      _Suff                                     = string.Empty;
+      _Pref                                     = string.Empty;
     }
 
     StartCoroutine(Transition(number));
@@ -62,7 +62,7 @@ public class TextMeshTrans2 : MonoBehaviour {
   /// </summary>
   private IEnumerator Transition(string number) {
     _StateFinish                                = false;
-    int new_num                                 = int.Parse(_Suff + number);
+    int new_num                                 = int.Parse(_Pref + number);
     int old_num                                 = 0;
 
 
