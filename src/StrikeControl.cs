@@ -8,10 +8,10 @@ public class StrikeControl : MonoBehaviour {
   /// Draws the strike-through over a price string, or hides it and the sale icon when the string is
   /// null.
   /// </summary>
-  public void DoUpdate(string digit) {
+  public void DoUpdate(string price) {
     LineRenderer line                         = GetComponent<LineRenderer>();
     Transform sale_icon                       = transform.Find("sale_icon");
-    if(digit == null) {
+    if(price == null) {
       line.enabled                            = false;
       if(sale_icon != null) {
         sale_icon.GetComponent<SpriteRenderer>().enabled = false;
@@ -24,12 +24,12 @@ public class StrikeControl : MonoBehaviour {
     int commas                                = 0;
     // Commas are counted apart from the other characters, because each one adds less width than a
     // digit.
-    for(int i = 0; i < digit.Length; i++) {
-      if(digit[i].Equals(',')) {
+    for(int i = 0; i < price.Length; i++) {
+      if(price[i].Equals(',')) {
         commas                                = commas + 1;
         continue;
       }
-      digits                                  = digits + digit[i].ToString();
+      digits                                  = digits + price[i].ToString();
     }
     // Each character after the first adds 0.14 and each comma adds 0.02, so "1,250" gives 0.14 +
     // 3*0.14 + 0.02 = 0.58.

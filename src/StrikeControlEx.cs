@@ -7,9 +7,9 @@ public class StrikeControlEx : MonoBehaviour {
   /// <summary>
   /// Same strike-through as StrikeControl but with a coarser scale and no sale icon.
   /// </summary>
-  public void DoUpdate(string digit) {
+  public void DoUpdate(string price) {
     LineRenderer line                     = GetComponent<LineRenderer>();
-    if(digit == null) {
+    if(price == null) {
       line.enabled                        = false;
       return;
     }
@@ -17,12 +17,12 @@ public class StrikeControlEx : MonoBehaviour {
     Vector3 end                           = _Pos[1];
     string digits                         = string.Empty;
     int commas                            = 0;
-    for(int i = 0; i < digit.Length; i++) {
-      if(digit[i].Equals(',')) {
+    for(int i = 0; i < price.Length; i++) {
+      if(price[i].Equals(',')) {
         commas                            = commas + 1;
         continue;
       }
-      digits                              = digits + digit[i].ToString();
+      digits                              = digits + price[i].ToString();
     }
     // Commas add nothing here, so "1,250" gives 9 + 3*9 = 36.
     line.SetPosition(1, new Vector3(end.x + ((digits.Length - 1) * (9)) + (commas * 0), end.y, end.z));
