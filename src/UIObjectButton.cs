@@ -82,11 +82,11 @@ public class UIObjectButton : MonoBehaviour, IPointerDownHandler, IPointerEnterH
 	public static UIObjectButton Add(Vector3 pos, CallBack func, object[] args, string path, bool one_time_active)
 	{
 		GameObject obj = Instantiate(Resources.Load(path), pos, Quaternion.identity) as GameObject;
-		UIObjectButton ret = obj.GetComponent<UIObjectButton>();
-		ret.SetCallBack(func, args);
-		ret.SetOneTimeActive(one_time_active);
+		UIObjectButton button = obj.GetComponent<UIObjectButton>();
+		button.SetCallBack(func, args);
+		button.SetOneTimeActive(one_time_active);
 		
-		return ret;
+		return button;
 	}
 	
 	public void UpdateSprite(Sprite normal, Sprite hover, Sprite active, Sprite lock_)
