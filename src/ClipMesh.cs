@@ -186,15 +186,15 @@ public class ClipMesh : MonoBehaviour
 			
 			// UV is clamped to 1 so an _X above 1 stretches the quad without tiling past the
 			// texture edge. Vertices are not clamped.
-			float _uv_width = _X;
-			if(_uv_width > 1f) _uv_width = 1f;
-			float _uv_height = _Y;
-			if(_uv_height > 1f) _uv_height = 1f;
+			float uv_width = _X;
+			if(uv_width > 1f) uv_width = 1f;
+			float uv_height = _Y;
+			if(uv_height > 1f) uv_height = 1f;
 			var uv = new Vector2[] {
 										new Vector2(0, 0),
-										new Vector2(0, _uv_height),		// left-up
-										new Vector2(_uv_width, _uv_height),		// right-up
-										new Vector2(_uv_width, 0)}; 	// right-down
+										new Vector2(0, uv_height),		// left-up
+										new Vector2(uv_width, uv_height),		// right-up
+										new Vector2(uv_width, 0)}; 	// right-down
 			
 			mesh.vertices = vertices;
 			mesh.triangles = triangles;
