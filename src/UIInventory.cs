@@ -473,9 +473,9 @@ public class UIInventory : IUI
 		int count = 0;
 		print(tab + "/" + type_string);
 		foreach(Transform obj in _Content.transform) {
-			string[] name = obj.gameObject.name.Split('_');
-			int row_tab = int.Parse(name[0]);
-			int idx = int.Parse(name[1]);
+			string[] parts = obj.gameObject.name.Split('_');
+			int row_tab = int.Parse(parts[0]);
+			int idx = int.Parse(parts[1]);
 			Item.ItemInfo cur_item = _ItemInfo[row_tab][idx];
 			if (row_tab == tab) {
 				if (type_string.Equals("equipment")) {
