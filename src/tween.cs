@@ -26,10 +26,10 @@ public class tween : MonoBehaviour {
 	public List<GameObject> in_obj;
 	public List<GameObject> out_obj;
 	
-	List<EventFunction> sp;
-	List<EventFunction> mp;
-	List<EventFunction> ip;
-	List<EventFunction> op;
+	List<EventFunction> start_actions;
+	List<EventFunction> mouse_actions;
+	List<EventFunction> in_actions;
+	List<EventFunction> out_actions;
 	
 	bool drag;
 	Vector3 camera_pos;
@@ -55,7 +55,7 @@ public class tween : MonoBehaviour {
             return;
         }
 		is_init = true;
-		sp = new List<EventFunction>();
+		start_actions = new List<EventFunction>();
 		// The loop count comes from the param list, so the name and object lists must be at least
 		// as long.
 		for(int i = 0; i < start_param.Count; ++i) {
@@ -64,43 +64,43 @@ public class tween : MonoBehaviour {
 			action.func = start[i];
 			action.param = p;
 			action.obj = start_obj[i];
-			sp.Add(action);
+			start_actions.Add(action);
 		}
 		
-		mp = new List<EventFunction>();
+		mouse_actions = new List<EventFunction>();
 		for(int i = 0; i < mouse_param.Count; ++i) {
 			IDictionary p = MiniJSON.Json.Deserialize(mouse_param[i]) as IDictionary;
 			EventFunction action = new EventFunction();
 			action.func = mouse[i];
 			action.param = p;
 			action.obj = mouse_obj[i];
-			mp.Add(action);
+			mouse_actions.Add(action);
 		}
 		
-		ip = new List<EventFunction>();
+		in_actions = new List<EventFunction>();
 		for(int i = 0; i < in_param.Count; ++i) {
 			IDictionary p = MiniJSON.Json.Deserialize(in_param[i]) as IDictionary;
 			EventFunction action = new EventFunction();
 			action.func = in_[i];
 			action.param = p;
 			action.obj = in_obj[i];
-			ip.Add(action);
+			in_actions.Add(action);
 		}
 		
-		op = new List<EventFunction>();
+		out_actions = new List<EventFunction>();
 		for(int i = 0; i < out_param.Count; ++i) {
 			IDictionary p = MiniJSON.Json.Deserialize(out_param[i]) as IDictionary;
 			EventFunction action = new EventFunction();
 			action.func = out_[i];
 			action.param = p;
 			action.obj = out_obj[i];
-			op.Add(action);
+			out_actions.Add(action);
 		}
 		
 		// Start actions run only on the first initialisation, including when it is triggered early
 		// through init().
-		for(int i = 0; i < sp.Count; ++i) {
-			SendMessage(sp[i].func, sp[i]);
+		for(int i = 0; i < start_actions.Count; ++i) {
+			SendMessage(start_actions[i].func, start_actions[i]);
 		}
 
 	}
@@ -110,22 +110,22 @@ public class tween : MonoBehaviour {
 		if(drag) {
 			return;
 		}
-		for(int i = 0; i < mp.Count; ++i) {
-			SendMessage(mp[i].func, mp[i]);
+		for(int i = 0; i < mouse_actions.Count; ++i) {
+			SendMessage(mouse_actions[i].func, mouse_actions[i]);
 		}
 	}
 	
 	void PlayIn() {
 		// An object activated in this frame (ActiveBeforePlayIn) has not had its Start yet.
 		init();
-		for(int i = 0; i < ip.Count; ++i) {
-			SendMessage(ip[i].func, ip[i]);
+		for(int i = 0; i < in_actions.Count; ++i) {
+			SendMessage(in_actions[i].func, in_actions[i]);
 		}
 	}
 	
 	void PlayOut() {
-		for(int i = 0; i < op.Count; ++i) {
-			SendMessage(op[i].func, op[i]);
+		for(int i = 0; i < out_actions.Count; ++i) {
+			SendMessage(out_actions[i].func, out_actions[i]);
 		}
 	}
 	
