@@ -76,38 +76,38 @@ public class TextMeshTrans3 : MonoBehaviour {
     show.Add(0);
 
     // Convert each char to integer
-    int[] num                                   = new int[number.Length];
+    int[] digits                                = new int[number.Length];
     for(int i = 0; i < number.Length; i++) {
-      num[i]                                    = int.Parse(number[i].ToString());
+      digits[i]                                 = int.Parse(number[i].ToString());
     }
 
     // With three or more digits the second digit counts first, then the first digit is added on
     // top, then each remaining digit in turn. For "123" the frames are 0, 10, 20, 120, 121, 122,
     // 123.
-    if(num.Length >= 3) {
+    if(digits.Length >= 3) {
       // Second digit first
-      int num_2                                     = num[1];
+      int num_2                                     = digits[1];
       if(num_2 > 0) {
-        int cur_div                                 = (int)Mathf.Pow(10, num.Length - 2);
+        int cur_div                                 = (int)Mathf.Pow(10, digits.Length - 2);
         for(int i = 0; i < num_2; i++) {
           show.Add(cur_div * (i + 1));
         }
       }
 
       // Then the first digit
-      int num_0                                     = num[0];
+      int num_0                                     = digits[0];
       int cur_val                                   = show[show.Count - 1];
-      int cur_div_0                                 = (int)Mathf.Pow(10, num.Length - 1);
+      int cur_div_0                                 = (int)Mathf.Pow(10, digits.Length - 1);
 
       for(int i = 0; i < num_0; i++) {
         show.Add(cur_val + (cur_div_0 * (i + 1)));
       }
 
       // Then the remaining digits
-      for(int i = 2; i < num.Length; i++) {
-        int num_other                               = num[i];
+      for(int i = 2; i < digits.Length; i++) {
+        int num_other                               = digits[i];
         int cur_val_other                           = show[show.Count - 1];
-        int cur_div_other                           = (int)Mathf.Pow(10, num.Length - (i + 1));
+        int cur_div_other                           = (int)Mathf.Pow(10, digits.Length - (i + 1));
 
         for(int z = 0; z < num_other; z++) {
           show.Add(cur_val_other + (cur_div_other * (z + 1)));
@@ -117,10 +117,10 @@ public class TextMeshTrans3 : MonoBehaviour {
     else {
       // With fewer than three digits each digit counts in order, so "25" gives 0, 10, 20, 21, ...,
       // 25.
-      for(int i = 0; i < num.Length; i++) {
-        int num_other                               = num[i];
+      for(int i = 0; i < digits.Length; i++) {
+        int num_other                               = digits[i];
         int cur_val_other                           = show[show.Count - 1];
-        int cur_div_other                           = (int)Mathf.Pow(10, num.Length - (i + 1));
+        int cur_div_other                           = (int)Mathf.Pow(10, digits.Length - (i + 1));
 
         for(int z = 0; z < num_other; z++) {
           show.Add(cur_val_other + (cur_div_other * (z + 1)));
