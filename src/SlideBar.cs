@@ -46,12 +46,12 @@ public class SlideBar : MonoBehaviour
 
 	protected void UpdateSlide()
 	{
-		// At 100 pixels per unit a 300-pixel texture gives a 3-unit track, with the knob at w
+		// At 100 pixels per unit a 300-pixel texture gives a 3-unit track, with the knob at width
 		// times value.
-		float w = _Value.texture.width / 100f;
+		float width = _Value.texture.width / 100f;
 
 		var pos = transform.localPosition;
-		transform.localPosition = new Vector3( w * _SlideValue, pos.y, pos.z );
+		transform.localPosition = new Vector3( width * _SlideValue, pos.y, pos.z );
 
 		_Value.clipX = _SlideValue;
 	}
@@ -65,13 +65,13 @@ public class SlideBar : MonoBehaviour
 			return;
 		}
 
-		float w = _Value.texture.width/100f;
+		float width = _Value.texture.width/100f;
 
 		float pos = Camera.main.ScreenToWorldPoint( Input.mousePosition ).x - _StartPos;
-		float val = pos / w;
+		float delta = pos / width;
 		// Offset from where the press began plus the value then, so the knob does not jump to the
 		// cursor; the setter clamps to 0..1.
-		value = _StartVal + val;
+		value = _StartVal + delta;
 	}
 
 	protected void OnMouseDown()
