@@ -20,22 +20,22 @@ public class TabBar : MonoBehaviour {
   }
 
   /// <summary>
-  /// Shifts the first visible tab by val and keeps it in the range 0 to _TabCountMax - _TabCount.
+  /// Shifts the first visible tab by step and keeps it in the range 0 to _TabCountMax - _TabCount.
   /// </summary>
-  public void MoveTab(int val) {
-    int t                               = (curIndex + val);
-    if(t < 0) {
-      t                                 = 0;
+  public void MoveTab(int step) {
+    int first                           = (curIndex + step);
+    if(first < 0) {
+      first                             = 0;
     }
-    else if((t + _TabCount) >= _TabCountMax) {
-      t                                 = _TabCountMax - _TabCount;
+    else if((first + _TabCount) >= _TabCountMax) {
+      first                             = _TabCountMax - _TabCount;
     }
     // Clamped a second time because _TabCount can be larger than _TabCountMax, which makes the
     // upper bound negative.
-    if(t < 0) {
-      t                                 = 0;
+    if(first < 0) {
+      first                             = 0;
     }
-    curIndex                            = t;
+    curIndex                            = first;
   }
 
   protected void OnMouseDrag() {
