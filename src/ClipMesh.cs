@@ -186,15 +186,15 @@ public class ClipMesh : MonoBehaviour
 			
 			// UV is clamped to 1 so an _X above 1 stretches the quad without tiling past the
 			// texture edge. Vertices are not clamped.
-			float _uv_width = _X;
-			if(_uv_width > 1f) _uv_width = 1f;
-			float _uv_height = _Y;
-			if(_uv_height > 1f) _uv_height = 1f;
+			float uv_width = _X;
+			if(uv_width > 1f) uv_width = 1f;
+			float uv_height = _Y;
+			if(uv_height > 1f) uv_height = 1f;
 			var uv = new Vector2[] {
 										new Vector2(0, 0),
-										new Vector2(0, _uv_height),		// left-up
-										new Vector2(_uv_width, _uv_height),		// right-up
-										new Vector2(_uv_width, 0)}; 	// right-down
+										new Vector2(0, uv_height),		// left-up
+										new Vector2(uv_width, uv_height),		// right-up
+										new Vector2(uv_width, 0)}; 	// right-down
 			
 			mesh.vertices = vertices;
 			mesh.triangles = triangles;
@@ -225,41 +225,41 @@ public class ClipMesh : MonoBehaviour
 		if(transform.Find("up") != null) return;
 
 		// vertical
-		GameObject go1 = new GameObject("up");
-		go1.transform.parent = transform;
+		GameObject go_up = new GameObject("up");
+		go_up.transform.parent = transform;
 
-		GameObject go2 = new GameObject("down");
-		go2.transform.parent = transform;
+		GameObject go_down = new GameObject("down");
+		go_down.transform.parent = transform;
 
-		GameObject go3 = new GameObject("left");
-		go3.transform.parent = transform;
+		GameObject go_left = new GameObject("left");
+		go_left.transform.parent = transform;
 
-		GameObject go4 = new GameObject("right");
-		go4.transform.parent = transform;
+		GameObject go_right = new GameObject("right");
+		go_right.transform.parent = transform;
 
 		// corner
-		GameObject go5 = new GameObject("upleft");
-		go5.transform.parent = transform;
+		GameObject go_up_left = new GameObject("upleft");
+		go_up_left.transform.parent = transform;
 		
-		GameObject go6 = new GameObject("upright");
-		go6.transform.parent = transform;
+		GameObject go_up_right = new GameObject("upright");
+		go_up_right.transform.parent = transform;
 		
-		GameObject go7 = new GameObject("downleft");
-		go7.transform.parent = transform;
+		GameObject go_down_left = new GameObject("downleft");
+		go_down_left.transform.parent = transform;
 		
-		GameObject go8 = new GameObject("downright");
-		go8.transform.parent = transform;
+		GameObject go_down_right = new GameObject("downright");
+		go_down_right.transform.parent = transform;
 
 
-		clip_up = go1.AddComponent<ClipMesh>();
-		clip_down = go2.AddComponent<ClipMesh>();
-		clip_left = go3.AddComponent<ClipMesh>();
-		clip_right = go4.AddComponent<ClipMesh>();
+		clip_up = go_up.AddComponent<ClipMesh>();
+		clip_down = go_down.AddComponent<ClipMesh>();
+		clip_left = go_left.AddComponent<ClipMesh>();
+		clip_right = go_right.AddComponent<ClipMesh>();
 
-		clip_up_left = go5.AddComponent<ClipMesh>();
-		clip_up_right = go6.AddComponent<ClipMesh>();
-		clip_down_left = go7.AddComponent<ClipMesh>();
-		clip_down_right = go8.AddComponent<ClipMesh>();
+		clip_up_left = go_up_left.AddComponent<ClipMesh>();
+		clip_up_right = go_up_right.AddComponent<ClipMesh>();
+		clip_down_left = go_down_left.AddComponent<ClipMesh>();
+		clip_down_right = go_down_right.AddComponent<ClipMesh>();
 
 
 		UpdateTextureStaveRect();

@@ -7,25 +7,25 @@ public class StrikeControlEx : MonoBehaviour {
   /// <summary>
   /// Same strike-through as StrikeControl but with a coarser scale and no sale icon.
   /// </summary>
-  public void DoUpdate(string digit) {
-    LineRenderer v                        = GetComponent<LineRenderer>();
-    if(digit == null) {
-      v.enabled                           = false;
+  public void DoUpdate(string price) {
+    LineRenderer line                     = GetComponent<LineRenderer>();
+    if(price == null) {
+      line.enabled                        = false;
       return;
     }
-    v.SetPosition(0, _Pos[0]);
-    Vector3 am                            = _Pos[1];
-    string lp                             = string.Empty;
-    int ry                                = 0;
-    for(int w = 0; w < digit.Length; w++) {
-      if(digit[w].Equals(',')) {
-        ry                                = ry + 1;
+    line.SetPosition(0, _Pos[0]);
+    Vector3 end                           = _Pos[1];
+    string digits                         = string.Empty;
+    int commas                            = 0;
+    for(int i = 0; i < price.Length; i++) {
+      if(price[i].Equals(',')) {
+        commas                            = commas + 1;
         continue;
       }
-      lp                                  = lp + digit[w].ToString();
+      digits                              = digits + price[i].ToString();
     }
     // Commas add nothing here, so "1,250" gives 9 + 3*9 = 36.
-    v.SetPosition(1, new Vector3(am.x + ((lp.Length - 1) * (9)) + (ry * 0), am.y, am.z));
-    v.enabled                             = true;
+    line.SetPosition(1, new Vector3(end.x + ((digits.Length - 1) * (9)) + (commas * 0), end.y, end.z));
+    line.enabled                          = true;
   }
 }

@@ -225,9 +225,9 @@ public class UIShop: IUI
     /// </summary>
     private static void TryUpdateGear() {
 		if (ResManage.ui_shop != null) {
-			User u = Game.GetInstance().GetUser();
-			if (u != null) {
-				ResManage.ui_shop.gameObject.BroadcastMessage("UpdateGear", u.Data.user_id, SendMessageOptions.DontRequireReceiver);
+			User user = Game.GetInstance().GetUser();
+			if (user != null) {
+				ResManage.ui_shop.gameObject.BroadcastMessage("UpdateGear", user.Data.user_id, SendMessageOptions.DontRequireReceiver);
 				Game.UpdateIconEquip();
 			}
 		}
@@ -392,13 +392,13 @@ public class UIShop: IUI
                         // _SellTypeInt stays at its default and the item lands in that tab.
                         if(data._Cookie != 0){
 
-                            info_data._SellTypeInt = 0;
+                            info_data._SellTypeInt = (int)Shop.SellType.COOKIE;
                             UpdateCheckPrice(info_data, data._Cookie, data._Fake);
 
                         }
                         else if(data._Gold != 0){
 
-                            info_data._SellTypeInt = 1;
+                            info_data._SellTypeInt = (int)Shop.SellType.GOLD;
                             UpdateCheckPrice(info_data, data._Gold, data._Fake);
 
 
@@ -485,9 +485,9 @@ public class UIShop: IUI
         for(int i = 0; i < _ShopInfo.Length; i++){
 
             List<Shop.ShopInfo> data_arr = _ShopInfo[i];
-            string s = _SellTypeString[i];
+            string sell_type = _SellTypeString[i];
 
-            Sprite bg = Resources.Load<Sprite>("Shop/bg_" + s);
+            Sprite bg = Resources.Load<Sprite>("Shop/bg_" + sell_type);
 
             for(int j = 0; j < data_arr.Count; j++){
 
@@ -562,7 +562,7 @@ public class UIShop: IUI
                     // with sale value 100 gives (1 - 80/100) * 100 = 20, shown as "ลด 20%". This
                     // only runs when _SaleStr is set, which UpdateCheckPrice does only for a sale
                     // value above zero.
-                    float percent = (1f - ((float)data._Price / (float)data._Sale)) * 100f;
+                    float percent = (1f - ((float)data._Price / data._Sale)) * 100f;
 
                     item.transform.Find("sale").GetChild(0).GetComponent<Text>().text = string.Format("ลด {0}%", Mathf.Floor(percent).ToString());
 
@@ -622,18 +622,18 @@ public class UIShop: IUI
 
     public void BCUpdateSelectType(object[] args){
 
-        string args_0 = args[0].ToString();
+        string type = args[0].ToString();
 
         // An unknown category name leaves the remembered index unchanged but is still used for
         // filtering.
         for(int i = 0; i < _TypeString[type_cat].Length; i++){
-            if(args_0.Equals(_TypeString[type_cat][i])){
+            if(type.Equals(_TypeString[type_cat][i])){
                 type_selected[type_cat] = i;
                 break;
             }
         }
 
-        FilterItem(tab_selected, args_0);
+        FilterItem(tab_selected, type);
 
     }
 
